@@ -1,0 +1,207 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are builders the host registers by name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        internal sealed class Data
+        {
+            internal string name;
+            internal int buildIndex;
+            internal int handle;
+            internal bool isLoaded;
+            internal readonly List<GameObject> roots = new List<GameObject>();
+        }
+
+        internal readonly Data data;
+        internal Scene(Data data) { this.data = data; }
+        public string name => data?.name;
+        public int buildIndex => data?.buildIndex ?? -1;
+        public int handle => data?.handle ?? 0;
+        public bool isLoaded => data != null && data.isLoaded;
+        public int rootCount => data?.roots.Count ?? 0;
+        public bool IsValid() => data != null;
+        public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
+        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
+        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
+        public override bool Equals(object o) => o is Scene s && s.data == data;
+        public override int GetHashCode() => data?.handle ?? 0;
+    }
+
+    public static class SceneManager
+    {
+        static readonly List<(string name, Action build)> builders = new List<(string, Action)>();
+        static readonly List<Scene.Data> loaded = new List<Scene.Data>();
+        static int nextHandle;
+        static Scene.Data active, building;
+        static string pendingSingle;
+        static bool initialized;
+        internal static readonly Scene.Data DontDestroyScene = new Scene.Data { name = "DontDestroyOnLoad", handle = -1, isLoaded = true, buildIndex = -1 };
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
+        public static event UnityAction<Scene, Scene> activeSceneChanged;
+
+        // Stand-in: the host registers a builder per scene name; its order is the build index.
+        public static void Register(string name, Action build)
+        {
+            builders.RemoveAll(b => b.name == name);
+            builders.Add((name, build));
+        }
+
+        internal static Scene.Data ActiveData
+        {
+            get
+            {
+                if (active == null) { active = NewData("Untitled", -1); loaded.Add(active); }
+                return active;
+            }
+        }
+
+        static Scene.Data NewData(string name, int index) => new Scene.Data { name = name, buildIndex = index, handle = ++nextHandle, isLoaded = true };
+
+        internal static void AddRoot(GameObject go)
+        {
+            go.sceneData = building ?? ActiveData;
+            go.sceneData.roots.Add(go);
+        }
+
+        internal static IEnumerable<GameObject> AllGameObjects()
+        {
+            foreach (Scene.Data s in loaded.Concat(new[] { DontDestroyScene }).ToList())
+                foreach (GameObject r in s.roots.ToList())
+                    foreach (GameObject g in r.Tree()) if (!g.destroyed) yield return g;
+        }
+
+        internal static GameObject FindPath(string path, bool activeOnly)
+        {
+            if (path.StartsWith("/"))
+            {
+                string[] parts = path.Substring(1).Split('/');
+                foreach (Scene.Data s in loaded.Concat(new[] { DontDestroyScene }))
+                    foreach (GameObject r in s.roots.ToList())
+                    {
+                        if (r.name != parts[0] || r.destroyed) continue;
+                        Transform t = Transform.FindRelative(r.transform, parts, 1);
+                        if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
+                    }
+                return null;
+            }
+            string[] ps = path.Split('/');
+            foreach (GameObject g in AllGameObjects())
+            {
+                if (g.name != ps[0] || (activeOnly && !g.activeInHierarchy)) continue;
+                Transform t = Transform.FindRelative(g.transform, ps, 1);
+                if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
+            }
+            return null;
+        }
+
+        public static int sceneCount => loaded.Count;
+        public static int sceneCountInBuildSettings => builders.Count;
+        public static Scene GetSceneAt(int i) => new Scene(loaded[i]);
+        public static Scene GetActiveScene() => new Scene(ActiveData);
+        public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
+        public static Scene GetSceneByBuildIndex(int i) => new Scene(loaded.FirstOrDefault(s => s.buildIndex == i));
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (scene.data == null || !loaded.Contains(scene.data)) return false;
+            Scene.Data old = active;
+            active = scene.data;
+            activeSceneChanged?.Invoke(new Scene(old), scene);
+            return true;
+        }
+
+        static string NameOf(int index) => builders[index].name;
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            if (mode == LoadSceneMode.Additive) { Load(sceneName, mode); return; }
+            pendingSingle = sceneName;
+            if (!PlayerLoop.InFrame) ProcessPending();
+        }
+        public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadScene(NameOf(index), mode);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            var op = new AsyncOperation();
+            op.work = () => Load(sceneName, mode);
+            PlayerLoop.asyncOps.Add(op);
+            return op;
+        }
+        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(NameOf(index), mode);
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
+        public static AsyncOperation UnloadSceneAsync(int index) => UnloadSceneAsync(GetSceneByBuildIndex(index));
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            if (scene.data == null) return null;
+            var op = new AsyncOperation { frames = 2 };
+            op.work = () => Unload(scene.data);
+            PlayerLoop.asyncOps.Add(op);
+            return op;
+        }
+
+        internal static void ProcessPending()
+        {
+            if (pendingSingle == null) return;
+            string name = pendingSingle;
+            pendingSingle = null;
+            Load(name, LoadSceneMode.Single);
+        }
+
+        static void Load(string name, LoadSceneMode mode)
+        {
+            int index = builders.FindIndex(b => b.name == name);
+            if (index < 0) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");
+            if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad); }
+            if (mode == LoadSceneMode.Single)
+                foreach (Scene.Data s in loaded.ToList()) Unload(s);
+            Scene.Data data = NewData(name, index);
+            loaded.Add(data);
+            if (mode == LoadSceneMode.Single || active == null) active = data;
+            building = data;
+            Lifecycle.Suspended = true;
+            try { builders[index].build(); }
+            finally { Lifecycle.Suspended = false; building = null; }
+            foreach (GameObject r in data.roots.ToList()) r.ActivateTree();
+            Time.levelLoadTime = Time.time;
+            sceneLoaded?.Invoke(new Scene(data), mode);
+            if (initialized && !afterRan) { afterRan = true; RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad); }
+        }
+        static bool afterRan;
+
+        static void Unload(Scene.Data s)
+        {
+            foreach (GameObject r in s.roots.ToList()) Object.Kill(r);
+            s.isLoaded = false;
+            loaded.Remove(s);
+            if (active == s) active = loaded.FirstOrDefault();
+            sceneUnloaded?.Invoke(new Scene(s));
+        }
+
+        static void RunInitializers(RuntimeInitializeLoadType when)
+        {
+            string stubs = typeof(Object).Assembly.GetName().Name;
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!a.GetReferencedAssemblies().Any(r => r.Name == stubs)) continue;
+                foreach (Type t in a.GetTypes())
+                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        var attr = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                        if (attr == null) continue;
+                        bool before = attr.loadType != RuntimeInitializeLoadType.AfterSceneLoad;
+                        if (before == (when == RuntimeInitializeLoadType.BeforeSceneLoad)) m.Invoke(null, null);
+                    }
+            }
+        }
+    }
+}
