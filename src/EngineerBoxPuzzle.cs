@@ -86,7 +86,7 @@ public class EngineerBoxPuzzle : Puzzle
                 GoFind("").GetComponent<Animation>().Play();
             });
 
-            DelaySaveIcon();
+            DelaySaveIcon(1.5f);
             PuzzleCompleted(true);
         }
     }

@@ -11,6 +11,9 @@ public enum Axis
 public delegate void BoolFunction(bool value);
 public enum ConfirmationType { overwrite, loadgame, deletesave, altf4, mainmenu, options_keep, options_reset, new_game, general_sure, keybinds_reset, duplicate_bindings, delete_photo, clear };
 public enum Direction { Vertical, Horizontal };
+// Positive, Neutral, Negative are 0, 1, 2, as LeftMidRight's left, mid, right (survey cable).
+public enum HappyNeutralSad { Positive, Neutral, Negative };
+public enum LeftMidRight { Left, Mid, Right };
 public delegate void IntFunction(int value);
 public enum MinMax { Min, Max };
 public enum OnOff { On, Off };
@@ -20,4 +23,5 @@ public delegate void ParamlessFunction();
 /// </summary>
 public enum Quality { Off, Low, Medium, High, Ultra, On };
 public enum Scenes { Main, Menu, Load };
+public enum Side { Left, Right };
 public enum UpDown { Up, Down };

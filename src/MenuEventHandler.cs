@@ -186,7 +186,7 @@ public class MenuEventHandler
         // Resets only the active tab. The callback reads activeOptionTab when confirmed, not when
         // the dialog opens.
         ConfirmationDialog.Confirm(activeOptionTab == Options.Tabs.controls ?
-            ConfirmationType.reset_key_bindings : ConfirmationType.reset_settings, delegate () {
+            ConfirmationType.keybinds_reset : ConfirmationType.options_reset, delegate () {
                 options.Reset(activeOptionTab);
                 if (activeOptionTab == Options.Tabs.controls) {
                     bindingsManager.ResetKeyBindings();

@@ -21,4 +21,5 @@ public static class PhotoSystemExtensions
         }
         return PhotoSystem.identifiers[photoObject];
     }
+    public static PhotoIdentifier GetPhotoIdentifier(this GameObject photoObject) => photoObject.GetPhotoIdentifier<PhotoIdentifier>();
 }
