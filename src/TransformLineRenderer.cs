@@ -2,7 +2,6 @@ using UnityEngine;
 
 // Draws this object's LineRenderer through the world positions of Points, every frame, so the
 // line follows the points while they move. Points can be swapped at runtime (FishingPuzzle).
-[RequireComponent(typeof(LineRenderer))]
 public class TransformLineRenderer : MonoBehaviour
 {
     public Transform[] Points;
