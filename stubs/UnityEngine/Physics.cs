@@ -1,0 +1,264 @@
+// Stand-in for UnityEngine's Physics module (colliders, Rigidbody, raycasts against world boxes, layers, host-given trigger contacts).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+
+        // Local box of the shape; sphere and capsule use their bounding box.
+        internal virtual Vector3 LocalCenter => Vector3.zero;
+        internal virtual Vector3 LocalSize => Vector3.one;
+
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 c = LocalCenter, h = LocalSize * 0.5f;
+                Vector3 min = Vector3.one * float.PositiveInfinity, max = Vector3.one * float.NegativeInfinity;
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3 p = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
+                    min = Vector3.Min(min, p);
+                    max = Vector3.Max(max, p);
+                }
+                return new Bounds((min + max) * 0.5f, max - min);
+            }
+        }
+
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => size;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => Vector3.one * (2 * radius);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        public float height = 2f;
+        public int direction = 1;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize
+        {
+            get
+            {
+                Vector3 s = Vector3.one * (2 * radius);
+                s[direction] = Mathf.Max(height, 2 * radius);
+                return s;
+            }
+        }
+    }
+
+    // Stand-in: the mesh is art that is not here, so the host gives the collider's local box.
+    public class MeshCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => size;
+    }
+
+    // Non-kinematic bodies fall under gravity and keep their velocity (no collisions, no rotation).
+    public class Rigidbody : Component
+    {
+        static Rigidbody() { PlayerLoop.EarlyUpdate += Step; }
+
+        bool kinematic;
+        public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = Vector3.zero; } }
+        public bool useGravity = true;
+        public float mass = 1f;
+        public Vector3 velocity;
+
+        public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
+        public void AddTorque(Vector3 torque) { }
+
+        static void Step()
+        {
+            foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
+            {
+                if (r.kinematic) continue;
+                if (r.useGravity) r.velocity += Physics.gravity * Time.deltaTime;
+                r.transform.position += r.velocity * Time.deltaTime;
+            }
+        }
+    }
+
+    public struct RaycastHit
+    {
+        internal Collider m_Collider;
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider => m_Collider;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+        public Transform transform
+        {
+            get
+            {
+                if (m_Collider == null) return null;
+                Rigidbody r = rigidbody;
+                return r != null ? r.transform : m_Collider.transform;
+            }
+        }
+    }
+
+    public struct LayerMask
+    {
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI",
+            "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+
+        int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int value) => new LayerMask { m_Mask = value };
+
+        // Stand-in: layer names are project settings; the host names the game's layers.
+        public static void SetLayerName(int layer, string name) { names[layer] = name; }
+
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames)
+            {
+                int l = NameToLayer(n);
+                if (l >= 0) mask |= 1 << l;
+            }
+            return mask;
+        }
+    }
+
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public static bool queriesHitTriggers = true;
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            List<RaycastHit> hits = Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction);
+            hitInfo = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction).ToArray();
+
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            List<RaycastHit> hits = Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+            int n = Math.Min(hits.Count, results.Length);
+            hits.CopyTo(0, results, 0, n);
+            return n;
+        }
+
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Linecast(start, end, out _, layerMask, queryTriggerInteraction);
+
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
+
+        // Every enabled collider on an active object whose world box the ray enters within maxDistance, nearest first.
+        // As in Unity, a collider containing the origin is not hit.
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction qti)
+        {
+            var hits = new List<RaycastHit>();
+            Vector3 d = direction.normalized;
+            if (d == Vector3.zero) return hits;
+            bool triggers = qti == QueryTriggerInteraction.Collide || qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !triggers) continue;
+                Bounds b = c.bounds;
+                Vector3 min = b.min, max = b.max;
+                float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
+                int axis = 0;
+                bool miss = false;
+                for (int i = 0; i < 3 && !miss; i++)
+                {
+                    if (Mathf.Abs(d[i]) < 1e-9f)
+                    {
+                        miss = origin[i] < min[i] || origin[i] > max[i];
+                        continue;
+                    }
+                    float t1 = (min[i] - origin[i]) / d[i], t2 = (max[i] - origin[i]) / d[i];
+                    if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                    if (t1 > tNear) { tNear = t1; axis = i; }
+                    tFar = Mathf.Min(tFar, t2);
+                    miss = tNear > tFar;
+                }
+                if (miss || tNear < 0 || tNear > maxDistance) continue;
+                Vector3 normal = Vector3.zero;
+                normal[axis] = d[axis] > 0 ? -1 : 1;
+                hits.Add(new RaycastHit { m_Collider = c, point = origin + d * tNear, normal = normal, distance = tNear });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
+
+        // Stand-in, no simulation: the host or a test says when a mover's collider enters or leaves a trigger zone.
+        // Like Unity, OnTriggerEnter/OnTriggerExit go to both objects (each gets the other collider), and
+        // OnTriggerStay goes to both every frame while the contact lasts and both colliders are enabled and active.
+        static readonly List<(Collider mover, Collider zone)> contacts = new List<(Collider, Collider)>();
+
+        static Physics() { PlayerLoop.EarlyUpdate += Stay; }
+
+        public static void TriggerContact(Collider mover, Collider zone, bool enter)
+        {
+            if (enter) { if (!contacts.Contains((mover, zone))) contacts.Add((mover, zone)); }
+            else contacts.Remove((mover, zone));
+            string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
+            zone.gameObject.SendMessage(message, mover, SendMessageOptions.DontRequireReceiver);
+            mover.gameObject.SendMessage(message, zone, SendMessageOptions.DontRequireReceiver);
+        }
+
+        internal static bool IsInside(GameObject mover, string zoneName)
+        {
+            foreach (var (m, z) in contacts)
+                if (m != null && z != null && m.gameObject == mover && z.name == zoneName) return true;
+            return false;
+        }
+
+        static void Stay()
+        {
+            contacts.RemoveAll(c => c.mover == null || c.zone == null);
+            foreach (var (m, z) in contacts.ToArray())
+            {
+                if (m == null || z == null || !m.enabled || !z.enabled || !m.gameObject.activeInHierarchy || !z.gameObject.activeInHierarchy) continue;
+                z.gameObject.SendMessage("OnTriggerStay", m, SendMessageOptions.DontRequireReceiver);
+                m.gameObject.SendMessage("OnTriggerStay", z, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+    }
+}
