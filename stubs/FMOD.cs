@@ -1,0 +1,210 @@
+// Stand-in for the FMOD Studio Unity integration (FMOD, FMOD.Studio, FMODUnity): events play for a set length.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using FMOD.Studio;
+using FMODUnity;
+
+namespace FMOD
+{
+    public enum RESULT { OK, ERR_INVALID_HANDLE, ERR_EVENT_NOTFOUND }
+
+    // Stand-in: only the position is kept.
+    public struct ATTRIBUTES_3D { public Vector3 position; }
+}
+
+namespace FMOD.Studio
+{
+    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+    public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
+
+    // A handle into RuntimeManager's table: copyable, equal by handle, invalid once released and stopped.
+    public struct EventInstance
+    {
+        internal int handle;
+        EventRecord rec => RuntimeManager.Get(handle);
+
+        RESULT set(Action<EventRecord> change)
+        {
+            var r = rec;
+            if (r == null) return RESULT.ERR_INVALID_HANDLE;
+            change(r);
+            RuntimeManager.Sweep(handle);
+            return RESULT.OK;
+        }
+
+        public bool isValid() => rec != null;
+        // Restarts from 0 when already playing; STARTING until the next PostLateUpdate, then PLAYING.
+        public RESULT start() => set(r => { r.Time = 0; r.Length = RuntimeManager.LengthOf(r.Path); r.State = PLAYBACK_STATE.STARTING; RuntimeManager.Started.Add(r.Snapshot()); });
+        // ALLOWFADEOUT stops at once too.
+        public RESULT stop(STOP_MODE mode) => set(r => r.State = PLAYBACK_STATE.STOPPED);
+        public RESULT release() => set(r => r.Released = true);
+        public RESULT setPaused(bool paused) => set(r => r.Paused = paused);
+        public RESULT setVolume(float volume) => set(r => r.Volume = volume);
+        public RESULT setPitch(float pitch) => set(r => r.Pitch = pitch);
+        public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => set(r => r.Position = attributes.position);
+        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => set(r => r.Values[name] = value);
+        public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false) => set(r => r.Labels[name] = label);
+
+        // An invalid handle reports ERR_INVALID_HANDLE and STOPPED.
+        public RESULT getPlaybackState(out PLAYBACK_STATE state)
+        {
+            var r = rec;
+            state = r?.State ?? PLAYBACK_STATE.STOPPED;
+            return r == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
+        }
+    }
+
+    public struct EventDescription { }
+
+    public struct Bus
+    {
+        static readonly Dictionary<string, float> volumes = new();
+        internal string path;
+        public RESULT setVolume(float volume) { volumes[path] = volume; return RESULT.OK; }
+        public RESULT getVolume(out float volume) { volume = volumes.TryGetValue(path, out var v) ? v : 1; return RESULT.OK; }
+    }
+
+    public struct System
+    {
+        // Every path exists unless RuntimeManager.Missing holds it.
+        public RESULT getEvent(string path, out EventDescription _event)
+        {
+            _event = default;
+            return RuntimeManager.Missing.Contains(path) ? RESULT.ERR_EVENT_NOTFOUND : RESULT.OK;
+        }
+    }
+}
+
+namespace FMODUnity
+{
+    public struct EventReference
+    {
+        public string Path;
+        public bool IsNull => string.IsNullOrEmpty(Path);
+        public override string ToString() => Path;
+    }
+
+    [Serializable]
+    public class ParamRef
+    {
+        public string Name;
+        public float Value;
+    }
+
+    // Stand-in: the state of one event instance. RuntimeManager.Started keeps a copy taken at each start.
+    public class EventRecord
+    {
+        public string Path;
+        public Dictionary<string, string> Labels = new();
+        public Dictionary<string, float> Values = new();
+        public Vector3 Position;
+        public float Volume = 1, Pitch = 1, Time, Length;
+        public bool Paused, Released;
+        public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
+
+        internal EventRecord Snapshot()
+        {
+            var c = (EventRecord)MemberwiseClone();
+            c.Labels = new(Labels);
+            c.Values = new(Values);
+            return c;
+        }
+    }
+
+    public static class RuntimeManager
+    {
+        public static bool IsSceneExiting;
+        public static FMOD.Studio.System StudioSystem => default;
+
+        // Stand-in API for the host and tests.
+        public static readonly List<EventRecord> Started = new();
+        public static readonly HashSet<string> Missing = new();
+        static readonly Dictionary<string, float> lengths = new();
+        // A length <= 0 plays until stopped. Unset paths last 1 s.
+        public static void SetEventLength(string path, float seconds) => lengths[path] = seconds;
+        public static List<EventRecord> Live(string path = null)
+            => handles.Values.Where(r => r.State != PLAYBACK_STATE.STOPPED && (path == null || r.Path == path)).ToList();
+
+        static readonly Dictionary<int, EventRecord> handles = new();
+        static int lastHandle;
+
+        // Playback advances by Time.unscaledDeltaTime after LateUpdate; paused instances hold.
+        static RuntimeManager() => PlayerLoop.PostLateUpdate += tick;
+
+        static void tick()
+        {
+            foreach (var (h, r) in handles.ToList())
+            {
+                if (r.State == PLAYBACK_STATE.STARTING) r.State = PLAYBACK_STATE.PLAYING;
+                else if (r.State == PLAYBACK_STATE.PLAYING && !r.Paused && (r.Time += UnityEngine.Time.unscaledDeltaTime) >= r.Length && r.Length > 0)
+                    r.State = PLAYBACK_STATE.STOPPED;
+                Sweep(h);
+            }
+        }
+
+        internal static EventRecord Get(int handle) => handles.TryGetValue(handle, out var r) ? r : null;
+        internal static void Sweep(int handle)
+        {
+            if (handles[handle] is { Released: true, State: PLAYBACK_STATE.STOPPED }) handles.Remove(handle);
+        }
+        internal static float LengthOf(string path) => lengths.TryGetValue(path, out var s) ? s : 1;
+
+        public static EventInstance CreateInstance(string path)
+        {
+            handles[++lastHandle] = new EventRecord { Path = path ?? "" };
+            return new EventInstance { handle = lastHandle };
+        }
+        public static EventInstance CreateInstance(EventReference eventReference) => CreateInstance(eventReference.Path);
+
+        public static void PlayOneShot(EventReference eventReference, Vector3 position = default)
+        {
+            var i = CreateInstance(eventReference);
+            i.set3DAttributes(RuntimeUtils.To3DAttributes(position));
+            i.start();
+            i.release();
+        }
+
+        public static Bus GetBus(string path) => new Bus { path = path };
+        public static EventReference PathToEventReference(string path) => new EventReference { Path = path };
+    }
+
+    public static class RuntimeUtils
+    {
+        public static FMOD.ATTRIBUTES_3D To3DAttributes(Vector3 position) => new FMOD.ATTRIBUTES_3D { position = position };
+        public static FMOD.ATTRIBUTES_3D To3DAttributes(GameObject go) => To3DAttributes(go.transform.position);
+    }
+
+    public class StudioEventEmitter : MonoBehaviour
+    {
+        public EventReference EventReference;
+        public ParamRef[] Params = new ParamRef[0];
+        EventInstance instance;
+        public EventInstance EventInstance => instance;
+
+        // Creates the instance on first use, then (re)starts it at the emitter's position.
+        public void Play()
+        {
+            if (EventReference.IsNull) return;
+            if (!instance.isValid()) instance = RuntimeManager.CreateInstance(EventReference);
+            foreach (var p in Params) instance.setParameterByName(p.Name, p.Value);
+            instance.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
+            instance.start();
+        }
+
+        public void Stop() => instance.stop(STOP_MODE.ALLOWFADEOUT);
+
+        public bool IsPlaying()
+        {
+            instance.getPlaybackState(out var state);
+            return state != PLAYBACK_STATE.STOPPED;
+        }
+
+        void OnDestroy()
+        {
+            instance.stop(STOP_MODE.IMMEDIATE);
+            instance.release();
+        }
+    }
+}
