@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FMODUnity;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Video;
 
 public static class CineManager {
 	private static CineCamera activeCamera;

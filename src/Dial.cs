@@ -1,4 +1,3 @@
-using StateStuff;
 using UnityEngine;
 using static Helpers;
 

@@ -1,5 +1,4 @@
 using FMODUnity;
-using StarterAssets;
 using UnityEngine;
 using FMOD.Studio;
 using CMF;

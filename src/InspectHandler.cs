@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cinemachine;
-using FENDANO.TheLab.Systems.PhotoSystem;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.EventSystems;

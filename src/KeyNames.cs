@@ -90,7 +90,7 @@ public static class KeyNames {
     /// <summary>
     /// Only "Control" is shortened; every other key is returned unchanged.
     /// </summary>
-    public static string Parasztba(string key) {
+    public static string Parasztba(this string key) {
         if (key == "Control")
             return "Ctrl";
         else

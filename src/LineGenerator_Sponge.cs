@@ -1,10 +1,8 @@
 using FMOD.Studio;
 using FMODUnity;
-using PathCreation.Examples;
 using System;
 using System.Collections.Generic;
 using Unity.Collections;
-using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.Rendering;
 

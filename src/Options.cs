@@ -76,7 +76,7 @@ public class Options
 
 			// Outside the menu scene every callback runs. In the menu scene only UpdatesInMenu
 			// settings take effect; the others are only saved.
-			if (UpdatesInMenu || !RalriNor.MenuScene)
+			if (UpdatesInMenu || !QHelpers.MenuScene)
 				DoCallback(current);
 
 			PlayerPrefs.SetInt(Name, current);
@@ -416,7 +416,7 @@ public class Options
 		add(new CheckboxSetting(TabFind("headbob"))
 		{
 			Default = true,
-			Callback = delegate (bool value) { RalriNor.HeadBobContainer.GetComponent<Animator>().enabled = value; }
+			Callback = delegate (bool value) { QHelpers.HeadBobContainer.GetComponent<Animator>().enabled = value; }
 		});
 
 		setupTab(Tabs.graphics);
@@ -509,7 +509,7 @@ public class Options
 			{ 
 				// Each quality step adds about a third to the detail distance fraction. A higher
 				// lodBias keeps detailed LODs at longer range.
-				RalriNor.Program.GetComponent<CullDistance>().SetDetailDistance(value switch { Quality.Low => 0f, Quality.Medium => 0.33f, Quality.High => 0.66f, _ => 1f }); 
+				QHelpers.Program.GetComponent<CullDistance>().SetDetailDistance(value switch { Quality.Low => 0f, Quality.Medium => 0.33f, Quality.High => 0.66f, _ => 1f }); 
 				QualitySettings.lodBias = value switch { Quality.Low => 1.5f, Quality.Medium => 1.75f, Quality.High => 2f, _ => 2.5f, }; 
 			},
 			Presets = SimpleLowMedHighUltra

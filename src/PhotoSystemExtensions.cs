@@ -1,5 +1,4 @@
 using FMODUnity;
-using StarterAssets;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 

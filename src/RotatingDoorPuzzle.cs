@@ -1,4 +1,3 @@
-using StateStuff;
 using UnityEngine;
 
 public class RotatingDoorPuzzle : Puzzle

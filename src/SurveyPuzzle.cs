@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FMOD;
 using FMOD.Studio;
 using FMODUnity;
-using Unity.Mathematics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using TMPro;
-using ScriptableObjectArchitecture;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

@@ -1,9 +1,6 @@
 using UnityEngine;
-using SimpleJSON;
-using Articy.Falling;
 using UnityEngine.UI;
 using TMPro;
-using Funly.SkyStudio;
 
 /// <summary>
 /// Gate with two card readers. Only the inside reader's button, with the med card inserted,

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using SimpleJSON;
-using Articy.Falling;
 using UnityEngine.UI;
 using TMPro;
 
