@@ -23,23 +23,23 @@ public static class Texts
 
     static List<ParamlessFunction> subscribers = new List<ParamlessFunction>();
 
+    static Texts()
+    {
+        load();
+        // A scene loaded on its own replaces the objects that subscribed, so their callbacks go;
+        // an additive one (the main scene behind the load screen) keeps them.
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (mode == LoadSceneMode.Single) subscribers.Clear();
+        };
+    }
+
     /// <summary>
     /// Run by every menu start. Takes up the language saved by the settings (PlayerPrefs
     /// "text_language"), so loading the settings later changes nothing.
     /// </summary>
     public static void Start()
     {
-        if (tables == null)
-        {
-            load();
-            // A scene loaded on its own replaces the objects that subscribed, so their callbacks
-            // go; an additive one (the main scene behind the load screen) keeps them.
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                if (mode == LoadSceneMode.Single) subscribers.Clear();
-            };
-        }
-
         current = PlayerPrefs.HasKey("text_language")
             ? Mathf.Clamp(PlayerPrefs.GetInt("text_language"), 0, languageNames.Length - 1)
             : 0;
