@@ -140,7 +140,7 @@ namespace UnityEngine.EventSystems
             Transform common = null;
             if (old != null && target != null)
                 for (var t = old.transform; t != null && common == null; t = t.parent)
-                    if (target.transform == t || target.transform.IsChildOf(t)) common = t;
+                    if (target.transform.IsChildOf(t)) common = t;
             for (var t = old == null ? null : old.transform; t != null && t != common; t = t.parent)
                 ExecuteEvents.Execute(t.gameObject, e, ExecuteEvents.pointerExitHandler);
             e.pointerEnter = target;
@@ -177,14 +177,16 @@ namespace UnityEngine.EventSystems
         public static void Hover(GameObject target) => current.enter(target);
         public static void Unhover() => current.enter(null);
 
-        // Pointer enter, down, up, click (when down and up are on the same click handler), then exit.
+        // Pointer enter, down, up, click (when down and up are on the same click handler), then exit
+        // unless the target was hovered before.
         public static void Click(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             var es = current;
+            bool hovered = es.pointer.pointerEnter == target;
             es.enter(target);
             es.press(target, es.pointer.position, button);
             es.release(target);
-            es.enter(null);
+            if (!hovered) es.enter(null);
         }
 
         // Press on target at position and start dragging; DragTo moves (delta = the move); EndDrag releases.
