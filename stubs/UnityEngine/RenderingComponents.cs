@@ -1,0 +1,158 @@
+// Stand-in for UnityEngine's Material, Renderer family, LineRenderer, Sprite, ParticleSystem, Light, Terrain, QualitySettings and Gizmos (data holders).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Stand-in: `new Material()` makes a plain white one for the host.
+    public class Material : Object
+    {
+        Dictionary<string, Color> colors = new Dictionary<string, Color> { ["_Color"] = Color.white };
+        public Texture mainTexture;
+
+        public Material() { }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            colors = new Dictionary<string, Color>(source.colors);
+            mainTexture = source.mainTexture;
+        }
+
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public void SetColor(string name, Color value) => colors[name] = value;
+        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : default;
+    }
+
+    // The host gives materials through sharedMaterials (null entries are fine) and the size through localBounds.
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+        public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
+        Material[] own; // the copies this renderer made; Instantiate copies both arrays apart, so a clone owns none, as in Unity
+
+        // First use of material/materials replaces the shared materials by this renderer's own copies (at least one).
+        Material[] Own()
+        {
+            if (own != sharedMaterials)
+            {
+                own = new Material[Math.Max(1, sharedMaterials.Length)];
+                for (int i = 0; i < own.Length; i++)
+                    own[i] = i < sharedMaterials.Length && sharedMaterials[i] ? new Material(sharedMaterials[i]) : new Material();
+                sharedMaterials = own;
+            }
+            return own;
+        }
+
+        public Material sharedMaterial { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set => material = value; }
+        public Material[] materials => (Material[])Own().Clone();
+
+        public Material material
+        {
+            get => Own()[0];
+            set
+            {
+                var m = new Material[Math.Max(1, sharedMaterials.Length)];
+                Array.Copy(sharedMaterials, m, sharedMaterials.Length);
+                m[0] = value;
+                sharedMaterials = m;
+            }
+        }
+
+        // World-space box around localBounds through the transform.
+        public Bounds bounds
+        {
+            get
+            {
+                var b = new Bounds(transform.TransformPoint(localBounds.center), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(localBounds.center + Vector3.Scale(localBounds.extents,
+                        new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
+                return b;
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] positions = new Vector3[0];
+        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+        public Color startColor = Color.white, endColor = Color.white;
+        public bool useWorldSpace = true;
+
+        public int positionCount
+        {
+            get => positions.Length;
+            set
+            {
+                var p = new Vector3[value];
+                Array.Copy(positions, p, Math.Min(value, positions.Length));
+                positions = p;
+            }
+        }
+
+        public void SetPosition(int index, Vector3 position) => positions[index] = position;
+        public Vector3 GetPosition(int index) => positions[index];
+        public void SetPositions(Vector3[] positions) => Array.Copy(positions, this.positions, Math.Min(positions.Length, this.positions.Length));
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+    }
+
+    // Nothing is simulated: only the playing and emission flags are kept.
+    public class ParticleSystem : Component
+    {
+        bool emitting = true;
+        public bool isPlaying { get; private set; }
+        public EmissionModule emission => new EmissionModule { system = this };
+        public void Play(bool withChildren = true) => isPlaying = true;
+        public void Stop(bool withChildren = true) => isPlaying = false;
+
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+            public bool enabled { get => system.emitting; set => system.emitting = value; }
+        }
+    }
+
+    public class Light : Behaviour
+    {
+        public float intensity = 1f;
+        public Color color = Color.white;
+    }
+
+    public class Terrain : Behaviour
+    {
+        public float detailObjectDensity = 1f, detailObjectDistance = 80f, treeDistance = 5000f, treeBillboardDistance = 50f, heightmapPixelError = 5f;
+    }
+
+    public static class QualitySettings
+    {
+        static int level = 3;
+        public static float lodBias = 1f, shadowDistance = 150f;
+        public static int vSyncCount = 1;
+        public static int GetQualityLevel() => level;
+
+        // A level change puts shadowDistance back to the levels' value (150), as Unity applies a level's settings.
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
+        {
+            level = index;
+            shadowDistance = 150f;
+        }
+    }
+
+    public static class Gizmos
+    {
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
+    }
+}
