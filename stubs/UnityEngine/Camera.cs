@@ -6,6 +6,7 @@ namespace UnityEngine
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool orthographic, useOcclusionCulling = true;
         public int cullingMask = -1;
+        public float[] layerCullDistances = new float[32];
         public RenderTexture targetTexture;
 
         // The first enabled camera on an active object tagged "MainCamera".
