@@ -22,6 +22,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        public Sprite sprite;
         [SerializeField] float m_FillAmount = 1f;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }
