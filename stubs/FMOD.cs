@@ -36,7 +36,7 @@ namespace FMOD.Studio
 
         public bool isValid() => rec != null;
         // Restarts from 0 when already playing; STARTING until the next PostLateUpdate, then PLAYING.
-        public RESULT start() => set(r => { r.Time = 0; r.Length = RuntimeManager.LengthOf(r.Path); r.State = PLAYBACK_STATE.STARTING; RuntimeManager.Started.Add(r.Snapshot()); });
+        public RESULT start() => set(r => { r.Time = 0; r.Length = RuntimeManager.LengthOf(r.Path); r.State = PLAYBACK_STATE.STARTING; RuntimeManager.Started.Add(r.started = r.Snapshot()); });
         // ALLOWFADEOUT stops at once too.
         public RESULT stop(STOP_MODE mode) => set(r => r.State = PLAYBACK_STATE.STOPPED);
         public RESULT release() => set(r => r.Released = true);
@@ -93,7 +93,7 @@ namespace FMODUnity
         public float Value;
     }
 
-    // Stand-in: the state of one event instance. RuntimeManager.Started keeps a copy taken at each start.
+    // Stand-in: the state of one event instance. RuntimeManager.Started keeps a copy of each start, as it stood at the end of that frame.
     public class EventRecord
     {
         public string Path;
@@ -103,6 +103,7 @@ namespace FMODUnity
         public float Volume = 1, Pitch = 1, Time, Length;
         public bool Paused, Released;
         public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
+        internal EventRecord started;
 
         internal EventRecord Snapshot()
         {
@@ -137,7 +138,13 @@ namespace FMODUnity
         {
             foreach (var (h, r) in handles.ToList())
             {
-                if (r.State == PLAYBACK_STATE.STARTING) r.State = PLAYBACK_STATE.PLAYING;
+                if (r.State == PLAYBACK_STATE.STARTING)
+                {
+                    // Labels and positions set in the frame of the start belong to that start.
+                    int i = RuntimeManager.Started.IndexOf(r.started);
+                    if (i >= 0) RuntimeManager.Started[i] = r.started = r.Snapshot();
+                    r.State = PLAYBACK_STATE.PLAYING;
+                }
                 else if (r.State == PLAYBACK_STATE.PLAYING && !r.Paused && (r.Time += UnityEngine.Time.unscaledDeltaTime) >= r.Length && r.Length > 0)
                     r.State = PLAYBACK_STATE.STOPPED;
                 Sweep(h);
