@@ -1,0 +1,7 @@
+/// <summary>
+/// GameManager's part of a save.
+/// </summary>
+[System.Serializable]
+public class GameStateDTO
+{
+}

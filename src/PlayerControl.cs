@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using CMF;
+using UnityEngine;
+
+/// <summary>
+/// The player's movement, look and crouch. Control turns movement and look off while a screen is in
+/// front; each cause of slowing keeps its own factor, so one ending leaves the others.
+/// </summary>
+public static class PlayerControl
+{
+    public static Crouch Crouch;
+    static Trampoline trampoline;
+    static List<float> slowdowns = new List<float>();
+    static float defaultSpeed;
+
+    static AdvancedWalkerController walker => QHelpers.Player.GetComponent<AdvancedWalkerController>();
+
+    public static void Start()
+    {
+        Crouch = new Crouch();
+        trampoline = new Trampoline();
+        slowdowns.Clear();
+        defaultSpeed = walker.movementSpeed;
+    }
+
+    public static void Update()
+    {
+        Crouch.Update();
+    }
+
+    public static void Control(bool active)
+    {
+        walker.enabled = active;
+        // Free mouse keeps the cursor once the screen goes.
+        CursorLock.LockCursor(active && !FreeMouse.Active);
+    }
+
+    public static void SlowPlayer(bool slow, float factor)
+    {
+        if (slow && !slowdowns.Contains(factor))
+        {
+            slowdowns.Add(factor);
+        }
+        else if (!slow)
+        {
+            slowdowns.Remove(factor);
+        }
+
+        float speed = defaultSpeed;
+        foreach (float f in slowdowns)
+        {
+            speed *= f;
+        }
+        walker.movementSpeed = speed;
+    }
+
+    public static PlayerDTO SaveGame()
+    {
+        return new PlayerDTO
+        {
+            Position = QHelpers.Player.transform.position,
+            CameraAngles = QHelpers.CameraControllerTransform.localEulerAngles,
+            Crouching = Crouch.Active
+        };
+    }
+
+    public static void LoadGame(PlayerDTO dto)
+    {
+        QHelpers.Player.transform.position = dto.Position;
+        QHelpers.CameraControllerTransform.localEulerAngles = dto.CameraAngles;
+        QHelpers.ResetCameraRotation();
+        Crouch.LoadCrouching(dto.Crouching);
+    }
+}

@@ -1,0 +1,83 @@
+using UnityEngine;
+
+/// <summary>
+/// The main scene's start, as MainMenu is the menu's and LoadScene the load scene's. Start brings
+/// up the scene's systems in the order they depend on each other, raises start so triggers
+/// register, then loads a pending save. Update pumps the per-frame systems.
+/// </summary>
+public class Program : MonoBehaviour
+{
+    public static event ParamlessFunction start;
+
+    void Awake()
+    {
+        // Runs before any other Start, so the subscriptions made there are not cleared.
+        InputManager.Awake();
+    }
+
+    void Start()
+    {
+        GameManager.GameStarting = true;
+        ScreenManager.Start(PlayerControl.Control);
+        PlayerControl.Start();
+        CutsceneManager.Start();
+        Chat.Start();
+        ConfirmationDialog.Start();
+        EscMenu.Start();
+        MenuEventHandler.Handler.Start();
+        // Dialogues are read before the puzzles are built, because the survey takes one.
+        DialogueManager.Start();
+        TriggerPersistence.Start();
+        Inventory.Start();
+        ItemSelect.Start();
+        InventoryGUI.Start();
+        CineManager.Start();
+        InteractIndicator.Start();
+        Tutorial.Start();
+        InterfaceHints.Start();
+        ProgressHints.Start();
+        BookSystem.Start();
+        IngameMenu.Start();
+        InspectAudio.Start();
+        SubtitleManager.Start();
+        CrosshairAndCursor.Start();
+        ControllerMenu.Start();
+        PuzzleManager.Start();
+        start?.Invoke();
+        // A pending save loads last, into everything above.
+        Persistence.GetInstance.Start();
+        PlayerControl.Control(false);
+    }
+
+    void Update()
+    {
+        InputManager.Update();
+        Timeout.Update();
+        AnimController.Update();
+        MenuEventHandler.Handler.Update();
+        PlayerControl.Update();
+        ItemSelect.Update();
+        InventoryGUI.Update();
+        PuzzleManager.Update();
+        // Before the indicators, so the press that enters a close-up does not also click under the
+        // freed cursor.
+        CineManager.Update();
+        InteractIndicator.Update();
+        Tutorial.Update();
+        CrosshairAndCursor.Update();
+        ControllerMenu.Update();
+        DragManager.Update();
+        BigPanelHintSystem.Update();
+        FreeMouse.Update();
+    }
+
+    void OnDestroy()
+    {
+        GameManager.GameEnding = true;
+        GOCache.Clear();
+        InteractionManager.Destroy();
+        InteractIndicator.Destroy();
+        DragManager.Destroy();
+        ObtainablePersistence.Destroy();
+    }
+}
