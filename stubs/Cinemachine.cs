@@ -87,7 +87,8 @@ namespace Cinemachine
             if (best is CinemachineVirtualCamera vcam)
             {
                 transform.rotation *= Quaternion.Euler(0, 0, vcam.m_Lens.Dutch);
-                // TODO(Camera): set GetComponent<Camera>().fieldOfView = vcam.m_Lens.FieldOfView once Camera is on main.
+                var cam = GetComponent<Camera>();
+                if (cam != null) cam.fieldOfView = vcam.m_Lens.FieldOfView;
             }
             if (!ReferenceEquals(best, outgoing)) m_CameraActivatedEvent.Invoke(best, outgoing);
         }
