@@ -9,7 +9,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
-using static UnityEngine.UI.GridLayoutGroup;
 
 public class PhotoSystem : MonoBehaviour
 {
