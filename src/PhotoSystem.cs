@@ -6,11 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using TMPro;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
-using static UnityEngine.UI.GridLayoutGroup;
 
 public class PhotoSystem : MonoBehaviour
 {
