@@ -56,7 +56,16 @@ namespace FMOD.Studio
         }
     }
 
-    public struct EventDescription { }
+    public struct EventDescription
+    {
+        internal string path;
+        // Labels of a labelled parameter come from the stand-in's table (RuntimeManager.SetLabels).
+        public RESULT getParameterLabelByName(string name, int labelIndex, out string label)
+        {
+            label = RuntimeManager.LabelsOf(path, name) is string[] l && labelIndex >= 0 && labelIndex < l.Length ? l[labelIndex] : null;
+            return label == null ? RESULT.ERR_EVENT_NOTFOUND : RESULT.OK;
+        }
+    }
 
     public struct Bus
     {
@@ -71,7 +80,7 @@ namespace FMOD.Studio
         // Every path exists unless RuntimeManager.Missing holds it.
         public RESULT getEvent(string path, out EventDescription _event)
         {
-            _event = default;
+            _event = new EventDescription { path = path };
             return RuntimeManager.Missing.Contains(path) ? RESULT.ERR_EVENT_NOTFOUND : RESULT.OK;
         }
     }
@@ -174,6 +183,12 @@ namespace FMODUnity
         }
 
         public static Bus GetBus(string path) => new Bus { path = path };
+        public static EventDescription GetEventDescription(EventReference eventReference) => new EventDescription { path = eventReference.Path };
+
+        // Stand-in: the labels of an event's labelled parameter, in FMOD's order (the event's data is not here).
+        static readonly Dictionary<(string, string), string[]> labels = new();
+        public static void SetLabels(string path, string parameter, params string[] names) => labels[(path, parameter)] = names;
+        internal static string[] LabelsOf(string path, string parameter) => labels.TryGetValue((path ?? "", parameter), out var l) ? l : null;
         public static EventReference PathToEventReference(string path) => new EventReference { Path = path };
     }
 

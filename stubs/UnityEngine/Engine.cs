@@ -180,6 +180,23 @@ namespace UnityEngine
         public int renderingHeight => Screen.height;
     }
 
+    // IMGUI's event: the pointer counts y from the top of the screen.
+    public class Event
+    {
+        public static Event current => new Event();
+        public Vector2 mousePosition
+        {
+            get { Vector2 p = InputSystem.Mouse.current.position.ReadValue(); return new Vector2(p.x, Screen.height - p.y); }
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+    }
+
     public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {

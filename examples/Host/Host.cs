@@ -1,0 +1,113 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+
+namespace GameHost
+{
+    /// <summary>
+    /// The start: does the Unity player's part and no more. It registers the placeholder scenes,
+    /// loads the menu scene, runs frames and feeds the player's input from standard input, one
+    /// command a line, printing the log and what a command asks to see. It ends with its input.
+    /// </summary>
+    public static class Host
+    {
+        const string Help = @"Commands (one a line; # starts a comment):
+  press <action> | hold <action> | release <action> | key <Key>   input actions and keys
+  click <path>          click a UI element or object through the event system
+  look <path>           look at an object (turn the camera, or move a free cursor onto it)
+  interact <path>       look at an object and press interact
+  type <text> | submit <text>   type into the focused input field (submit also presses Enter)
+  enter <path> | leave <path>   the player walks into or out of a trigger zone
+  wait <seconds> | frames <n>   let time pass
+  show <path>           print an object's state and its children's
+  scene                 print the loaded scenes
+  quit                  ask the application to quit";
+
+        public static int Main(string[] args)
+        {
+            Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "data");
+            if (args.Length > 1) SystemInfo.graphicsDeviceName = args[1];
+            Application.logMessageReceived += (message, stack, type) =>
+                Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}");
+            Stage.Register();
+            Stage.Start();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                try { Run(line); }
+                catch (Exception e) { Console.WriteLine($"! {e.GetType().Name}: {e.Message}"); }
+                if (Application.HasQuit)
+                {
+                    Console.WriteLine("quit");
+                    break;
+                }
+            }
+            return 0;
+        }
+
+        static void Run(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "press": Play.Press(arg); break;
+                case "hold": Play.Hold(arg); break;
+                case "release": Play.Release(arg); break;
+                case "key": Play.Key((Key)Enum.Parse(typeof(Key), arg, true)); break;
+                case "click": Play.Click(Need(arg)); break;
+                case "look": Play.Look(Need(arg)); break;
+                case "interact": Play.Look(Need(arg)); Play.Press("interact"); break;
+                case "type": Play.Type(arg); break;
+                case "submit": Play.Type(arg, true); break;
+                case "enter": Play.Walk(Need(arg), true); break;
+                case "leave": Play.Walk(Need(arg), false); break;
+                case "wait": Play.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "frames": Play.Frames(int.Parse(arg)); break;
+                case "show": Show(Need(arg), 0); break;
+                case "scene":
+                    for (int i = 0; i < SceneManager.sceneCount; i++)
+                        Console.WriteLine(SceneManager.GetSceneAt(i).name + (SceneManager.GetSceneAt(i) == SceneManager.GetActiveScene() ? " (active)" : ""));
+                    break;
+                case "quit": Application.Quit(); Play.Frames(); break;
+                default: Console.WriteLine(Help); break;
+            }
+        }
+
+        static GameObject Need(string path) => Play.Find(path) ?? throw new ArgumentException("no object at " + path);
+
+        static void Show(GameObject go, int depth)
+        {
+            string pad = new string(' ', depth * 2);
+            string state = go.activeInHierarchy ? "" : go.activeSelf ? " (hidden by a parent)" : " (inactive)";
+            Console.WriteLine($"{pad}{go.name}{state}{Describe(go)}");
+            if (depth < 1)
+                foreach (Transform child in go.transform) Show(child.gameObject, depth + 1);
+        }
+
+        static string Describe(GameObject go)
+        {
+            string s = "";
+            var text = go.GetComponent<UnityEngine.UI.Text>();
+            if (text != null) s += $" text=\"{text.text}\"";
+            var tmp = go.GetComponent<TMPro.TMP_Text>();
+            if (tmp != null) s += $" text=\"{tmp.text}\"";
+            var button = go.GetComponent<UnityEngine.UI.Button>();
+            if (button != null) s += button.interactable ? " [button]" : " [button, not interactable]";
+            var toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle != null) s += $" on={toggle.isOn}";
+            var slider = go.GetComponent<UnityEngine.UI.Slider>();
+            if (slider != null) s += $" value={slider.value}";
+            var dropdown = go.GetComponent<UnityEngine.UI.Dropdown>();
+            if (dropdown != null) s += $" value={dropdown.value}";
+            return s;
+        }
+    }
+}
