@@ -301,9 +301,3 @@ namespace UnityEngine
         }
     }
 }
-
-namespace UnityEngine.Animations
-{
-    // Only for `using UnityEngine.Animations;` (PhotoInteractionCanvasHandler.cs), which uses nothing from it.
-    public enum Axis { None = 0, X = 1, Y = 2, Z = 4 }
-}

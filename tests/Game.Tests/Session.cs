@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Reflection;
+using GameHost;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A launch of the game as a player starts it, in a fresh temp data folder: the process-wide
+/// state a new process would not have is reset, the scenes are registered and the menu loads.
+/// </summary>
+public static class Session
+{
+    public static string DataPath { get; private set; }
+
+    public static void Launch(string dataPath = null)
+    {
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataPath);
+        Restart();
+    }
+
+    /// <summary>
+    /// Quits and starts the game again on the same data folder, as a new process would.
+    /// </summary>
+    public static void Restart()
+    {
+        Application.persistentDataPath = DataPath;
+        InputSystem.Reset();
+        foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
+            t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Stage.Register();
+        Stage.Start();
+    }
+}
