@@ -2,7 +2,7 @@ namespace GameHost
 {
     public static partial class Stage
     {
-        static void LandingPuzzles()
+        static void Puzzles1()
         {
         }
     }

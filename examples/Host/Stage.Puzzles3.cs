@@ -1,0 +1,9 @@
+namespace GameHost
+{
+    public static partial class Stage
+    {
+        static void Puzzles3()
+        {
+        }
+    }
+}
