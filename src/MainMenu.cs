@@ -8,6 +8,7 @@ public class MainMenu : MonoBehaviour {
         InputManager.Awake();
         Texts.Start();
         BadPcChecker.Start();
+        BadPcChecker.Check();
         ConfirmationDialog.Start();
         Persistence.GetInstance.CacheSavedGames();
         MenuEventHandler.Handler.Start();
