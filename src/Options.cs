@@ -738,9 +738,10 @@ public class Options
 	{
 		// Defaults are recomputed from the system before resetting, so the reset lands on the
 		// native mode. The flag stops those resets from unticking native_res through
-		// SomethingUpdated.
+		// SomethingUpdated; its earlier value comes back after, so the load's hold stays.
 		if (value)
 		{
+			bool wasApplying = multiApplying;
 			multiApplying = true;
 			resolutionManager.ResetToSystemDefault();
 
@@ -749,7 +750,7 @@ public class Options
 
 			((DropdownSetting)settings["resolution"]).Default = resolutionManager.DefaultResolutionIndex;
 			settings["resolution"].Reset();
-			multiApplying = false;
+			multiApplying = wasApplying;
 		}
 
 		// Assigned only after the aspect ratio and resolution are reset.

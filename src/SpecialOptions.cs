@@ -46,13 +46,13 @@ public static class SpecialOptions
     }
 
     /// <summary>
-    /// Low turns SMAA off entirely. Its quality is still written, and any value outside Low, Medium
+    /// Off turns SMAA off entirely. Its quality is still written, and any value outside Low, Medium
     /// and High maps to High.
     /// </summary>
     public static void AntiAliasing(Quality value)
     {
         ((PostProcessLayer)QHelpers.MainCamera.GetComponent<PostProcessLayer>()).antialiasingMode =
-            value == Quality.Low ? PostProcessLayer.Antialiasing.None : PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
+            value == Quality.Off ? PostProcessLayer.Antialiasing.None : PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
         ((PostProcessLayer)QHelpers.MainCamera.GetComponent<PostProcessLayer>()).subpixelMorphologicalAntialiasing.quality =
             value switch { Quality.Low => SubpixelMorphologicalAntialiasing.Quality.Low, Quality.Medium => SubpixelMorphologicalAntialiasing.Quality.Medium, Quality.High => SubpixelMorphologicalAntialiasing.Quality.High, _ => SubpixelMorphologicalAntialiasing.Quality.High };
     }

@@ -25,6 +25,30 @@ public class MenuTests : IDisposable
     static string Label(string path) => Find(path + "/Text").GetComponent<Text>().text;
     static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
     static void Click(string path) => Play.Click(Find(path));
+    static T Setting<T>(string row, string control) where T : Component => Find(Stage.Content + row + "/" + control).GetComponent<T>();
+    static float Exposure => Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+        .GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
+    static float Volume(string bus) { FMODUnity.RuntimeManager.GetBus(bus).getVolume(out float v); return v; }
+
+    /// <summary>
+    /// Opens the settings from the title menu on a tab.
+    /// </summary>
+    static void OpenSettings(string tab)
+    {
+        Click("buttons/settings_button");
+        Play.Wait(0.4f);
+        Click("settings/buttons/" + tab);
+    }
+
+    /// <summary>
+    /// Quits through the title menu's exit button and launches again on the same data.
+    /// </summary>
+    static void Relaunch()
+    {
+        Click("buttons/exit_button");
+        Assert.True(Application.HasQuit);
+        Session.Restart();
+    }
 
     /// <summary>
     /// A slot's metadata as the game writes it (only loading reads the rest).
@@ -61,6 +85,55 @@ public class MenuTests : IDisposable
         Assert.True(Play.Find("/CANVAS/bad_pc_window").activeSelf);
         Play.Click("/CANVAS/bad_pc_window/popup_buttons/popup_button");
         Assert.False(Play.Find("/CANVAS/bad_pc_window").activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A6_SettingsApplyStoreReadBackAndReset()
+    {
+        Session.Launch();
+        OpenSettings("graphics");
+        Assert.True(Find(Stage.Content + "graphics").activeInHierarchy);
+        Assert.False(Find(Stage.Content + "gameplay").activeSelf);
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Setting<Slider>("graphics/brightness", "slider").value = 20;
+        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.True(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/bottom_buttons/apply_button");
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/buttons/gameplay");
+        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
+        Click("settings/buttons/controls");
+        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
+        Click("settings/buttons/audio");
+        Setting<Slider>("audio/master_volume", "slider").value = 40;
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+        Assert.Equal(20, PlayerPrefs.GetInt("brightness"));
+
+        Relaunch();
+        Assert.Equal(20, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.False(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.False(Setting<Toggle>("gameplay/subtitles", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+
+        // A resolution picked by hand unticks native and applies; default resets the open tab only,
+        // after confirmation.
+        OpenSettings("graphics");
+        Setting<Dropdown>("graphics/resolution", "Dropdown").value = 3;
+        Assert.False(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Click("settings/bottom_buttons/apply_button");
+        Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset this tab to its defaults?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0f, Exposure);
+        Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
         Assert.Empty(errors);
     }
 }
