@@ -205,7 +205,7 @@ public class BindingsManager {
                 }
             }
         }
-        SetupButtons();
+        keybindsChanged();
     }
 
 

@@ -136,4 +136,60 @@ public class MenuTests : IDisposable
         Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
         Assert.Empty(errors);
     }
+
+    static string Binding(string action, int slot) => Label(Stage.Content + "controls/" + action + "/button_" + slot);
+    static void Rebind(string action, int slot, UnityEngine.InputSystem.Key key)
+    {
+        Click(Stage.Content + "controls/" + action + "/button_" + slot);
+        Assert.True(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Play.Key(key);
+    }
+
+    [Fact]
+    public void A7_RebindSavedReadBackDuplicateDeleteCancelReset()
+    {
+        Session.Launch();
+        OpenSettings("controls");
+        Assert.Equal(("Space", "E"), (Binding("jump", 1), Binding("interact", 2)));
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.J);
+        Assert.Equal("J", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Contains("<Keyboard>/j", PlayerPrefs.GetString("rebinds"));
+        Rebind("forward", 2, UnityEngine.InputSystem.Key.Delete);
+        Assert.Equal("", Binding("forward", 2));
+        // A key used elsewhere asks, and on yes is cleared there.
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.E);
+        Assert.Equal("This key is already in use. Use it here and clear it there?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(("E", ""), (Binding("jump", 1), Binding("interact", 2)));
+
+        Relaunch();
+        OpenSettings("controls");
+        Assert.Equal(("E", "", ""), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        Assert.Equal("", InputManager.GetInputAction("move").bindings[3].effectivePath);
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset all key bindings?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(("Space", "E", "Up Arrow"), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        // Esc cancels a rebinding and leaves the key.
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.Escape);
+        Assert.Equal("Space", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A8_LanguageRelabelsTheMenuAndStays()
+    {
+        Session.Launch();
+        OpenSettings("gameplay");
+        Assert.Equal(new[] { "English", "Deutsch" }, Setting<Dropdown>("gameplay/text_language", "Dropdown").options.Select(o => o.text));
+        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 1;
+        Assert.Equal(("Fortsetzen", "Neues Spiel"), (Label("buttons/resume_button"), Label("buttons/save_button")));
+        Assert.Equal("Hoch", Setting<Text>("graphics/quality", "number").text);
+        Relaunch();
+        Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
+        Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
+        Assert.Empty(errors);
+    }
 }
