@@ -50,6 +50,22 @@ public class MenuTests : IDisposable
         Session.Restart();
     }
 
+    static string Shown(string path) => Play.Find(path).GetComponent<TMPro.TMP_Text>().text;
+    static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
+
+    /// <summary>
+    /// Starts a new game as the player does: New game on the title menu, the load screen until it
+    /// asks for a key, then a key.
+    /// </summary>
+    internal static void NewGame()
+    {
+        Session.Launch();
+        Play.Click(Play.Find(Stage.EscMenu + "buttons/save_button"));
+        Play.Wait(6.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+    }
+
     /// <summary>
     /// A slot's metadata as the game writes it (only loading reads the rest).
     /// </summary>
@@ -191,5 +207,61 @@ public class MenuTests : IDisposable
         Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
         Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
         Assert.Empty(errors);
+    }
+
+    /// <summary>
+    /// The slots the save/load panel lists, top first, by their shown names.
+    /// </summary>
+    static string[] Slots() => Find("save_load/save_load_panel/viewport/content/save").GetComponentsInChildren<Transform>()
+        .Where(t => t.name == "name_text" && t.gameObject.activeInHierarchy).Select(t => t.GetComponent<TMPro.TMP_Text>().text).ToArray();
+
+    [Fact]
+    public void SavesOnDisk_OtherVersionDropped_MissingScreenshotListed_NewestFirst()
+    {
+        Session.Launch();
+        WriteSave(1, DateTime.Now.AddDays(-2));
+        WriteSave(2, DateTime.Now.AddDays(-1), "v0.1.5");
+        WriteSave(3, DateTime.Now);
+        WriteSave(4, DateTime.Now.AddDays(-3));
+        File.Delete(Path.Combine(Session.DataPath, "Saved Games", "Slot4", "screen.png"));
+        Session.Restart();
+        Assert.False(Directory.Exists(Path.Combine(Session.DataPath, "Saved Games", "Slot2")));
+        Click("buttons/load_button");
+        Play.Wait(0.4f);
+        Assert.True(Find("save_load").activeSelf);
+        Assert.Equal(new[] { "save 3", "save 1", "save 4" }, Slots());
+        Assert.Single(errors, e => e.StartsWith("Error while caching saved game 4"));
+        Assert.Equal("Load", Label("save_load/bottom_buttons/save_button"));
+    }
+
+    [Fact]
+    public void A2_NewGameThroughTheLoadScreen()
+    {
+        Session.Launch();
+        WriteSave(1, DateTime.Now);
+        Session.Restart();
+        Click("buttons/save_button");
+        Assert.Equal("Start a new game? Your saves are kept.", Shown("/CANVAS/popup_window/popup_text"));
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Assert.False(Persistence.GetInstance.LoadedGame);
+        Assert.False(Play.Find("/CANVAS_load_screen/press_any_key").activeSelf);
+        Assert.Equal("Loading...", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        Play.Wait(3.2f);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Main)));
+        Assert.StartsWith("Tip:", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        // Keys do nothing before the minimum time.
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Play.Wait(3f);
+        Assert.Equal("Ready", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        Assert.True(Play.Find("/CANVAS_load_screen/press_any_key").activeSelf);
+        Assert.Equal(1f, Play.Find("/CANVAS_load_screen/load_line/load_line_line").GetComponent<Image>().fillAmount);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+        Assert.False(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(GameManager.GameStarting);
     }
 }
