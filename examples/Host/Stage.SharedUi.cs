@@ -73,6 +73,13 @@ namespace GameHost
             Rows("controls", "button_2", Bindings);
             Rows("audio", null, "master", "channels");
             Rows("audio", "slider", "master_volume", "music_volume", "sound_effects", "ambient_sounds", "dialogue_volume");
+            // The continuous sliders' ranges are set in the scene, as the settings code expects.
+            foreach (var (row, min, max) in new[] { ("graphics/brightness", -50, 50), ("graphics/field_of_view", 50, 80), ("controls/camera_sensitivity", -40, 50),
+                ("audio/master_volume", 0, 100), ("audio/music_volume", 0, 100), ("audio/sound_effects", 0, 100), ("audio/ambient_sounds", 0, 100), ("audio/dialogue_volume", 0, 100) })
+            {
+                Slider slider = Build.Add<Slider>(Content + row + "/slider");
+                (slider.minValue, slider.maxValue) = (min, max);
+            }
 
             // Popups: confirmation, key rebinding, the weak graphics warning.
             Build.Clip("/CANVAS/popup_window", "popup_open", 0.25f);
