@@ -8,7 +8,7 @@ namespace GameHost
     {
         static void Menu()
         {
-            SharedUi();
+            MenuUi();
             // The title's intro is the default clip; the music carries on into the next scenes.
             Build.Clip("/CANVAS_mm_stuff", "main_menu_intro", 4f);
             Build.Add<Button>("/CANVAS_mm_stuff/kickstarter_stuff/kickstarter_button");

@@ -20,10 +20,22 @@ namespace GameHost
         static readonly Type[] TmpUi = { typeof(RectTransform), typeof(TextMeshProUGUI) };
 
         /// <summary>
-        /// The /CANVAS UI both the menu and the game scenes have: the esc menu with its settings
-        /// tabs and save/load panel, the popups, the pointer images, and what the settings act on.
+        /// The /CANVAS UI the game scenes share with the menu, and what the settings act on there:
+        /// the ocean variants and the terrain.
         /// </summary>
         static void SharedUi()
+        {
+            MenuUi();
+            Build.Many("/WORLD_CORE", new Type[0], "OCEAN_low", "OCEAN_med", "OCEAN_high");
+            Build.Add<Terrain>("/WorldTerrain");
+        }
+
+        /// <summary>
+        /// The /CANVAS UI both the menu and the game scenes have: the esc menu with its settings
+        /// tabs and save/load panel, the popups, the pointer images; and the post-processing volume
+        /// the brightness acts on.
+        /// </summary>
+        static void MenuUi()
         {
             // Esc menu container: its clips show and hide the panels (a clip shows its panel after
             // its first instant, and hides it at its start when reversed).
