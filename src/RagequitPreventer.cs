@@ -23,7 +23,8 @@ public class RagequitPreventer
         else
         {
             ScreenManager.RequestForeground("escmenu");
-            ConfirmationDialog.Confirm(ConfirmationType.altf4, new(AllowedQuit));
+            // A cancel takes the permission back, so a later quit request asks again.
+            ConfirmationDialog.Confirm(ConfirmationType.altf4, new(AllowedQuit), () => QuitPermitted = false);
             // Set before cancelling, so a second quit request while the dialog is open goes
             // through without asking again.
             QuitPermitted = true;

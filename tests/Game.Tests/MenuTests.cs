@@ -66,6 +66,57 @@ public class MenuTests : IDisposable
         Play.Frames(3);
     }
 
+    static void ToggleEscMenu()
+    {
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+    }
+
+    static string SlotDir(int slot) => Path.Combine(Session.DataPath, "Saved Games", "Slot" + slot);
+    static SavedGameMetadata Meta(int slot) => JsonUtility.FromJson<SavedGameMetadata>(File.ReadAllText(Path.Combine(SlotDir(slot), "save_metadata.json")));
+    static string Popup => Shown("/CANVAS/popup_window/popup_text");
+    static void Confirm(bool yes) => Play.Click(yes ? "/CANVAS/popup_window/popup_buttons/popup_button_left" : "/CANVAS/popup_window/popup_buttons/popup_button_right");
+
+    /// <summary>
+    /// Clicks the listed slot shown under a name.
+    /// </summary>
+    static void ClickSlot(string name)
+    {
+        Transform slot = Find("save_load/save_load_panel/viewport/content/save").GetComponentsInChildren<Transform>()
+            .First(t => t.name == "name_text" && t.GetComponent<TMPro.TMP_Text>().text == name).parent;
+        Play.Click(slot.Find("save_slot_click_collider").gameObject);
+        Play.Wait(0.4f);
+    }
+
+    /// <summary>
+    /// Saves from the esc menu's save list: a new slot (name typed, or the date when null) or
+    /// over the slot shown under a name, after confirmation.
+    /// </summary>
+    static void SaveFromEscMenu(string name, string over = null)
+    {
+        Click("buttons/save_button");
+        Play.Wait(0.4f);
+        if (over != null) ClickSlot(over);
+        if (name != null) Play.Type(name);
+        Click("save_load/bottom_buttons/save_button");
+        if (over != null)
+        {
+            Assert.Equal("Overwrite this save?", Popup);
+            Confirm(true);
+        }
+        Play.Wait(0.4f);
+    }
+
+    /// <summary>
+    /// Waits out a load screen and presses a key.
+    /// </summary>
+    static void ThroughLoadScreen()
+    {
+        Play.Wait(6.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+    }
+
     /// <summary>
     /// A slot's metadata as the game writes it (only loading reads the rest).
     /// </summary>
@@ -263,5 +314,114 @@ public class MenuTests : IDisposable
         Assert.False(Loaded(QHelpers.SceneName(Scenes.Load)));
         Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.False(GameManager.GameStarting);
+    }
+
+    [Fact]
+    public void A4_SaveNewOverwriteDeleteAndLoadInTheEscMenu()
+    {
+        NewGame();
+        ToggleEscMenu();
+        SaveFromEscMenu("first");
+        Assert.False(Find("save_load").activeSelf);
+        Assert.Equal(new[] { "prirerex_save.json", "save_metadata.json", "screen.png" }, Directory.GetFiles(SlotDir(1)).Select(Path.GetFileName).OrderBy(f => f));
+        Assert.Equal(("first", QHelpers.SceneName(Scenes.Main)), (Meta(1).Name, Meta(1).Scene));
+        var shot = new Texture2D(2, 2);
+        shot.LoadImage(File.ReadAllBytes(Path.Combine(SlotDir(1), "screen.png")));
+        Assert.Equal((320, 180), (shot.width, shot.height));
+        // A new slot left unnamed takes the date and time; then slot 1 is overwritten under a new name.
+        SaveFromEscMenu(null);
+        Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d$", Meta(2).Name);
+        SaveFromEscMenu("renamed", over: "first");
+        Assert.Equal("renamed", Meta(1).Name);
+        Assert.False(Directory.Exists(SlotDir(3)));
+
+        // The load list, newest first; a slot deleted after confirmation.
+        Click("buttons/load_button");
+        Play.Wait(0.4f);
+        Assert.Equal(new[] { "renamed", Meta(2).Name }, Slots());
+        ClickSlot(Meta(2).Name);
+        Click("save_load/bottom_buttons/delete_button");
+        Assert.Equal("Delete this save?", Popup);
+        Confirm(true);
+        Assert.False(Directory.Exists(SlotDir(2)));
+        Assert.Equal(new[] { "renamed" }, Slots());
+
+        // Loading asks once the menu has been closed since the save.
+        ToggleEscMenu();
+        ToggleEscMenu();
+        Click("buttons/load_button");
+        Play.Wait(0.4f);
+        ClickSlot("renamed");
+        Click("save_load/bottom_buttons/save_button");
+        Assert.Equal("Load this save? Unsaved progress is lost.", Popup);
+        Confirm(true);
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        ThroughLoadScreen();
+        Assert.True(Persistence.GetInstance.LoadedGame);
+        Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A9_EscMenuOpensClosesResumesAndReturnsToTheMenu()
+    {
+        NewGame();
+        var menuCamera = QHelpers.HeadBobContainer.transform.Find("escmenu_camera_VC").GetComponent<Cinemachine.CinemachineVirtualCamera>();
+        ToggleEscMenu();
+        Assert.True(Find("").activeInHierarchy);
+        Assert.Equal(("Resume", "Save", "Main menu"), (Label("buttons/resume_button"), Label("buttons/save_button"), Label("buttons/exit_button")));
+        Assert.Equal(10, menuCamera.Priority);
+        ToggleEscMenu();
+        Assert.False(Find("").activeInHierarchy);
+        Assert.Equal(0, menuCamera.Priority);
+        ToggleEscMenu();
+        Click("buttons/resume_button");
+        Play.Wait(0.4f);
+        Assert.False(Find("").activeInHierarchy);
+
+        // Main menu asks (cancelled here) unless the game was just saved.
+        ToggleEscMenu();
+        Click("buttons/exit_button");
+        Assert.Equal("Return to the main menu? Unsaved progress is lost.", Popup);
+        Confirm(false);
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Main)));
+        SaveFromEscMenu("before leaving");
+        Click("buttons/exit_button");
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Menu)));
+        Assert.False(Play.Find("/CANVAS/popup_window").activeSelf);
+        // The intro does not play again.
+        Assert.False(Play.Find("/CANVAS_mm_stuff").GetComponent<Animation>().isPlaying);
+        Assert.True(Interactable("buttons/resume_button"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A10_QuitAsksInGameOnlyAndAgainAfterACancel()
+    {
+        NewGame();
+        Application.Quit();
+        Play.Wait(0.4f);
+        Assert.False(Application.HasQuit);
+        Assert.True(Find("").activeInHierarchy);
+        Assert.Equal("Quit the game? Unsaved progress is lost.", Popup);
+        Confirm(false);
+        Application.Quit();
+        Assert.False(Application.HasQuit);
+        Confirm(true);
+        Assert.True(Application.HasQuit);
+
+        // In the menu and on the load screen a quit goes through.
+        Session.Restart();
+        Application.Quit();
+        Assert.True(Application.HasQuit);
+        Session.Restart();
+        Click("buttons/save_button");
+        Play.Wait(2);
+        Application.Quit();
+        Assert.True(Application.HasQuit);
+        Assert.Empty(errors);
     }
 }

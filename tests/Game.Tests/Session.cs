@@ -33,6 +33,8 @@ public static class Session
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        RagequitPreventer.QuitPermitted = false;
+        typeof(Application).GetProperty("HasQuit").SetValue(null, false);
         Stage.Register();
         Stage.Start();
     }
