@@ -424,4 +424,83 @@ public class MenuTests : IDisposable
         Assert.True(Application.HasQuit);
         Assert.Empty(errors);
     }
+
+    static void WalkForward()
+    {
+        Play.Hold("forward");
+        Play.Wait(1);
+        Play.Release("forward");
+    }
+
+    [Fact]
+    public void A3_ContinueLoadsTheNewestSave()
+    {
+        NewGame();
+        ToggleEscMenu();
+        SaveFromEscMenu("one");
+        Vector3 start = QHelpers.Player.transform.position;
+        ToggleEscMenu();
+        WalkForward();
+        ToggleEscMenu();
+        SaveFromEscMenu("two");
+        ToggleEscMenu();
+        WalkForward();
+        // Slot 1, overwritten last, is the newest though slot 2 is the higher one.
+        ToggleEscMenu();
+        SaveFromEscMenu("three", over: "one");
+        Vector3 saved = QHelpers.Player.transform.position;
+        Click("buttons/exit_button");
+        Play.Frames(2);
+        Click("buttons/resume_button");
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        ThroughLoadScreen();
+        Assert.True(Persistence.GetInstance.LoadedGame);
+        Assert.True(Vector3.Distance(start, saved) > 1);
+        Assert.Equal(saved, QHelpers.Player.transform.position);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A6_SettingsReachTheirTargetsInGame()
+    {
+        NewGame();
+        ToggleEscMenu();
+        OpenSettings("graphics");
+        Setting<Slider>("graphics/field_of_view", "slider").value = 70;
+        Setting<Slider>("graphics/antialiasing", "slider").value = 1;
+        var layer = QHelpers.MainCamera.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
+        Assert.Equal(UnityEngine.Rendering.PostProcessing.SubpixelMorphologicalAntialiasing.Quality.Low, layer.subpixelMorphologicalAntialiasing.quality);
+        Setting<Slider>("graphics/antialiasing", "slider").value = 0;
+        Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
+        Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
+        Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
+        Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
+        Click("settings/buttons/gameplay");
+        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("gameplay/headbob", "checkbox").gameObject);
+        Click("settings/buttons/controls");
+        Setting<Slider>("controls/camera_sensitivity", "slider").value = 25;
+        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("controls/toggle_crouch", "checkbox").gameObject);
+        Click("settings/buttons/audio");
+        Setting<Slider>("audio/music_volume", "slider").value = 50;
+        Setting<Slider>("audio/sound_effects", "slider").value = 30;
+
+        foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC" })
+            Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
+        Assert.Equal(UnityEngine.Rendering.PostProcessing.PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
+        Assert.Equal((4, 100f), (QualitySettings.GetQualityLevel(), Play.Find("/WorldTerrain").GetComponent<Terrain>().treeDistance));
+        Assert.Equal((120, 0), (Application.targetFrameRate, QualitySettings.vSyncCount));
+        Assert.Equal("Custom", Setting<Text>("graphics/quality", "number").text);
+        Assert.False(Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+            .GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().profile.GetSetting<UnityEngine.Rendering.PostProcessing.AmbientOcclusion>().active);
+        Assert.False(SubtitleManager.SubtitlesEnabled);
+        Assert.False(QHelpers.HeadBobContainer.GetComponent<Animator>().enabled);
+        Assert.Equal((1.5f, true, true), (InputManager.CameraSensitivity, InputManager.InvertMouse, PlayerControl.Crouch.ToggleCrouching));
+        Assert.Equal(0.5f, Volume("bus:/MUSIC"), 3);
+        Assert.Equal(0.3f, Volume("bus:/SFX"), 3);
+        Assert.Empty(errors);
+    }
 }
