@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using Cinemachine;
 using Cinemachine.PostFX;
 using CMF;
+using FMODUnity;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
 
 namespace GameHost
 {
@@ -12,7 +15,15 @@ namespace GameHost
         // The project's layer names (project settings): the ones the code asks for by name.
         static readonly string[] layers = { "PLAYER", "drag", "static", "slot" };
 
+        /// <summary>
+        /// The items the inventory knows (one prebuilt object per item in each 3D inventory slot).
+        /// </summary>
+        public static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
+            "sponge", "sponge_wet", "sinister_snack_0", "old_key", "arrow_lever", "visa_ticket", "visa_done_1", "passport" };
+
         const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
+        const string Inv = Cams + "3D_CANVAS/inventory/";
+        const string Box = "/INTERACTABLES/SANDBOX/";
 
         static void MainScene()
         {
@@ -25,11 +36,12 @@ namespace GameHost
             Puzzles1();
             Puzzles2();
             Puzzles3();
+            World();
         }
 
         /// <summary>
-        /// The player with its body, look controls and virtual cameras, the main camera and the
-        /// focus target. The fishing scene has the same player.
+        /// The player with its body, look controls and virtual cameras, the main camera, the focus
+        /// target, the 3D inventory and the player's screen parts. The fishing scene has the same.
         /// </summary>
         static void Player()
         {
@@ -56,6 +68,146 @@ namespace GameHost
 
             Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer)).tag = "MainCamera";
             Build.Make("/FOCUSTARGET");
+
+            // 3D inventory: 15 slots in front of the camera, each holding one object per item.
+            Build.Make(Cams + "3D_CANVAS", typeof(RectTransform));
+            Build.Clip(Inv, "inventory_open", 0.3f);
+            for (int i = 0; i < 15; i++)
+            {
+                string slot = Inv + "inventory_slots/inventory_slot_" + i;
+                Build.Make(slot).At(i % 5 * 0.12f - 0.24f, 0.1f - i / 5 * 0.12f, 0.5f);
+                Build.Clip(slot, "inventory_slot_open", 0.3f);
+                Build.Clip(slot, "inventory_slot_select", 0.2f);
+                Build.Box(slot + "/inventory_slot_collider", 0.1f);
+                Build.Add<ButtonEventProxy>(slot + "/inventory_slot_collider");
+                foreach (string item in Items)
+                {
+                    Build.Make(slot + "/inventory_slot_item/" + item, typeof(InspectHandler));
+                    Build.Box(slot + "/inventory_slot_item/" + item + "/model", 0.05f);
+                }
+            }
+            Build.Box(Inv + "inventory_exit_colliders/EXIT_back", 0.05f);
+            Build.Add<ButtonEventProxy>(Inv + "inventory_exit_colliders/EXIT_back").gameObject.At(0, -0.3f, 0.5f);
+
+            // The player's screen parts: held item, pickup note, inventory texts, menu bar, pointers.
+            Build.Make("/CANVAS", typeof(RectTransform), typeof(Canvas));
+            Build.Add<Text>("/CANVAS/selected_item/item_name");
+            Build.Clip("/CANVAS/pickup_notification", "pickup_notification", 1f);
+            Build.Add<Button>("/CANVAS/select_item_gui/pickup_button");
+            Build.Add<Text>("/CANVAS/inventory_item_name");
+            Build.Clip("/CANVAS/ingame_menu_buttons", "ingame_menu_open", 0.3f);
+            Build.Add<Button>("/CANVAS/ingame_menu_buttons/close_button");
+            Build.Many("/CANVAS/ingame_menu_buttons/buttons", new[] { typeof(Button) }, "button_0", "button_1", "button_2", "button_3");
+            Build.Make("/CANVAS/ui_line_renderer", typeof(RectTransform));
+            Build.Make("/CANVAS/CROSSHAIRS/default/camera_height_crosshair");
+            Build.Many("/CANVAS/interact_indicators/cursor_mouse_indicator_hand", new[] { typeof(Image) }, "slot_indicator_dot",
+                "slot_indicator_cursor", "slot_indicator_hand", "slot_indicator_zoom", "slot_indicator_hand_open",
+                "slot_indicator_hand_grab", "slot_indicator_back", "slot_indicator_hand_click");
+            foreach (string side in new[] { "left", "right" })
+            {
+                Build.Add<ButtonEventProxy>("/CANVAS/panel_navigation/" + side + "_nav_button");
+                Build.Clip("/CANVAS/panel_navigation/" + side + "_nav_button", "nav_button_mouseover", 0.2f);
+                Build.Clip("/CANVAS/panel_navigation/" + side + "_nav_button", "nav_button_click", 0.2f);
+            }
+            foreach (string side in new[] { "left", "bot", "right", "top" })
+                Build.Clip("/CANVAS/mouse_only_borders/" + side, "mouse_border_glow", 0.3f);
+
+            // The world indicator template: a clip for each change of every interaction type.
+            const string indicator = "/CANVAS/interact_indicators/slot_indicator_hand";
+            Build.Clip(indicator, "slot_indicator_dot_awake", 0.2f);
+            Build.Clip(indicator, "slot_indicator_cinedot_awake", 0.2f);
+            foreach (string type in Enum.GetNames(typeof(InteractIndicator.InteractType)))
+                foreach (string clip in new[] { "{0}_awake", "dot_to_{0}", "cinedot_to_{0}", "{0}_click", "{0}_hold" })
+                    Build.Clip(indicator, "slot_indicator_" + string.Format(clip, type.ToLower()), 0.2f);
+        }
+
+        /// <summary>
+        /// Around the player's start, 2 m from the eyes, the things B2-B9 are played on: triggers
+        /// with each kind of response, an item lock, a drag lever, obtainables and an inspectable;
+        /// a close-up desk with two neighbour views far off; the walk-in zones.
+        /// </summary>
+        static void World()
+        {
+            GameObject Spot(string path, int k) => Build.Make(path).At(2f * Mathf.Sin(k * 24 * Mathf.Deg2Rad), 1.4f, 2f * Mathf.Cos(k * 24 * Mathf.Deg2Rad));
+            InteractTrigger Slot(string name, int k, params GameObject[] responses)
+            {
+                InteractTrigger t = Build.Add<InteractTrigger>(Box + name);
+                Spot(Box + name, k);
+                t.Responses = new List<GameObject>(responses);
+                return t;
+            }
+
+            Slot("toggle_slot", 0, Build.Make(Box + "lamp"));
+            Build.Clip(Box + "door", "door_open", 0.5f);
+            Slot("door_slot", 1, Build.Make(Box + "door"));
+            Slot("radio_slot", 2, Build.Make(Box + "radio", typeof(AudioSource)));
+            Build.Add<StudioEventEmitter>(Box + "bell").EventReference = RuntimeManager.PathToEventReference("event:/SANDBOX/bell");
+            Slot("bell_slot", 3, Build.Make(Box + "bell"));
+            Build.Clip(Box + "lock", "lock_open", 0.5f);
+            InteractTrigger lockSlot = Slot("lock_slot", 5, Build.Make(Box + "lock"));
+            lockSlot.Item = "old_key";
+            Build.Clip(Box + "lever", "lever_pull", 0.5f);
+            InteractTrigger lever = Slot("lever_slot", 6, Build.Make(Box + "lever"));
+            lever.DragTargetCollider = Build.Box(Box + "lever_drag", 0.2f);
+            lever.DragTargetCollider.gameObject.At(lever.transform.position.x, 2.2f, lever.transform.position.z).Layer("drag");
+            Slot("proxy_slot", 7);
+
+            string[] obtainables = { "beach_tower_key", "petrol_can", "petrol_tube_1", "arrow_3_lever_container" };
+            string[] names = { "old_key", "petrol_can", "petrol_tube", "arrow_lever" };
+            for (int i = 0; i < 4; i++)
+            {
+                Build.Add<Obtainable>("/OBTAINABLES/" + obtainables[i]).Name = names[i];
+                Spot("/OBTAINABLES/" + obtainables[i], 8 + i);
+            }
+            Spot(Box + "postcard", 12).transform.localScale = new Vector3(0.2f, 0.15f, 0.01f);
+            Build.Make(Box + "postcard", typeof(MeshRenderer), typeof(BoxCollider), typeof(InspectHandler));
+
+            // The close-up desk, 40 m ahead: its view is entered from a slot by the player.
+            const string desk = Box + "desk/";
+            Build.Make(desk).At(0, 0, 40);
+            var views = new List<CineCamera>();
+            foreach (string view in new[] { "shelf", "desk", "board" })
+            {
+                CinemachineVirtualCamera vc = Build.Add<CinemachineVirtualCamera>(desk + view + "_CINECAM");
+                vc.Priority = 0;
+                vc.gameObject.At(views.Count * 3 - 3, 1.5f, -1.5f);
+                views.Add(Build.Add<CineCamera>(desk + view + "_CINECAM/" + view + "_zoom_slot"));
+                views[views.Count - 1].VirtualCamera = vc;
+            }
+            views[1].LeftCamera = views[0];
+            views[1].RightCamera = views[2];
+            InteractTrigger enter = Build.Add<InteractTrigger>(desk + "desk_CINECAM/desk_zoom_slot");
+            enter.Responses = new List<GameObject> { enter.gameObject };
+            enter.InteractIndicatorPosition = Spot(Box + "desk_sign", 4);
+            Build.Clip(desk + "drawer", "drawer_open", 0.5f);
+            Build.Box(desk + "drawer_slot", 0.2f).gameObject.At(0.3f, 1.2f, 0);
+            Build.Add<InteractTrigger>(desk + "drawer_slot").Responses = new List<GameObject> { Build.Make(desk + "drawer") };
+            Build.Box(desk + "dial/dial_slot", 0.1f).gameObject.At(-0.3f, 1.2f, 0);
+            Build.Box(desk + "dial/drag_colliders/up_collider", 0.2f).gameObject.At(0, 0.3f, 0).Layer("drag");
+            Build.Box(desk + "dial/drag_colliders/down_collider", 0.2f).gameObject.At(0, -0.3f, 0).Layer("drag");
+
+            // Walk-in zones (the host reports the player's contact) and the trampoline net.
+            const string zones = "/INTERACTABLES/ZONES/";
+            Build.Box(zones + "walk_zone", 2f, true);
+            Build.Add<WalkIntoTrigger>(zones + "walk_zone").Responses = new List<GameObject> { Build.Make(zones + "walk_light") };
+            Build.Clip(zones + "gate", "gate_open", 0.5f);
+            Build.Box(zones + "area_zone", 2f, true);
+            Build.Add<AreaBasedAnimation>(zones + "area_zone").Animation = Build.Add<Animation>(zones + "gate");
+            Build.Box(zones + "sign_zone", 2f, true);
+            EnableOnTriggerEnter sign = Build.Add<EnableOnTriggerEnter>(zones + "sign_zone");
+            sign.Tag = "Player";
+            sign.ObjectWhenInside = Build.Make(zones + "inside_sign");
+            sign.ObjectWhenOutside = Build.Make(zones + "outside_sign");
+            Build.Box(zones + "travel_zone", 2f, true);
+            FastTravel travel = Build.Add<FastTravel>(zones + "travel_zone");
+            travel.FadeTime = 1f;
+            travel.Target = Build.Make(zones + "travel_target").At(10, 0, 10).transform;
+            travel.Target.eulerAngles = new Vector3(0, 90, 0);
+            Build.Make("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL", typeof(PostProcessVolume));
+            Build.Box("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", 4f, true).gameObject.At(46, 1, -285);
+            Build.Clip("/ZONE_OBJECTS/LANDING_PLATFORM/landing_platform/landing_platform/landing_platform_new/landing_platform_net_1", "net_bounce", 0.5f);
+            Build.Box("/temporary_crouch_zone", 2f, true);
+            Build.Add<TriggerEnterExitProxy>("/temporary_crouch_zone");
         }
     }
 }
