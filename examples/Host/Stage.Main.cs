@@ -19,7 +19,7 @@ namespace GameHost
         /// The items the inventory knows (one prebuilt object per item in each 3D inventory slot).
         /// </summary>
         public static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
-            "sponge", "sponge_wet", "sinister_snack_0", "old_key", "arrow_lever", "visa_ticket", "visa_done_1", "passport" };
+            "sponge", "sponge_wet", "sinister_snack_0", "old_key", "visa_ticket", "visa_done_1", "passport" };
 
         const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
         const string Inv = Cams + "3D_CANVAS/inventory/";
@@ -83,7 +83,7 @@ namespace GameHost
                 foreach (string item in Items)
                 {
                     Build.Make(slot + "/inventory_slot_item/" + item, typeof(InspectHandler));
-                    Build.Box(slot + "/inventory_slot_item/" + item + "/model", 0.05f);
+                    Build.Box(slot + "/inventory_slot_item/" + item + "/" + item + "_model", 0.05f);
                 }
             }
             Build.Box(Inv + "inventory_exit_colliders/EXIT_back", 0.05f);
@@ -152,9 +152,9 @@ namespace GameHost
             lever.DragTargetCollider.gameObject.At(lever.transform.position.x, 2.2f, lever.transform.position.z).Layer("drag");
             Slot("proxy_slot", 7);
 
-            string[] obtainables = { "beach_tower_key", "petrol_can", "petrol_tube_1", "arrow_3_lever_container" };
-            string[] names = { "old_key", "petrol_can", "petrol_tube", "arrow_lever" };
-            for (int i = 0; i < 4; i++)
+            string[] obtainables = { "beach_tower_key", "petrol_can", "petrol_tube_1" };
+            string[] names = { "old_key", "petrol_can", "petrol_tube" };
+            for (int i = 0; i < 3; i++)
             {
                 Build.Add<Obtainable>("/OBTAINABLES/" + obtainables[i]).Name = names[i];
                 Spot("/OBTAINABLES/" + obtainables[i], 8 + i);
@@ -174,6 +174,7 @@ namespace GameHost
                 views.Add(Build.Add<CineCamera>(desk + view + "_CINECAM/" + view + "_zoom_slot"));
                 views[views.Count - 1].VirtualCamera = vc;
             }
+            views[0].RightCamera = views[2].LeftCamera = views[1];
             views[1].LeftCamera = views[0];
             views[1].RightCamera = views[2];
             InteractTrigger enter = Build.Add<InteractTrigger>(desk + "desk_CINECAM/desk_zoom_slot");
