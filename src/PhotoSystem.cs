@@ -965,14 +965,14 @@ public class PhotoSystem : MonoBehaviour
     void photoChallengeCheck(string mapping)
     {
         Animation anim = challengeCheckUI.GetComponent<Animation>();
-        // The "done" clip plays once completedChallenges equals mappings.Count. Otherwise the
-        // regular clip plays.
-        anim.clip = anim[completedChallenges == mappings.Count ? "photo_challenge_zone_done" : "photo_challenge_awake"].clip;
+        // The "done" clip plays once every leaflet row (the non-Puzzle mappings) is ticked.
+        // Otherwise the regular clip plays.
+        anim.clip = anim[completedChallenges == findableHolders.Count ? "photo_challenge_zone_done" : "photo_challenge_awake"].clip;
         challengeCheckUI.SetActive(true);
         challengeCheckUI.transform.Find("photo_challenge_name_text").GetComponent<TextMeshProUGUI>().text = Texts.Get("interface_hints.tooltips." + mapping + "_title");
         challengeCheckUI.transform.Find("photo_challenge_text").GetComponent<TextMeshProUGUI>().text = Texts.Get("interface_hints.tooltips.photo_challenge_completed");
         // Shown as a fraction, for example "(3/10)".
-        challengeCheckUI.transform.Find("check_container/number_text").GetComponent<TextMeshProUGUI>().text = "(" + completedChallenges.ToString() + "/" + mappings.Count.ToString() + ")";
+        challengeCheckUI.transform.Find("check_container/number_text").GetComponent<TextMeshProUGUI>().text = "(" + completedChallenges.ToString() + "/" + findableHolders.Count.ToString() + ")";
         // The card hides itself after the chosen clip's length.
         Timeout.SetTimeout(challengeCheckUI.GetComponent<Animation>().clip.length, () =>
         {

@@ -1,9 +1,162 @@
+using System;
+using System.Collections.Generic;
+using Cinemachine;
+using FMODUnity;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
+
 namespace GameHost
 {
     public static partial class Stage
     {
+        const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container";
+        const string Hand = "emily_hand_left_container/emily_left_hand_pivot/emily_hand_left_joints/left_elbow/left_wrist/polaroid_transform_container/polaroid_transform";
+
+        // The photo camera, the notebook, photo drawing and the photo in hand, readables and photo sights.
         static void Photo()
         {
+            var ui = typeof(RectTransform);
+            // Camera canvas, challenge card, page bar, photo interaction canvas (made first: CameraProMode finds water_level active).
+            Build.Make("/CANVAS/CAMERACANVAS/polaroid_frame", ui, typeof(Animator)).GetComponent<Animator>().AddState("idle", 1);
+            Build.Make("/CANVAS/CAMERACANVAS/polaroid_frame/flash_icon_glow", ui);
+            Build.Make("/CANVAS/CAMERACANVAS/polaroid_frame/photomode_status/mode_text", ui, typeof(TextMeshProUGUI));
+            Slider level = Build.Make("/CANVAS/CAMERACANVAS/polaroid_frame/water_level", ui, typeof(Slider)).GetComponent<Slider>();
+            level.minValue = -45; level.maxValue = 45;
+            Build.Make("/CANVAS/CAMERACANVAS/take_pic_frame", ui);
+            const string card = "/CANVAS/photo_challenge_check";
+            Build.Clip(card, "photo_challenge_awake", 3);
+            Build.Clip(card, "photo_challenge_zone_done", 4);
+            Build.Many(card, new[] { ui, typeof(TextMeshProUGUI) }, "photo_challenge_name_text", "photo_challenge_text", "check_container/number_text");
+            Build.Make("/CANVAS/book_pages_system/page_number", ui, typeof(Text));
+            Build.Many("/CANVAS/book_pages_system", new[] { ui, typeof(Button) }, "next_button", "previous_button");
+            const string pi = "/CANVAS/PHOTOINTERACTION", sk = pi + "/sketch_panel", cp = sk + "/color_picker";
+            Build.Make(pi + "/label_input_field", ui, typeof(TMP_InputField));
+            Build.Many(pi, new[] { ui, typeof(Button) }, "delete_button", "next_button", "previous_button", "hand_button", "sketch_panel/color_picker/clear_button", "sketch_panel/color_picker/write_tool");
+            Build.Make(pi + "/hand_button/hand_button_pulsate", ui);
+            Build.Clip(sk, "sketch_panel_open", 0.3f);
+            Build.Make(sk + "/toggle", ui, typeof(Toggle));
+            Build.Make(sk + "/sketch_button_2/background_pulsate", ui);
+            Slider size = Build.Make(cp + "/size_slider", ui, typeof(Slider)).GetComponent<Slider>();
+            size.minValue = 1; size.maxValue = 5;
+            var colours = new (string name, Color c)[] { ("eraser_tool", new Color(0, 1, 0)), ("color_picker_colors/red_color", new Color(1, 0, 0)),
+                ("color_picker_colors/blue_color", new Color(0, 0, 1)), ("color_picker_colors/black_color", Color.black), ("color_picker_colors/gold_color_locked", Color.yellow) };
+            foreach (var (name, c) in colours)
+            {
+                Build.Make(cp + "/" + name, ui, typeof(Button), typeof(Image)).GetComponent<Image>().color = c;
+                Build.Make(cp + "/" + name + "/color_selection_frame", ui).Off();
+            }
+
+            // The capture and notebook cameras under the player's camera.
+            Animator flash = Build.Make(Cams + "/PhotoCamera_VC", typeof(CinemachineVirtualCamera), typeof(Animator), typeof(triggerPasser), typeof(Cinemachine.PostFX.CinemachinePostProcessing)).GetComponent<Animator>();
+            flash.AddState("idle", 1);
+            flash.AddState("camera_flash", 0.2f);
+            flash.AddTransition("camera_flash", "idle");
+            Build.Make(Cams + "/NotebookCamera_VC", typeof(CinemachineVirtualCamera));
+            foreach (string vc in new[] { "/PhotoCamera_VC", "/NotebookCamera_VC" }) Play.Find(Cams + vc).GetComponent<CinemachineVirtualCamera>().Priority = 0;
+
+            // The notebook: spawnPosition is NOTEBOOK, with the book's Animator on it.
+            const string nb = Cams + "/NotebookCamera_VC/NOTEBOOK", nm = nb + "/notebook_mesh", zp = nm + "/notebook_front/book_inside_left/zeropage_container";
+            GameObject book = Build.Make(nb, typeof(Animator));
+            book.transform.localScale = Vector3.one * 0.19567f;
+            book.GetComponent<Animator>().AddState("closed", 1);
+            Animator turn = Build.Make(nm + "/page_turn", typeof(Animator), typeof(triggerPasser)).GetComponent<Animator>();
+            turn.AddState("idle", 1);
+            foreach (var (state, len) in new[] { ("notebook_next", 0.6666f), ("notebook_back", 1f) })
+            {
+                turn.AddState(state, len).AddEvent(new AnimationEvent { functionName = "eventPasser", stringParameter = "DeParenter", time = len });
+                turn.AddTransition(state, "idle");
+            }
+            for (int i = 0; i < 8; i++) Build.Make($"{nm}/page_turn/picture_holder{i}/slot").At(0, 0, 0.1f * i - 0.35f);
+            Build.Box(nm + "/clickblocker", 2).enabled = false;
+            Build.Box(nm + "/next_button").transform.localPosition = new Vector3(0, 0, 0.8f);
+            Build.Box(nm + "/previous_button").transform.localPosition = new Vector3(0, 0, -0.8f);
+            foreach (string d in new[] { "drag_left", "drag_right" })
+            {
+                Build.Box(nm + "/drag_colliders/" + d, 0.5f, true).gameObject.Layer("drag");
+                Play.Find(nm + "/drag_colliders/" + d).At(0, 0, d == "drag_right" ? 1 : -1);
+            }
+            Build.Make(zp + "/notebook_inside_leaflet/left_side/texts");
+            Build.Make(zp + "/notebook_inside_leaflet", typeof(Animator), typeof(ButtonEventProxy)).GetComponent<Animator>().AddState("closed", 1);
+            Build.Make(zp + "/addon_container");
+            Build.Many(nm + "/notebook_back_body/marker_sideholder", new[] { typeof(Animator) }, "marker_0", "marker_1", "marker_2");
+            foreach (string e in new[] { "exit_top", "exit_bottom" })
+                Build.Make(nb + "/exit_colliders/" + e, typeof(BoxCollider), typeof(ButtonEventProxy));
+
+            // Prefabs: the photo, the leaflet row, a drawn line and a text label (kept under an inactive holder).
+            const string pf = "/ABEL_PHOTOGRAPHY/prefabs", ph = pf + "/polaroid_base";
+            var drawing = new RenderTexture(1024, 1024, 0);
+            Build.Make(pf);
+            Build.Box(ph, 0.4f);
+            Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler)).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            Renderer Mesh(string path, int materials = 1, bool on = true)
+            {
+                var r = Build.Add<MeshRenderer>(path);
+                r.sharedMaterials = new Material[materials];
+                r.enabled = on;
+                return r;
+            }
+            Mesh(ph + "/polaroid_model", 2);
+            var lines = Build.Add<LineGenerator>(ph + "/line_generator");
+            lines.enabled = false;
+            lines.FinalHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_final");
+            lines.PreviousHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_previous", 1, false);
+            lines.RealtimeHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_realtime", 1, false);
+            lines.renderTexture = drawing;
+            lines.linePrefab = Build.Make(pf + "/line", typeof(LineRenderer), typeof(LineHandler));
+            lines.linePrefab.GetComponent<LineHandler>().lineRenderer = lines.linePrefab.GetComponent<LineRenderer>();
+            Build.Add<TextGenerator>(ph + "/line_generator").textPrefab = Build.Make(pf + "/text_label", typeof(TextMeshPro));
+            Build.Make(pf + "/text_label/Quad");
+            Mesh(ph + "/realtime_tip", 1, false);
+            foreach (string c in Enum.GetNames(typeof(PhotoSystem.Category)))
+            {
+                Mesh(ph + "/category/" + c, 1, false);
+                Build.Box(ph + "/category/" + c, 0.05f).enabled = false;
+                Build.Add<TooltipManager>(ph + "/category/" + c);
+            }
+            Build.Make(pf + "/Findable/text", typeof(TextMeshPro));
+            Mesh(pf + "/Findable/checkwin", 1, false);
+
+            // The photo system and its cameras.
+            Build.Make("/ABEL_PHOTOGRAPHY/LineRenderer_Camera", typeof(Camera)).GetComponent<Camera>().targetTexture = drawing;
+            Build.Make("/ABEL_PHOTOGRAPHY/outside_photo_camera", typeof(Camera), typeof(PostProcessVolume))
+                .GetComponent<PostProcessVolume>().profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+            var ps = Build.Make("/ABEL_PHOTOGRAPHY", typeof(CameraProMode), typeof(PhotoSystem), typeof(PhotoInteractionCanvasHandler)).GetComponent<PhotoSystem>();
+            ps.photoPublic = Play.Find(ph);
+            ps.Findable = Play.Find(pf + "/Findable");
+            ps.spawnPosition = book.transform;
+            ps.photoInteractionCanvas = Play.Find(pi);
+            ps.timeouttimer = 1f;
+            typeof(PhotoSystem).GetField("_cameraSounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(ps, new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Camera/CameraSounds" });
+            ps._notebookSounds = new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Notebook/NotebookSounds" };
+            var sights = new (string str, PhotoSystem.Category cat, float x)[] { ("seagull", PhotoSystem.Category.Animal, -3),
+                ("arrow_tower", PhotoSystem.Category.Landmark, 3), ("boat", PhotoSystem.Category.Landmark, 0), ("welcome_machine", PhotoSystem.Category.Puzzle, -1.5f) };
+            foreach (var (str, cat, x) in sights)
+            {
+                ps.mappings.Add(new PhotoSystem.StringCategoryMapping { str = str, category = cat });
+                Build.Make("/PHOTO_SIGHTS/" + str, typeof(ContentObject)).At(x, 1.5f, -20).GetComponent<ContentObject>().Mapping = str;
+            }
+            Play.Find(pf).Off();
+
+            // The photo in hand, and its twin under the main camera shown while another camera is live.
+            foreach (string hands in new[] { Cams + "/photo_hands_container/emily_photo_hands", "/Main Camera/photo_hands_vc_container/emily_photo_hands" })
+            {
+                Build.Make(hands, typeof(Animator)).GetComponent<Animator>().AddState("idle", 1);
+                Mesh(hands + "/" + Hand + "/polaroid_model", 2);
+                Mesh(hands + "/" + Hand + "/polaroid_lineholder_final");
+            }
+            Build.Add<PhotoHandHandler>(Cams + "/photo_hands_container/emily_photo_hands");
+
+            // A readable notice: inspected, it shows its translated lines.
+            const string rd = "/READABLES/landing_notice";
+            Build.Box(rd, 0.3f);
+            Build.Make(rd, typeof(InspectHandler)).At(0, 1.5f, 1.5f).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            Build.Many(rd, new[] { typeof(TextMeshPro) }, "line_0", "line_1", "line_2");
+            var reading = Build.Add<Reading>(rd);
+            reading.TextFileName = new TextAsset("") { name = "landing_notice" };
+            reading.InteractIndicatorPosition = Build.Make(rd + "/indicator");
         }
     }
 }
