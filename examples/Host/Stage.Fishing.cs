@@ -37,7 +37,9 @@ namespace GameHost
             Build.Make(slot).transform.position = FishingSpot + new Vector3(0, 1, 0.8f);
             InteractTrigger enter = Build.Add<InteractTrigger>(slot);
             enter.Responses = new[] { Build.Make(slot) }.ToList();
-            Build.Add<CineCamera>(slot).VirtualCamera = Build.Add<CinemachineVirtualCamera>(rod + "fishing_spot_1_vcamera_parent/fishing_spot_1_vcamera");
+            CineCamera view = Build.Add<CineCamera>(slot);
+            view.VirtualCamera = Build.Add<CinemachineVirtualCamera>(rod + "fishing_spot_1_vcamera_parent/fishing_spot_1_vcamera");
+            view.VirtualCamera.Priority = 0;
 
             // The rod: nine points along its telescope and the line's end (index 9) on the spring or the bobber.
             string segment = rod + "fishing_pole_1";

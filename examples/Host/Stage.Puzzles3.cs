@@ -10,6 +10,15 @@ namespace GameHost
         // D11-D14 and D16: visa office, rotating door, visa check booth with lens cleaning, toilet latches, dial locks.
         static void Puzzles3()
         {
+            // The booth's voice lines last long enough that its prompt ends after it starts waiting for documents.
+            FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Visa Machine Voice", 2.5f);
+            // The ink ribbon in each 3D inventory slot, as the main part makes the other items.
+            for (int i = 0; i < 15; i++)
+            {
+                string item = $"/PLAYER/CameraRoot/CameraControls/camera_bob_container/3D_CANVAS/inventory/inventory_slots/inventory_slot_{i}/inventory_slot_item/ink_ribbon";
+                Build.Make(item, typeof(InspectHandler));
+                Build.Box(item + "/model", 0.05f);
+            }
             Puz3.VisaOffice();
             Puz3.DialLocks();
             Puz3.Booth();
@@ -35,9 +44,8 @@ namespace GameHost
             public const string Toilet2 = ToiletDial + "mobile_toilet_dial_open/";
             public const string Latch = "mobile_toilet_door_with_hole/mobile_toilet_latch/latch_handle/mobile_toilet_latch_close_open_slot";
             public const string ToiletLock = ToiletDial + "mobile_toilet_dial_closed/toilet_dial_container/";
-            // The application number printed on the visa ticket, the dial codes, the items these puzzles hand around.
+            // The dial codes.
             public static readonly int[] DrawerCode = { 3, 1, 4 }, ToiletCode = { 7, 0, 5 };
-            public static readonly string[] Items = { "visa_ticket", "visa_done_1", "passport", "sponge", "sponge_wet", "ink_ribbon" };
             // Where the player stands for each puzzle (facing +z).
             public static readonly Vector3 OfficeSpot = new Vector3(20, 0, 0), BoothSpot = new Vector3(30, 0, 0), SinkSpot = new Vector3(36, 0, 0),
                 DoorSpot = new Vector3(0, 0, 20), Toilet1Spot = new Vector3(-20, 0, 0), Toilet2Spot = new Vector3(-26, 0, 0);
@@ -67,6 +75,7 @@ namespace GameHost
                 if (slot != null) Slot(path, slot.Value, false, path);
                 CineCamera cam = Build.Add<CineCamera>(path);
                 cam.VirtualCamera = At(root + name + "_vcamera", target - new Vector3(0, 0, 0.5f)).AddComponent<CinemachineVirtualCamera>();
+                cam.VirtualCamera.Priority = 0;
                 return cam;
             }
 
