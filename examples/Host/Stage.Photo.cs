@@ -11,7 +11,7 @@ namespace GameHost
 {
     public static partial class Stage
     {
-        const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container";
+        const string PhotoCams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container";
         const string Hand = "emily_hand_left_container/emily_left_hand_pivot/emily_hand_left_joints/left_elbow/left_wrist/polaroid_transform_container/polaroid_transform";
 
         // The photo camera, the notebook, photo drawing and the photo in hand, readables and photo sights.
@@ -49,15 +49,15 @@ namespace GameHost
             }
 
             // The capture and notebook cameras under the player's camera.
-            Animator flash = Build.Make(Cams + "/PhotoCamera_VC", typeof(CinemachineVirtualCamera), typeof(Animator), typeof(triggerPasser), typeof(Cinemachine.PostFX.CinemachinePostProcessing)).GetComponent<Animator>();
+            Animator flash = Build.Make(PhotoCams + "/PhotoCamera_VC", typeof(CinemachineVirtualCamera), typeof(Animator), typeof(triggerPasser), typeof(Cinemachine.PostFX.CinemachinePostProcessing)).GetComponent<Animator>();
             flash.AddState("idle", 1);
             flash.AddState("camera_flash", 0.2f);
             flash.AddTransition("camera_flash", "idle");
-            Build.Make(Cams + "/NotebookCamera_VC", typeof(CinemachineVirtualCamera));
-            foreach (string vc in new[] { "/PhotoCamera_VC", "/NotebookCamera_VC" }) Play.Find(Cams + vc).GetComponent<CinemachineVirtualCamera>().Priority = 0;
+            Build.Make(PhotoCams + "/NotebookCamera_VC", typeof(CinemachineVirtualCamera));
+            foreach (string vc in new[] { "/PhotoCamera_VC", "/NotebookCamera_VC" }) Play.Find(PhotoCams + vc).GetComponent<CinemachineVirtualCamera>().Priority = 0;
 
             // The notebook: spawnPosition is NOTEBOOK, with the book's Animator on it.
-            const string nb = Cams + "/NotebookCamera_VC/NOTEBOOK", nm = nb + "/notebook_mesh", zp = nm + "/notebook_front/book_inside_left/zeropage_container";
+            const string nb = PhotoCams + "/NotebookCamera_VC/NOTEBOOK", nm = nb + "/notebook_mesh", zp = nm + "/notebook_front/book_inside_left/zeropage_container";
             GameObject book = Build.Make(nb, typeof(Animator));
             book.transform.localScale = Vector3.one * 0.19567f;
             book.GetComponent<Animator>().AddState("closed", 1);
@@ -141,13 +141,13 @@ namespace GameHost
             Play.Find(pf).Off();
 
             // The photo in hand, and its twin under the main camera shown while another camera is live.
-            foreach (string hands in new[] { Cams + "/photo_hands_container/emily_photo_hands", "/Main Camera/photo_hands_vc_container/emily_photo_hands" })
+            foreach (string hands in new[] { PhotoCams + "/photo_hands_container/emily_photo_hands", "/Main Camera/photo_hands_vc_container/emily_photo_hands" })
             {
                 Build.Make(hands, typeof(Animator)).GetComponent<Animator>().AddState("idle", 1);
                 Mesh(hands + "/" + Hand + "/polaroid_model", 2);
                 Mesh(hands + "/" + Hand + "/polaroid_lineholder_final");
             }
-            Build.Add<PhotoHandHandler>(Cams + "/photo_hands_container/emily_photo_hands");
+            Build.Add<PhotoHandHandler>(PhotoCams + "/photo_hands_container/emily_photo_hands");
 
             // A readable notice: inspected, it shows its translated lines.
             const string rd = "/READABLES/landing_notice";

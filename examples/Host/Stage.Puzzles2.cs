@@ -35,7 +35,7 @@ namespace GameHost
             return trigger;
         }
 
-        static BoxCollider Box(string path, Vector3 local, Vector3 size, string layer = null)
+        static BoxCollider BoxAt(string path, Vector3 local, Vector3 size, string layer = null)
         {
             BoxCollider box = Build.Box(path);
             box.size = size;
@@ -47,8 +47,8 @@ namespace GameHost
         // Drag direction colliders beside a drag slot, centred on the grab point by DragManager.
         static void DragColliders(string parent)
         {
-            Box(parent + "/drag_colliders/drag_up", new Vector3(0, 0.12f, 0), new Vector3(0.3f, 0.1f, 0.3f), "drag");
-            Box(parent + "/drag_colliders/drag_down", new Vector3(0, -0.12f, 0), new Vector3(0.3f, 0.1f, 0.3f), "drag");
+            BoxAt(parent + "/drag_colliders/drag_up", new Vector3(0, 0.12f, 0), new Vector3(0.3f, 0.1f, 0.3f), "drag");
+            BoxAt(parent + "/drag_colliders/drag_down", new Vector3(0, -0.12f, 0), new Vector3(0.3f, 0.1f, 0.3f), "drag");
         }
 
         const string JigsawRoot = "/PUZZLES/LANDING_BAY/bay_tower_paper_puzzle";
@@ -69,7 +69,7 @@ namespace GameHost
             for (int i = 0; i < 4; i++)
             {
                 string p = E + "/paper_puzzle_part_" + i;
-                Box(p, new Vector3(JigsawScattered[i].x, 0, JigsawScattered[i].z), new Vector3(0.1f, 0.002f, 0.1f));
+                BoxAt(p, new Vector3(JigsawScattered[i].x, 0, JigsawScattered[i].z), new Vector3(0.1f, 0.002f, 0.1f));
                 Build.Add<MeshRenderer>(p).transform.localEulerAngles = new Vector3(0, JigsawScattered[i].y * 90, 0);
                 foreach (int n in neighbours[i])
                 {
@@ -81,12 +81,12 @@ namespace GameHost
             Build.Make(R + "/paper_puzzle_elements_done", typeof(InspectHandler));
             Build.Make(R + "/paper_puzzle_elements_done/paper_puzzle_part_0").transform.localPosition = JigsawSolved[0];
             var scatter = Build.Add<InteractTrigger>(R + "/paper_puzzle_element_scatter");
-            Box(R + "/paper_puzzle_element_scatter", new Vector3(0.3f, 0.01f, 0.18f), new Vector3(0.08f, 0.02f, 0.08f));
+            BoxAt(R + "/paper_puzzle_element_scatter", new Vector3(0.3f, 0.01f, 0.18f), new Vector3(0.08f, 0.02f, 0.08f));
             scatter.Responses = new List<GameObject> { Build.Make(R) };
             scatter.PingPong = false;
             scatter.Repeatable = false;
             Build.Clip(R + "/tape_roll_container", "tape_roll", 0.5f);
-            Box(R + "/paper_puzzle_drag_plane", new Vector3(0, 0, 0), new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
+            BoxAt(R + "/paper_puzzle_drag_plane", new Vector3(0, 0, 0), new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
             CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.6f, 200), new Vector3(-200, 1, 200));
         }
 
@@ -101,10 +101,10 @@ namespace GameHost
             {
                 Build.Clip(R, "arrow_dial_fail_dial_" + i, 0.5f);
                 Build.Make(R + "/latch_dials/lock_dial_" + i).At(0, 0, -0.15f + i * 0.1f);
-                Box(R + "/latch_dial_slots/lock_dial_" + i, new Vector3(0, 0, -0.15f + i * 0.1f), new Vector3(0.02f, 0.06f, 0.06f));
+                BoxAt(R + "/latch_dial_slots/lock_dial_" + i, new Vector3(0, 0, -0.15f + i * 0.1f), new Vector3(0.02f, 0.06f, 0.06f));
             }
             DragColliders(R + "/latch_dial_slots");
-            Box(R + "/latch/latch_slot", new Vector3(0, -0.15f, 0), new Vector3(0.02f, 0.06f, 0.2f));
+            BoxAt(R + "/latch/latch_slot", new Vector3(0, -0.15f, 0), new Vector3(0.02f, 0.06f, 0.2f));
             Build.Make(R + "/dial_audio_source");
             CloseUp(R + "/bay_arrow_dial_CINECAM", "bay_arrow_dial_zoom_slot", new Vector3(-190.6f, 1, 200), new Vector3(-190, 1, 200));
         }
@@ -118,7 +118,7 @@ namespace GameHost
             for (int i = 0; i < 13; i++)
             {
                 string b = R + "/street_phone_panel/button_" + i;
-                Box(b, new Vector3(0, 0.1f - i / 3 * 0.05f, -0.05f + i % 3 * 0.05f), new Vector3(0.01f, 0.03f, 0.03f));
+                BoxAt(b, new Vector3(0, 0.1f - i / 3 * 0.05f, -0.05f + i % 3 * 0.05f), new Vector3(0.01f, 0.03f, 0.03f));
                 Build.Clip(b, "street_phone_button_press", 1f);
             }
             CloseUp(R + "/street_phone_CINECAM (1)", "street_phone_zoom_slot", new Vector3(-180.5f, 1, 200), new Vector3(-180, 1, 200));
@@ -130,7 +130,7 @@ namespace GameHost
         {
             const string R = CalendarRoot;
             Build.Make(R).At(-170, 1, 200);
-            Box(R + "/office_calendar/drag_system_base", Vector3.zero, new Vector3(0.01f, 0.3f, 0.3f));
+            BoxAt(R + "/office_calendar/drag_system_base", Vector3.zero, new Vector3(0.01f, 0.3f, 0.3f));
             DragColliders(R + "/office_calendar");
             for (int i = 1; i <= 3; i++) Build.Clip(R + "/office_calendar/pages", "calendar_page_turn_" + i, 0.6f);
             CloseUp(R + "/calendar_CINECAM", "calendar_zoom_slot", new Vector3(-170.6f, 1, 200), new Vector3(-170, 1, 200));
@@ -156,7 +156,7 @@ namespace GameHost
                 Build.Make(W + i + "/energy_wrench_prefab/wrench_hover");
                 Build.Clip(W + i + "/energy_wrench_panel_on", "wrench_puzzle_on_awake", 0.3f);
             }
-            Box(R + "/town_station_drag_collider", new Vector3(0, -0.15f, -0.15f), new Vector3(0.0001f, 0.6f, 0.6f), "drag");
+            BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.15f, -0.15f), new Vector3(0.0001f, 0.6f, 0.6f), "drag");
             Build.Add<BigPanelHintSystem>(R + "/town_station_drag_collider").InputHints = new List<InterfaceInputHint>();
         }
     }
