@@ -32,7 +32,7 @@ namespace GameHost
             Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "data");
             if (args.Length > 1) SystemInfo.graphicsDeviceName = args[1];
             Application.logMessageReceived += (message, stack, type) =>
-                Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}");
+                Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}{Where(stack)}");
             Stage.Register();
             Stage.Start();
             string line;
@@ -80,6 +80,10 @@ namespace GameHost
                 default: Console.WriteLine(Help); break;
             }
         }
+
+        // The first frame of the game's own code in a stack trace.
+        static string Where(string stack) =>
+            stack.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("at ") && !l.Contains(" UnityEngine.") && !l.Contains(" System.")) is string at ? " (" + at + ")" : "";
 
         static GameObject Need(string path) => Play.Find(path) ?? throw new ArgumentException("no object at " + path);
 
