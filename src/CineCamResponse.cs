@@ -1,7 +1,8 @@
 using UnityEngine;
 
-// Enters the close-up camera. A ping-pong trigger alternates Trigger and AntiTrigger, and the
-// camera is left through CineManager, so both enter it. Loading never enters it.
+// Enters the close-up camera. The view is left through CineManager, and leaving reverses the
+// ping-pong trigger that entered it (CineCamera), so reversing leaves the view alone: entering
+// again there would undo the leave. Loading never enters it.
 public class CineCamResponse : Response {
   public CineCamera CineCamera;
 
@@ -11,9 +12,5 @@ public class CineCamResponse : Response {
     }
     CineCamera.EnterClicked();
     fired = true;
-  }
-
-  public override void AntiTrigger() {
-    CineCamera.EnterClicked();
   }
 }

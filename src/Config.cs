@@ -1,6 +1,6 @@
 /// <summary>
-/// Build switches and tuning values. The switches are off in a release build; the console and
-/// tests may turn them on.
+/// Build switches and tuning values. The switches are off in a release build, but for the 3D
+/// inventory; the console and tests may change them.
 /// </summary>
 public static class Config
 {
@@ -23,7 +23,11 @@ public static class Config
         /// Inventory checks look at every item, not only the selected one.
         /// </summary>
         public static bool NoItemSelect;
-        public static bool OldInventory;
+        /// <summary>
+        /// The 3D inventory screen, opened by the inventory key and the in-game menu bar. On in the
+        /// game: the tutorial's first hint sends the player there.
+        /// </summary>
+        public static bool OldInventory = true;
         public static bool NoTutorial;
         /// <summary>
         /// No autosaves.

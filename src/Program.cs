@@ -35,6 +35,8 @@ public class Program : MonoBehaviour
         InteractIndicator.Start();
         Tutorial.Start();
         InterfaceHints.Start();
+        // The hint steps are built on the puzzles.
+        PuzzleManager.Start();
         ProgressHints.Start();
         BookSystem.Start();
         IngameMenu.Start();
@@ -42,7 +44,6 @@ public class Program : MonoBehaviour
         SubtitleManager.Start();
         CrosshairAndCursor.Start();
         ControllerMenu.Start();
-        PuzzleManager.Start();
         start?.Invoke();
         // A pending save loads last, into everything above.
         Persistence.GetInstance.Start();
@@ -52,6 +53,12 @@ public class Program : MonoBehaviour
     void Update()
     {
         InputManager.Update();
+        // Only while no screen is up: a free_mouse press that closes a screen (inspecting, the
+        // inventory, a close-up) must not also free the mouse.
+        if (!ScreenManager.SomethingActive)
+        {
+            FreeMouse.Update();
+        }
         Timeout.Update();
         AnimController.Update();
         MenuEventHandler.Handler.Update();
@@ -68,7 +75,6 @@ public class Program : MonoBehaviour
         ControllerMenu.Update();
         DragManager.Update();
         BigPanelHintSystem.Update();
-        FreeMouse.Update();
     }
 
     void OnDestroy()

@@ -57,6 +57,7 @@ namespace GameHost
             GameObject controls = Build.Make("/PLAYER/CameraRoot/CameraControls", typeof(CameraController), typeof(CMF.CameraSystemInput));
             Build.Make("/PLAYER/CameraRoot").At(0, 1.6f, 0);
             CameraController look = controls.GetComponent<CameraController>();
+            look.cameraSpeed = 10f;
             look.upperVerticalLimit = 88f;
             look.lowerVerticalLimit = 77f;
             player.GetComponent<AdvancedWalkerController>().cameraTransform = controls.transform;
