@@ -35,15 +35,15 @@ public class Program : MonoBehaviour
         InteractIndicator.Start();
         Tutorial.Start();
         InterfaceHints.Start();
-        // The hint steps are built on the puzzles.
-        PuzzleManager.Start();
-        ProgressHints.Start();
         BookSystem.Start();
         IngameMenu.Start();
         InspectAudio.Start();
         SubtitleManager.Start();
         CrosshairAndCursor.Start();
         ControllerMenu.Start();
+        PuzzleManager.Start();
+        // The hint steps read the puzzles.
+        ProgressHints.Start();
         start?.Invoke();
         // A pending save loads last, into everything above.
         Persistence.GetInstance.Start();

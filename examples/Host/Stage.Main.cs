@@ -21,9 +21,9 @@ namespace GameHost
         public static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
             "sponge", "sponge_wet", "sinister_snack_0", "old_key", "visa_ticket", "visa_done_1", "passport" };
 
-        const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
-        const string Inv = Cams + "3D_CANVAS/inventory/";
-        const string Box = "/INTERACTABLES/SANDBOX/";
+        const string MainCams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
+        const string MainInv = MainCams + "3D_CANVAS/inventory/";
+        const string MainBox = "/INTERACTABLES/SANDBOX/";
 
         static void MainScene()
         {
@@ -62,20 +62,20 @@ namespace GameHost
             look.lowerVerticalLimit = 77f;
             player.GetComponent<AdvancedWalkerController>().cameraTransform = controls.transform;
 
-            Build.Make(Cams, typeof(Animator));
+            Build.Make(MainCams, typeof(Animator));
             foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC", "inventory_camera_VC", "inspect_camera_VC", "PhotoCamera_VC", "NotebookCamera_VC" })
-                Build.Add<CinemachineVirtualCamera>(Cams + vc).Priority = vc == "MainCamera_VC" ? 5 : 0;
-            Build.Make(Cams + "escmenu_camera_VC", typeof(CinemachinePostProcessing));
+                Build.Add<CinemachineVirtualCamera>(MainCams + vc).Priority = vc == "MainCamera_VC" ? 5 : 0;
+            Build.Make(MainCams + "escmenu_camera_VC", typeof(CinemachinePostProcessing));
 
             Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer)).tag = "MainCamera";
             Build.Make("/FOCUSTARGET");
 
             // 3D inventory: 15 slots in front of the camera, each holding one object per item.
-            Build.Make(Cams + "3D_CANVAS", typeof(RectTransform));
-            Build.Clip(Inv, "inventory_open", 0.3f);
+            Build.Make(MainCams + "3D_CANVAS", typeof(RectTransform));
+            Build.Clip(MainInv, "inventory_open", 0.3f);
             for (int i = 0; i < 15; i++)
             {
-                string slot = Inv + "inventory_slots/inventory_slot_" + i;
+                string slot = MainInv + "inventory_slots/inventory_slot_" + i;
                 Build.Make(slot).At(i % 5 * 0.12f - 0.24f, 0.1f - i / 5 * 0.12f, 0.5f);
                 Build.Clip(slot, "inventory_slot_open", 0.3f);
                 Build.Clip(slot, "inventory_slot_select", 0.2f);
@@ -87,8 +87,8 @@ namespace GameHost
                     Build.Box(slot + "/inventory_slot_item/" + item + "/" + item + "_model", 0.05f);
                 }
             }
-            Build.Box(Inv + "inventory_exit_colliders/EXIT_back", 0.05f);
-            Build.Add<ButtonEventProxy>(Inv + "inventory_exit_colliders/EXIT_back").gameObject.At(0, -0.3f, 0.5f);
+            Build.Box(MainInv + "inventory_exit_colliders/EXIT_back", 0.05f);
+            Build.Add<ButtonEventProxy>(MainInv + "inventory_exit_colliders/EXIT_back").gameObject.At(0, -0.3f, 0.5f);
 
             // The player's screen parts: held item, pickup note, inventory texts, menu bar, pointers.
             Build.Make("/CANVAS", typeof(RectTransform), typeof(Canvas));
@@ -132,24 +132,24 @@ namespace GameHost
             GameObject Spot(string path, int k) => Build.Make(path).At(2f * Mathf.Sin(k * 24 * Mathf.Deg2Rad), 1.4f, 2f * Mathf.Cos(k * 24 * Mathf.Deg2Rad));
             InteractTrigger Slot(string name, int k, params GameObject[] responses)
             {
-                InteractTrigger t = Build.Add<InteractTrigger>(Box + name);
-                Spot(Box + name, k);
+                InteractTrigger t = Build.Add<InteractTrigger>(MainBox + name);
+                Spot(MainBox + name, k);
                 t.Responses = new List<GameObject>(responses);
                 return t;
             }
 
-            Slot("toggle_slot", 0, Build.Make(Box + "lamp"));
-            Build.Clip(Box + "door", "door_open", 0.5f);
-            Slot("door_slot", 1, Build.Make(Box + "door"));
-            Slot("radio_slot", 2, Build.Make(Box + "radio", typeof(AudioSource)));
-            Build.Add<StudioEventEmitter>(Box + "bell").EventReference = RuntimeManager.PathToEventReference("event:/SANDBOX/bell");
-            Slot("bell_slot", 3, Build.Make(Box + "bell"));
-            Build.Clip(Box + "lock", "lock_open", 0.5f);
-            InteractTrigger lockSlot = Slot("lock_slot", 5, Build.Make(Box + "lock"));
+            Slot("toggle_slot", 0, Build.Make(MainBox + "lamp"));
+            Build.Clip(MainBox + "door", "door_open", 0.5f);
+            Slot("door_slot", 1, Build.Make(MainBox + "door"));
+            Slot("radio_slot", 2, Build.Make(MainBox + "radio", typeof(AudioSource)));
+            Build.Add<StudioEventEmitter>(MainBox + "bell").EventReference = RuntimeManager.PathToEventReference("event:/SANDBOX/bell");
+            Slot("bell_slot", 3, Build.Make(MainBox + "bell"));
+            Build.Clip(MainBox + "lock", "lock_open", 0.5f);
+            InteractTrigger lockSlot = Slot("lock_slot", 5, Build.Make(MainBox + "lock"));
             lockSlot.Item = "old_key";
-            Build.Clip(Box + "lever", "lever_pull", 0.5f);
-            InteractTrigger lever = Slot("lever_slot", 6, Build.Make(Box + "lever"));
-            lever.DragTargetCollider = Build.Box(Box + "lever_drag", 0.2f);
+            Build.Clip(MainBox + "lever", "lever_pull", 0.5f);
+            InteractTrigger lever = Slot("lever_slot", 6, Build.Make(MainBox + "lever"));
+            lever.DragTargetCollider = Build.Box(MainBox + "lever_drag", 0.2f);
             lever.DragTargetCollider.gameObject.At(lever.transform.position.x, 2.2f, lever.transform.position.z).Layer("drag");
             Slot("proxy_slot", 7);
 
@@ -160,11 +160,11 @@ namespace GameHost
                 Build.Add<Obtainable>("/OBTAINABLES/" + obtainables[i]).Name = names[i];
                 Spot("/OBTAINABLES/" + obtainables[i], 8 + i);
             }
-            Spot(Box + "postcard", 12).transform.localScale = new Vector3(0.2f, 0.15f, 0.01f);
-            Build.Make(Box + "postcard", typeof(MeshRenderer), typeof(BoxCollider), typeof(InspectHandler));
+            Spot(MainBox + "postcard", 12).transform.localScale = new Vector3(0.2f, 0.15f, 0.01f);
+            Build.Make(MainBox + "postcard", typeof(MeshRenderer), typeof(BoxCollider), typeof(InspectHandler));
 
             // The close-up desk, 40 m ahead: its view is entered from a slot by the player.
-            const string desk = Box + "desk/";
+            const string desk = MainBox + "desk/";
             Build.Make(desk).At(0, 0, 40);
             var views = new List<CineCamera>();
             foreach (string view in new[] { "shelf", "desk", "board" })
@@ -180,7 +180,7 @@ namespace GameHost
             views[1].RightCamera = views[2];
             InteractTrigger enter = Build.Add<InteractTrigger>(desk + "desk_CINECAM/desk_zoom_slot");
             enter.Responses = new List<GameObject> { enter.gameObject };
-            enter.InteractIndicatorPosition = Spot(Box + "desk_sign", 4);
+            enter.InteractIndicatorPosition = Spot(MainBox + "desk_sign", 4);
             Build.Clip(desk + "drawer", "drawer_open", 0.5f);
             Build.Box(desk + "drawer_slot", 0.2f).gameObject.At(0.3f, 1.2f, 0);
             Build.Add<InteractTrigger>(desk + "drawer_slot").Responses = new List<GameObject> { Build.Make(desk + "drawer") };
