@@ -188,6 +188,10 @@ namespace GameHost
             Build.Box(desk + "dial/drag_colliders/up_collider", 0.2f).gameObject.At(0, 0.3f, 0).Layer("drag");
             Build.Box(desk + "dial/drag_colliders/down_collider", 0.2f).gameObject.At(0, -0.3f, 0).Layer("drag");
 
+            // World props the graphics settings switch: the ocean variants and the terrain.
+            Build.Many("/WORLD_CORE", new Type[0], "OCEAN_low", "OCEAN_med", "OCEAN_high");
+            Build.Add<Terrain>("/WorldTerrain");
+
             // Walk-in zones (the host reports the player's contact) and the trampoline net.
             const string zones = "/INTERACTABLES/ZONES/";
             Build.Box(zones + "walk_zone", 2f, true);
@@ -205,7 +209,6 @@ namespace GameHost
             travel.FadeTime = 1f;
             travel.Target = Build.Make(zones + "travel_target").At(10, 0, 10).transform;
             travel.Target.eulerAngles = new Vector3(0, 90, 0);
-            Build.Make("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL", typeof(PostProcessVolume));
             Build.Box("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", 4f, true).gameObject.At(46, 1, -285);
             Build.Clip("/ZONE_OBJECTS/LANDING_PLATFORM/landing_platform/landing_platform/landing_platform_new/landing_platform_net_1", "net_bounce", 0.5f);
             Build.Box("/temporary_crouch_zone", 2f, true);
