@@ -188,6 +188,11 @@ namespace GameHost
             Build.Box(desk + "dial/drag_colliders/up_collider", 0.2f).gameObject.At(0, 0.3f, 0).Layer("drag");
             Build.Box(desk + "dial/drag_colliders/down_collider", 0.2f).gameObject.At(0, -0.3f, 0).Layer("drag");
 
+            // Triggers only the progress hints read, far off.
+            foreach (string door in new[] { "medical_tower_1/booth_door/key_container", "office_room_stuff/booth_door_office/key_container_office" })
+                Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/" + door + "/door_key_slot_collider").gameObject.At(0, 1, -60);
+            Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/seagull_boss_puzzle/seagull_boss_jeno/seagull_boss_jeno_collider").gameObject.At(5, 1, -60);
+
             // World props the graphics settings switch: the ocean variants and the terrain.
             Build.Many("/WORLD_CORE", new Type[0], "OCEAN_low", "OCEAN_med", "OCEAN_high");
             Build.Add<Terrain>("/WorldTerrain");
