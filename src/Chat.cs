@@ -56,6 +56,7 @@ public static class Chat
 	public static void Start()
 	{
 		inputField = GOCache.Find("/CANVAS/console/console_input");
+		inputField.GetComponent<TMP_InputField>().onSubmit.AddListener(CommandLine.Command);
 		textArea = GOCache.Find("/CANVAS/console/console_text").GetComponent<TMP_Text>();
 		active = false;
 		chatWindow = new ChatWindow(textArea);

@@ -72,7 +72,7 @@ public class ControllerMenu {
 
 
             // Raycast on 'controller cursor' thingy
-            PointerEventData pointerData = new PointerEventData(EventSystem.current);
+            PointerEventData pointerData = new PointerEventData(EventSystem.current) { position = scalePoint(point) };
             List<RaycastResult> results = new List<RaycastResult>();
 
             // https://forum.unity.com/threads/raycast-for-ui-in-3d.549319/

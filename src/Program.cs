@@ -35,7 +35,6 @@ public class Program : MonoBehaviour
         InteractIndicator.Start();
         Tutorial.Start();
         InterfaceHints.Start();
-        ProgressHints.Start();
         BookSystem.Start();
         IngameMenu.Start();
         InspectAudio.Start();
@@ -43,6 +42,8 @@ public class Program : MonoBehaviour
         CrosshairAndCursor.Start();
         ControllerMenu.Start();
         PuzzleManager.Start();
+        // The hint steps read the puzzles.
+        ProgressHints.Start();
         start?.Invoke();
         // A pending save loads last, into everything above.
         Persistence.GetInstance.Start();

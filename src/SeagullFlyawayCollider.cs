@@ -35,6 +35,17 @@ public class SeagullFlyawayCollider : MonoBehaviour
         public Animator Animator;
     }
 
+    /// <summary>
+    /// On the player: a touched gull or reset collider is handed to its flock.
+    /// </summary>
+    public class PlayerContact : MonoBehaviour
+    {
+        void OnTriggerEnter(Collider other)
+        {
+            if (AllColliders.Contains(other)) other.GetComponentInParent<SeagullFlyawayCollider>().TriggerHandler(other);
+        }
+    }
+
     void Start()
     {
         fillLists();

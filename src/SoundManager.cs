@@ -5,9 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// Short forms for FMOD events. A path given to Cache keeps one instance: Play and the by-path
-/// calls then use that instance, so a position set on it stays. Other paths play as one-shots,
-/// released at once and valid until they end. The instance methods return the instance, so calls
-/// chain: SoundManager.Param(SoundManager.Play(path), "Parameter", "Label").
+/// calls then use that instance, so a position set on it stays. Other paths start a new instance,
+/// not released, so a subtitle polling it sees it stop. The instance methods return the instance,
+/// so calls chain: SoundManager.Param(SoundManager.Play(path), "Parameter", "Label").
 /// </summary>
 public static class SoundManager
 {
@@ -30,9 +30,7 @@ public static class SoundManager
 
     public static EventInstance Play(this EventReference eventReference)
     {
-        EventInstance instance = start(RuntimeManager.CreateInstance(eventReference));
-        instance.release();
-        return instance;
+        return start(RuntimeManager.CreateInstance(eventReference));
     }
 
     /// <summary>
@@ -115,9 +113,7 @@ public static class SoundManager
         {
             return start(setup(Cache(path)));
         }
-        EventInstance instance = start(setup(RuntimeManager.CreateInstance(path)));
-        instance.release();
-        return instance;
+        return start(setup(RuntimeManager.CreateInstance(path)));
     }
 
     static EventInstance start(EventInstance instance)

@@ -1,9 +1,201 @@
+using System;
+using System.Collections.Generic;
+using FMODUnity;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Splines;
+using UnityEngine.UI;
+
 namespace GameHost
 {
     public static partial class Stage
     {
+        static readonly Type[] HudText = { typeof(RectTransform), typeof(TextMeshProUGUI) };
+        static readonly Type[] HudImage = { typeof(RectTransform), typeof(Image) };
+        static readonly Type[] HudButton = { typeof(RectTransform), typeof(Image), typeof(Button) };
+
+        /// <summary>
+        /// The HUD under /CANVAS (console, tutorial, hint bar, progress hints, subtitles, dialogue,
+        /// tooltip, save icon, fps meter), the gamepad cursor canvas, teleport spots, dev objects,
+        /// seagulls, footsteps and a few walk-in triggers (cutscene, tutorial hint, voice line).
+        /// </summary>
         static void Hud()
         {
+            // Console: window clip, input field, log text, dev teleport/scene buttons, a command button.
+            const string con = "/CANVAS/console/";
+            Build.Clip(con, "console_open", 0.3f);
+            Build.Make(con + "console_input", typeof(RectTransform), typeof(TMP_InputField));
+            Build.Make(con + "console_text", HudText);
+            foreach (string b in new[] { "zones/landing", "zones/kishvar", "zones/zacks", "scenes/main", "scenes/night", "scenes/telescope", "scenes/temple" })
+                Build.Make(con + "dev_shuff/teleport_panel/" + b, HudButton);
+            Build.Make(con + "dev_shuff/add_all_items", HudButton);
+            Build.Add<CommandButton>(con + "dev_shuff/add_all_items").Command = "addallitems";
+
+            // Tutorial pop-ups: the any-key hint and the movement hint; their clips show the texts.
+            const string tut = "/CANVAS/tutorial/";
+            Build.Clip(tut + "any_key_hint", "any_key_hint_awake", 0.3f).Toggles("keys_text");
+            Build.Make(tut + "any_key_hint/keys_text", HudText).Off();
+            HudHint(tut + "any_key_hint/key");
+            Build.Clip(tut + "start_movement_hints", "start_movement_awake", 0.3f).Toggles("wasd_keys");
+            Build.Make(tut + "start_movement_hints/mouse_look/keys_text", HudText);
+            Build.Make(tut + "start_movement_hints/wasd_keys/keys_text", HudText);
+            foreach (string k in new[] { "w", "a", "s", "d" }) HudHint(tut + "start_movement_hints/wasd_keys/" + k);
+            Build.Make(tut + "start_movement_hints/wasd_keys").Off();
+
+            // Interface hint bar: the leave hint, the photo hint and five right-hand hints.
+            const string ih = "/CANVAS/interface_hints/";
+            Build.Clip(ih, "interface_hints_awake", 0.3f);
+            const string left = ih + "left_hints/interface_hint_element_container_left/";
+            HudKeys(left + "interface_hint_element_back/interface_hint_images/interface_hint_images");
+            Build.Make(left + "interface_hint_element_back/interface_hint_text", HudText);
+            HudHint(left + "interface_hint_element_left");
+            for (int i = 0; i < 5; i++)
+                HudHint(ih + "right_hints/interface_hint_element_container_right/interface_hint_element_right" + (i == 0 ? "" : $" ({i})"));
+
+            // Progress hint panel: open button, tip line and six hint slots.
+            const string hw = "/CANVAS/hint_system/hints_window/";
+            Build.Clip(hw, "hints_window_open", 0.3f);
+            Build.Make(hw + "hints_button/hint_button", HudButton);
+            Build.Make(hw + "hints/hint_tip/popup_text", HudText);
+            for (int i = 0; i < 6; i++)
+            {
+                Build.Clip(hw + "hints/hint_" + i, "hint_reveal_1", 0.3f);
+                Build.Make(hw + "hints/hint_" + i + "/hint_button/Text", typeof(RectTransform), typeof(Text));
+                Build.Make(hw + "hints/hint_" + i + "/hint_button", HudButton);
+                Build.Make(hw + "hints/hint_" + i + "/popup_text", HudText);
+            }
+
+            // Subtitles (normal and plane): the fade clip shows the text, plus the swap clip.
+            foreach (string s in new[] { "/CANVAS/subtitles_gui", "/CANVAS/START_LOGO/plane_subtitles_gui" })
+            {
+                Build.Clip(s, "subtitles_awake", 0.3f).Toggles("text_content");
+                Build.Clip(s, "subtitles_text_swap_1", 1f);
+                Build.Make(s + "/text_content/subtitle_text", HudText);
+                Build.Make(s + "/text_content").Off();
+            }
+
+            // Dialogue system: the question and six answer buttons.
+            const string dq = "/CANVAS/dialogue_system/dialogue_system_question";
+            Build.Clip(dq, "subtitles_text_swap_1", 0.66f);
+            Build.Make(dq + "/text_content/subtitle_text", HudText);
+            for (int i = 0; i < 6; i++)
+            {
+                string a = $"/CANVAS/dialogue_system/answers/dialogue_answer ({i})";
+                foreach (string clip in new[] { "dialogue_answer_awake", "dialogue_answer_click", "dialogue_answer_selection" }) Build.Clip(a, clip, 0.3f);
+                Build.Make(a + "/subtitle_text_frame", typeof(RectTransform), typeof(Image), typeof(ButtonEventProxy));
+                Build.Make(a + "/subtitle_text", HudText);
+            }
+
+            // Tooltip label (hidden), save icon (first child hidden), fps meter.
+            Build.Make("/CANVAS/tooltip", typeof(RectTransform), typeof(LayoutElement)).Off();
+            Build.Many("/CANVAS/tooltip", HudText, "Title", "Text");
+            Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 40;
+            Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off();
+            Build.Make("/CANVAS/fps_meter", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(FPSMeter));
+
+            // Gamepad cursor over the 3D canvas; the canvas centre sits mid-screen at the code's 0.94 scale.
+            const string c3 = "/3d_canvas_camera/3d_canvas/3d_canvas_middle";
+            Build.Make(c3, typeof(RectTransform), typeof(GraphicRaycaster)).At(Screen.width / 2, Screen.height / 2, 0).transform.localScale = Vector3.one * 0.94f;
+            Build.Make(c3 + "/controller_cursor", HudImage);
+
+            // Teleport spots (console "tp"), with the dev keys; blockers and dev hints the console toggles.
+            Build.Make("/PLAYER_TRANSFORMS", typeof(Teleport));
+            Build.Make("/PLAYER_TRANSFORMS/player_pos_landing").At(0, 0, 0);
+            Build.Make("/PLAYER_TRANSFORMS/player_pos_kishvar").At(100, 0, 40);
+            Build.Make("/PLAYER_TRANSFORMS/player_pos_zacks").At(-60, 0, 120);
+            foreach (string w in new[] { "beach_wall", "tower_wall" }) Build.Make("/WORLD_COLLIDERS/" + w, typeof(BoxCollider), typeof(MeshRenderer)).At(0, 0, -50);
+            foreach (string d in new[] { "hint_survey", "hint_tower" }) Build.Make("/DEV_HINTS/" + d, typeof(MeshRenderer)).GetComponent<MeshRenderer>().enabled = false;
+
+            // Seagulls: a flock that scatters on contact (a reset zone puts it back), and a perched gull on splines.
+            const string flock = "/SEAGULLS/seagull_flock";
+            Build.Make(flock, typeof(SeagullFlyawayCollider)).At(20, 0, 20);
+            for (int i = 0; i < 2; i++)
+            {
+                Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);
+                Animator gull = Build.Add<Animator>(flock + "/seagull_" + i);
+                gull.AddState("IDLE", 1f, true);
+                gull.AddState("FLY", 1f, true);
+                gull.AddTransition("IDLE", "FLY", "SCARE");
+            }
+            Build.Box(flock + "/reset_zone", 1f, true).gameObject.At(0, 0, -10);
+            Build.Add<SeagullFlyawayCollider.PlayerContact>("/PLAYER");
+
+            const string perch = "/SEAGULLS/seagull_perched";
+            foreach (string clip in new[] { "seagull_test_idle", "seagull_takeoff_1", "seagull_flying_idle_2", "seagull_land_1" }) Build.Clip(perch, clip, 1f);
+            Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(SplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
+            Seagull perched = Build.Add<Seagull>(perch);
+            perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 3, 25), new Vector3(-15, 6, 30), new Vector3(-10, 8, 30));
+            perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-25, 8, 15), new Vector3(-23, 4, 17), new Vector3(-20, 0, 20));
+
+            // Footsteps: the player's body animator calls PlayFootstep; the ground below carries a surface tag.
+            Animator body = Build.Add<Animator>("/PLAYER/player_body");
+            body.AddState("idle", 1f, true);
+            AnimationClip walk = body.AddState("walk", 1f, true);
+            foreach (float t in new[] { 0.25f, 0.75f }) walk.AddEvent(new AnimationEvent { time = t, functionName = "PlayFootstep" });
+            body.AddTransition("idle", "walk", boolName: "walking");
+            body.AddTransition("walk", "idle", boolName: "walking", boolValue: false);
+            FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
+            steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
+            HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
+            Build.Box("/GROUND/landing_ground", 1f).gameObject.At(0, -0.55f, 0).transform.localScale = new Vector3(400, 1, 400);
+            Build.Make("/GROUND/landing_ground").tag = "Wood";
+
+            // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
+            GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
+            scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
+            Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f);
+            HudResponds(scene, "/TRIGGERS/pier_cutscene");
+            HudResponds(HudZone("/TRIGGERS/crouch_hint_zone", 50), "/TRIGGERS/crouch_hint");
+            Build.Add<TutorialResponse>("/TRIGGERS/crouch_hint").Input = "crouch";
+            HudResponds(HudZone("/TRIGGERS/emily_uncle_zone", 60), "/TRIGGERS/emily_uncle");
+            EmilyVoicePlayer emily = Build.Add<EmilyVoicePlayer>("/TRIGGERS/emily_uncle");
+            emily.Event = new EventReference { Path = "event:/DIALOG/Emily Voice" };
+            emily.Param = new ParamRef { Name = "Emily Voiceline", Value = 0 };
+            emily.Repeatable = false;
+            Build.Make("/TRIGGERS/emily_uncle").Off();
         }
+
+        /// <summary>
+        /// A key group of the hint bar: custom icons, mouse icons and three key caps with text.
+        /// </summary>
+        static void HudKeys(string path)
+        {
+            Build.Many(path, HudImage, "mouse_move", "click_mouse_move", "scroll", "right_click", "left_click", "middle_click");
+            foreach (string cap in new[] { "key", "tab_ctrl_alt", "space" }) Build.Make(path + "/" + cap + "/key_text", HudText);
+        }
+
+        /// <summary>
+        /// A hint element: two key groups joined by per_text, with a single and a double text.
+        /// </summary>
+        static void HudHint(string path)
+        {
+            HudKeys(path + "/interface_hint_images");
+            HudKeys(path + "/interface_hint_images_alt");
+            Build.Many(path, HudText, "per_text", "interface_hint_text", "interface_hint_text_double");
+        }
+
+        static SplineContainer HudSpline(string path, params Vector3[] knots)
+        {
+            var spline = new Spline();
+            foreach (Vector3 k in knots) spline.Add(new BezierKnot { Position = k, Rotation = Quaternion.identity });
+            SplineContainer container = Build.Add<SplineContainer>(path);
+            container.Spline = spline;
+            return container;
+        }
+
+        /// <summary>
+        /// A walk-in trigger zone at x along the beach.
+        /// </summary>
+        static GameObject HudZone(string path, float x)
+        {
+            Build.Box(path, 2f, true).gameObject.At(x, 0, 0);
+            return Build.Make(path, typeof(WalkIntoTrigger));
+        }
+
+        static void HudResponds(GameObject trigger, string response) =>
+            trigger.GetComponent<WalkIntoTrigger>().Responses = new List<GameObject> { Build.Make(response) };
+
+        static void HudSet(object target, string field, object value) =>
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
     }
 }
