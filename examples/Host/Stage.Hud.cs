@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Cinemachine;
 using FMODUnity;
 using TMPro;
 using UnityEngine;
@@ -28,8 +30,10 @@ namespace GameHost
             Build.Make(con + "console_text", HudText);
             foreach (string b in new[] { "zones/landing", "zones/kishvar", "zones/zacks", "scenes/main", "scenes/night", "scenes/telescope", "scenes/temple" })
                 Build.Make(con + "dev_shuff/teleport_panel/" + b, HudButton);
+            Build.Make(con + "dev_shuff/add_all_items/Text", HudText);
             Build.Make(con + "dev_shuff/add_all_items", HudButton);
             Build.Add<CommandButton>(con + "dev_shuff/add_all_items").Command = "addallitems";
+            Build.Add<MoveTextOnMouseClick>(con + "dev_shuff/add_all_items").text = Build.Make(con + "dev_shuff/add_all_items/Text").transform;
 
             // Tutorial pop-ups: the any-key hint and the movement hint; their clips show the texts.
             const string tut = "/CANVAS/tutorial/";
@@ -90,13 +94,17 @@ namespace GameHost
             Build.Make("/CANVAS/tooltip", typeof(RectTransform), typeof(LayoutElement)).Off();
             Build.Many("/CANVAS/tooltip", HudText, "Title", "Text");
             Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 40;
-            Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off();
+            UISpriteAnimation spin = Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off().AddComponent<UISpriteAnimation>();
+            spin.Image = spin.GetComponent<Image>();
+            spin.SpriteArray = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+            (spin.Speed, spin.Loop, spin.DisableOnFinish) = (0.1f, false, true);
             Build.Make("/CANVAS/fps_meter", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(FPSMeter));
 
             // Gamepad cursor over the 3D canvas; the canvas centre sits mid-screen at the code's 0.94 scale.
             const string c3 = "/3d_canvas_camera/3d_canvas/3d_canvas_middle";
             Build.Make(c3, typeof(RectTransform), typeof(GraphicRaycaster)).At(Screen.width / 2, Screen.height / 2, 0).transform.localScale = Vector3.one * 0.94f;
-            Build.Make(c3 + "/controller_cursor", HudImage);
+            Build.Make(c3 + "/controller_cursor", typeof(RectTransform));
+            Build.Make(c3 + "/resume_button", HudButton.Concat(new[] { typeof(ButtonControl) }).ToArray()).At(200, 0, 0).GetComponent<RectTransform>().sizeDelta = new Vector2(160, 40);
 
             // Teleport spots (console "tp"), with the dev keys; blockers and dev hints the console toggles.
             Build.Make("/PLAYER_TRANSFORMS", typeof(Teleport));
@@ -139,6 +147,24 @@ namespace GameHost
             HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
             Build.Box("/GROUND/landing_ground", 1f).gameObject.At(0, -0.55f, 0).transform.localScale = new Vector3(400, 1, 400);
             Build.Make("/GROUND/landing_ground").tag = "Wood";
+
+            // Props by the zacks teleport spot: a lamp switched by clicks, a board lit while looked at, a
+            // mailbox opened and closed by clicks with its sounds from animation events; the camera noise profile.
+            const string props = "/PROPS/";
+            Build.Box(props + "desk_lamp", 0.5f).gameObject.At(-61, 1.6f, 122);
+            EnableOnClick lamp = Build.Add<EnableOnClick>(props + "desk_lamp");
+            (lamp.ObjectToToggle, lamp.NegativeObject) = (Build.Make(props + "desk_lamp/light"), Build.Make(props + "desk_lamp/light_off").Off());
+            Build.Box(props + "notice_board", 0.5f).gameObject.At(-60, 1.6f, 122);
+            Build.Add<EnableOnMouseOver>(props + "notice_board").ObjectToToggle = Build.Make(props + "notice_board/highlight").Off();
+            Build.Box(props + "mailbox", 0.5f).gameObject.At(-59, 1.6f, 122);
+            AnimationClip open = Build.Clip(props + "mailbox", "mailbox_open", 0.5f);
+            open.AddEvent(new AnimationEvent { time = 0.1f, functionName = "playSound", stringParameter = "forward", intParameter = 0 });
+            open.AddEvent(new AnimationEvent { time = 0.4f, functionName = "playSound", stringParameter = "reverse", intParameter = 1 });
+            PlayAnimationOnClick mailbox = Build.Add<PlayAnimationOnClick>(props + "mailbox");
+            (mailbox.Animation, mailbox.PingPong, mailbox.Repeatable) = (mailbox.GetComponent<Animation>(), true, true);
+            HudSet(Build.Add<EasyFmodPlayer>(props + "mailbox"), "_oneShot", new[] {
+                new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
+            Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
             // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
