@@ -145,8 +145,11 @@ namespace GameHost
             FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
             steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
             HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
-            Build.Box("/GROUND/landing_ground", 1f).gameObject.At(0, -0.55f, 0).transform.localScale = new Vector3(400, 1, 400);
-            Build.Make("/GROUND/landing_ground").tag = "Wood";
+            foreach (var (ground, tag, x, z) in new[] { ("landing_pier", "Wood", 0, 0), ("kishvar_beach", "Sand", 100, 40) })
+            {
+                GameObject patch = Build.Box("/GROUND/" + ground, 1f).gameObject.At(x, -0.55f, z);
+                (patch.transform.localScale, patch.tag) = (new Vector3(60, 1, 60), tag);
+            }
 
             // Props by the zacks teleport spot: a lamp switched by clicks, a board lit while looked at, a
             // mailbox opened and closed by clicks with its sounds from animation events; the camera noise profile.
@@ -166,6 +169,15 @@ namespace GameHost
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
             Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
+            // The world triggers the progress hint steps read: two door key slots and the seagull boss.
+            foreach (var (slot, z) in new[] { ("office_room_stuff/booth_door_office/key_container_office/door_key_slot_collider", -30),
+                ("medical_tower_1/booth_door/key_container/door_key_slot_collider", -34), ("seagull_boss_puzzle/seagull_boss_jeno/seagull_boss_jeno_collider", -38) })
+            {
+                Build.Box("/PUZZLES/LANDING_BAY/" + slot, 0.5f).gameObject.At(0, 1, z);
+                InteractTrigger used = Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/" + slot);
+                (used.PingPong, used.Repeatable) = (false, false);
+            }
+
             // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
@@ -178,6 +190,7 @@ namespace GameHost
             emily.Event = new EventReference { Path = "event:/DIALOG/Emily Voice" };
             emily.Param = new ParamRef { Name = "Emily Voiceline", Value = 0 };
             emily.Repeatable = false;
+            RuntimeManager.SetLabels(emily.Event.Path, "Emily Voiceline", "My Uncle.. He went missing", "Huh", "nice", "Really");
             Build.Make("/TRIGGERS/emily_uncle").Off();
         }
 
