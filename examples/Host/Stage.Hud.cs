@@ -169,15 +169,6 @@ namespace GameHost
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
             Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
-            // The world triggers the progress hint steps read: two door key slots and the seagull boss.
-            foreach (var (slot, z) in new[] { ("office_room_stuff/booth_door_office/key_container_office/door_key_slot_collider", -30),
-                ("medical_tower_1/booth_door/key_container/door_key_slot_collider", -34), ("seagull_boss_puzzle/seagull_boss_jeno/seagull_boss_jeno_collider", -38) })
-            {
-                Build.Box("/PUZZLES/LANDING_BAY/" + slot, 0.5f).gameObject.At(0, 1, z);
-                InteractTrigger used = Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/" + slot);
-                (used.PingPong, used.Repeatable) = (false, false);
-            }
-
             // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
