@@ -588,6 +588,14 @@ public class PhotoSystem : MonoBehaviour
             }
         }
 
+        // Deleting the only photo of the last page goes back a page, and the bar shows the new
+        // page count.
+        if (pageCount > 0 && allPhotos.Count <= 4 + (pageCount - 1) * 8)
+        {
+            pageCount--;
+            notebookLeaflet.transform.parent.gameObject.SetActive(pageCount == 0);
+        }
+        BookSystem.UpdatePageNumber(pageCount + 1, Mathf.CeilToInt((allPhotos.Count - 4) / 8f) + 1);
         DeParenter();
         InspectHandler.PositionFocusTarget(spawnPosition);
     }

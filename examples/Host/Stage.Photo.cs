@@ -65,7 +65,9 @@ namespace GameHost
             turn.AddState("idle", 1);
             foreach (var (state, len) in new[] { ("notebook_next", 0.6666f), ("notebook_back", 1f) })
             {
-                turn.AddState(state, len).AddEvent(new AnimationEvent { functionName = "eventPasser", stringParameter = "DeParenter", time = len });
+                AnimationClip clip = turn.AddState(state, len);
+                foreach (string call in new[] { "DeParenter", "DeactivatePhotosOnPage" })
+                    clip.AddEvent(new AnimationEvent { functionName = "eventPasser", stringParameter = call, time = len });
                 turn.AddTransition(state, "idle");
             }
             for (int i = 0; i < 8; i++) Build.Make($"{nm}/page_turn/picture_holder{i}/slot").At(0, 0, 0.1f * i - 0.35f);
