@@ -1,0 +1,267 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Jobs A1-A10: the title menu, saving and loading, settings, key bindings, language, the esc menu
+/// and the quit guard, run as the player runs them.
+/// </summary>
+public class MenuTests : IDisposable
+{
+    // Errors and exceptions the game logs during a test.
+    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+    public MenuTests() => Application.logMessageReceived += collect;
+    public void Dispose() => Application.logMessageReceived -= collect;
+    void collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+    }
+
+    static GameObject Find(string path) => Play.Find(path.StartsWith("/") ? path : Stage.EscMenu + path);
+    static string Label(string path) => Find(path + "/Text").GetComponent<Text>().text;
+    static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
+    static void Click(string path) => Play.Click(Find(path));
+    static T Setting<T>(string row, string control) where T : Component => Find(Stage.Content + row + "/" + control).GetComponent<T>();
+    static float Exposure => Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+        .GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
+    static float Volume(string bus) { FMODUnity.RuntimeManager.GetBus(bus).getVolume(out float v); return v; }
+
+    /// <summary>
+    /// Opens the settings from the title menu on a tab.
+    /// </summary>
+    static void OpenSettings(string tab)
+    {
+        Click("buttons/settings_button");
+        Play.Wait(0.4f);
+        Click("settings/buttons/" + tab);
+    }
+
+    /// <summary>
+    /// Quits through the title menu's exit button and launches again on the same data.
+    /// </summary>
+    static void Relaunch()
+    {
+        Click("buttons/exit_button");
+        Assert.True(Application.HasQuit);
+        Session.Restart();
+    }
+
+    static string Shown(string path) => Play.Find(path).GetComponent<TMPro.TMP_Text>().text;
+    static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
+
+    /// <summary>
+    /// Starts a new game as the player does: New game on the title menu, the load screen until it
+    /// asks for a key, then a key.
+    /// </summary>
+    internal static void NewGame()
+    {
+        Session.Launch();
+        Play.Click(Play.Find(Stage.EscMenu + "buttons/save_button"));
+        Play.Wait(6.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+    }
+
+    /// <summary>
+    /// A slot's metadata as the game writes it (only loading reads the rest).
+    /// </summary>
+    static void WriteSave(int slot, DateTime time, string version = "v0.1.6")
+    {
+        string dir = Path.Combine(Session.DataPath, "Saved Games", "Slot" + slot);
+        Directory.CreateDirectory(dir);
+        var meta = new SavedGameMetadata { Version = version, Name = "save " + slot, Scene = "main_scene", Zone = "landing", Time = new SerializableDateTime(time) };
+        File.WriteAllText(Path.Combine(dir, "save_metadata.json"), JsonUtility.ToJson(meta, true));
+        File.WriteAllBytes(Path.Combine(dir, "screen.png"), new Texture2D(320, 180).EncodeToPNG());
+    }
+
+    [Fact]
+    public void A1_MenuStartsWithTextsContinueIntroAndGpuWarning()
+    {
+        SystemInfo.graphicsDeviceName = "NVIDIA GeForce RTX 3060";
+        Session.Launch();
+        Assert.Equal("Continue", Label("buttons/resume_button"));
+        Assert.Equal("New game", Label("buttons/save_button"));
+        var texts = Play.Find("/CANVAS").GetComponentsInChildren<Text>(true).Select(t => t.text)
+            .Concat(Play.Find("/CANVAS").GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text));
+        Assert.DoesNotContain("Missing Translation", texts);
+        Assert.False(Interactable("buttons/resume_button"));
+        Assert.True(Play.Find("/CANVAS_mm_stuff").GetComponent<Animation>().IsPlaying("main_menu_intro"));
+        Assert.False(Play.Find("/CANVAS/bad_pc_window").activeSelf);
+
+        // Next launch: one save, and an Intel HD device gets the warning, which its button closes.
+        WriteSave(1, DateTime.Now);
+        SystemInfo.graphicsDeviceName = "Intel(R) HD Graphics 620";
+        Session.Restart();
+        SystemInfo.graphicsDeviceName = "Stand-in GPU";
+        Assert.True(Interactable("buttons/resume_button"));
+        Assert.True(Play.Find("/CANVAS/bad_pc_window").activeSelf);
+        Play.Click("/CANVAS/bad_pc_window/popup_buttons/popup_button");
+        Assert.False(Play.Find("/CANVAS/bad_pc_window").activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A6_SettingsApplyStoreReadBackAndReset()
+    {
+        Session.Launch();
+        OpenSettings("graphics");
+        Assert.True(Find(Stage.Content + "graphics").activeInHierarchy);
+        Assert.False(Find(Stage.Content + "gameplay").activeSelf);
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Setting<Slider>("graphics/brightness", "slider").value = 20;
+        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.True(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/bottom_buttons/apply_button");
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/buttons/gameplay");
+        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
+        Click("settings/buttons/controls");
+        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
+        Click("settings/buttons/audio");
+        Setting<Slider>("audio/master_volume", "slider").value = 40;
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+        Assert.Equal(20, PlayerPrefs.GetInt("brightness"));
+
+        Relaunch();
+        Assert.Equal(20, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.False(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.False(Setting<Toggle>("gameplay/subtitles", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+
+        // A resolution picked by hand unticks native and applies; default resets the open tab only,
+        // after confirmation.
+        OpenSettings("graphics");
+        Setting<Dropdown>("graphics/resolution", "Dropdown").value = 3;
+        Assert.False(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Click("settings/bottom_buttons/apply_button");
+        Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset this tab to its defaults?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0f, Exposure);
+        Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
+        Assert.Empty(errors);
+    }
+
+    static string Binding(string action, int slot) => Label(Stage.Content + "controls/" + action + "/button_" + slot);
+    static void Rebind(string action, int slot, UnityEngine.InputSystem.Key key)
+    {
+        Click(Stage.Content + "controls/" + action + "/button_" + slot);
+        Assert.True(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Play.Key(key);
+    }
+
+    [Fact]
+    public void A7_RebindSavedReadBackDuplicateDeleteCancelReset()
+    {
+        Session.Launch();
+        OpenSettings("controls");
+        Assert.Equal(("Space", "E"), (Binding("jump", 1), Binding("interact", 2)));
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.J);
+        Assert.Equal("J", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Contains("<Keyboard>/j", PlayerPrefs.GetString("rebinds"));
+        Rebind("forward", 2, UnityEngine.InputSystem.Key.Delete);
+        Assert.Equal("", Binding("forward", 2));
+        // A key used elsewhere asks, and on yes is cleared there.
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.E);
+        Assert.Equal("This key is already in use. Use it here and clear it there?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(("E", ""), (Binding("jump", 1), Binding("interact", 2)));
+
+        Relaunch();
+        OpenSettings("controls");
+        Assert.Equal(("E", "", ""), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        Assert.Equal("", InputManager.GetInputAction("move").bindings[3].effectivePath);
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset all key bindings?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal(("Space", "E", "Up Arrow"), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        // Esc cancels a rebinding and leaves the key.
+        Rebind("jump", 1, UnityEngine.InputSystem.Key.Escape);
+        Assert.Equal("Space", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A8_LanguageRelabelsTheMenuAndStays()
+    {
+        Session.Launch();
+        OpenSettings("gameplay");
+        Assert.Equal(new[] { "English", "Deutsch" }, Setting<Dropdown>("gameplay/text_language", "Dropdown").options.Select(o => o.text));
+        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 1;
+        Assert.Equal(("Fortsetzen", "Neues Spiel"), (Label("buttons/resume_button"), Label("buttons/save_button")));
+        Assert.Equal("Hoch", Setting<Text>("graphics/quality", "number").text);
+        Relaunch();
+        Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
+        Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
+        Assert.Empty(errors);
+    }
+
+    /// <summary>
+    /// The slots the save/load panel lists, top first, by their shown names.
+    /// </summary>
+    static string[] Slots() => Find("save_load/save_load_panel/viewport/content/save").GetComponentsInChildren<Transform>()
+        .Where(t => t.name == "name_text" && t.gameObject.activeInHierarchy).Select(t => t.GetComponent<TMPro.TMP_Text>().text).ToArray();
+
+    [Fact]
+    public void SavesOnDisk_OtherVersionDropped_MissingScreenshotListed_NewestFirst()
+    {
+        Session.Launch();
+        WriteSave(1, DateTime.Now.AddDays(-2));
+        WriteSave(2, DateTime.Now.AddDays(-1), "v0.1.5");
+        WriteSave(3, DateTime.Now);
+        WriteSave(4, DateTime.Now.AddDays(-3));
+        File.Delete(Path.Combine(Session.DataPath, "Saved Games", "Slot4", "screen.png"));
+        Session.Restart();
+        Assert.False(Directory.Exists(Path.Combine(Session.DataPath, "Saved Games", "Slot2")));
+        Click("buttons/load_button");
+        Play.Wait(0.4f);
+        Assert.True(Find("save_load").activeSelf);
+        Assert.Equal(new[] { "save 3", "save 1", "save 4" }, Slots());
+        Assert.Single(errors, e => e.StartsWith("Error while caching saved game 4"));
+        Assert.Equal("Load", Label("save_load/bottom_buttons/save_button"));
+    }
+
+    [Fact]
+    public void A2_NewGameThroughTheLoadScreen()
+    {
+        Session.Launch();
+        WriteSave(1, DateTime.Now);
+        Session.Restart();
+        Click("buttons/save_button");
+        Assert.Equal("Start a new game? Your saves are kept.", Shown("/CANVAS/popup_window/popup_text"));
+        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Assert.False(Persistence.GetInstance.LoadedGame);
+        Assert.False(Play.Find("/CANVAS_load_screen/press_any_key").activeSelf);
+        Assert.Equal("Loading...", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        Play.Wait(3.2f);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Main)));
+        Assert.StartsWith("Tip:", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        // Keys do nothing before the minimum time.
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Play.Wait(3f);
+        Assert.Equal("Ready", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
+        Assert.True(Play.Find("/CANVAS_load_screen/press_any_key").activeSelf);
+        Assert.Equal(1f, Play.Find("/CANVAS_load_screen/load_line/load_line_line").GetComponent<Image>().fillAmount);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+        Assert.False(Loaded(QHelpers.SceneName(Scenes.Load)));
+        Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(GameManager.GameStarting);
+    }
+}
