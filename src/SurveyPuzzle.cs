@@ -290,6 +290,8 @@ public class SurveyPuzzle : Puzzle
                 });
                 break;
             case 15:
+                // The printer pushes the ticket out; once given, no second one is printed.
+                if (!ticketGiven) GoFind("ticket_printer_component").GetComponent<Animation>().Play();
                 Timeout.SetTimeout(1f, () => ticketGiven = true); // delayed so you can't change your mind anymore
                 break;
             default:

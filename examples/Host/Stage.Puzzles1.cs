@@ -19,14 +19,14 @@ namespace GameHost
             EngineerBox();
             Energy();
             Vending();
-            foreach (string item in new[] { "visa_ticket", "med_card", "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "sinister_snack_0", "arrow_3_lever" })
+            foreach (string item in new[] { "visa_ticket", "med_card", "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "sinister_snack_0", "arrow_lever" })
                 InventoryItem(item);
         }
 
         static void Survey()
         {
             string r = Bay + "survey_puzzle/";
-            Build.Make(r).At(0, 0, 10);
+            Build.Make(r).At(100, 0, 100);
             Build.Clip(r, "survey_puzzle_text_swap", 0.5f);
             Build.Clip(r, "survey_puzzle_boot_in", 2f);
             Build.Clip(Bay + "bay_tower_alarm_container", "bay_tower_alarm", 3f);
@@ -57,6 +57,7 @@ namespace GameHost
             Trigger(button + "survey_button_trigger");
             Trigger(button + "survey_button_trigger_zoomin", collider: true);
             Build.Make(r + "ticket_printer_component").At(0.4f, 1f, 0);
+            Build.Clip(r + "ticket_printer_component", "ticket_printer_print", 1f).Toggles("ticket_obtainable");
             Obtainable(r + "ticket_printer_component/ticket_obtainable", "visa_ticket").Off();
             Zoom(r + "survey_puzzle_CINECAM/survey_puzzle_zoom_slot", new Vector3(0, 1.3f, -0.8f));
         }
@@ -64,7 +65,7 @@ namespace GameHost
         static void TicketGate()
         {
             string r = Bay + "bay_card_reader_puzzle/";
-            Build.Make(r).At(10, 0, 10);
+            Build.Make(r).At(110, 0, 100);
             string[] readers = { "card_reader_1", "card_reader_2" };
             for (int i = 0; i < 2; i++)
             {
@@ -84,20 +85,25 @@ namespace GameHost
             Build.Clip(r + "card_reader_2", "card_reader_button_push_no_card", 0.4f);
             Obtainable(r + "card_reader_1/ticket", "visa_ticket").At(0, 0.2f, 0).Off();
             foreach (string gate in new[] { "platform_rod_gate_1", "platform_rod_gate_2" })
-                Build.Clip(r + "platform_rod_gate_1_container/" + gate, "platform_rod_gate_close", 1f);
-            Build.Box(r + "card_reader_gate_close_collider", 2f, true);
+            {
+                Build.Make(r + "platform_rod_gate_1_container/" + gate + "/rod_closed");
+                Build.Clip(r + "platform_rod_gate_1_container/" + gate, "platform_rod_gate_close", 1f).Toggles("rod_closed", false);
+            }
+            Build.Box(r + "card_reader_gate_close_collider", 2f, true).gameObject.At(0, 1, 2);
+            Obtainable("/INTERACTABLES/LANDING_BAY/office_desk_2/drawer_upper_right/content/med_card", "med_card").At(106, 1, 100);
             Build.Add<WalkIntoTrigger>(r + "card_reader_gate_close_collider");
         }
 
         static void EngineerBox()
         {
             string r = Bay + "engineers_box_1/";
-            Build.Make(r).At(20, 0, 10);
-            // Opening the box shows the coin inside.
-            Build.Clip(r, "engineers_box_open", 1f).Toggles("pickup_coin_100");
-            Obtainable(r + "pickup_coin_100", "coin_100").At(0, 1.2f, 0.1f).Off();
+            Build.Make(r).At(120, 0, 100);
+            // The box's door hides the coin inside until the box opens.
+            Build.Clip(r, "engineers_box_open", 1f).Toggles("engineers_box_door", false);
+            Build.Box(r + "engineers_box_door", 0.4f).gameObject.At(0, 1.2f, 0).Layer("static");
+            Obtainable(r + "pickup_coin_100", "coin_100").At(0, 1.2f, 0.3f);
             string latch = r + "box_latch_slot/";
-            Build.Make(latch).At(0, 1.3f, 0);
+            Build.Make(latch).At(0, 1.3f, -0.25f);
             Build.Clip(latch, "engineers_box_slide_right", 0.3f);
             Build.Clip(latch, "engineers_box_slide_left", 0.3f);
             Build.Many(latch, new Type[0], "puzzle_hint_direction_arrow_container", "puzzle_hint_direction_arrow_container (1)");
@@ -113,7 +119,7 @@ namespace GameHost
         static void Energy()
         {
             string r = Bay + "bay_energy_puzzle/";
-            Build.Make(r).At(30, 0, 10);
+            Build.Make(r).At(130, 0, 100);
             // Generator: petrol hole and pull cord.
             string gen = r + "generator_1_container/";
             foreach (var (clip, length) in new[] { ("generator_off_pullup_1", 0.8f), ("generator_pullup_1", 0.8f), ("generator_pullup_2", 0.8f), ("generator_pullup_3", 0.8f), ("generator_overload_1", 2f), ("generator_smooth_loop_1", 2f) })
@@ -151,18 +157,18 @@ namespace GameHost
             Trigger(r + cable, responses: r + cable).Repeatable = false;
             Build.Clip(r + "arrow_tower_cable_puzzle", "arrow_tower_ladder_up", 2f).Toggles(cable.Substring(cable.IndexOf('/') + 1));
             string ladder = Bay + "ladder_motor_controller_container/";
-            Build.Make(ladder).At(25, 0, 15);
+            Build.Make(ladder).At(122, 0, 105);
             Build.Make(ladder + "ladder_motor_controller_off");
             Build.Make(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot").At(0, 1.2f, 0);
             InteractTrigger up = Trigger(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot", responses: r + "arrow_tower_cable_puzzle");
             up.Repeatable = false;
             string lever = r + "hv_lever_arrow_3/";
             Build.Make(lever).At(-3, 1.2f, 5);
+            Build.Make(lever + "hv_lever_insert_slot").At(0.3f, 0, 0);
             Trigger(lever + "hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
-            Trigger(lever + "hv_lever_insert_slot", responses: lever + "hv_lever_rota_part/hv_lever").Item = "arrow_3_lever";
-            Obtainable("/OBTAINABLES/arrow_3_lever_container", "arrow_3_lever").At(20, 1f, 20);
-            Build.Make(r + "lifeguard_tower_lights").At(0, 0, 5);
-            Build.Make(r + "visa_office_lights").At(5, 0, 5);
+            Trigger(lever + "hv_lever_insert_slot", responses: lever + "hv_lever_rota_part/hv_lever").Item = "arrow_lever";
+            Build.Make(r + "lifeguard_tower_lights").At(0, 1.2f, 5);
+            Build.Make(r + "visa_office_lights").At(3, 1.2f, 5);
             Trigger(r + "lifeguard_tower_lights/switches/light_switch/light_switch_rota_1/light_switch_slot");
             Trigger(r + "visa_office_lights/switches/light_switch_2/light_switch_rota_1/light_switch_slot");
             Trigger(r + "visa_office_lights/switches/light_switch_1/light_switch_rota_1/light_switch_slot").transform.localPosition = new Vector3(0.5f, 0, 0);
@@ -183,7 +189,7 @@ namespace GameHost
         {
             string r = Bay + "bay_energy_puzzle/vending_machine_1/";
             Build.Make(r).At(10, 0, 0);
-            Build.Clip(r, "vending_machine_take_snack", 0.8f);
+            Build.Clip(r, "vending_machine_take_snack", 0.8f).Toggles("take_item/vending_machine_snack_1", false);
             Build.Clip(r, "vending_machine_take_snack_empty", 0.5f);
             for (int i = 1; i < 4; i++)
                 for (int j = 0; j < 7; j++)
@@ -229,6 +235,7 @@ namespace GameHost
         {
             GameObject go = Build.Make(path, inspect ? new[] { typeof(Obtainable), typeof(InspectHandler) } : new[] { typeof(Obtainable) });
             go.GetComponent<Obtainable>().Name = item;
+            if (inspect) go.GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
             return go;
         }
 
@@ -252,8 +259,8 @@ namespace GameHost
             for (int i = 0; i < 15; i++)
             {
                 string p = $"/PLAYER/CameraRoot/CameraControls/camera_bob_container/3D_CANVAS/inventory/inventory_slots/inventory_slot_{i}/inventory_slot_item/{item}";
-                Build.Make(p, typeof(InspectHandler)).Off();
-                Build.Box(p + "/" + item + "_model", 0.05f);
+                Build.Add<InspectHandler>(p).ToggleObjects ??= new List<GameObject>();
+                Build.Box(p + "/model", 0.05f);
             }
         }
     }
