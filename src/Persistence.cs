@@ -306,11 +306,11 @@ public class Persistence
     }
 
     /// <summary>
-    /// Enumerable.Max throws on an empty dictionary.
+    /// With no saves it is 0, the autosave's slot, so the first new slot is 1 as in the save menu.
     /// </summary>
     private int maxKey()
     {
-        return savedGames.Max(keyValuePair => keyValuePair.Key);
+        return savedGames.Keys.DefaultIfEmpty(0).Max();
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ public class MenuTests : IDisposable
     public void Dispose() => Application.logMessageReceived -= collect;
     void collect(string message, string stack, LogType type)
     {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
     }
 
     static GameObject Find(string path) => Play.Find(path.StartsWith("/") ? path : Stage.EscMenu + path);
