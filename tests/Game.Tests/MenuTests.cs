@@ -257,6 +257,18 @@ public class MenuTests : IDisposable
         Relaunch();
         Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
         Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
+
+        // In game: a first pickup's hint, and the esc menu, follow a change back to English.
+        Click("buttons/save_button");
+        ThroughLoadScreen();
+        Play.Look("/OBTAINABLES/beach_tower_key");
+        Play.Press("interact");
+        Assert.Equal("Inventar öffnen", Shown("/CANVAS/tutorial/any_key_hint/keys_text"));
+        ToggleEscMenu();
+        Assert.Equal("Weiter", Label("buttons/resume_button"));
+        OpenSettings("gameplay");
+        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 0;
+        Assert.Equal(("Open the inventory", "Resume"), (Shown("/CANVAS/tutorial/any_key_hint/keys_text"), Label("buttons/resume_button")));
         Assert.Empty(errors);
     }
 
@@ -501,6 +513,40 @@ public class MenuTests : IDisposable
         Assert.Equal((1.5f, true, true), (InputManager.CameraSensitivity, InputManager.InvertMouse, PlayerControl.Crouch.ToggleCrouching));
         Assert.Equal(0.5f, Volume("bus:/MUSIC"), 3);
         Assert.Equal(0.3f, Volume("bus:/SFX"), 3);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A5_PuzzleAutosaveQuicksaveAndChapterSave()
+    {
+        NewGame();
+        // The engineer's box: up to its close-up, then seven slides of its latch complete it.
+        const string box = "/PUZZLES/LANDING_BAY/engineers_box_1/", latch = box + "box_latch_slot/";
+        Vector3 at = Play.Find(box + "engineers_box_CINECAM/engineers_box_zoom_slot").transform.position;
+        QHelpers.Player.transform.position = new Vector3(at.x, 0, at.z - 1.5f);
+        Play.Wait(0.6f);
+        Play.Look(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
+        Play.Press("interact");
+        Play.Wait(0.3f);
+        foreach (bool right in new[] { true, false, false, true, true, true, false })
+        {
+            Play.Look(latch + "box_latch");
+            Play.Hold("interact");
+            Play.Look(latch + "drag_colliders/drag_" + (right ? "right" : "left"));
+            Play.Release("interact");
+            Play.Wait(0.4f);
+        }
+        GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
+        Assert.StartsWith("Autosave - ", Meta(0).Name);
+        Assert.False(icon.activeSelf);
+        Play.Wait(1.2f);
+        Assert.True(icon.activeSelf);
+
+        // Quicksave and chapter save take a new slot above the highest.
+        Persistence.GetInstance.Quicksave();
+        Persistence.GetInstance.ChapterSave("landing");
+        Assert.StartsWith("Quicksave - ", Meta(1).Name);
+        Assert.Equal("Autosave - Landing bay", Meta(2).Name);
         Assert.Empty(errors);
     }
 }
