@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameHost;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
@@ -13,7 +15,7 @@ using Xunit;
 public class MenuTests : IDisposable
 {
     // Errors and exceptions the game logs during a test.
-    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+    readonly List<string> errors = new List<string>();
     public MenuTests() => Application.logMessageReceived += collect;
     public void Dispose() => Application.logMessageReceived -= collect;
     void collect(string message, string stack, LogType type)
@@ -31,7 +33,7 @@ public class MenuTests : IDisposable
     static float Volume(string bus) { FMODUnity.RuntimeManager.GetBus(bus).getVolume(out float v); return v; }
 
     /// <summary>
-    /// Opens the settings from the title menu on a tab.
+    /// Opens the settings (title or esc menu) on a tab.
     /// </summary>
     static void OpenSettings(string tab)
     {
@@ -60,10 +62,8 @@ public class MenuTests : IDisposable
     internal static void NewGame()
     {
         Session.Launch();
-        Play.Click(Play.Find(Stage.EscMenu + "buttons/save_button"));
-        Play.Wait(6.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
-        Play.Frames(3);
+        Click("buttons/save_button");
+        ThroughLoadScreen();
     }
 
     static void ToggleEscMenu()
@@ -113,7 +113,7 @@ public class MenuTests : IDisposable
     static void ThroughLoadScreen()
     {
         Play.Wait(6.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Key(Key.Space);
         Play.Frames(3);
     }
 
@@ -122,11 +122,33 @@ public class MenuTests : IDisposable
     /// </summary>
     static void WriteSave(int slot, DateTime time, string version = "v0.1.6")
     {
-        string dir = Path.Combine(Session.DataPath, "Saved Games", "Slot" + slot);
+        string dir = SlotDir(slot);
         Directory.CreateDirectory(dir);
-        var meta = new SavedGameMetadata { Version = version, Name = "save " + slot, Scene = "main_scene", Zone = "landing", Time = new SerializableDateTime(time) };
+        var meta = new SavedGameMetadata { Version = version, Name = "save " + slot, Scene = QHelpers.SceneName(Scenes.Main), Zone = "landing", Time = new SerializableDateTime(time) };
         File.WriteAllText(Path.Combine(dir, "save_metadata.json"), JsonUtility.ToJson(meta, true));
         File.WriteAllBytes(Path.Combine(dir, "screen.png"), new Texture2D(320, 180).EncodeToPNG());
+    }
+
+    static string Binding(string action, int slot) => Label(Stage.Content + "controls/" + action + "/button_" + slot);
+
+    static void Rebind(string action, int slot, Key key)
+    {
+        Click(Stage.Content + "controls/" + action + "/button_" + slot);
+        Assert.True(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Play.Key(key);
+    }
+
+    /// <summary>
+    /// The slots the save/load panel lists, top first, by their shown names.
+    /// </summary>
+    static string[] Slots() => Find("save_load/save_load_panel/viewport/content/save").GetComponentsInChildren<Transform>()
+        .Where(t => t.name == "name_text" && t.gameObject.activeInHierarchy).Select(t => t.GetComponent<TMPro.TMP_Text>().text).ToArray();
+
+    static void WalkForward()
+    {
+        Play.Hold("forward");
+        Play.Wait(1);
+        Play.Release("forward");
     }
 
     [Fact]
@@ -156,156 +178,14 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
-    public void A6_SettingsApplyStoreReadBackAndReset()
-    {
-        Session.Launch();
-        OpenSettings("graphics");
-        Assert.True(Find(Stage.Content + "graphics").activeInHierarchy);
-        Assert.False(Find(Stage.Content + "gameplay").activeSelf);
-        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
-        Setting<Slider>("graphics/brightness", "slider").value = 20;
-        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
-        Assert.Equal(0.4f, Exposure, 3);
-        Assert.True(Interactable("settings/bottom_buttons/apply_button"));
-        Click("settings/bottom_buttons/apply_button");
-        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
-        Click("settings/buttons/gameplay");
-        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
-        Click("settings/buttons/controls");
-        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
-        Click("settings/buttons/audio");
-        Setting<Slider>("audio/master_volume", "slider").value = 40;
-        Assert.Equal(0.4f, Volume("bus:/"), 3);
-        Assert.Equal(20, PlayerPrefs.GetInt("brightness"));
-
-        Relaunch();
-        Assert.Equal(20, Setting<Slider>("graphics/brightness", "slider").value);
-        Assert.Equal(0.4f, Exposure, 3);
-        Assert.False(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
-        Assert.False(Setting<Toggle>("gameplay/subtitles", "checkbox").isOn);
-        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
-        Assert.Equal(0.4f, Volume("bus:/"), 3);
-
-        // A resolution picked by hand unticks native and applies; default resets the open tab only,
-        // after confirmation.
-        OpenSettings("graphics");
-        Setting<Dropdown>("graphics/resolution", "Dropdown").value = 3;
-        Assert.False(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
-        Click("settings/bottom_buttons/apply_button");
-        Assert.Equal((1600, 900), (Screen.width, Screen.height));
-        Click("settings/bottom_buttons/default_button");
-        Assert.Equal("Reset this tab to its defaults?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
-        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
-        Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
-        Assert.Equal(0f, Exposure);
-        Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
-        Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
-        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
-        Assert.Empty(errors);
-    }
-
-    static string Binding(string action, int slot) => Label(Stage.Content + "controls/" + action + "/button_" + slot);
-    static void Rebind(string action, int slot, UnityEngine.InputSystem.Key key)
-    {
-        Click(Stage.Content + "controls/" + action + "/button_" + slot);
-        Assert.True(Play.Find("/CANVAS/keybind_window").activeSelf);
-        Play.Key(key);
-    }
-
-    [Fact]
-    public void A7_RebindSavedReadBackDuplicateDeleteCancelReset()
-    {
-        Session.Launch();
-        OpenSettings("controls");
-        Assert.Equal(("Space", "E"), (Binding("jump", 1), Binding("interact", 2)));
-        Rebind("jump", 1, UnityEngine.InputSystem.Key.J);
-        Assert.Equal("J", Binding("jump", 1));
-        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
-        Assert.Contains("<Keyboard>/j", PlayerPrefs.GetString("rebinds"));
-        Rebind("forward", 2, UnityEngine.InputSystem.Key.Delete);
-        Assert.Equal("", Binding("forward", 2));
-        // A key used elsewhere asks, and on yes is cleared there.
-        Rebind("jump", 1, UnityEngine.InputSystem.Key.E);
-        Assert.Equal("This key is already in use. Use it here and clear it there?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
-        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
-        Assert.Equal(("E", ""), (Binding("jump", 1), Binding("interact", 2)));
-
-        Relaunch();
-        OpenSettings("controls");
-        Assert.Equal(("E", "", ""), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
-        Assert.Equal("", InputManager.GetInputAction("move").bindings[3].effectivePath);
-        Click("settings/bottom_buttons/default_button");
-        Assert.Equal("Reset all key bindings?", Play.Find("/CANVAS/popup_window/popup_text").GetComponent<TMPro.TMP_Text>().text);
-        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
-        Assert.Equal(("Space", "E", "Up Arrow"), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
-        // Esc cancels a rebinding and leaves the key.
-        Rebind("jump", 1, UnityEngine.InputSystem.Key.Escape);
-        Assert.Equal("Space", Binding("jump", 1));
-        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
-        Assert.Empty(errors);
-    }
-
-    [Fact]
-    public void A8_LanguageRelabelsTheMenuAndStays()
-    {
-        Session.Launch();
-        OpenSettings("gameplay");
-        Assert.Equal(new[] { "English", "Deutsch" }, Setting<Dropdown>("gameplay/text_language", "Dropdown").options.Select(o => o.text));
-        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 1;
-        Assert.Equal(("Fortsetzen", "Neues Spiel"), (Label("buttons/resume_button"), Label("buttons/save_button")));
-        Assert.Equal("Hoch", Setting<Text>("graphics/quality", "number").text);
-        Relaunch();
-        Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
-        Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
-
-        // In game: a first pickup's hint, and the esc menu, follow a change back to English.
-        Click("buttons/save_button");
-        ThroughLoadScreen();
-        Play.Look("/OBTAINABLES/beach_tower_key");
-        Play.Press("interact");
-        Assert.Equal("Inventar öffnen", Shown("/CANVAS/tutorial/any_key_hint/keys_text"));
-        ToggleEscMenu();
-        Assert.Equal("Weiter", Label("buttons/resume_button"));
-        OpenSettings("gameplay");
-        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 0;
-        Assert.Equal(("Open the inventory", "Resume"), (Shown("/CANVAS/tutorial/any_key_hint/keys_text"), Label("buttons/resume_button")));
-        Assert.Empty(errors);
-    }
-
-    /// <summary>
-    /// The slots the save/load panel lists, top first, by their shown names.
-    /// </summary>
-    static string[] Slots() => Find("save_load/save_load_panel/viewport/content/save").GetComponentsInChildren<Transform>()
-        .Where(t => t.name == "name_text" && t.gameObject.activeInHierarchy).Select(t => t.GetComponent<TMPro.TMP_Text>().text).ToArray();
-
-    [Fact]
-    public void SavesOnDisk_OtherVersionDropped_MissingScreenshotListed_NewestFirst()
-    {
-        Session.Launch();
-        WriteSave(1, DateTime.Now.AddDays(-2));
-        WriteSave(2, DateTime.Now.AddDays(-1), "v0.1.5");
-        WriteSave(3, DateTime.Now);
-        WriteSave(4, DateTime.Now.AddDays(-3));
-        File.Delete(Path.Combine(Session.DataPath, "Saved Games", "Slot4", "screen.png"));
-        Session.Restart();
-        Assert.False(Directory.Exists(Path.Combine(Session.DataPath, "Saved Games", "Slot2")));
-        Click("buttons/load_button");
-        Play.Wait(0.4f);
-        Assert.True(Find("save_load").activeSelf);
-        Assert.Equal(new[] { "save 3", "save 1", "save 4" }, Slots());
-        Assert.Single(errors, e => e.StartsWith("Error while caching saved game 4"));
-        Assert.Equal("Load", Label("save_load/bottom_buttons/save_button"));
-    }
-
-    [Fact]
     public void A2_NewGameThroughTheLoadScreen()
     {
         Session.Launch();
         WriteSave(1, DateTime.Now);
         Session.Restart();
         Click("buttons/save_button");
-        Assert.Equal("Start a new game? Your saves are kept.", Shown("/CANVAS/popup_window/popup_text"));
-        Play.Click("/CANVAS/popup_window/popup_buttons/popup_button_left");
+        Assert.Equal("Start a new game? Your saves are kept.", Popup);
+        Confirm(true);
         Play.Frames(2);
         Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
         Assert.False(Persistence.GetInstance.LoadedGame);
@@ -315,17 +195,48 @@ public class MenuTests : IDisposable
         Assert.True(Loaded(QHelpers.SceneName(Scenes.Main)));
         Assert.StartsWith("Tip:", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
         // Keys do nothing before the minimum time.
-        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Key(Key.Space);
         Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
         Play.Wait(3f);
         Assert.Equal("Ready", Shown("/CANVAS_load_screen/loading_texts/load_text_0"));
         Assert.True(Play.Find("/CANVAS_load_screen/press_any_key").activeSelf);
         Assert.Equal(1f, Play.Find("/CANVAS_load_screen/load_line/load_line_line").GetComponent<Image>().fillAmount);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Key(Key.Space);
         Play.Frames(3);
         Assert.False(Loaded(QHelpers.SceneName(Scenes.Load)));
         Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.False(GameManager.GameStarting);
+        Assert.True(CursorLock.IsLocked && !ScreenManager.SomethingActive);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A3_ContinueLoadsTheNewestSave()
+    {
+        NewGame();
+        ToggleEscMenu();
+        SaveFromEscMenu("one");
+        Vector3 start = QHelpers.Player.transform.position;
+        ToggleEscMenu();
+        WalkForward();
+        ToggleEscMenu();
+        SaveFromEscMenu("two");
+        ToggleEscMenu();
+        WalkForward();
+        // Slot 1, overwritten last, is the newest though slot 2 is the higher one.
+        ToggleEscMenu();
+        SaveFromEscMenu("three", over: "one");
+        Vector3 saved = QHelpers.Player.transform.position;
+        Click("buttons/exit_button");
+        Play.Frames(2);
+        Click("buttons/resume_button");
+        Play.Frames(2);
+        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
+        ThroughLoadScreen();
+        Assert.True(Persistence.GetInstance.LoadedGame);
+        Assert.True(Vector3.Distance(start, saved) > 1);
+        Assert.Equal(saved, QHelpers.Player.transform.position);
+        Assert.Empty(errors);
     }
 
     [Fact]
@@ -372,6 +283,211 @@ public class MenuTests : IDisposable
         ThroughLoadScreen();
         Assert.True(Persistence.GetInstance.LoadedGame);
         Assert.Equal(QHelpers.SceneName(Scenes.Main), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void SavesOnDisk_OtherVersionDropped_MissingScreenshotListed_NewestFirst()
+    {
+        Session.Launch();
+        WriteSave(1, DateTime.Now.AddDays(-2));
+        WriteSave(2, DateTime.Now.AddDays(-1), "v0.1.5");
+        WriteSave(3, DateTime.Now);
+        WriteSave(4, DateTime.Now.AddDays(-3));
+        File.Delete(Path.Combine(SlotDir(4), "screen.png"));
+        Session.Restart();
+        Assert.False(Directory.Exists(SlotDir(2)));
+        Click("buttons/load_button");
+        Play.Wait(0.4f);
+        Assert.True(Find("save_load").activeSelf);
+        Assert.Equal(new[] { "save 3", "save 1", "save 4" }, Slots());
+        Assert.Single(errors, e => e.StartsWith("Error while caching saved game 4"));
+        Assert.Equal("Load", Label("save_load/bottom_buttons/save_button"));
+    }
+
+    [Fact]
+    public void A5_PuzzleAutosaveQuicksaveAndChapterSave()
+    {
+        NewGame();
+        // The engineer's box: up to its close-up, then seven slides of its latch complete it.
+        const string box = "/PUZZLES/LANDING_BAY/engineers_box_1/", latch = box + "box_latch_slot/";
+        Vector3 at = Play.Find(box + "engineers_box_CINECAM/engineers_box_zoom_slot").transform.position;
+        QHelpers.Player.transform.position = new Vector3(at.x, 0, at.z - 1.5f);
+        Play.Wait(0.6f);
+        Play.Look(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
+        Play.Press("interact");
+        Play.Wait(0.3f);
+        foreach (bool right in new[] { true, false, false, true, true, true, false })
+        {
+            Play.Look(latch + "box_latch");
+            Play.Hold("interact");
+            Play.Look(latch + "drag_colliders/drag_" + (right ? "right" : "left"));
+            Play.Release("interact");
+            Play.Wait(0.4f);
+        }
+        GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
+        Assert.StartsWith("Autosave - ", Meta(0).Name);
+        Assert.False(icon.activeSelf);
+        Play.Wait(1.2f);
+        Assert.True(icon.activeSelf);
+
+        // Quicksave and chapter save take a new slot above the highest.
+        Persistence.GetInstance.Quicksave();
+        Persistence.GetInstance.ChapterSave("landing");
+        Assert.StartsWith("Quicksave - ", Meta(1).Name);
+        Assert.Equal("Autosave - Landing bay", Meta(2).Name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A6_SettingsApplyStoreReadBackAndReset()
+    {
+        Session.Launch();
+        OpenSettings("graphics");
+        Assert.True(Find(Stage.Content + "graphics").activeInHierarchy);
+        Assert.False(Find(Stage.Content + "gameplay").activeSelf);
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Setting<Slider>("graphics/brightness", "slider").value = 20;
+        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.True(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/bottom_buttons/apply_button");
+        Assert.False(Interactable("settings/bottom_buttons/apply_button"));
+        Click("settings/buttons/gameplay");
+        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
+        Click("settings/buttons/controls");
+        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
+        Click("settings/buttons/audio");
+        Setting<Slider>("audio/master_volume", "slider").value = 40;
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+        Assert.Equal(20, PlayerPrefs.GetInt("brightness"));
+
+        Relaunch();
+        Assert.Equal(20, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0.4f, Exposure, 3);
+        Assert.False(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.False(Setting<Toggle>("gameplay/subtitles", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
+        Assert.Equal(0.4f, Volume("bus:/"), 3);
+
+        // A resolution picked by hand unticks native and applies; default resets the open tab only,
+        // after confirmation.
+        OpenSettings("graphics");
+        Setting<Dropdown>("graphics/resolution", "Dropdown").value = 3;
+        Assert.False(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Click("settings/bottom_buttons/apply_button");
+        Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset this tab to its defaults?", Popup);
+        Confirm(true);
+        Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal(0f, Exposure);
+        Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
+        Assert.True(Setting<Toggle>("controls/invert_y", "checkbox").isOn);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A6_SettingsReachTheirTargetsInGame()
+    {
+        NewGame();
+        ToggleEscMenu();
+        OpenSettings("graphics");
+        Setting<Slider>("graphics/field_of_view", "slider").value = 70;
+        Setting<Slider>("graphics/antialiasing", "slider").value = 1;
+        var layer = QHelpers.MainCamera.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
+        Assert.Equal(UnityEngine.Rendering.PostProcessing.SubpixelMorphologicalAntialiasing.Quality.Low, layer.subpixelMorphologicalAntialiasing.quality);
+        Setting<Slider>("graphics/antialiasing", "slider").value = 0;
+        Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
+        Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
+        Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
+        Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
+        Click("settings/buttons/gameplay");
+        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("gameplay/headbob", "checkbox").gameObject);
+        Click("settings/buttons/controls");
+        Setting<Slider>("controls/camera_sensitivity", "slider").value = 25;
+        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
+        Play.Click(Setting<Toggle>("controls/toggle_crouch", "checkbox").gameObject);
+        Click("settings/buttons/audio");
+        Setting<Slider>("audio/music_volume", "slider").value = 50;
+        Setting<Slider>("audio/sound_effects", "slider").value = 30;
+
+        foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC" })
+            Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
+        Assert.Equal(UnityEngine.Rendering.PostProcessing.PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
+        Assert.Equal((4, 100f), (QualitySettings.GetQualityLevel(), Play.Find("/WorldTerrain").GetComponent<Terrain>().treeDistance));
+        Assert.Equal((120, 0), (Application.targetFrameRate, QualitySettings.vSyncCount));
+        Assert.Equal("Custom", Setting<Text>("graphics/quality", "number").text);
+        Assert.False(Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+            .GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().profile.GetSetting<UnityEngine.Rendering.PostProcessing.AmbientOcclusion>().active);
+        Assert.False(SubtitleManager.SubtitlesEnabled);
+        Assert.False(QHelpers.HeadBobContainer.GetComponent<Animator>().enabled);
+        Assert.Equal((1.5f, true, true), (InputManager.CameraSensitivity, InputManager.InvertMouse, PlayerControl.Crouch.ToggleCrouching));
+        Assert.Equal(0.5f, Volume("bus:/MUSIC"), 3);
+        Assert.Equal(0.3f, Volume("bus:/SFX"), 3);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A7_RebindSavedReadBackDuplicateDeleteCancelReset()
+    {
+        Session.Launch();
+        OpenSettings("controls");
+        Assert.Equal(("Space", "E"), (Binding("jump", 1), Binding("interact", 2)));
+        Rebind("jump", 1, Key.J);
+        Assert.Equal("J", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Contains("<Keyboard>/j", PlayerPrefs.GetString("rebinds"));
+        Rebind("forward", 2, Key.Delete);
+        Assert.Equal("", Binding("forward", 2));
+        // A key used elsewhere asks, and on yes is cleared there.
+        Rebind("jump", 1, Key.E);
+        Assert.Equal("This key is already in use. Use it here and clear it there?", Popup);
+        Confirm(true);
+        Assert.Equal(("E", ""), (Binding("jump", 1), Binding("interact", 2)));
+
+        Relaunch();
+        OpenSettings("controls");
+        Assert.Equal(("E", "", ""), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        Assert.Equal("", InputManager.GetInputAction("move").bindings[3].effectivePath);
+        Click("settings/bottom_buttons/default_button");
+        Assert.Equal("Reset all key bindings?", Popup);
+        Confirm(true);
+        Assert.Equal(("Space", "E", "Up Arrow"), (Binding("jump", 1), Binding("interact", 2), Binding("forward", 2)));
+        // Esc cancels a rebinding and leaves the key.
+        Rebind("jump", 1, Key.Escape);
+        Assert.Equal("Space", Binding("jump", 1));
+        Assert.False(Play.Find("/CANVAS/keybind_window").activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A8_LanguageRelabelsTheMenuAndStays()
+    {
+        Session.Launch();
+        OpenSettings("gameplay");
+        Assert.Equal(new[] { "English", "Deutsch" }, Setting<Dropdown>("gameplay/text_language", "Dropdown").options.Select(o => o.text));
+        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 1;
+        Assert.Equal(("Fortsetzen", "Neues Spiel"), (Label("buttons/resume_button"), Label("buttons/save_button")));
+        Assert.Equal("Hoch", Setting<Text>("graphics/quality", "number").text);
+        Relaunch();
+        Assert.Equal("Fortsetzen", Label("buttons/resume_button"));
+        Assert.Equal(1, Setting<Dropdown>("gameplay/text_language", "Dropdown").value);
+
+        // In game: a first pickup's hint, and the esc menu, follow a change back to English.
+        Click("buttons/save_button");
+        ThroughLoadScreen();
+        Play.Look("/OBTAINABLES/beach_tower_key");
+        Play.Press("interact");
+        Assert.Equal("Inventar öffnen", Shown("/CANVAS/tutorial/any_key_hint/keys_text"));
+        ToggleEscMenu();
+        Assert.Equal("Weiter", Label("buttons/resume_button"));
+        OpenSettings("gameplay");
+        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 0;
+        Assert.Equal(("Open the inventory", "Resume"), (Shown("/CANVAS/tutorial/any_key_hint/keys_text"), Label("buttons/resume_button")));
         Assert.Empty(errors);
     }
 
@@ -434,119 +550,6 @@ public class MenuTests : IDisposable
         Play.Wait(2);
         Application.Quit();
         Assert.True(Application.HasQuit);
-        Assert.Empty(errors);
-    }
-
-    static void WalkForward()
-    {
-        Play.Hold("forward");
-        Play.Wait(1);
-        Play.Release("forward");
-    }
-
-    [Fact]
-    public void A3_ContinueLoadsTheNewestSave()
-    {
-        NewGame();
-        ToggleEscMenu();
-        SaveFromEscMenu("one");
-        Vector3 start = QHelpers.Player.transform.position;
-        ToggleEscMenu();
-        WalkForward();
-        ToggleEscMenu();
-        SaveFromEscMenu("two");
-        ToggleEscMenu();
-        WalkForward();
-        // Slot 1, overwritten last, is the newest though slot 2 is the higher one.
-        ToggleEscMenu();
-        SaveFromEscMenu("three", over: "one");
-        Vector3 saved = QHelpers.Player.transform.position;
-        Click("buttons/exit_button");
-        Play.Frames(2);
-        Click("buttons/resume_button");
-        Play.Frames(2);
-        Assert.True(Loaded(QHelpers.SceneName(Scenes.Load)));
-        ThroughLoadScreen();
-        Assert.True(Persistence.GetInstance.LoadedGame);
-        Assert.True(Vector3.Distance(start, saved) > 1);
-        Assert.Equal(saved, QHelpers.Player.transform.position);
-        Assert.Empty(errors);
-    }
-
-    [Fact]
-    public void A6_SettingsReachTheirTargetsInGame()
-    {
-        NewGame();
-        ToggleEscMenu();
-        OpenSettings("graphics");
-        Setting<Slider>("graphics/field_of_view", "slider").value = 70;
-        Setting<Slider>("graphics/antialiasing", "slider").value = 1;
-        var layer = QHelpers.MainCamera.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
-        Assert.Equal(UnityEngine.Rendering.PostProcessing.SubpixelMorphologicalAntialiasing.Quality.Low, layer.subpixelMorphologicalAntialiasing.quality);
-        Setting<Slider>("graphics/antialiasing", "slider").value = 0;
-        Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
-        Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
-        Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
-        Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
-        Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
-        Click("settings/buttons/gameplay");
-        Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
-        Play.Click(Setting<Toggle>("gameplay/headbob", "checkbox").gameObject);
-        Click("settings/buttons/controls");
-        Setting<Slider>("controls/camera_sensitivity", "slider").value = 25;
-        Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
-        Play.Click(Setting<Toggle>("controls/toggle_crouch", "checkbox").gameObject);
-        Click("settings/buttons/audio");
-        Setting<Slider>("audio/music_volume", "slider").value = 50;
-        Setting<Slider>("audio/sound_effects", "slider").value = 30;
-
-        foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC" })
-            Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
-        Assert.Equal(UnityEngine.Rendering.PostProcessing.PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
-        Assert.Equal((4, 100f), (QualitySettings.GetQualityLevel(), Play.Find("/WorldTerrain").GetComponent<Terrain>().treeDistance));
-        Assert.Equal((120, 0), (Application.targetFrameRate, QualitySettings.vSyncCount));
-        Assert.Equal("Custom", Setting<Text>("graphics/quality", "number").text);
-        Assert.False(Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
-            .GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().profile.GetSetting<UnityEngine.Rendering.PostProcessing.AmbientOcclusion>().active);
-        Assert.False(SubtitleManager.SubtitlesEnabled);
-        Assert.False(QHelpers.HeadBobContainer.GetComponent<Animator>().enabled);
-        Assert.Equal((1.5f, true, true), (InputManager.CameraSensitivity, InputManager.InvertMouse, PlayerControl.Crouch.ToggleCrouching));
-        Assert.Equal(0.5f, Volume("bus:/MUSIC"), 3);
-        Assert.Equal(0.3f, Volume("bus:/SFX"), 3);
-        Assert.Empty(errors);
-    }
-
-    [Fact]
-    public void A5_PuzzleAutosaveQuicksaveAndChapterSave()
-    {
-        NewGame();
-        // The engineer's box: up to its close-up, then seven slides of its latch complete it.
-        const string box = "/PUZZLES/LANDING_BAY/engineers_box_1/", latch = box + "box_latch_slot/";
-        Vector3 at = Play.Find(box + "engineers_box_CINECAM/engineers_box_zoom_slot").transform.position;
-        QHelpers.Player.transform.position = new Vector3(at.x, 0, at.z - 1.5f);
-        Play.Wait(0.6f);
-        Play.Look(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
-        Play.Press("interact");
-        Play.Wait(0.3f);
-        foreach (bool right in new[] { true, false, false, true, true, true, false })
-        {
-            Play.Look(latch + "box_latch");
-            Play.Hold("interact");
-            Play.Look(latch + "drag_colliders/drag_" + (right ? "right" : "left"));
-            Play.Release("interact");
-            Play.Wait(0.4f);
-        }
-        GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
-        Assert.StartsWith("Autosave - ", Meta(0).Name);
-        Assert.False(icon.activeSelf);
-        Play.Wait(1.2f);
-        Assert.True(icon.activeSelf);
-
-        // Quicksave and chapter save take a new slot above the highest.
-        Persistence.GetInstance.Quicksave();
-        Persistence.GetInstance.ChapterSave("landing");
-        Assert.StartsWith("Quicksave - ", Meta(1).Name);
-        Assert.Equal("Autosave - Landing bay", Meta(2).Name);
         Assert.Empty(errors);
     }
 }

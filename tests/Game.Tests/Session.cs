@@ -35,6 +35,7 @@ public static class Session
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         RagequitPreventer.QuitPermitted = false;
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
+        foreach (var (t, f) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") }) ((System.Collections.IList)t.GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Stage.Register();
         Stage.Start();
     }
