@@ -26,6 +26,8 @@ public static class CrosshairAndCursor
     public static void Start()
     {
         cursorLocked = true;
+        // The menu scene hides the pointers; a new scene starts with them shown.
+        hidden = false;
         currentInteract = InteractIndicator.InteractType.Dot;
         crosshair = GOCache.Find("/CANVAS/CROSSHAIRS/default");
         // Both pointers start hidden. The last line enables only the one that matches the lock

@@ -30,9 +30,10 @@ public class MainTests : IDisposable
     }
     void collect(string message, string stack, LogType type)
     {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack.Split('\n')[0]);
     }
 
+    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
     static GameObject Find(string path) => Play.Find(path);
     static T Get<T>(string path) => Find(path).GetComponent<T>();
     static Transform Eyes => QHelpers.MainCamera.transform;
@@ -44,6 +45,8 @@ public class MainTests : IDisposable
     /// </summary>
     internal static void NewGame()
     {
+        // A new process starts with the mouse captured; an earlier test may have freed it.
+        typeof(FreeMouse).GetField("freeMouse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Session.Launch();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
@@ -85,14 +88,14 @@ public class MainTests : IDisposable
         Assert.True(Get<AdvancedWalkerController>("/PLAYER").enabled && CursorLock.IsLocked && !ScreenManager.SomethingActive);
         Assert.Equal("MainCamera_VC", QHelpers.MainCamera.GetComponent<CinemachineBrain>().ActiveVirtualCamera.Name);
 
-        Persistence.GetInstance.Quicksave();
+        Persistence.GetInstance.Autosave();
         Play.Frames();
-        string slot = Directory.GetDirectories(Path.Combine(Session.DataPath, "Saved Games")).Single();
+        string slot = Path.Combine(Session.DataPath, "Saved Games", "Slot0");
         foreach (string file in new[] { "save_metadata.json", "prirerex_save.json", "screen.png" })
             Assert.True(File.Exists(Path.Combine(slot, file)), file);
         // Triggers registered at Program.start are saved by path.
         Assert.Contains("\"" + Box + "toggle_slot\"", File.ReadAllText(Path.Combine(slot, "prirerex_save.json")));
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -145,7 +148,7 @@ public class MainTests : IDisposable
         Play.Look(Box + "lever_drag");
         Play.Release("interact");
         Assert.True(Get<InteractTrigger>(Box + "lever_slot").on && Get<Animation>(Box + "lever").IsPlaying("lever_pull"));
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -200,7 +203,7 @@ public class MainTests : IDisposable
         Play.Wait(0.6f);
         Play.Press("jump");
         Assert.Equal(10, walker.jumpSpeed, 3);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -232,12 +235,13 @@ public class MainTests : IDisposable
         Assert.False(ScreenManager.SomethingActive || Find(Cams + "3D_CANVAS/inventory").activeSelf);
         Assert.Equal("old_key", Inventory.ActiveItem);
 
-        // The in-game menu bar opens and closes it too.
-        Play.Click("/CANVAS/ingame_menu_buttons/buttons/button_0");
+        // The in-game menu key reopens the last tab; the bar's close button closes it.
+        Play.Press("ingame_menu");
         Assert.True(ScreenManager.IsActive("inventory"));
+        Assert.Equal(1, Get<Animation>("/CANVAS/ingame_menu_buttons")["ingame_menu_open"].speed);
         Play.Click("/CANVAS/ingame_menu_buttons/close_button");
         Assert.False(ScreenManager.SomethingActive);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -272,7 +276,7 @@ public class MainTests : IDisposable
         Assert.True((card.transform.position - rest).magnitude < 0.001f);
         Assert.False(ScreenManager.SomethingActive);
         Assert.True(CursorLock.IsLocked && !FreeMouse.Active);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -316,7 +320,7 @@ public class MainTests : IDisposable
         // The entering trigger was reversed on leaving, so the next press enters again.
         Use(Box + "desk_sign");
         Assert.True(desk.IsActive);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -349,7 +353,7 @@ public class MainTests : IDisposable
         Assert.False(DragManager.IsDragging());
         Play.Look(Desk + "dial/drag_colliders/up_collider");
         Assert.Equal(2, got.Count);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -386,7 +390,7 @@ public class MainTests : IDisposable
         Mouse.current.SetPosition(new Vector2(5, 5));
         Play.Wait(0.2f);
         Assert.Equal(1, alpha("slot_indicator_cursor"));
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -442,17 +446,17 @@ public class MainTests : IDisposable
         Keyboard.current[Key.W].SetPressed(false);
         Play.Key(Key.Z);
         Assert.True(QHelpers.Player.transform.position.y < y - 0.1f && walker.enabled);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     /// <summary>
-    /// Saves, then loads that save the way the esc menu's load does.
+    /// Autosaves, then loads that save the way the esc menu's load does.
     /// </summary>
     static void SaveAndLoad()
     {
-        Persistence.GetInstance.Quicksave();
+        Persistence.GetInstance.Autosave();
         Play.Frames();
-        Persistence.GetInstance.LoadGameOnNewScene(Persistence.GetInstance.GetCachedSaves().Keys.Max());
+        Persistence.GetInstance.LoadGameOnNewScene(0);
         Play.Wait(6.5f);
         Play.Key(Key.Space);
         Play.Frames(3);
@@ -472,6 +476,8 @@ public class MainTests : IDisposable
         Play.Press("interact");
         Use(Box + "door_slot");
         Use(Box + "radio_slot");
+        // Toggle crouch, as the settings apply and store it.
+        PlayerPrefs.SetInt("toggle_crouch", 1);
         PlayerControl.Crouch.ToggleCrouching = true;
         Play.Press("crouch");
         QHelpers.Player.transform.position = new Vector3(1, 0, 2);
@@ -489,7 +495,7 @@ public class MainTests : IDisposable
         Assert.True(Get<InteractTrigger>(Box + "toggle_slot").on && !Find(Box + "lamp").activeSelf);
         Assert.True(Get<InteractTrigger>(Box + "door_slot").on);
         Assert.True(Get<InteractTrigger>(Box + "radio_slot").on && !Get<InteractTrigger>(Box + "bell_slot").on);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -525,7 +531,7 @@ public class MainTests : IDisposable
         Config.Cheats.DevTriggers = true;
         Play.Press("interact");
         Assert.False(Find(Box + "lamp").activeSelf);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -551,7 +557,7 @@ public class MainTests : IDisposable
         Walk(Zones + "walk_zone", true);
         Walk(Zones + "walk_zone", false);
         Assert.True(walk.on && !Find(Zones + "walk_light").activeSelf);
-        Assert.Empty(errors);
+        NoErrors();
     }
 
     [Fact]
@@ -574,6 +580,6 @@ public class MainTests : IDisposable
         Assert.True(Get<InteractTrigger>(Box + "lock_slot").on);
         Assert.False(Inventory.HasItemAnywhere("old_key"));
         Assert.Throws<Exception>(() => Inventory.Obtain("no_such_item"));
-        Assert.Empty(errors);
+        NoErrors();
     }
 }
