@@ -459,6 +459,7 @@ public static class ProgressHints
 
         // The idle timer starts now, and the first check runs 60 seconds later.
         Helpers.HasHappenedNow(ref lastProgression);
+        knowsAboutHints = false;
 
         Timeout.SetTimeout(60, checkProgression);
     }

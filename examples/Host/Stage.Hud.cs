@@ -132,8 +132,8 @@ namespace GameHost
             foreach (string clip in new[] { "seagull_test_idle", "seagull_takeoff_1", "seagull_flying_idle_2", "seagull_land_1" }) Build.Clip(perch, clip, 1f);
             Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(SplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
             Seagull perched = Build.Add<Seagull>(perch);
-            perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 3, 25), new Vector3(-15, 6, 30), new Vector3(-10, 8, 30));
-            perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-25, 8, 15), new Vector3(-23, 4, 17), new Vector3(-20, 0, 20));
+            perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 1.5f, 21), new Vector3(-19, 3, 22), new Vector3(-18, 3, 22));
+            perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-22, 3, 18), new Vector3(-21, 1.5f, 19), new Vector3(-20, 0, 20));
 
             // Footsteps: the player's body animator calls PlayFootstep; the ground below carries a surface tag.
             Animator body = Build.Add<Animator>("/PLAYER/player_body");

@@ -32,6 +32,9 @@ public static class Session
         InputSystem.Reset();
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // Delayed callbacks and tweens of the last run end with its process.
+        foreach (var (t, list) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
+            ((System.Collections.IList)t.GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Stage.Register();
         Stage.Start();
