@@ -31,6 +31,8 @@ public static class PlayerControl
     public static void Control(bool active)
     {
         walker.enabled = active;
+        // A screen in front puts the photo camera away; its key then takes an outside photo.
+        PhotoSystem.Overridden = !active;
         // Free mouse keeps the cursor once the screen goes.
         CursorLock.LockCursor(active && !FreeMouse.Active);
     }

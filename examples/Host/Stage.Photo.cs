@@ -133,12 +133,13 @@ namespace GameHost
             typeof(PhotoSystem).GetField("_cameraSounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(ps, new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Camera/CameraSounds" });
             ps._notebookSounds = new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Notebook/NotebookSounds" };
-            var sights = new (string str, PhotoSystem.Category cat, float x)[] { ("seagull", PhotoSystem.Category.Animal, -3),
-                ("arrow_tower", PhotoSystem.Category.Landmark, 3), ("boat", PhotoSystem.Category.Landmark, 0), ("welcome_machine", PhotoSystem.Category.Puzzle, -1.5f) };
-            foreach (var (str, cat, x) in sights)
+            // Photo sights, one a quarter turn from the next around the start (Puzzle ones last: they get no leaflet row).
+            var sights = new (string str, PhotoSystem.Category cat, float x, float z)[] { ("seagull", PhotoSystem.Category.Animal, -20, 0),
+                ("arrow_tower", PhotoSystem.Category.Landmark, 20, 0), ("boat", PhotoSystem.Category.Landmark, 0, -20), ("welcome_machine", PhotoSystem.Category.Puzzle, 0, 20) };
+            foreach (var (str, cat, x, z) in sights)
             {
                 ps.mappings.Add(new PhotoSystem.StringCategoryMapping { str = str, category = cat });
-                Build.Make("/PHOTO_SIGHTS/" + str, typeof(ContentObject)).At(x, 1.5f, -20).GetComponent<ContentObject>().Mapping = str;
+                Build.Make("/PHOTO_SIGHTS/" + str, typeof(ContentObject)).At(x, 1.6f, z).GetComponent<ContentObject>().Mapping = str;
             }
             Play.Find(pf).Off();
 
@@ -154,7 +155,7 @@ namespace GameHost
             // A readable notice: inspected, it shows its translated lines.
             const string rd = "/READABLES/landing_notice";
             Build.Box(rd, 0.3f);
-            Build.Make(rd, typeof(InspectHandler)).At(0, 1.5f, 1.5f).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            Build.Make(rd, typeof(InspectHandler)).At(-1.49f, 1.4f, 1.34f).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
             Build.Many(rd, new[] { typeof(TextMeshPro) }, "line_0", "line_1", "line_2");
             var reading = Build.Add<Reading>(rd);
             reading.TextFileName = new TextAsset("") { name = "landing_notice" };
