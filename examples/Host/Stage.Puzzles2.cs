@@ -27,7 +27,8 @@ namespace GameHost
             vcam.transform.rotation = Quaternion.LookRotation(target - pos);
             vcam.m_Priority = 0;
             GameObject zoom = Build.Make(cinecam + "/" + slot, typeof(CineCamera), typeof(InteractTrigger));
-            zoom.transform.position = target;
+            // Behind the close-up camera, so the cursor inside the view never points at it.
+            zoom.transform.position = pos + (pos - target).normalized * 0.3f;
             zoom.GetComponent<CineCamera>().VirtualCamera = vcam;
             zoom.GetComponent<CineCamera>().IndicateSlots = indicate;
             var trigger = zoom.GetComponent<InteractTrigger>();
@@ -121,6 +122,8 @@ namespace GameHost
                 BoxAt(b, new Vector3(0, 0.1f - i / 3 * 0.05f, -0.05f + i % 3 * 0.05f), new Vector3(0.01f, 0.03f, 0.03f));
                 Build.Clip(b, "street_phone_button_press", 1f);
             }
+            // The recorded call runs past its subtitle (2.3 s after the seventh key, for 2.5 s).
+            FMODUnity.RuntimeManager.SetEventLength("event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Button Tone", 6f);
             CloseUp(R + "/street_phone_CINECAM (1)", "street_phone_zoom_slot", new Vector3(-180.5f, 1, 200), new Vector3(-180, 1, 200));
         }
 
