@@ -20,10 +20,22 @@ namespace GameHost
         static readonly Type[] TmpUi = { typeof(RectTransform), typeof(TextMeshProUGUI) };
 
         /// <summary>
-        /// The /CANVAS UI both the menu and the game scenes have: the esc menu with its settings
-        /// tabs and save/load panel, the popups, the pointer images, and what the settings act on.
+        /// The /CANVAS UI the game scenes share with the menu, and what the settings act on there:
+        /// the ocean variants and the terrain.
         /// </summary>
         static void SharedUi()
+        {
+            MenuUi();
+            Build.Many("/WORLD_CORE", new Type[0], "OCEAN_low", "OCEAN_med", "OCEAN_high");
+            Build.Add<Terrain>("/WorldTerrain");
+        }
+
+        /// <summary>
+        /// The /CANVAS UI both the menu and the game scenes have: the esc menu with its settings
+        /// tabs and save/load panel, the popups, the pointer images; and the post-processing volume
+        /// the brightness acts on.
+        /// </summary>
+        static void MenuUi()
         {
             // Esc menu container: its clips show and hide the panels (a clip shows its panel after
             // its first instant, and hides it at its start when reversed).
@@ -73,6 +85,13 @@ namespace GameHost
             Rows("controls", "button_2", Bindings);
             Rows("audio", null, "master", "channels");
             Rows("audio", "slider", "master_volume", "music_volume", "sound_effects", "ambient_sounds", "dialogue_volume");
+            // The continuous sliders' ranges are set in the scene, as the settings code expects.
+            foreach (var (row, min, max) in new[] { ("graphics/brightness", -50, 50), ("graphics/field_of_view", 50, 80), ("controls/camera_sensitivity", -40, 50),
+                ("audio/master_volume", 0, 100), ("audio/music_volume", 0, 100), ("audio/sound_effects", 0, 100), ("audio/ambient_sounds", 0, 100), ("audio/dialogue_volume", 0, 100) })
+            {
+                Slider slider = Build.Add<Slider>(Content + row + "/slider");
+                (slider.minValue, slider.maxValue) = (min, max);
+            }
 
             // Popups: confirmation, key rebinding, the weak graphics warning.
             Build.Clip("/CANVAS/popup_window", "popup_open", 0.25f);
