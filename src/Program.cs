@@ -81,6 +81,7 @@ public class Program : MonoBehaviour
     {
         GameManager.GameEnding = true;
         GOCache.Clear();
+        Timeout.Clear();
         InteractionManager.Destroy();
         InteractIndicator.Destroy();
         DragManager.Destroy();

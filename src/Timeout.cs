@@ -40,6 +40,15 @@ public static class Timeout
         pending.RemoveAll(p => p.Id == id);
     }
 
+    /// <summary>
+    /// Drops every pending callback; the main scene's end calls it, as its callbacks reach into
+    /// objects that go with it.
+    /// </summary>
+    public static void Clear()
+    {
+        pending.Clear();
+    }
+
     public static bool IsTimeoutInProgress(int id)
     {
         return pending.Exists(p => p.Id == id);

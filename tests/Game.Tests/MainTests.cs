@@ -30,7 +30,7 @@ public class MainTests : IDisposable
     }
     void collect(string message, string stack, LogType type)
     {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack.Split('\n')[0]);
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + string.Join("|", stack.Split('\n').Take(3)));
     }
 
     void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
