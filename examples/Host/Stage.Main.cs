@@ -18,7 +18,7 @@ namespace GameHost
         /// <summary>
         /// The items the inventory knows (one prebuilt object per item in each 3D inventory slot).
         /// </summary>
-        public static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
+        static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
             "sponge", "sponge_wet", "sinister_snack_0", "old_key", "visa_ticket", "visa_done_1", "passport" };
 
         const string MainCams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
@@ -147,6 +147,8 @@ namespace GameHost
             Build.Clip(MainBox + "lock", "lock_open", 0.5f);
             InteractTrigger lockSlot = Slot("lock_slot", 5, Build.Make(MainBox + "lock"));
             lockSlot.Item = "old_key";
+            lockSlot.NoItemClip = Build.Clip(MainBox + "lock", "lock_rattle", 0.3f);
+            lockSlot.NoItemAnimation = Build.Add<Animation>(MainBox + "lock");
             Build.Clip(MainBox + "lever", "lever_pull", 0.5f);
             InteractTrigger lever = Slot("lever_slot", 6, Build.Make(MainBox + "lever"));
             lever.DragTargetCollider = Build.Box(MainBox + "lever_drag", 0.2f);
@@ -176,6 +178,7 @@ namespace GameHost
                 views[views.Count - 1].VirtualCamera = vc;
             }
             views[0].RightCamera = views[2].LeftCamera = views[1];
+            views[2].DontGiveCursor = true;
             views[1].LeftCamera = views[0];
             views[1].RightCamera = views[2];
             InteractTrigger enter = Build.Add<InteractTrigger>(desk + "desk_CINECAM/desk_zoom_slot");

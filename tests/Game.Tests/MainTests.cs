@@ -133,10 +133,11 @@ public class MainTests : IDisposable
         Use(Box + "proxy_slot");
         Assert.Equal(1, calls);
 
-        // The lock needs the key selected, and keeps it.
+        // The lock needs the key selected (without it, it rattles), and keeps it.
         InteractTrigger lockSlot = Get<InteractTrigger>(Box + "lock_slot");
         Use(Box + "lock_slot");
         Assert.False(lockSlot.on);
+        Assert.True(Get<Animation>(Box + "lock").IsPlaying("lock_rattle"));
         Use("/OBTAINABLES/beach_tower_key");
         Use(Box + "lock_slot");
         Assert.True(lockSlot.on && Get<Animation>(Box + "lock").IsPlaying("lock_open"));
@@ -226,6 +227,7 @@ public class MainTests : IDisposable
         Play.Press("inventory");
         Assert.True(ScreenManager.IsActive("inventory") && Find(Cams + "3D_CANVAS/inventory").activeSelf);
         Assert.Equal(7, Get<CinemachineVirtualCamera>(Cams + "inventory_camera_VC").Priority);
+        Assert.False(Get<AdvancedWalkerController>("/PLAYER").enabled);
         EventSystem.Hover(Find(Slots + "1/inventory_slot_collider"));
         Assert.Equal("Old key", Get<UnityEngine.UI.Text>("/CANVAS/inventory_item_name").text);
         Play.Click(Slots + "1/inventory_slot_collider");
@@ -233,6 +235,7 @@ public class MainTests : IDisposable
         Play.Press("inventory");
         Play.Wait(0.4f);
         Assert.False(ScreenManager.SomethingActive || Find(Cams + "3D_CANVAS/inventory").activeSelf);
+        Assert.True(Get<AdvancedWalkerController>("/PLAYER").enabled);
         Assert.Equal("old_key", Inventory.ActiveItem);
 
         // The in-game menu key reopens the last tab; the bar's close button closes it.
@@ -317,9 +320,12 @@ public class MainTests : IDisposable
         Assert.False(desk.IsActive || ScreenManager.SomethingActive);
         Assert.Equal("MainCamera_VC", live());
         Assert.True(CursorLock.IsLocked && !FreeMouse.Active);
-        // The entering trigger was reversed on leaving, so the next press enters again.
+        // The entering trigger was reversed on leaving, so the next press enters again. The board
+        // view keeps the cursor captured.
         Use(Box + "desk_sign");
         Assert.True(desk.IsActive);
+        Play.Click("/CANVAS/panel_navigation/right_nav_button");
+        Assert.True(CursorLock.IsLocked && !desk.IsActive);
         NoErrors();
     }
 
