@@ -19,7 +19,7 @@ namespace GameHost
             EngineerBox();
             Energy();
             Vending();
-            foreach (string item in new[] { "visa_ticket", "med_card", "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "sinister_snack_0", "arrow_lever" })
+            foreach (string item in new[] { "med_card", "arrow_lever" })
                 InventoryItem(item);
         }
 
@@ -167,6 +167,7 @@ namespace GameHost
             Build.Make(lever + "hv_lever_insert_slot").At(0.3f, 0, 0);
             Trigger(lever + "hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
             Trigger(lever + "hv_lever_insert_slot", responses: lever + "hv_lever_rota_part/hv_lever").Item = "arrow_lever";
+            Obtainable("/OBTAINABLES/arrow_3_lever_container", "arrow_lever").At(124, 1, 102);
             Build.Make(r + "lifeguard_tower_lights").At(0, 1.2f, 5);
             Build.Make(r + "visa_office_lights").At(3, 1.2f, 5);
             Trigger(r + "lifeguard_tower_lights/switches/light_switch/light_switch_rota_1/light_switch_slot");
@@ -235,7 +236,6 @@ namespace GameHost
         {
             GameObject go = Build.Make(path, inspect ? new[] { typeof(Obtainable), typeof(InspectHandler) } : new[] { typeof(Obtainable) });
             go.GetComponent<Obtainable>().Name = item;
-            if (inspect) go.GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
             return go;
         }
 
@@ -253,14 +253,14 @@ namespace GameHost
             return cam;
         }
 
-        // The item's model in each of the 3D inventory's slots (InventoryGUI reads the names from slot 0).
+        // Items of these puzzles that the main part's inventory lacks, in each of the 3D inventory's slots.
         static void InventoryItem(string item)
         {
             for (int i = 0; i < 15; i++)
             {
                 string p = $"/PLAYER/CameraRoot/CameraControls/camera_bob_container/3D_CANVAS/inventory/inventory_slots/inventory_slot_{i}/inventory_slot_item/{item}";
-                Build.Add<InspectHandler>(p).ToggleObjects ??= new List<GameObject>();
-                Build.Box(p + "/model", 0.05f);
+                Build.Make(p, typeof(InspectHandler));
+                Build.Box(p + "/" + item + "_model", 0.05f);
             }
         }
     }
