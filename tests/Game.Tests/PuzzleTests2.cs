@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using GameHost;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+/// <summary>
+/// Jobs D6-D10: the jigsaw map, the arrow-tower latch, the street telephone, the calendar and the
+/// knight-move wrench panel, played as the player plays them (examples/Host/Stage.Puzzles2.cs).
+/// </summary>
+public class PuzzleTests2 : IDisposable
+{
+    const string J = "/PUZZLES/LANDING_BAY/bay_tower_paper_puzzle/", A = "/PUZZLES/LANDING_BAY/bay_arrow_dial/";
+    const string T = "/PUZZLES/LANDING_BAY/street_phone_booth_1/", C = "/PUZZLES/LANDING_BAY/office_calendar/";
+    const string K = "/PUZZLES/KISHVAR_GATE/town_station_electric_box_1/";
+    const string Tone = "event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Button Tone";
+    // A knight's tour of the panel's 15 slots.
+    static readonly int[] Tour = { 0, 6, 14, 9, 2, 11, 12, 4, 10, 3, 5, 13, 8, 1, 7 };
+
+    readonly List<string> errors = new List<string>();
+    public PuzzleTests2() => Application.logMessageReceived += collect;
+    public void Dispose() => Application.logMessageReceived -= collect;
+    void collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
+    }
+
+    // A new game as the player starts one: New game on the title menu, the load screen, a key.
+    static void NewGame()
+    {
+        Session.Launch();
+        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
+        Play.Wait(6.5f);
+        Play.Key(Key.Space);
+        Play.Frames(3);
+    }
+
+    // A new launch that loads the newest save with Continue.
+    static void Continue()
+    {
+        Session.Restart();
+        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/resume_button");
+        Play.Wait(6.5f);
+        Play.Key(Key.Space);
+        Play.Frames(3);
+    }
+
+    // The player walks up to a puzzle, standing there (nearby slots refresh twice a second).
+    static void GoTo(float x, float z)
+    {
+        QHelpers.Player.transform.position = new Vector3(x, 0, z);
+        Play.Wait(0.6f);
+    }
+
+    static void Use(string path)
+    {
+        Play.Look(path);
+        Play.Press("interact");
+    }
+
+    // Walks up to a close-up's slot and enters the view.
+    static void Enter(string zoomSlot, float x, float z = 200)
+    {
+        GoTo(x, z);
+        Use(zoomSlot);
+        Play.Frames(2);
+    }
+
+    // Holds interact on a drag slot and turns onto a direction collider.
+    static void Drag(string from, string to)
+    {
+        Play.Look(from);
+        Play.Hold("interact");
+        Play.Look(to);
+        Play.Release("interact");
+    }
+
+    // Moves the free cursor onto a point of the world.
+    static void Point(Vector3 world)
+    {
+        Mouse.current.SetPosition(QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(world));
+        Play.Frames(2);
+    }
+
+    static T Puzzle<T>() where T : Puzzle => PuzzleManager.GetPuzzle<T>();
+    static Animation Anim(string path) => Play.Find(path).GetComponent<Animation>();
+    static bool On(string path) => Play.Find(path).activeSelf;
+    // A puzzle's record in the autosave (slot 0).
+    static JsonElement Saved<P>() => JsonDocument.Parse(File.ReadAllText(Path.Combine(Session.DataPath, "Saved Games", "Slot0", "prirerex_save.json")))
+        .RootElement.GetProperty("PuzzleManager").GetProperty("Puzzles").EnumerateArray()
+        .First(p => p.GetProperty("$type").GetString().StartsWith(typeof(P).Name + ","));
+    static bool SavedCompleted<P>() => Saved<P>().GetProperty("completed").GetBoolean();
+    static List<string> Labels(string path, string parameter) =>
+        FMODUnity.RuntimeManager.Started.Where(r => r.Path == path && r.Labels.ContainsKey(parameter)).Select(r => r.Labels[parameter]).ToList();
+
+    // --- D6 jigsaw map ---
+
+    static GameObject[] Pieces() => Enumerable.Range(0, 4).Select(i => Play.Find(J + "paper_puzzle_elements/paper_puzzle_part_" + i)).ToArray();
+
+    static void ScatterMap()
+    {
+        Enter(J + "bt_paper_puzzle_CINECAM/bt_paper_puzzle_zoom_slot", -201.5f);
+        Use(J + "paper_puzzle_element_scatter");
+        Play.Wait(1.3f);
+    }
+
+    // Picks a piece up, turns it left a number of quarter turns, carries it to a point and drops it.
+    static void Carry(GameObject piece, int lefts, Vector3 to)
+    {
+        Play.Look(piece);
+        Play.Hold("interact");
+        for (int i = 0; i < lefts; i++) Play.Press("left");
+        Point(to);
+        Play.Wait(0.1f);
+        Play.Release("interact");
+    }
+
+    // Each piece lies scattered a quarter turn per index; it joins piece 0 where the finished map has it.
+    static void JoinToFirst(GameObject[] pieces, int i) =>
+        Carry(pieces[i], i, pieces[0].transform.position + Stage.JigsawSolved[i] - Stage.JigsawSolved[0]);
+
+    [Fact]
+    public void D6_JigsawPiecesJoinIntoTheMap()
+    {
+        NewGame();
+        GameObject[] pieces = Pieces();
+        ScatterMap();
+        for (int i = 1; i < 4; i++) JoinToFirst(pieces, i);
+
+        Assert.True(Puzzle<JigsawPuzzle>().IsCompleted);
+        Assert.True(SavedCompleted<JigsawPuzzle>());
+        Assert.False(On(J + "paper_puzzle_elements"));
+        Assert.True(On(J + "paper_puzzle_elements_done"));
+        Play.Wait(1.1f);
+        Assert.False(On(J + "bt_paper_puzzle_CINECAM"));
+        Assert.True(ScreenManager.IsActive("inspect_handler"));
+        Assert.Empty(errors);
+    }
+
+    // --- D7 arrow-tower latch ---
+
+    static void EnterLatch() => Enter(A + "bay_arrow_dial_CINECAM/bay_arrow_dial_zoom_slot", -191.5f);
+    static void Dial(int i, bool up)
+    {
+        Drag(A + "latch_dial_slots/lock_dial_" + i, A + "latch_dial_slots/drag_colliders/drag_" + (up ? "up" : "down"));
+        Play.Wait(0.25f);
+    }
+    static void PressLatch() => Use(A + "latch/latch_slot");
+    // A dial shows its position as a 60-degree turn about X.
+    static int[] Dials() => Enumerable.Range(0, 4).Select(i =>
+        Enumerable.Range(0, 6).First(p => Quaternion.Angle(Play.Find(A + "latch_dials/lock_dial_" + i).transform.localRotation, Quaternion.Euler(p * 60, 0, 0)) < 1)).ToArray();
+
+    [Fact]
+    public void D7_ArrowLatchOpensWithEveryDialAtZero()
+    {
+        NewGame();
+        EnterLatch();
+        Assert.Equal(new[] { 5, 2, 2, 3 }, Dials());
+        // Dial 2 down also turns 0 the same way and 1 and 3 the other; dials 1 and 3 up each take 2 along.
+        Dial(2, false);
+        Dial(1, true);
+        Dial(3, true);
+        Dial(3, true);
+        Assert.Equal(new[] { 0, 0, 0, 0 }, Dials());
+        PressLatch();
+
+        Assert.True(Anim(A).IsPlaying("arrow_dial_open"));
+        Assert.True(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
+        Assert.True(SavedCompleted<ArrowTowerLatchPuzzle>());
+        Assert.Empty(errors);
+    }
+
+    // --- D8 street telephone ---
+
+    static void EnterPhone() => Enter(T + "street_phone_CINECAM (1)/street_phone_zoom_slot", -181.5f);
+    static void Dial(params int[] buttons)
+    {
+        foreach (int b in buttons)
+        {
+            Use(T + "street_phone_panel/button_" + b);
+            Play.Wait(0.2f);
+        }
+    }
+
+    [Fact]
+    public void D8_SeventhDigitStartsTheRecordedCall()
+    {
+        NewGame();
+        EnterPhone();
+        Assert.Equal("Dial Tone Start", Labels(Tone, "Phone Button").Last());
+        Dial(0, 1, 2, 9, 10, 11);
+        Assert.Equal(new[] { "1", "2", "3", "x", "0", "#" }, Labels(Tone, "Phone Button").Skip(1));
+        Dial(4);
+        Play.Wait(0.4f);
+        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
+        Play.Wait(2.1f);
+        Assert.Equal("Please insert your card.", Play.Find("/CANVAS/subtitles_gui/text_content/subtitle_text").GetComponent<TMPro.TMP_Text>().text);
+        Play.Wait(4f);
+        Assert.Equal(new[] { "Great Negative" }, Labels("event:/DIALOG/Emily Voice", "Emily Voiceline"));
+        Assert.Equal("Dial Tone", Labels(Tone, "Phone Button").Last());
+        Assert.Empty(errors);
+    }
+
+    // --- D9 calendar ---
+
+    static void EnterCalendar() => Enter(C + "calendar_CINECAM/calendar_zoom_slot", -171.5f);
+    static Animation Pages => Anim(C + "office_calendar/pages");
+    // The page clip playing and its direction, e.g. "3+" or "2-"; "" when still.
+    static string Turning() => string.Join("", Enumerable.Range(1, 3).Where(i => Pages.IsPlaying("calendar_page_turn_" + i))
+        .Select(i => i + (Pages["calendar_page_turn_" + i].speed > 0 ? "+" : "-")));
+    static void DragPage(bool up) => Drag(C + "office_calendar/drag_system_base", C + "office_calendar/drag_colliders/drag_" + (up ? "up" : "down"));
+
+    [Fact]
+    public void D9_CalendarPagesTurnByDragAndKeys()
+    {
+        NewGame();
+        EnterCalendar();
+        DragPage(true);
+        Assert.Equal("3+", Turning());
+        Play.Wait(0.7f);
+        Play.Press("backward");
+        Assert.Equal("3-", Turning());
+        Play.Wait(0.7f);
+        DragPage(false);
+        Assert.Equal("2-", Turning());
+        Assert.Empty(errors);
+    }
+
+    // --- D10 knight-move wrench panel ---
+
+    static string Slot(int i) => K + "wrench_transforms_layer_0/wrench_slot_" + i;
+    static void GoToPanel() => GoTo(-161.2f, 199.85f);
+    // Aims at a slot and presses interact: picks up there, or places the held wrench towards it.
+    static void Wrench(int slot, float wait = 0.3f)
+    {
+        Use(Slot(slot));
+        Play.Wait(wait);
+    }
+    static int Spares() => Enumerable.Range(0, 14).Count(i => On(K + "station_energy_box_base/energy_box_door/wrenches_to_use/wrench_" + i));
+
+    [Fact]
+    public void D10_KnightTourClosesTheWrenchBox()
+    {
+        NewGame();
+        GoToPanel();
+        foreach (int slot in Tour) Wrench(slot);
+
+        Assert.True(Puzzle<KnightMovePuzzle>().IsCompleted);
+        Assert.True(SavedCompleted<KnightMovePuzzle>());
+        Assert.True(Anim(K + "station_energy_box_base/energy_box_door").IsPlaying("energy_wrench_box_close"));
+        Assert.Equal(0, Spares());
+        Assert.All(Enumerable.Range(0, 15), i => Assert.False(Play.Find(Slot(i)).GetComponent<InteractTrigger>().enabled));
+        Assert.Empty(errors);
+    }
+}
