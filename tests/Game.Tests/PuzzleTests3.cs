@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using Xunit;
+using P = GameHost.Stage.Puz3;
+
+/// <summary>
+/// Jobs D11-D16: the visa office, the rotating door, the visa check booth with its lens cleaning,
+/// the toilet latches, fishing and the dial locks, played as the player plays them.
+/// </summary>
+public class PuzzleTests3 : IDisposable
+{
+    readonly List<string> errors = new List<string>();
+    public PuzzleTests3() => Application.logMessageReceived += collect;
+    public void Dispose() => Application.logMessageReceived -= collect;
+    void collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
+    }
+
+    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+    // A new game as the player starts one: New game on the title menu, the load screen, a key.
+    static void NewGame()
+    {
+        Session.Launch();
+        Play.Click(Stage.EscMenu + "buttons/save_button");
+        Play.Wait(6.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+    }
+
+    // The player walks to a puzzle (standing there facing it); the nearby slots refresh twice a second.
+    static void GoTo(Vector3 spot)
+    {
+        QHelpers.Player.transform.position = spot;
+        Play.Wait(0.6f);
+    }
+
+    static void Use(string path)
+    {
+        Play.Look(path);
+        Play.Press("interact");
+    }
+
+    // Drags from one object to another (a drag slot and the collider of the direction).
+    static void Drag(string from, string to)
+    {
+        Play.Look(from);
+        Play.Hold("interact");
+        Play.Look(to);
+        Play.Release("interact");
+    }
+
+    // Scrolls to a carried item, so it is the one in hand.
+    static void Hold(string item)
+    {
+        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++) Play.Press("next");
+        Assert.Equal(item, Inventory.ActiveItem);
+    }
+
+    static bool On(string path) => Play.Find(path).activeSelf;
+    static InteractTrigger Trigger(string path) => Play.Find(path).GetComponent<InteractTrigger>();
+    static T Puzzle<T>() where T : Puzzle => PuzzleManager.GetPuzzle<T>();
+
+    // Saves in a new slot through the esc menu, and loads the newest save from the title menu's Continue.
+    static void Save()
+    {
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "buttons/save_button");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
+        Play.Wait(0.4f);
+    }
+
+    static void Continue()
+    {
+        Session.Restart();
+        Play.Click(Stage.EscMenu + "buttons/resume_button");
+        Play.Wait(6.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+    }
+
+    [Fact]
+    public void D12_WalkingOutThroughTheRotatingDoor_LoadsOutside()
+    {
+        NewGame();
+        string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
+        GameObject zone = Play.Find(ins + "/exit_door_trigger_collider");
+        Play.Walk(zone, true);
+        Play.Walk(zone, false);
+        Save();
+        Continue();
+        Assert.False(On(ins));
+        Assert.True(On(outs));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D14_UsingTheDoorOfALatchedToilet_OpensTheLatch()
+    {
+        NewGame();
+        GoTo(P.Toilet1Spot);
+        string latch = P.Toilet1 + P.Latch, door = P.Toilet1 + "mobile_toilet_door_with_hole/mobile_toilet_slot";
+        Use(latch);
+        Assert.True(Trigger(latch).on);
+        Use(door);
+        Play.Wait(0.7f);
+        Assert.False(Trigger(latch).on);
+        NoErrors();
+    }
+
+    // Turns a dial of a lock by dragging it: down steps to the next number, up to the previous one.
+    static void Turn(string group, int dial, int steps)
+    {
+        for (int i = 0; i < Math.Abs(steps); i++)
+        {
+            Drag(group + "dial_" + dial, group + "drag_colliders/drag_" + (steps > 0 ? "down" : "up"));
+            Play.Wait(0.15f);
+        }
+    }
+
+    static int Number(string group, int dial) => Play.Find(group + "dial_" + dial).GetComponent<Dial>().CurrentNumber;
+
+    // Opens the office drawer's lock (the code, then its handle) and takes the ink ribbon.
+    static void TakeRibbon()
+    {
+        GoTo(P.OfficeSpot);
+        Use(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
+        for (int i = 0; i < 3; i++) Turn(P.Drawer + "doc_drawer_dial/", i, P.DrawerCode[i]);
+        Use(P.Drawer + "doc_drawer_handle");
+        Play.Wait(1.1f);
+        Play.Press("free_mouse");
+        Play.Wait(0.6f);
+        Use(P.Drawer + "content/ink_ribbon");
+    }
+
+    static void Type(params string[] keys)
+    {
+        foreach (string k in keys) Use(P.Office + "visa_key_pad_body/buttons/button_" + k);
+    }
+
+    [Fact]
+    public void D16_DialLocks_OpenOnTheirCode()
+    {
+        NewGame();
+        GoTo(P.Toilet2Spot);
+        string toilet = P.ToiletLock + "lock_dial_1_high/", closed = P.ToiletDial + "mobile_toilet_dial_closed";
+        Use(P.ToiletLock + "toilet_dial_CINECAM/toilet_dial_zoom_slot");
+        Turn(toilet, 0, -3);
+        Turn(toilet, 2, 4);
+        Assert.Equal(new[] { 7, 0, 4 }, new[] { Number(toilet, 0), Number(toilet, 1), Number(toilet, 2) });
+        Assert.True(On(closed));
+        Turn(toilet, 2, 1);
+        Assert.False(On(closed));
+        Assert.True(On(P.Toilet2));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D11_TypingTheApplicationNumber_PrintsTheVisa()
+    {
+        NewGame();
+        TakeRibbon();
+        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
+        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
+        Type("2", "7", "1", "8", "enter");
+        Play.Wait(2.1f);
+        Assert.True(Inventory.HasItemAnywhere("visa_done_1"));
+        Assert.True(Puzzle<VisaOfficePuzzle>().CorrectNumber);
+        Assert.True(Puzzle<VisaOfficePuzzle>().IsCompleted);
+        NoErrors();
+    }
+
+    // Scrubs the booth's lens in its close-up: a stroke across the glass. The sponge camera is not
+    // drawn by the stand-in, so the test renders it: the stroke's colour over the glass.
+    static void Scrub()
+    {
+        GameObject glass = Play.Find(P.Lens + "sponge_collider");
+        Play.Look(glass);
+        Play.Hold("click");
+        LineRenderer stroke = Play.Find(P.Lens + "line_generator").GetComponentInChildren<LineRenderer>();
+        Assert.NotNull(stroke); Assert.NotNull(stroke.material); Assert.NotNull(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture);
+        Array.Fill(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture.pixels, stroke.material.color);
+        Play.Release("click");
+    }
+
+    [Fact]
+    public void D13_LensCleaning_OnlyTheWetSpongeCleans()
+    {
+        NewGame();
+        GoTo(P.SinkSpot);
+        Use("/sponge_pickup");
+        GoTo(P.BoothSpot);
+        Use(P.Lens + "sponge_zoomslot");
+        Scrub();
+        Play.Press("free_mouse");
+        Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+
+        GoTo(P.SinkSpot);
+        Use(P.Tap + "tap_water_slot");
+        Play.Wait(1.2f);
+        Play.Press("free_mouse");
+        Play.Wait(0.6f);
+        Assert.Equal("sponge_wet", Inventory.ActiveItem);
+        GoTo(P.BoothSpot);
+        Use(P.Lens + "sponge_zoomslot");
+        Scrub();
+        Play.Press("free_mouse");
+        Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+        NoErrors();
+    }
+}
