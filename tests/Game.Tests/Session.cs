@@ -39,6 +39,7 @@ public static class Session
         RagequitPreventer.QuitPermitted = false;
         typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
+        FMODUnity.RuntimeManager.Started.Clear();
         Stage.Register();
         Stage.Start();
     }
