@@ -185,10 +185,15 @@ public class MainTests : IDisposable
         Assert.True(!Find(Zones + "inside_sign").activeSelf && Find(Zones + "outside_sign").activeSelf);
 
         // Fast travel: fade out, teleport turned to the target's heading, fade in.
+        Func<float> exposure = () => Get<UnityEngine.Rendering.PostProcessing.PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+            .profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
         Walk(Zones + "travel_zone", true);
         Play.Wait(1.1f);
         Assert.Equal(new Vector3(10, 0, 10), QHelpers.Player.transform.position);
         Assert.Equal(90, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
+        Assert.True(exposure() < -5);
+        Play.Wait(1f);
+        Assert.Equal(0, exposure(), 3);
 
         // The trampoline: jumps on the net bounce higher, more so right after a bounce.
         AdvancedWalkerController walker = Get<AdvancedWalkerController>("/PLAYER");
