@@ -26,7 +26,8 @@ public class MainTests : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= collect;
-        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = false;
+        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = InputManager.InvertMouse = false;
+        InputManager.CameraSensitivity = 1;
     }
     void collect(string message, string stack, LogType type)
     {
@@ -416,6 +417,7 @@ public class MainTests : IDisposable
         Assert.InRange(QHelpers.Player.transform.position.z, 3.3f, 3.7f);
 
         // Look: 10 px of mouse turn 5 degrees; at double sensitivity and inverted, 10 px up turn 10 down.
+        InputManager.CameraSensitivity = 1;
         Mouse.current.delta.SetValue(new Vector2(10, 0));
         Play.Frames();
         Assert.Equal(5, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -423,8 +425,6 @@ public class MainTests : IDisposable
         InputManager.InvertMouse = true;
         Mouse.current.delta.SetValue(new Vector2(0, 10));
         Play.Frames();
-        InputManager.CameraSensitivity = 1;
-        InputManager.InvertMouse = false;
         Assert.Equal(10, QHelpers.CameraControllerTransform.localEulerAngles.x, 1);
 
         // Crouch: held, then toggled; standing is refused inside the crouch zone. Each slowing
