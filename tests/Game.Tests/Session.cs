@@ -32,6 +32,13 @@ public static class Session
         InputSystem.Reset();
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // A new process has no timeouts or tweens pending from the last run, and a locked mouse.
+        foreach (var (t, list) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
+            ((System.Collections.IList)t.GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        RagequitPreventer.QuitPermitted = false;
+        typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(Application).GetProperty("HasQuit").SetValue(null, false);
         Stage.Register();
         Stage.Start();
     }
