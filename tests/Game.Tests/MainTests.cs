@@ -46,8 +46,6 @@ public class MainTests : IDisposable
     /// </summary>
     internal static void NewGame()
     {
-        // A new process starts with the mouse captured; an earlier test may have freed it.
-        typeof(FreeMouse).GetField("freeMouse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Session.Launch();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
