@@ -48,13 +48,15 @@ namespace GameHost
 
             // Interface hint bar: the leave hint, the photo hint and five right-hand hints.
             const string ih = "/CANVAS/interface_hints/";
-            Build.Clip(ih, "interface_hints_awake", 0.3f);
+            Build.Clip(ih, "interface_hints_awake", 0.3f).Toggles("left_hints").Toggles("right_hints");
             const string left = ih + "left_hints/interface_hint_element_container_left/";
             HudKeys(left + "interface_hint_element_back/interface_hint_images/interface_hint_images");
             Build.Make(left + "interface_hint_element_back/interface_hint_text", HudText);
             HudHint(left + "interface_hint_element_left");
             for (int i = 0; i < 5; i++)
                 HudHint(ih + "right_hints/interface_hint_element_container_right/interface_hint_element_right" + (i == 0 ? "" : $" ({i})"));
+            Build.Make(ih + "left_hints").Off();
+            Build.Make(ih + "right_hints").Off();
 
             // Progress hint panel: open button, tip line and six hint slots.
             const string hw = "/CANVAS/hint_system/hints_window/";

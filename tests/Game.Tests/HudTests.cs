@@ -1,0 +1,443 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cinemachine;
+using GameHost;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using Xunit;
+
+/// <summary>
+/// Jobs B10-B19: the dev console, tutorial and progress hints, subtitles, voice and dialogue,
+/// tooltips, cutscenes, footsteps, seagulls, small props and UI sounds, and the dev keys, played in
+/// the main scene (examples/Host/Stage.Hud.cs), and the rules they rest on.
+/// </summary>
+public class HudTests : IDisposable
+{
+    const string Console = "/CANVAS/console/", AnyKey = "/CANVAS/tutorial/any_key_hint/", Subtitle = "/CANVAS/subtitles_gui/text_content";
+    const string Hints = "/CANVAS/hint_system/hints_window/", Props = "/PROPS/", Flock = "/SEAGULLS/seagull_flock/";
+
+    // Errors and exceptions the game logs during a test.
+    readonly List<string> errors = new List<string>();
+    public HudTests() => Application.logMessageReceived += collect;
+    public void Dispose()
+    {
+        Application.logMessageReceived -= collect;
+        Config.Cheats.Console = Config.Logging.ColliderClicks = false;
+        Time.timeScale = 1;
+    }
+    void collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
+    }
+
+    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+    static GameObject Find(string path) => Play.Find(path);
+    static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
+    static bool Shown(string path) => Find(path).activeInHierarchy;
+    static int Started(string path) => FMODUnity.RuntimeManager.Started.Count(r => r.Path == path);
+    static Vector3 Player => QHelpers.Player.transform.position;
+
+    /// <summary>
+    /// Starts a new game as the player does: New game on the title menu, the load screen until it
+    /// asks for a key, then a key.
+    /// </summary>
+    static void NewGame()
+    {
+        Session.Launch();
+        Play.Click(Stage.EscMenu + "buttons/save_button");
+        Play.Wait(6.5f);
+        Play.Key(Key.Space);
+        Play.Frames(3);
+    }
+
+    /// <summary>
+    /// The player stands at a place (as after walking there), and the camera follows.
+    /// </summary>
+    static void Stand(Vector3 place)
+    {
+        QHelpers.Player.transform.position = place;
+        Play.Frames(2);
+    }
+
+    static void Use(string path)
+    {
+        Play.Look(path);
+        Play.Press("interact");
+    }
+
+    /// <summary>
+    /// Types a command into the open console and presses Enter; a click gives the field focus.
+    /// </summary>
+    static void Command(string line)
+    {
+        Play.Click(Console + "console_input");
+        Play.Type(line, true);
+    }
+
+    static string LastLine => Text(Console + "console_text").TrimEnd('\n').Split('\n').Last();
+
+    [Fact]
+    public void B10_ConsoleRunsTypedCommandsAndItsButtons()
+    {
+        NewGame();
+        Play.Press("console");
+        Assert.True(ScreenManager.IsActive("console"));
+        Play.Type("tp kishvar", true);
+        Assert.Equal(Find("/PLAYER_TRANSFORMS/player_pos_kishvar").transform.position, Player);
+        Assert.Equal("Command executed: tp kishvar", LastLine);
+
+        Play.Click(Console + "dev_shuff/teleport_panel/zones/zacks");
+        Assert.Equal(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position, Player);
+        Play.Click(Console + "dev_shuff/add_all_items");
+        Assert.Equal(InventoryGUI.validItems.Count, Inventory.ItemCount);
+        Assert.Equal("Command executed: addallitems", LastLine);
+
+        // The console key does not close it; escmenu does, without opening the esc menu.
+        Play.Press("console");
+        Assert.True(ScreenManager.IsActive("console"));
+        Play.Press("escmenu");
+        Assert.False(ScreenManager.SomethingActive);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ConsoleRejectsUnknownCommandsWrongArgumentCountsAndFailures()
+    {
+        NewGame();
+        Play.Press("console");
+        string[] lines = { "tp", "fly now", "jump", "ts abc", "ts 0", "ts 2" };
+        foreach (string line in lines) Command(line);
+        Assert.Equal(new[] { "Invalid number of arguments: tp", "Invalid number of arguments: fly now", "Invalid command: jump",
+            "Error executing command:ts abc", "Ejnye Tomi!! >:(", "Command executed: ts 0", "Command executed: ts 2" },
+            Text(Console + "console_text").TrimEnd('\n').Split('\n').Skip(1));
+        Assert.Equal(2, Time.timeScale);
+        Assert.Single(errors, e => e.StartsWith("TargetInvocationException"));
+
+        // The log keeps its last 25 lines.
+        Command("help");
+        Assert.Equal(25, Text(Console + "console_text").TrimEnd('\n').Split('\n').Length);
+        Assert.Equal("Command executed: help", LastLine);
+    }
+
+    [Fact]
+    public void B11_FirstPickupShowsTheInventoryHintWithItsKeyAndTheHintBarShowsKeys()
+    {
+        NewGame();
+        Use("/OBTAINABLES/beach_tower_key");
+        Play.Wait(0.4f);
+        Assert.True(Shown(AnyKey + "keys_text"));
+        Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
+        Assert.Equal("I", Text(AnyKey + "key/interface_hint_images/key/key_text"));
+        Play.Press("inventory");
+        Play.Wait(0.4f);
+        Assert.False(Shown(AnyKey + "keys_text"));
+        Play.Press("inventory");
+
+        // The second item asks to scroll; the third asks nothing.
+        Use("/OBTAINABLES/petrol_can");
+        Play.Wait(0.4f);
+        Assert.Equal("Choose the item you hold", Text(AnyKey + "keys_text"));
+        Assert.True(Shown(AnyKey + "key/interface_hint_images/scroll"));
+        Mouse.current.SetScroll(new Vector2(0, -1));
+        Play.Wait(0.4f);
+        Assert.False(Shown(AnyKey + "keys_text"));
+        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Wait(0.4f);
+        Assert.False(Shown(AnyKey + "keys_text"));
+
+        // Inspecting fills the hint bar: the leave hint with free_mouse's mouse icon.
+        Use("/INTERACTABLES/SANDBOX/postcard");
+        Play.Wait(0.5f);
+        const string back = "/CANVAS/interface_hints/left_hints/interface_hint_element_container_left/interface_hint_element_back/";
+        Assert.Equal("Leave", Text(back + "interface_hint_text"));
+        Assert.True(Shown(back + "interface_hint_images/interface_hint_images/right_click"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void HintsAreDroppedWhileAnotherShowsEndAfter30sAndNeverShowTwice()
+    {
+        NewGame();
+        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), true);
+        Play.Wait(0.4f);
+        Assert.Equal("Crouch", Text(AnyKey + "keys_text"));
+        Assert.Equal("Left Control", Text(AnyKey + "key/interface_hint_images/tab_ctrl_alt/key_text"));
+        // The pickup's hint is dropped while the crouch hint shows.
+        Use("/OBTAINABLES/beach_tower_key");
+        Assert.Equal("Crouch", Text(AnyKey + "keys_text"));
+        Play.Wait(30);
+        Assert.False(Shown(AnyKey + "keys_text"));
+
+        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), false);
+        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), true);
+        Play.Wait(0.4f);
+        Assert.False(Shown(AnyKey + "keys_text"));
+        Use("/OBTAINABLES/petrol_can");
+        Play.Wait(0.4f);
+        Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
+        Assert.Equal(new[] { "crouch" }, Tutorial.SaveGame().ShownHints);
+        NoErrors();
+    }
+
+    [Fact]
+    public void B12_ProgressHintsRevealOneByOneAndAreRemembered()
+    {
+        NewGame();
+        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Press("inventory");
+        Play.Click(Hints + "hints_button/hint_button");
+        Assert.Equal("Ask for one hint at a time. Each one tells a little more.", Text(Hints + "hints/hint_tip/popup_text"));
+        Assert.True(Shown(Hints + "hints/hint_0") && !Shown(Hints + "hints/hint_1"));
+        Play.Click(Hints + "hints/hint_0/hint_button");
+        Assert.Equal("There is a petrol can to take.", Text(Hints + "hints/hint_0/popup_text"));
+        Assert.True(Shown(Hints + "hints/hint_1"));
+        Play.Click(Hints + "hints/hint_1/hint_button");
+        Assert.Equal("Fill the can at the boat.", Text(Hints + "hints/hint_1/popup_text"));
+        Assert.False(Shown(Hints + "hints/hint_2"));
+        Assert.Equal(2, ProgressHints.SaveGame().AskedHints["petrol_can_forget"]);
+        Play.Press("inventory");
+        Assert.False(Shown("/CANVAS/hint_system"));
+
+        // Looking at a big panel shows its input hints in the hint bar, without the leave hint;
+        // looking away hides them.
+        Stand(new Vector3(-158, 0, 199.85f));
+        Play.Look("/PUZZLES/KISHVAR_GATE/town_station_electric_box_1/town_station_drag_collider");
+        Play.Wait(0.5f);
+        Assert.True(Shown("/CANVAS/interface_hints/right_hints"));
+        Assert.False(Shown("/CANVAS/interface_hints/left_hints/interface_hint_element_container_left/interface_hint_element_back"));
+        Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
+        Play.Wait(0.5f);
+        Assert.False(Shown("/CANVAS/interface_hints/right_hints"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnUnchangedStepFor20MinutesNudgesTowardsTheHintsUntilThePanelIsOpened()
+    {
+        // Twenty minutes pass in 5 s frames; the step is checked every minute.
+        NewGame();
+        Use("/OBTAINABLES/petrol_tube_1");
+        PlayerLoop.Run(1150, 5f);
+        Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
+        PlayerLoop.Run(300, 5f);
+        Assert.Equal("Stuck? Open the game menu for hints", Text(AnyKey + "keys_text"));
+
+        // A new game whose panel was opened is not nudged.
+        NewGame();
+        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Press("inventory");
+        Play.Click(Hints + "hints_button/hint_button");
+        Play.Press("inventory");
+        PlayerLoop.Run(1450, 5f);
+        Assert.False(Tutorial.IsHintCompleted("progress_hints"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void B13_VoiceLineSubtitleEndsWithItsEventAndTheDialogueRunsOnAnswers()
+    {
+        NewGame();
+        FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Emily Voice", 2);
+        Play.Walk(Find("/TRIGGERS/emily_uncle_zone"), true);
+        Play.Wait(0.5f);
+        var line = FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/DIALOG/Emily Voice");
+        Assert.Equal("My Uncle.. He went missing", line.Labels["Emily Voiceline"]);
+        Assert.True(Shown(Subtitle));
+        Assert.Equal("My uncle... he went missing.", Text(Subtitle + "/subtitle_text"));
+        Play.Wait(1.3f);
+        Assert.True(Shown(Subtitle));
+        Play.Wait(0.7f);
+        Assert.False(Shown(Subtitle));
+
+        // The dialogue system (StartDialogue has no caller in the game) types the question, then
+        // shows the answers; an answer moves on, and a "Q" answer closes it.
+        DialogueManager.StartDialogue("survey");
+        Play.Wait(4);
+        const string answers = "/CANVAS/dialogue_system/answers/dialogue_answer ";
+        Assert.Equal(DialogueManager.GetDialogue("survey").GetCurrentMainText(), Text("/CANVAS/dialogue_system/dialogue_system_question/text_content/subtitle_text"));
+        Assert.Equal("Begin", Text(answers + "(0)/subtitle_text"));
+        Play.Click(answers + "(0)/subtitle_text_frame");
+        Play.Wait(3);
+        Assert.Equal("How did you enjoy your flight?", Text("/CANVAS/dialogue_system/dialogue_system_question/text_content/subtitle_text"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void SubtitlesFollowTheSettingAndAStuckEventEndsAfter8s()
+    {
+        NewGame();
+        FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Emily Voice", 0);
+        EmilyVoicePlayer.Play("event:/DIALOG/Emily Voice", "Huh");
+        Play.Wait(7.5f);
+        Assert.True(Shown(Subtitle));
+        Play.Wait(1);
+        Assert.False(Shown(Subtitle));
+
+        // With subtitles off only the plane display shows.
+        SubtitleManager.SubtitlesEnabled = false;
+        SubtitleManager.ShowSubtitle("landing_bay.Huh", 1);
+        Play.Wait(0.5f);
+        Assert.False(Shown(Subtitle));
+        SubtitleManager.SpecialPlaneSubtitle(true);
+        SubtitleManager.ShowSubtitle("landing_bay.Huh", 1);
+        Play.Wait(0.5f);
+        Assert.Equal("Huh.", Text("/CANVAS/START_LOGO/plane_subtitles_gui/text_content/subtitle_text"));
+        Assert.True(Shown("/CANVAS/START_LOGO/plane_subtitles_gui/text_content"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void B15_CutsceneLocksTheScreenUntilItsAnimationEnds()
+    {
+        NewGame();
+        Play.Walk(Find("/TRIGGERS/pier_cutscene_zone"), true);
+        Assert.True(ScreenManager.IsActive("cutscene"));
+        Play.Press("escmenu");
+        Assert.True(ScreenManager.IsActive("cutscene"));
+        Play.Wait(3.1f);
+        Assert.False(ScreenManager.SomethingActive);
+        NoErrors();
+    }
+
+    [Fact]
+    public void B16_FootstepsTakeTheGroundTag()
+    {
+        NewGame();
+        Animator body = Find("/PLAYER/player_body").GetComponent<Animator>();
+        int before = Started("event:/SOUND FX/Footsteps");
+        body.SetBool("walking", true);
+        Play.Wait(1);
+        var steps = FMODUnity.RuntimeManager.Started.Where(r => r.Path == "event:/SOUND FX/Footsteps").Skip(before).ToList();
+        Assert.Equal(2, steps.Count);
+        Assert.All(steps, s => Assert.Equal("Wood", s.Labels["Footsteps"]));
+        Stand(Find("/PLAYER_TRANSFORMS/player_pos_kishvar").transform.position);
+        Play.Wait(0.5f);
+        Assert.Equal("Sand", FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/SOUND FX/Footsteps").Labels["Footsteps"]);
+        Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
+        Play.Wait(0.5f);
+        Assert.Equal("Default", FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/SOUND FX/Footsteps").Labels["Footsteps"]);
+        NoErrors();
+    }
+
+    [Fact]
+    public void B17_SeagullsFlyOffWhenThePlayerComesNear()
+    {
+        NewGame();
+        Transform gull = Find(Flock + "seagull_0").transform, other = Find(Flock + "seagull_1").transform;
+        Vector3 perch = gull.position;
+        Play.Walk(gull.gameObject, true);
+        Play.Wait(2);
+        Assert.True(gull.position.y > perch.y + 0.3f);
+        Assert.Equal(Find(Flock + "seagull_1").transform.position, other.position);
+        Play.Wait(8.5f);
+        Assert.False(gull.gameObject.activeSelf);
+        Play.Walk(Find(Flock + "reset_zone"), true);
+        Assert.True(gull.gameObject.activeSelf);
+        Assert.Equal(perch, gull.position);
+
+        // The perched gull takes off along its splines and lands back once the player is gone.
+        Transform perched = Find("/SEAGULLS/seagull_perched").transform;
+        Vector3 rest = perched.position;
+        Stand(rest + Vector3.back * 2);
+        Play.Wait(3);
+        Assert.True(perched.position.y > rest.y + 1);
+        Stand(Vector3.zero);
+        Play.Wait(15);
+        Assert.Equal(rest, perched.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void B18_PropsAnswerClicksAndLooksAndUiPartsPlayTheirSounds()
+    {
+        NewGame();
+        Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
+        Play.Look(Props + "desk_lamp");
+        Play.Press("interact");
+        Assert.False(Find(Props + "desk_lamp/light").activeSelf);
+        Assert.True(Find(Props + "desk_lamp/light_off").activeSelf);
+        Play.Press("interact");
+        Assert.True(Find(Props + "desk_lamp/light").activeSelf);
+        Play.Look(Props + "notice_board");
+        Assert.True(Find(Props + "notice_board/highlight").activeSelf);
+        Play.Look(Props + "mailbox");
+        Assert.False(Find(Props + "notice_board/highlight").activeSelf);
+        Play.Press("interact");
+        Play.Wait(0.6f);
+        Play.Press("interact");
+        Play.Wait(0.6f);
+        Assert.Equal(1, Started("event:/SOUND FX/Props/Mailbox Open"));
+        Assert.Equal(1, Started("event:/SOUND FX/Props/Mailbox Close"));
+
+        // The save icon's flipbook runs once and hides it.
+        Persistence.GetInstance.Autosave();
+        Play.Frames(2);
+        Assert.True(Shown("/CANVAS/save_notification/save_icon"));
+        Play.Wait(0.5f);
+        Assert.False(Shown("/CANVAS/save_notification/save_icon"));
+
+        // A pressed button's label moves down until released.
+        Play.Press("console");
+        GameObject button = Find(Console + "dev_shuff/add_all_items");
+        float y = button.transform.Find("Text").localPosition.y;
+        EventSystem.BeginDrag(button, Vector2.zero);
+        Assert.Equal(y - 10, button.transform.Find("Text").localPosition.y);
+        EventSystem.EndDrag();
+        Assert.Equal(y, button.transform.Find("Text").localPosition.y);
+        Play.Press("escmenu");
+
+        // The gamepad cursor in the esc menu: the stick moves it, and interact clicks what is under it.
+        Gamepad.current = new Gamepad();
+        Play.Press("escmenu");
+        Assert.True(Shown("/3d_canvas_camera/3d_canvas/3d_canvas_middle/controller_cursor"));
+        Gamepad.current.rightStick.SetValue(Vector2.right);
+        Play.Wait(0.3f);
+        Gamepad.current.rightStick.SetValue(Vector2.zero);
+        int downs = Started("event:/SOUND FX/Buttons/MouseDown");
+        Gamepad.current.buttonSouth.SetPressed(true);
+        Play.Frames();
+        Gamepad.current.buttonSouth.SetPressed(false);
+        Play.Frames();
+        Assert.Equal(downs + 1, Started("event:/SOUND FX/Buttons/MouseDown"));
+
+        // A camera shake fades out.
+        var vcam = QHelpers.MainVirtualCamera.GetComponent<CinemachineVirtualCamera>();
+        CamNoiseImpulse.Impulse(vcam);
+        Play.Frames(2);
+        Assert.InRange(vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain, 0.01f, 0.3f);
+        Play.Wait(0.3f);
+        Assert.Equal(0, vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
+        NoErrors();
+    }
+
+    [Fact]
+    public void B19_DevKeysLogClicksToggleTheCanvasAndWriteCaptures()
+    {
+        NewGame();
+        Config.Cheats.Console = Config.Logging.ColliderClicks = true;
+        var logged = new List<string>();
+        Application.logMessageReceived += (m, s, t) => logged.Add(m);
+        Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
+        Use(Props + "desk_lamp");
+        Assert.Contains(Props + "desk_lamp", logged);
+        Play.Key(Key.Insert);
+        Assert.False(Find("/CANVAS").GetComponent<Canvas>().enabled);
+        Play.Key(Key.Insert);
+        Assert.True(Find("/CANVAS").GetComponent<Canvas>().enabled);
+
+        // Screenshots go to Recordings under the working folder, 360 captures beside the data folder.
+        string[] folders = { Path.GetFullPath("Recordings"), Path.Combine(Application.dataPath, "Recordings") };
+        foreach (string f in folders) Directory.CreateDirectory(f);
+        int Files() => folders.SelectMany(Directory.GetFiles).Distinct().Count();
+        int before = Files();
+        Play.Key(Key.Numpad8);
+        Play.Key(Key.Numpad7);
+        Assert.Equal(before + 2, Files());
+        NoErrors();
+    }
+}
