@@ -45,8 +45,9 @@ public class Program : MonoBehaviour
         // The hint steps read the puzzles.
         ProgressHints.Start();
         start?.Invoke();
-        // A pending save loads last, into everything above.
-        Persistence.GetInstance.Start();
+        // A pending save loads last, into everything above, a frame later once the scene's
+        // components have started (the photo system loads into what its Start sets up).
+        Timeout.NextFrame(Persistence.GetInstance.Start);
         PlayerControl.Control(false);
     }
 

@@ -384,6 +384,7 @@ namespace UnityEngine
                 {
                     if (c is Transform || c.destroyed) continue;
                     var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                    if (c is Behaviour b) ((Behaviour)nc).on = b.on; // a disabled component stays disabled in the copy
                     go.Attach(nc);
                     map[c] = nc;
                 }
@@ -422,7 +423,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool on = true;
+        internal bool on = true;
         internal override bool IsEnabledFlag => on;
         public bool enabled
         {
