@@ -268,6 +268,14 @@ public class KnightMovePuzzle : Puzzle {
 		else dragFrom(slot);
 	}
 
+	// A solved panel loads shut: spare wrenches used up, the door closed, no slot clickable.
+	public override void LoadState() {
+		if (!completed) return;
+		wrenchesToUse.ForEach(wrench => wrench.SetActive(false));
+		Helpers.End(GoFind("station_energy_box_base/energy_box_door").GetComponent<Animation>(), "energy_wrench_box_close");
+		updateInteractTriggers();
+	}
+
 	private float SNAP_ANGLE = 9f;
 
 	private GameObject GoFind(string path) {

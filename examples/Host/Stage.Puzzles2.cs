@@ -142,24 +142,25 @@ namespace GameHost
         const string KnightRoot = "/PUZZLES/KISHVAR_GATE/town_station_electric_box_1";
 
         /// <summary>
-        /// The 4x4 panel (bottom-left corner empty) faces -X: rows go down, columns toward -Z, 0.1 apart.
+        /// The 4x4 panel (bottom-left corner empty) faces -X: rows go down, columns toward -Z, 0.25 apart
+        /// (centred at eye height and seen from 1 m, a slot's neighbours lie outside the 10-degree circle the interact key uses).
         /// </summary>
         static void KnightMove()
         {
             const string R = KnightRoot, W = R + "/wrench_transforms_layer_0/wrench_slot_";
-            Build.Make(R).At(-160, 1.5f, 200);
+            Build.Make(R).At(-160, 1.975f, 200);
             Build.Clip(R + "/station_energy_box_base/energy_box_door", "energy_wrench_box_close", 1f);
             for (int i = 0; i < 14; i++) Build.Make(R + "/station_energy_box_base/energy_box_door/wrenches_to_use/wrench_" + i);
             int[] cells = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 13, 14, 15 };
             for (int i = 0; i < 15; i++)
             {
-                Build.Make(W + i, typeof(InteractTrigger)).At(0, -(cells[i] / 4) * 0.1f, -(cells[i] % 4) * 0.1f);
+                Build.Make(W + i, typeof(InteractTrigger)).At(0, -(cells[i] / 4) * 0.25f, -(cells[i] % 4) * 0.25f);
                 Build.Clip(W + i + "/energy_wrench_prefab", "energy_wrench_place", 0.2f);
                 Build.Make(W + i + "/energy_wrench_prefab/wrench");
                 Build.Make(W + i + "/energy_wrench_prefab/wrench_hover");
                 Build.Clip(W + i + "/energy_wrench_panel_on", "wrench_puzzle_on_awake", 0.3f);
             }
-            BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.15f, -0.15f), new Vector3(0.0001f, 0.6f, 0.6f), "drag");
+            BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.375f, -0.375f), new Vector3(0.0001f, 1.2f, 1.2f), "drag");
             Build.Add<BigPanelHintSystem>(R + "/town_station_drag_collider").InputHints = new List<InterfaceInputHint>();
         }
     }

@@ -90,8 +90,22 @@ namespace UnityEngine
                     p.TypeNameHandling = TypeNameHandling.Auto;
                     p.ItemTypeNameHandling = TypeNameHandling.Auto;
                 }
+                else if (p.PropertyType == typeof(string) || p.PropertyType.IsArray
+                    || (p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(List<>)))
+                    p.ValueProvider = new EmptyForNull(p.ValueProvider, p.PropertyType);
                 return p;
             }
+        }
+
+        // Unity writes a null string, list or array field as an empty one, so it reads back empty.
+        class EmptyForNull : IValueProvider
+        {
+            readonly IValueProvider inner;
+            readonly Type type;
+            public EmptyForNull(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+            public void SetValue(object target, object value) => inner.SetValue(target, value);
+            public object GetValue(object target) => inner.GetValue(target)
+                ?? (type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
         }
     }
 }

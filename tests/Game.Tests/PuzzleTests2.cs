@@ -33,6 +33,7 @@ public class PuzzleTests2 : IDisposable
     static void NewGame()
     {
         Session.Launch();
+        FMODUnity.RuntimeManager.Started.Clear();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
         Play.Key(Key.Space);
@@ -99,7 +100,9 @@ public class PuzzleTests2 : IDisposable
 
     // --- D6 jigsaw map ---
 
-    static GameObject[] Pieces() => Enumerable.Range(0, 4).Select(i => Play.Find(J + "paper_puzzle_elements/paper_puzzle_part_" + i)).ToArray();
+    // The pieces, loose or in their scattered groups.
+    static GameObject[] Pieces() => Enumerable.Range(0, 4).Select(i => Play.Find(J + "paper_puzzle_elements").GetComponentsInChildren<Transform>(true)
+        .First(t => t.name == "paper_puzzle_part_" + i).gameObject).ToArray();
 
     static void ScatterMap()
     {
@@ -138,6 +141,39 @@ public class PuzzleTests2 : IDisposable
         Play.Wait(1.1f);
         Assert.False(On(J + "bt_paper_puzzle_CINECAM"));
         Assert.True(ScreenManager.IsActive("inspect_handler"));
+        Assert.Empty(errors);
+    }
+
+    static bool Taped(GameObject piece) => piece.GetComponentsInChildren<MeshRenderer>(true).Any(r => r.gameObject.name.StartsWith("cp_") && r.enabled);
+
+    [Fact]
+    public void D6_JigsawPiecesMoveOnlyScatteredTurnedAlikeAndOnTheBoard()
+    {
+        NewGame();
+        GameObject[] pieces = Pieces();
+        Enter(J + "bt_paper_puzzle_CINECAM/bt_paper_puzzle_zoom_slot", -201.5f);
+        // Before the scatter the pieces stay put.
+        Vector3 at = pieces[1].transform.position;
+        Carry(pieces[1], 1, at + Vector3.left * 0.1f);
+        Assert.Equal(at, pieces[1].transform.position);
+
+        Use(J + "paper_puzzle_element_scatter");
+        Play.Wait(1.3f);
+        // At its place but still a quarter turn off, piece 1 does not join; turned right, it does.
+        Vector3 place = pieces[0].transform.position + Stage.JigsawSolved[1] - Stage.JigsawSolved[0];
+        Carry(pieces[1], 0, place);
+        Assert.False(Taped(pieces[1]));
+        Assert.NotSame(pieces[0].transform.parent, pieces[1].transform.parent);
+        Carry(pieces[1], 1, place);
+        Assert.True(Taped(pieces[1]) && Taped(pieces[0]));
+        Assert.Same(pieces[0].transform.parent, pieces[1].transform.parent);
+        Assert.True(Anim(J + "tape_roll_container").isPlaying);
+
+        // Carried past the board's corner, a piece stops at its edges.
+        Carry(pieces[3], 0, Play.Find(J + "paper_puzzle_elements").transform.TransformPoint(new Vector3(0.55f, 0, 0.35f)));
+        Vector3 local = pieces[3].transform.parent.localPosition;
+        Assert.Equal((0.375f, 0.22f), (local.x, local.z));
+        Assert.False(Puzzle<JigsawPuzzle>().IsCompleted);
         Assert.Empty(errors);
     }
 
@@ -233,7 +269,7 @@ public class PuzzleTests2 : IDisposable
     // --- D10 knight-move wrench panel ---
 
     static string Slot(int i) => K + "wrench_transforms_layer_0/wrench_slot_" + i;
-    static void GoToPanel() => GoTo(-161.2f, 199.85f);
+    static void GoToPanel() => GoTo(-161f, 199.625f);
     // Aims at a slot and presses interact: picks up there, or places the held wrench towards it.
     static void Wrench(int slot, float wait = 0.3f)
     {
@@ -254,6 +290,152 @@ public class PuzzleTests2 : IDisposable
         Assert.True(Anim(K + "station_energy_box_base/energy_box_door").IsPlaying("energy_wrench_box_close"));
         Assert.Equal(0, Spares());
         Assert.All(Enumerable.Range(0, 15), i => Assert.False(Play.Find(Slot(i)).GetComponent<InteractTrigger>().enabled));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void D7_LatchFailsByLeadingDialsAndIgnoresInputWhileAClipPlays()
+    {
+        NewGame();
+        EnterLatch();
+        PressLatch();
+        Assert.True(Anim(A).IsPlaying("arrow_dial_fail_dial_0"));
+        // While the clip plays, drags and presses change nothing.
+        Dial(0, false);
+        Assert.Equal(new[] { 5, 2, 2, 3 }, Dials());
+        Play.Wait(0.5f);
+        // Dial 0 down wraps 5 to 0 and takes dial 2 along: one leading dial right.
+        Dial(0, false);
+        Assert.Equal(new[] { 0, 2, 3, 3 }, Dials());
+        PressLatch();
+        Assert.True(Anim(A).IsPlaying("arrow_dial_fail_dial_1"));
+        Assert.False(Anim(A).IsPlaying("arrow_dial_fail_dial_0"));
+        Assert.False(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void D8_HangingUpClearsTheDigitsAndOnlyTheEndKeyWorksInACall()
+    {
+        NewGame();
+        EnterPhone();
+        Dial(0, 1, 2, 3, 4, 5);
+        // Leaving the view hangs up: the tone fades and the digits are gone.
+        Play.Press("free_mouse");
+        Play.Wait(0.5f);
+        Assert.Equal("Phone Down", Labels("event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Mechanical", "Telephone Mechanical").Last());
+        EnterPhone();
+        Dial(6);
+        Play.Wait(0.4f);
+        Assert.DoesNotContain("Please Insert Your Card", Labels(Tone, "Phone Button"));
+        // A second key within 0.2 s of the last is not taken.
+        Use(T + "street_phone_panel/button_7");
+        Use(T + "street_phone_panel/button_8");
+        Play.Wait(0.2f);
+        Dial(0, 1, 2, 3, 4);
+        Play.Wait(0.4f);
+        Assert.Equal(new[] { "7", "8", "1", "2", "3", "4", "5", "Please Insert Your Card" }, Labels(Tone, "Phone Button").TakeLast(8));
+        // In the call other keys do nothing; the end key hangs up to a dial tone.
+        Dial(3);
+        Dial(12);
+        Assert.Equal(new[] { "Please Insert Your Card", "Dial Tone" }, Labels(Tone, "Phone Button").TakeLast(2));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void D9_CalendarTurnsOnlyInItsViewOnePageAtATimeWithinItsPages()
+    {
+        NewGame();
+        GoTo(-171.5f, 200);
+        Play.Press("forward");
+        Assert.Equal("", Turning());
+        EnterCalendar();
+        Play.Press("forward");
+        Play.Press("backward");
+        Assert.Equal("3+", Turning());
+        Play.Wait(0.7f);
+        Play.Press("forward");
+        Assert.Equal("", Turning());
+        foreach (string turn in new[] { "3-", "2-", "1-", "" })
+        {
+            Play.Press("backward");
+            Assert.Equal(turn, Turning());
+            Play.Wait(0.7f);
+        }
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void D10_KnightOnlyJumpsAndUndoOrResetTakesWrenchesBack()
+    {
+        NewGame();
+        GoToPanel();
+        Wrench(0);
+        Wrench(6);
+        Wrench(14);
+        Assert.Equal(12, Spares());
+        // Slot 13 is no knight's jump from 14: nothing is placed.
+        Wrench(13);
+        Assert.Equal(12, Spares());
+        // The undo key, then a click on the previous slot, each take the last wrench back.
+        Play.Key(Key.Backspace);
+        Play.Wait(0.3f);
+        Assert.Equal(13, Spares());
+        Wrench(0);
+        Assert.Equal(14, Spares());
+        Wrench(6);
+        Wrench(14);
+        Wrench(9);
+        Assert.Equal(11, Spares());
+        // The reset key takes all back one by one, and every slot can be picked again.
+        Play.Key(Key.R);
+        Play.Wait(1f);
+        Assert.Equal(14, Spares());
+        Assert.All(Enumerable.Range(0, 15), i => Assert.True(Play.Find(Slot(i)).GetComponent<InteractTrigger>().enabled));
+        Assert.Empty(errors);
+    }
+
+    // --- Save and load ---
+
+    [Fact]
+    public void LoadRestoresPageLatchPanelAndScatteredMap()
+    {
+        NewGame();
+        EnterCalendar();
+        Play.Press("forward");
+        Play.Wait(0.7f);
+        Play.Press("free_mouse");
+        ScatterMap();
+        Play.Press("free_mouse");
+        GoToPanel();
+        foreach (int slot in Tour) Wrench(slot);
+        EnterLatch();
+        Dial(2, false);
+        Dial(1, true);
+        Dial(3, true);
+        Dial(3, true);
+        PressLatch();
+        Play.Wait(1f);
+        Continue();
+
+        Assert.Equal(3, Saved<CalendarPuzzle>().GetProperty("currentPage").GetInt32());
+        Assert.Equal(0.6f, Pages["calendar_page_turn_3"].time);
+        Assert.True(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
+        Assert.Equal(1f, Anim(A)["arrow_dial_open"].time);
+        Assert.Equal(new[] { 0, 0, 0, 0 }, Dials());
+        Assert.True(Puzzle<KnightMovePuzzle>().IsCompleted);
+        Assert.Equal(1f, Anim(K + "station_energy_box_base/energy_box_door")["energy_wrench_box_close"].time);
+        Assert.Equal(0, Spares());
+        Assert.All(Enumerable.Range(0, 15), i => Assert.False(Play.Find(Slot(i)).GetComponent<InteractTrigger>().enabled));
+        // The map scatters again and its pieces join; the page turns back from 3.
+        GameObject[] pieces = Pieces();
+        Enter(J + "bt_paper_puzzle_CINECAM/bt_paper_puzzle_zoom_slot", -201.5f);
+        for (int i = 1; i < 4; i++) JoinToFirst(pieces, i);
+        Assert.True(Puzzle<JigsawPuzzle>().IsCompleted);
+        Play.Press("free_mouse");
+        EnterCalendar();
+        Play.Press("backward");
+        Assert.Equal("3-", Turning());
         Assert.Empty(errors);
     }
 }

@@ -34,10 +34,10 @@ public static class Session
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         RagequitPreventer.QuitPermitted = false;
-        // A new process has no timeouts or tweens pending from the last game, and a locked mouse.
+        // A new process has no free mouse and no pending timeouts or tweens from the last run.
+        typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         foreach (var (t, f) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
             ((System.Collections.IList)t.GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
         Stage.Register();
         Stage.Start();
