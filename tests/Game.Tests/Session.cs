@@ -32,13 +32,14 @@ public static class Session
         InputSystem.Reset();
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // A new process has no timeouts or tweens pending from the last run, and a locked mouse.
+        foreach (var (t, list) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
+            ((System.Collections.IList)t.GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         RagequitPreventer.QuitPermitted = false;
-        // A new process has no free mouse and no pending timeouts or tweens from the last run.
         typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        foreach (var (t, f) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
-            ((System.Collections.IList)t.GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
+        FMODUnity.RuntimeManager.Started.Clear();
         Stage.Register();
         Stage.Start();
     }
