@@ -33,7 +33,6 @@ public class PuzzleTests2 : IDisposable
     static void NewGame()
     {
         Session.Launch();
-        FMODUnity.RuntimeManager.Started.Clear();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
         Play.Key(Key.Space);
