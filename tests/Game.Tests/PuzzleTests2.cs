@@ -397,7 +397,7 @@ public class PuzzleTests2 : IDisposable
     // --- Save and load ---
 
     [Fact]
-    public void LoadRestoresPageLatchPanelAndScatteredMap()
+    public void LoadRestoresPageLatchPanelMapAndPhone()
     {
         NewGame();
         EnterCalendar();
@@ -431,10 +431,20 @@ public class PuzzleTests2 : IDisposable
         Enter(J + "bt_paper_puzzle_CINECAM/bt_paper_puzzle_zoom_slot", -201.5f);
         for (int i = 1; i < 4; i++) JoinToFirst(pieces, i);
         Assert.True(Puzzle<JigsawPuzzle>().IsCompleted);
+        Play.Wait(1.5f);
         Play.Press("free_mouse");
         EnterCalendar();
         Play.Press("backward");
         Assert.Equal("3-", Turning());
+        // The finished map loads finished; the telephone, which keeps nothing, still calls.
+        Continue();
+        Assert.False(On(J + "paper_puzzle_elements"));
+        Assert.False(On(J + "bt_paper_puzzle_CINECAM"));
+        Assert.True(On(J + "paper_puzzle_elements_done"));
+        EnterPhone();
+        Dial(0, 1, 2, 3, 4, 5, 6);
+        Play.Wait(0.4f);
+        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
         Assert.Empty(errors);
     }
 }
