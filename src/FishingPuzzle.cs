@@ -44,6 +44,8 @@ public class FishingPuzzle : Puzzle
 
                 if (Helpers.SecondsPassedSince(0.7f, lastReelClick))
                 {
+                    // The rod was frozen 0.3 s after the last press; the fail plays at full speed.
+                    anim.speed = 1;
                     setTrigger("FAIL");
                     bobberObject.GetComponent<UnityEngine.Animation>().Play("fishing_float_reeling_fail");
                     setSpringBobber(true);
@@ -97,12 +99,13 @@ public class FishingPuzzle : Puzzle
             // The bobber leaves the rod 0.6 s into the throw. The bite comes 10 to 25 s after the
             // press.
             Timeout.SetTimeout(0.6f, throwIn);
-            Timeout.SetTimeout(UnityEngine.Random.Range(10f, 25f), bite);
+            biteTimeout = Timeout.SetTimeout(UnityEngine.Random.Range(10f, 25f), bite);
         }
         else if (isState("P2 Loop"))
         {
-            // Pressing before the bite fails the cast.
+            // Pressing before the bite fails the cast, and its fish no longer bites.
             setTrigger("FAIL");
+            Timeout.CancelTimeout(biteTimeout);
         }
         else if (isState("P2 Start Catch Indication"))
         {
@@ -135,6 +138,7 @@ public class FishingPuzzle : Puzzle
     {
         setTrigger("EXIT");
         inCinecam = false;
+        Timeout.CancelTimeout(biteTimeout);
     }
 
     private void throwIn()
@@ -210,6 +214,7 @@ public class FishingPuzzle : Puzzle
     private UnityEngine.Animator anim;
     private States currentState = States.NotFishing;
     private float lastReelClick;
+    private int biteTimeout;
     private float bobberLanded;
     private bool inCinecam;
     private UnityEngine.GameObject bobberObject;

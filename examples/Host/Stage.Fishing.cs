@@ -9,13 +9,15 @@ namespace GameHost
         public const string FishingRoot = "/PUZZLES/LANDING_BAY/FISHING/";
         public static readonly Vector3 FishingSpot = new Vector3(0, 0, -40);
 
-        // D15: the fishing side scene, with the player, the shared UI and the HUD.
+        // D15: the fishing side scene (a developer's one: without the console switch the photo camera asks the
+        // main scene's survey), with the player, the shared UI, the HUD and the photo parts.
         static void Fishing()
         {
             Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
             Player();
             SharedUi();
             Hud();
+            Photo();
 
             const string spot = FishingRoot + "fishing_spot_1_CINECAM/", rod = spot + "pole_hand_cam_container/";
             Build.Make(spot).transform.position = FishingSpot + new Vector3(0, 1.2f, 1.2f);

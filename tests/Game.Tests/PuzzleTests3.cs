@@ -14,7 +14,11 @@ public class PuzzleTests3 : IDisposable
 {
     readonly List<string> errors = new List<string>();
     public PuzzleTests3() => Application.logMessageReceived += collect;
-    public void Dispose() => Application.logMessageReceived -= collect;
+    public void Dispose()
+    {
+        Application.logMessageReceived -= collect;
+        Config.Cheats.Console = false;
+    }
     void collect(string message, string stack, LogType type)
     {
         if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
@@ -54,10 +58,14 @@ public class PuzzleTests3 : IDisposable
         Play.Release("interact");
     }
 
-    // Scrolls to a carried item, so it is the one in hand.
+    // Scrolls down to a carried item, so it is the one in hand.
     static void Hold(string item)
     {
-        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++) Play.Press("next");
+        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++)
+        {
+            UnityEngine.InputSystem.Mouse.current.SetScroll(new Vector2(0, -120));
+            Play.Frames(2);
+        }
         Assert.Equal(item, Inventory.ActiveItem);
     }
 
@@ -212,6 +220,157 @@ public class PuzzleTests3 : IDisposable
         Scrub();
         Play.Press("free_mouse");
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+        NoErrors();
+    }
+
+    static string Led(string led) => new[] { "led_off", "led_on", "led_green", "led_red" }.Single(s => On(P.Window + "photo_window/photo_window_panel/" + led + "/" + s));
+
+    // The player's way to the booth's papers: the visa printed at the office (with the number typed), the
+    // lens cleaned with the wet sponge.
+    static void PrintVisa(params string[] number)
+    {
+        TakeRibbon();
+        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
+        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
+        Type(number);
+        Type("enter");
+        Play.Wait(2.1f);
+        Play.Press("free_mouse");
+    }
+
+    static void CleanLens()
+    {
+        GoTo(P.SinkSpot);
+        Use("/sponge_pickup");
+        Use(P.Tap + "tap_water_slot");
+        Play.Wait(1.2f);
+        Play.Press("free_mouse");
+        GoTo(P.BoothSpot);
+        Use(P.Lens + "sponge_zoomslot");
+        Scrub();
+        Play.Press("free_mouse");
+    }
+
+    // Raises (or lowers) the booth's chair by dragging its handle left (or right), a step at a time.
+    static void Chair(int steps)
+    {
+        for (int i = 0; i < Math.Abs(steps); i++)
+        {
+            Drag(P.Chair + "chair_rota_part/chair_rota_slot", P.Chair + "chair_rota_part/rota_" + (steps > 0 ? "left" : "right") + "_collider");
+            Play.Wait(1.6f);
+        }
+    }
+
+    static void Insert(string item, string reader)
+    {
+        Hold(item);
+        Use(P.Booth_ + reader + "/" + reader + "_slot");
+    }
+
+    // The passport goes in, the player sits in the chair's view for the flash, and the booth gives its verdict.
+    static void TakePhoto()
+    {
+        Insert("passport", "passport_reader");
+        Use(P.Chair + "visa_check_chair_CINECAM/visa_check_chair_zoom_slot");
+        Play.Wait(14f);
+        Play.Press("free_mouse");
+    }
+
+    [Fact]
+    public void D13_GoodPhotoAndPapers_OpenTheBoothDoor()
+    {
+        NewGame();
+        Inventory.Obtain("visa_ticket");
+        Inventory.Obtain("passport");
+        PrintVisa("2", "7", "1", "8");
+        CleanLens();
+        Chair(3);
+        TakePhoto();
+        Assert.Equal("led_green", Led("leds/camera_led"));
+        Play.Wait(7.5f);
+        Insert("visa_ticket", "ticket_visa_reader_1");
+        Insert("visa_done_1", "ticket_visa_reader_2");
+        var pb = Puzzle<PhotoBoothPuzzle>(); var F = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        Console.WriteLine("DBG state " + typeof(PhotoBoothPuzzle).GetField("machineState", F).GetValue(pb) + " slots " + string.Join(",", (string[])typeof(PhotoBoothPuzzle).GetField("itemsInSlots", F).GetValue(pb)) + " inv " + string.Join(",", Enumerable.Range(0, Inventory.ItemCount).Select(Inventory.ItemInSlot)));
+        Play.Wait(8f);
+        Console.WriteLine("DBG state " + typeof(PhotoBoothPuzzle).GetField("machineState", F).GetValue(pb) + " slots " + string.Join(",", (string[])typeof(PhotoBoothPuzzle).GetField("itemsInSlots", F).GetValue(pb)) + " leds " + Led("leds/approval_led") + Led("leds/visa_led"));
+        Assert.True(On(P.Window + "give_papers_drawer_1/drawer_content/passport_done"));
+        Use(P.Window + "give_papers_drawer_1/drawer_content/passport_done");
+        Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted);
+        Assert.True(Play.Find(P.Booth_ + "visa_check_booth_doors").GetComponent<Animation>().IsPlaying("visa_booth_rota_door_3"));
+        Assert.Equal("passport", Inventory.ActiveItem);
+        NoErrors();
+    }
+
+    static Animator Rod => Play.Find(Stage.FishingRoot + "fishing_spot_1_CINECAM/pole_hand_cam_container").GetComponent<Animator>();
+    static bool RodIs(string state) => Rod.GetCurrentAnimatorStateInfo(0).IsName(state);
+
+    // The player travels to the fishing spot, a developer's side scene (the game's loader brings it in), and
+    // takes the rod.
+    static void GoFishing()
+    {
+        Session.Launch();
+        Config.Cheats.Console = true;
+        LoadScene.Load(Stage.FishingScene);
+        Play.Wait(1.5f);
+        Play.Key(UnityEngine.InputSystem.Key.Space);
+        Play.Frames(3);
+        GoTo(Stage.FishingSpot);
+        Use(Stage.FishingRoot + "fishing_spot_1_CINECAM/fishing_spot_1_zoom_slot");
+        Play.Wait(0.6f);
+    }
+
+    // Casts and waits for the bite (10 to 25 s).
+    static void Cast()
+    {
+        Play.Press("interact");
+        for (int i = 0; i < 30 * 60 && !RodIs("P2 Start Catch Indication"); i++) Play.Frames();
+        Assert.True(RodIs("P2 Start Catch Indication"));
+    }
+
+    // Reels in with a click every interval seconds while the rod reels, then lets the rod settle.
+    static void Reel(float interval)
+    {
+        Play.Press("interact");
+        for (int i = 0; i < 40 && RodIs("P3 Reeling Mid"); i++)
+        {
+            Play.Wait(interval);
+            Play.Press("interact");
+        }
+        Play.Wait(1f);
+    }
+
+    [Fact]
+    public void D15_CastBiteAndReel_LandsAFish()
+    {
+        GoFishing();
+        Assert.True(RodIs("P1 Loop"));
+        Cast();
+        Reel(0.2f);
+        Assert.True(RodIs("P3 Have a Fish loop"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D15_EarlyPullOrSlackReel_FailsAndTheRodCastsAgain()
+    {
+        GoFishing();
+        Play.Press("interact");
+        Play.Wait(1.2f);
+        Assert.True(RodIs("P2 Loop"));
+        Play.Press("interact");
+        Play.Wait(0.6f);
+        Assert.True(RodIs("P1 Loop"));
+
+        Cast();
+        Play.Press("interact");
+        Play.Wait(1.5f);
+        Assert.True(RodIs("P1 Loop"));
+        Play.Press("interact");
+        Play.Wait(1.2f);
+        Assert.True(RodIs("P2 Loop"));
+        Play.Press("free_mouse");
+        Assert.True(RodIs("Idle"));
         NoErrors();
     }
 }
