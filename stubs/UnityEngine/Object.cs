@@ -149,15 +149,20 @@ namespace UnityEngine
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
-            var list = new List<T>();
-            foreach (GameObject go in SceneManager.AllGameObjects())
-            {
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                if (go is T tg) list.Add(tg);
-                foreach (Component c in go.comps)
-                    if (c is T tc && !c.destroyed) list.Add(tc);
-            }
-            return list.ToArray();
+            if (typeof(Component).IsAssignableFrom(typeof(T)))
+                return All(typeof(T)).Where(c => !c.destroyed && (includeInactive || c.go.activeInHierarchy)).Cast<T>().ToArray();
+            return SceneManager.AllGameObjects().Where(g => includeInactive || g.activeInHierarchy).OfType<T>().ToArray();
+        }
+
+        // Every component of a type in the loaded scenes, in hierarchy order, kept until the hierarchy changes.
+        internal static int version;
+        static readonly Dictionary<Type, (int version, Component[] all)> cache = new Dictionary<Type, (int, Component[])>();
+        internal static Component[] All(Type type)
+        {
+            if (cache.TryGetValue(type, out var hit) && hit.version == version) return hit.all;
+            Component[] all = SceneManager.AllGameObjects().SelectMany(g => g.comps).Where(type.IsInstanceOfType).ToArray();
+            cache[type] = (version, all);
+            return all;
         }
     }
 
@@ -243,6 +248,7 @@ namespace UnityEngine
 
         void Attach(Component c)
         {
+            version++;
             c.go = this;
             comps.Add(c);
         }
@@ -261,6 +267,7 @@ namespace UnityEngine
                 rt.go = this;
                 rt.TakeOver(tr);
                 comps[comps.IndexOf(tr)] = rt;
+                version++;
                 tr.destroyed = true;
                 tr = rt;
                 return rt;
@@ -339,6 +346,7 @@ namespace UnityEngine
         internal void MoveToScene(Scene.Data data)
         {
             if (tr.parent != null) return;
+            version++;
             sceneData?.roots.Remove(this);
             sceneData = data;
             data.roots.Add(this);
@@ -347,6 +355,7 @@ namespace UnityEngine
         internal void Kill()
         {
             if (destroyed) return;
+            version++;
             if (activeInHierarchy && !Lifecycle.Suspended) foreach (GameObject g in Tree()) g.SleepComponents();
             foreach (GameObject g in Tree().ToList())
             {
@@ -363,6 +372,7 @@ namespace UnityEngine
 
         internal void KillComponent(Component c)
         {
+            version++;
             if (c.enabledCalled) { c.enabledCalled = false; Lifecycle.Call(c, "OnDisable"); }
             if (c.awoken) Lifecycle.Call(c, "OnDestroy");
             c.destroyed = true;

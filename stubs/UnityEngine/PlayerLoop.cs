@@ -46,7 +46,7 @@ namespace UnityEngine
                 Time.frameCount++;
                 SceneManager.ProcessPending();
                 EarlyUpdate?.Invoke();
-                List<Component> all = Live();
+                Component[] all = Live();
                 foreach (Component c in all)
                     if (!c.started && Runs(c))
                     {
@@ -82,10 +82,10 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-4f; t += deltaTime) Frame(deltaTime);
         }
 
-        static List<Component> Live() => SceneManager.AllGameObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.comps).ToList();
+        static Component[] Live() => Object.All(typeof(Component));
         static bool Runs(Component c) => !c.destroyed && c.awoken && c.IsEnabledFlag && c.go.activeInHierarchy;
 
-        static void Pass(List<Component> all, string message)
+        static void Pass(Component[] all, string message)
         {
             foreach (Component c in all)
                 if (c.started && Runs(c) && Lifecycle.Has(c, message)) Lifecycle.Call(c, message);

@@ -69,6 +69,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void AddRoot(GameObject go)
         {
+            Object.version++;
             go.sceneData = building ?? ActiveData;
             go.sceneData.roots.Add(go);
         }
@@ -166,6 +167,7 @@ namespace UnityEngine.SceneManagement
                 foreach (Scene.Data s in loaded.ToList()) Unload(s);
             Scene.Data data = NewData(name, index);
             loaded.Add(data);
+            Object.version++;
             if (mode == LoadSceneMode.Single || active == null) active = data;
             building = data;
             Lifecycle.Suspended = true;
@@ -183,6 +185,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject r in s.roots.ToList()) Object.Kill(r);
             s.isLoaded = false;
             loaded.Remove(s);
+            Object.version++;
             if (active == s) active = loaded.FirstOrDefault();
             sceneUnloaded?.Invoke(new Scene(s));
         }

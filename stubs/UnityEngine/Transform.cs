@@ -25,6 +25,7 @@ namespace UnityEngine
         public void SetSiblingIndex(int i)
         {
             if (parentT == null) return;
+            version++;
             parentT.children.Remove(this);
             parentT.children.Insert(Mathf.Clamp(i, 0, parentT.children.Count), this);
         }
@@ -37,6 +38,7 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentT) return;
+            version++;
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             bool was = gameObject.activeInHierarchy;
