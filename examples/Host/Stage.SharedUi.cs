@@ -12,7 +12,7 @@ namespace GameHost
         public const string Content = EscMenu + "settings/settings_panel/viewport/content/";
 
         // The rebindable actions, each a row of the controls tab (BindingsManager's list).
-        public static readonly string[] Bindings = { "interact", "forward", "backward", "strafe_left", "turn_left", "strafe_right",
+        static readonly string[] Bindings = { "interact", "forward", "backward", "strafe_left", "turn_left", "strafe_right",
             "turn_right", "jump", "sprint", "crouch", "zoom", "free_mouse", "next", "previous", "inventory", "notebook", "photo",
             "undo", "reset", "map", "flash", "interact_helper", "ingame_menu", "photo_hand_inspect" };
 
