@@ -16,7 +16,8 @@ namespace GameHost
         static readonly string[] layers = { "PLAYER", "drag", "static", "slot" };
 
         /// <summary>
-        /// The items the inventory knows (one prebuilt object per item in each 3D inventory slot).
+        /// Items the inventory knows (one prebuilt object per item in each 3D inventory slot); the
+        /// puzzle parts add the ones only they use.
         /// </summary>
         static readonly string[] Items = { "coin_20", "coin_50", "coin_100", "petrol_can", "petrol_can_full", "petrol_tube",
             "sponge", "sponge_wet", "sinister_snack_0", "old_key", "visa_ticket", "visa_done_1", "passport" };
