@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class CheckboxControl : UIControl {
 
-    void OnEnable() {
+    void Awake() {
         GetComponent<Toggle>().onValueChanged.AddListener(valueChanged);
     }
 

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class DropdownControl : UIControl, IPointerUpHandler, IDeselectHandler {
 
-    void OnEnable() {
+    void Awake() {
         GetComponent<Dropdown>().onValueChanged.AddListener(valueChanged);
     }
 

@@ -6,7 +6,7 @@ public class SliderControl : UIControl, IPointerDownHandler {
 
     float sliderTickCooldown = 0;
 
-    void OnEnable() {
+    void Awake() {
         GetComponent<Slider>().onValueChanged.AddListener(valueChanged);
     }
 

@@ -95,7 +95,7 @@ namespace GameHost
             // Tooltip label (hidden), save icon (first child hidden), fps meter.
             Build.Make("/CANVAS/tooltip", typeof(RectTransform), typeof(LayoutElement)).Off();
             Build.Many("/CANVAS/tooltip", HudText, "Title", "Text");
-            Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 40;
+            Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 25;
             UISpriteAnimation spin = Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off().AddComponent<UISpriteAnimation>();
             spin.Image = spin.GetComponent<Image>();
             spin.SpriteArray = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
@@ -118,7 +118,8 @@ namespace GameHost
 
             // Seagulls: a flock that scatters on contact (a reset zone puts it back), and a perched gull on splines.
             const string flock = "/SEAGULLS/seagull_flock";
-            Build.Make(flock, typeof(SeagullFlyawayCollider)).At(20, 0, 20);
+            Build.Make(flock).At(20, 0, 20);
+            Build.Add<SeagullFlyawayCollider>(flock).duration = 3;
             for (int i = 0; i < 2; i++)
             {
                 Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);

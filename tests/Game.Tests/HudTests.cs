@@ -292,6 +292,33 @@ public class HudTests : IDisposable
     }
 
     [Fact]
+    public void B14_HoveringAPhotosMarkShowsItsTooltipAfterAMoment()
+    {
+        NewGame();
+        // A photo of the seagull sight (the camera before the survey needs the console cheat).
+        Config.Cheats.Console = true;
+        Play.Look("/PHOTO_SIGHTS/seagull");
+        Play.Press("photo");
+        Play.Wait(0.7f);
+        Play.Press("click");
+        Play.Press("photo");
+        Play.Press("notebook");
+        Play.Wait(0.7f);
+        GameObject mark = PhotoSystem.Instance.allPhotos[0].transform.Find("category/Animal").gameObject;
+        EventSystem.Hover(mark);
+        Play.Wait(0.5f);
+        Assert.False(Shown("/CANVAS/tooltip"));
+        Play.Wait(0.3f);
+        Assert.True(Shown("/CANVAS/tooltip"));
+        Assert.Equal("Seagull", Text("/CANVAS/tooltip/Title"));
+        Assert.Equal("A gull resting by the water.", Text("/CANVAS/tooltip/Text"));
+        Assert.True(Find("/CANVAS/tooltip").GetComponent<UnityEngine.UI.LayoutElement>().enabled);
+        EventSystem.Unhover();
+        Assert.False(Shown("/CANVAS/tooltip"));
+        NoErrors();
+    }
+
+    [Fact]
     public void B15_CutsceneLocksTheScreenUntilItsAnimationEnds()
     {
         NewGame();
@@ -299,8 +326,15 @@ public class HudTests : IDisposable
         Assert.True(ScreenManager.IsActive("cutscene"));
         Play.Press("escmenu");
         Assert.True(ScreenManager.IsActive("cutscene"));
-        Play.Wait(3.1f);
+        Vector3 at = Player;
+        Play.Hold("forward");
+        Play.Wait(0.5f);
+        Assert.Equal(at, Player);
+        Play.Wait(2.6f);
         Assert.False(ScreenManager.SomethingActive);
+        Play.Wait(0.2f);
+        Assert.NotEqual(at, Player);
+        Play.Release("forward");
         NoErrors();
     }
 
@@ -329,12 +363,12 @@ public class HudTests : IDisposable
     {
         NewGame();
         Transform gull = Find(Flock + "seagull_0").transform, other = Find(Flock + "seagull_1").transform;
-        Vector3 perch = gull.position;
+        Vector3 perch = gull.position, otherPerch = other.position;
         Play.Walk(gull.gameObject, true);
-        Play.Wait(2);
+        Play.Wait(1.5f);
         Assert.True(gull.position.y > perch.y + 0.3f);
-        Assert.Equal(Find(Flock + "seagull_1").transform.position, other.position);
-        Play.Wait(8.5f);
+        Assert.Equal(otherPerch, other.position);
+        Play.Wait(1.6f);
         Assert.False(gull.gameObject.activeSelf);
         Play.Walk(Find(Flock + "reset_zone"), true);
         Assert.True(gull.gameObject.activeSelf);
@@ -347,8 +381,13 @@ public class HudTests : IDisposable
         Play.Wait(3);
         Assert.True(perched.position.y > rest.y + 1);
         Stand(Vector3.zero);
-        Play.Wait(15);
+        Play.Wait(7);
         Assert.Equal(rest, perched.position);
+        // Its spline animation runs only while it is in view.
+        Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
+        Assert.False(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
+        Play.Look(perched.gameObject);
+        Assert.True(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
         NoErrors();
     }
 
@@ -412,6 +451,35 @@ public class HudTests : IDisposable
         Assert.InRange(vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain, 0.01f, 0.3f);
         Play.Wait(0.3f);
         Assert.Equal(0, vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
+        NoErrors();
+    }
+
+    [Fact]
+    public void MenuControlsPlayTheirSoundsOncePerChange()
+    {
+        Session.Launch();
+        const string sfx = "event:/SOUND FX/Buttons/Extra UI Buttons";
+        string Last() => FMODUnity.RuntimeManager.Started.Last(r => r.Path == sfx).Labels["Button Type"];
+        int over = Started("event:/SOUND FX/Buttons/MouseOver"), down = Started("event:/SOUND FX/Buttons/MouseDown");
+        Play.Click(Stage.EscMenu + "buttons/settings_button");
+        Play.Wait(0.4f);
+        Assert.Equal((over + 1, down + 1), (Started("event:/SOUND FX/Buttons/MouseOver"), Started("event:/SOUND FX/Buttons/MouseDown")));
+
+        // Leaving a tab and coming back does not add another sound per change.
+        foreach (string tab in new[] { "gameplay", "audio", "gameplay" }) Play.Click(Stage.EscMenu + "settings/buttons/" + tab);
+        int n = Started(sfx);
+        Play.Click(Stage.Content + "gameplay/subtitles/checkbox");
+        Assert.Equal((n + 1, "Checkbox Off"), (Started(sfx), Last()));
+        Find(Stage.Content + "gameplay/text_language/Dropdown").GetComponent<UnityEngine.UI.Dropdown>().value = 1;
+        Assert.Equal((n + 2, "Dropdown Select"), (Started(sfx), Last()));
+        Play.Click(Stage.EscMenu + "settings/buttons/audio");
+        var volume = Find(Stage.Content + "audio/master_volume/slider").GetComponent<UnityEngine.UI.Slider>();
+        volume.value = 50;
+        volume.value = 40;
+        Assert.Equal((n + 3, "Slider Tick"), (Started(sfx), Last()));
+        Play.Frames(4);
+        volume.value = 30;
+        Assert.Equal(n + 4, Started(sfx));
         NoErrors();
     }
 
