@@ -26,8 +26,8 @@ namespace GameHost
             level.minValue = -45; level.maxValue = 45;
             Build.Make("/CANVAS/CAMERACANVAS/take_pic_frame", ui);
             const string card = "/CANVAS/photo_challenge_check";
-            Build.Clip(card, "photo_challenge_awake", 3);
-            Build.Clip(card, "photo_challenge_zone_done", 4);
+            Build.Clip(card, "photo_challenge_awake", 1);
+            Build.Clip(card, "photo_challenge_zone_done", 1.2f);
             Build.Many(card, new[] { ui, typeof(TextMeshProUGUI) }, "photo_challenge_name_text", "photo_challenge_text", "check_container/number_text");
             Build.Make("/CANVAS/book_pages_system/page_number", ui, typeof(Text));
             Build.Many("/CANVAS/book_pages_system", new[] { ui, typeof(Button) }, "next_button", "previous_button");
