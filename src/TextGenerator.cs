@@ -62,8 +62,7 @@ public class TextGenerator : MonoBehaviour
             // The free-mouse or menu key destroys the label that has not been placed yet.
             if(InputManager.IsKeyPress("free_mouse") || InputManager.IsKeyPress("escmenu"))
             {
-                Destroy(currentText);
-                currentText = null;
+                Cancel();
             }
 
         }
@@ -111,6 +110,8 @@ public class TextGenerator : MonoBehaviour
     {
         Destroy(currentText);
         currentText = null;
+        // Adding ends with the label, so typing stops and the notebook can close again.
+        currentTextMode = TextMode.Moving;
     }
 
     public bool IsActive()

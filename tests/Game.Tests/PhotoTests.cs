@@ -364,6 +364,16 @@ public class PhotoTests : IDisposable
         Assert.Equal(0, lines.transform.childCount);
         Assert.Equal(Texture2D.blackTexture, lines.FinalHolder.material.mainTexture);
         Assert.True(photo.GetPhotoIdentifier().drawingTexture.Length < 1000);
+
+        // Esc drops a label still being written; the next Esc closes the notebook.
+        Play.Click(Picker + "write_tool");
+        Play.Type("x");
+        Play.Press("escmenu");
+        Assert.False(Photos.IsTypingToCurrentPhoto());
+        Assert.Null(lines.GetComponentInChildren<TextMeshPro>());
+        Assert.True(ScreenManager.IsActive("notebook"));
+        Play.Press("escmenu");
+        Assert.False(ScreenManager.IsActive("notebook") || ScreenManager.IsActive("escmenu"));
     }
 
     // ---- C4 photo in hand ----
