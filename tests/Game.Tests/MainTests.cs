@@ -26,7 +26,8 @@ public class MainTests : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= collect;
-        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = false;
+        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = InputManager.InvertMouse = false;
+        InputManager.CameraSensitivity = 1;
     }
     void collect(string message, string stack, LogType type)
     {
@@ -45,8 +46,6 @@ public class MainTests : IDisposable
     /// </summary>
     internal static void NewGame()
     {
-        // A new process starts with the mouse captured; an earlier test may have freed it.
-        typeof(FreeMouse).GetField("freeMouse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Session.Launch();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
@@ -185,10 +184,15 @@ public class MainTests : IDisposable
         Assert.True(!Find(Zones + "inside_sign").activeSelf && Find(Zones + "outside_sign").activeSelf);
 
         // Fast travel: fade out, teleport turned to the target's heading, fade in.
+        Func<float> exposure = () => Get<UnityEngine.Rendering.PostProcessing.PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+            .profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
         Walk(Zones + "travel_zone", true);
         Play.Wait(1.1f);
         Assert.Equal(new Vector3(10, 0, 10), QHelpers.Player.transform.position);
         Assert.Equal(90, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
+        Assert.True(exposure() < -5);
+        Play.Wait(1f);
+        Assert.Equal(0, exposure(), 3);
 
         // The trampoline: jumps on the net bounce higher, more so right after a bounce.
         AdvancedWalkerController walker = Get<AdvancedWalkerController>("/PLAYER");
@@ -411,6 +415,7 @@ public class MainTests : IDisposable
         Assert.InRange(QHelpers.Player.transform.position.z, 3.3f, 3.7f);
 
         // Look: 10 px of mouse turn 5 degrees; at double sensitivity and inverted, 10 px up turn 10 down.
+        InputManager.CameraSensitivity = 1;
         Mouse.current.delta.SetValue(new Vector2(10, 0));
         Play.Frames();
         Assert.Equal(5, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -418,8 +423,6 @@ public class MainTests : IDisposable
         InputManager.InvertMouse = true;
         Mouse.current.delta.SetValue(new Vector2(0, 10));
         Play.Frames();
-        InputManager.CameraSensitivity = 1;
-        InputManager.InvertMouse = false;
         Assert.Equal(10, QHelpers.CameraControllerTransform.localEulerAngles.x, 1);
 
         // Crouch: held, then toggled; standing is refused inside the crouch zone. Each slowing
