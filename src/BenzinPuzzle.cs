@@ -322,7 +322,10 @@ public class BenzinPuzzle : Puzzle
             currentEnergy = EnergyType.On;
             if (!completed)
             {
-                PuzzleCompleted();
+                // A switch's trigger takes its new state after its responses, so the autosave
+                // waits a frame to keep the switch that brought full power.
+                completed = true;
+                Timeout.NextFrame(() => PuzzleCompleted());
             }
         }
         // The cheat overrides the level after the completion check, so it does not complete the
