@@ -20,7 +20,7 @@ namespace GameHost
         /// A close-up view: "CINECAM" holds the virtual camera at pos looking at target, its zoom slot
         /// the CineCamera and the InteractTrigger the player enters it by (a world slot, no collider).
         /// </summary>
-        static InteractTrigger CloseUp(string cinecam, string slot, Vector3 pos, Vector3 target, bool indicate = false)
+        static void CloseUp(string cinecam, string slot, Vector3 pos, Vector3 target)
         {
             var vcam = Build.Add<CinemachineVirtualCamera>(cinecam);
             vcam.transform.position = pos;
@@ -30,10 +30,7 @@ namespace GameHost
             // Behind the close-up camera, so the cursor inside the view never points at it.
             zoom.transform.position = pos + (pos - target).normalized * 0.3f;
             zoom.GetComponent<CineCamera>().VirtualCamera = vcam;
-            zoom.GetComponent<CineCamera>().IndicateSlots = indicate;
-            var trigger = zoom.GetComponent<InteractTrigger>();
-            trigger.Responses = new List<GameObject> { zoom };
-            return trigger;
+            zoom.GetComponent<InteractTrigger>().Responses = new List<GameObject> { zoom };
         }
 
         static BoxCollider BoxAt(string path, Vector3 local, Vector3 size, string layer = null)
@@ -87,7 +84,7 @@ namespace GameHost
             scatter.PingPong = false;
             scatter.Repeatable = false;
             Build.Clip(R + "/tape_roll_container", "tape_roll", 0.5f);
-            BoxAt(R + "/paper_puzzle_drag_plane", new Vector3(0, 0, 0), new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
+            BoxAt(R + "/paper_puzzle_drag_plane", Vector3.zero, new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
             CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.6f, 200), new Vector3(-200, 1, 200));
         }
 
