@@ -290,10 +290,7 @@ public class PuzzleTests3 : IDisposable
         Play.Wait(7.5f);
         Insert("visa_ticket", "ticket_visa_reader_1");
         Insert("visa_done_1", "ticket_visa_reader_2");
-        var pb = Puzzle<PhotoBoothPuzzle>(); var F = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        Console.WriteLine("DBG state " + typeof(PhotoBoothPuzzle).GetField("machineState", F).GetValue(pb) + " slots " + string.Join(",", (string[])typeof(PhotoBoothPuzzle).GetField("itemsInSlots", F).GetValue(pb)) + " inv " + string.Join(",", Enumerable.Range(0, Inventory.ItemCount).Select(Inventory.ItemInSlot)));
         Play.Wait(8f);
-        Console.WriteLine("DBG state " + typeof(PhotoBoothPuzzle).GetField("machineState", F).GetValue(pb) + " slots " + string.Join(",", (string[])typeof(PhotoBoothPuzzle).GetField("itemsInSlots", F).GetValue(pb)) + " leds " + Led("leds/approval_led") + Led("leds/visa_led"));
         Assert.True(On(P.Window + "give_papers_drawer_1/drawer_content/passport_done"));
         Use(P.Window + "give_papers_drawer_1/drawer_content/passport_done");
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted);
