@@ -181,7 +181,9 @@ namespace GameHost
                     Slot(Booth_ + readers[i] + "/" + readers[i] + "_slot", front + new Vector3(0.5f * i - 0.5f, 0, 0));
                 }
                 Build.Clip(Booth_ + "visa_check_booth_doors", "visa_booth_rota_door_2", 1f);
-                Build.Clip(Booth_ + "visa_check_booth_doors", "visa_booth_rota_door_3", 1f);
+                // Door 3 opens the way out: its blocker goes.
+                Build.Clip(Booth_ + "visa_check_booth_doors", "visa_booth_rota_door_3", 1f).Toggles("exit_blocker", false);
+                Build.Box(Booth_ + "visa_check_booth_doors/exit_blocker", 1f);
                 Build.Add<MeshCollider>(Booth_ + "visa_check_booth_doors/rota_door_right/rota_door_right_collider_2").enabled = false;
                 Build.Clip(Booth_ + "board_stewardess_waving_visa_booth/mouth_container", "mouth_talk", 0.3f);
                 Build.Clip(Booth_ + "visa_check_flash/lighds", "flash", 0.5f);

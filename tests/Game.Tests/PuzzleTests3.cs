@@ -36,44 +36,7 @@ public class PuzzleTests3 : IDisposable
         Play.Frames(3);
     }
 
-    // The player walks to a puzzle (standing there facing it); the nearby slots refresh twice a second.
-    static void GoTo(Vector3 spot)
-    {
-        QHelpers.Player.transform.position = spot;
-        Play.Wait(0.6f);
-    }
-
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
-    // Drags from one object to another (a drag slot and the collider of the direction).
-    static void Drag(string from, string to)
-    {
-        Play.Look(from);
-        Play.Hold("interact");
-        Play.Look(to);
-        Play.Release("interact");
-    }
-
-    // Scrolls down to a carried item, so it is the one in hand.
-    static void Hold(string item)
-    {
-        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++)
-        {
-            UnityEngine.InputSystem.Mouse.current.SetScroll(new Vector2(0, -120));
-            Play.Frames(2);
-        }
-        Assert.Equal(item, Inventory.ActiveItem);
-    }
-
-    static bool On(string path) => Play.Find(path).activeSelf;
-    static InteractTrigger Trigger(string path) => Play.Find(path).GetComponent<InteractTrigger>();
-    static T Puzzle<T>() where T : Puzzle => PuzzleManager.GetPuzzle<T>();
-
-    // Saves in a new slot through the esc menu, and loads the newest save from the title menu's Continue.
+    // Saves in a new slot through the esc menu; Continue on the title menu of a new launch loads the newest save.
     static void Save()
     {
         Play.Press("escmenu");
@@ -93,34 +56,43 @@ public class PuzzleTests3 : IDisposable
         Play.Frames(3);
     }
 
-    [Fact]
-    public void D12_WalkingOutThroughTheRotatingDoor_LoadsOutside()
+    // The player walks to a puzzle's spot (facing it); the nearby slots refresh twice a second.
+    static void GoTo(Vector3 spot)
     {
-        NewGame();
-        string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
-        GameObject zone = Play.Find(ins + "/exit_door_trigger_collider");
-        Play.Walk(zone, true);
-        Play.Walk(zone, false);
-        Save();
-        Continue();
-        Assert.False(On(ins));
-        Assert.True(On(outs));
-        NoErrors();
+        QHelpers.Player.transform.position = spot;
+        Play.Wait(0.6f);
     }
 
-    [Fact]
-    public void D14_UsingTheDoorOfALatchedToilet_OpensTheLatch()
+    static void Use(string path)
     {
-        NewGame();
-        GoTo(P.Toilet1Spot);
-        string latch = P.Toilet1 + P.Latch, door = P.Toilet1 + "mobile_toilet_door_with_hole/mobile_toilet_slot";
-        Use(latch);
-        Assert.True(Trigger(latch).on);
-        Use(door);
-        Play.Wait(0.7f);
-        Assert.False(Trigger(latch).on);
-        NoErrors();
+        Play.Look(path);
+        Play.Press("interact");
     }
+
+    // Drags from a drag slot onto the collider of a direction.
+    static void Drag(string from, string to)
+    {
+        Play.Look(from);
+        Play.Hold("interact");
+        Play.Look(to);
+        Play.Release("interact");
+    }
+
+    // Scrolls to a carried item, so it is the one in hand.
+    static void Hold(string item)
+    {
+        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++)
+        {
+            UnityEngine.InputSystem.Mouse.current.SetScroll(new Vector2(0, -120));
+            Play.Frames(2);
+        }
+        Assert.Equal(item, Inventory.ActiveItem);
+    }
+
+    static bool On(string path) => Play.Find(path).activeSelf;
+    static InteractTrigger Trigger(string path) => Play.Find(path).GetComponent<InteractTrigger>();
+    static T Puzzle<T>() where T : Puzzle => PuzzleManager.GetPuzzle<T>();
+    static Animation Anim(string path) => Play.Find(path).GetComponent<Animation>();
 
     // Turns a dial of a lock by dragging it: down steps to the next number, up to the previous one.
     static void Turn(string group, int dial, int steps)
@@ -132,14 +104,16 @@ public class PuzzleTests3 : IDisposable
         }
     }
 
-    static int Number(string group, int dial) => Play.Find(group + "dial_" + dial).GetComponent<Dial>().CurrentNumber;
+    static int[] Numbers(string group) => Enumerable.Range(0, 3).Select(i => Play.Find(group + "dial_" + i).GetComponent<Dial>().CurrentNumber).ToArray();
 
-    // Opens the office drawer's lock (the code, then its handle) and takes the ink ribbon.
+    const string DrawerDials = P.Drawer + "doc_drawer_dial/";
+
+    // Opens the office drawer's lock (its code, then its handle) and takes the ink ribbon.
     static void TakeRibbon()
     {
         GoTo(P.OfficeSpot);
         Use(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
-        for (int i = 0; i < 3; i++) Turn(P.Drawer + "doc_drawer_dial/", i, P.DrawerCode[i]);
+        for (int i = 0; i < 3; i++) Turn(DrawerDials, i, P.DrawerCode[i]);
         Use(P.Drawer + "doc_drawer_handle");
         Play.Wait(1.1f);
         Play.Press("free_mouse");
@@ -152,81 +126,9 @@ public class PuzzleTests3 : IDisposable
         foreach (string k in keys) Use(P.Office + "visa_key_pad_body/buttons/button_" + k);
     }
 
-    [Fact]
-    public void D16_DialLocks_OpenOnTheirCode()
-    {
-        NewGame();
-        GoTo(P.Toilet2Spot);
-        string toilet = P.ToiletLock + "lock_dial_1_high/", closed = P.ToiletDial + "mobile_toilet_dial_closed";
-        Use(P.ToiletLock + "toilet_dial_CINECAM/toilet_dial_zoom_slot");
-        Turn(toilet, 0, -3);
-        Turn(toilet, 2, 4);
-        Assert.Equal(new[] { 7, 0, 4 }, new[] { Number(toilet, 0), Number(toilet, 1), Number(toilet, 2) });
-        Assert.True(On(closed));
-        Turn(toilet, 2, 1);
-        Assert.False(On(closed));
-        Assert.True(On(P.Toilet2));
-        NoErrors();
-    }
+    static string Display => Play.Find(P.Office + "visa_key_pad_body/display").GetComponent<TMPro.TMP_Text>().text;
 
-    [Fact]
-    public void D11_TypingTheApplicationNumber_PrintsTheVisa()
-    {
-        NewGame();
-        TakeRibbon();
-        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
-        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
-        Type("2", "7", "1", "8", "enter");
-        Play.Wait(2.1f);
-        Assert.True(Inventory.HasItemAnywhere("visa_done_1"));
-        Assert.True(Puzzle<VisaOfficePuzzle>().CorrectNumber);
-        Assert.True(Puzzle<VisaOfficePuzzle>().IsCompleted);
-        NoErrors();
-    }
-
-    // Scrubs the booth's lens in its close-up: a stroke across the glass. The sponge camera is not
-    // drawn by the stand-in, so the test renders it: the stroke's colour over the glass.
-    static void Scrub()
-    {
-        GameObject glass = Play.Find(P.Lens + "sponge_collider");
-        Play.Look(glass);
-        Play.Hold("click");
-        LineRenderer stroke = Play.Find(P.Lens + "line_generator").GetComponentInChildren<LineRenderer>();
-        Assert.NotNull(stroke); Assert.NotNull(stroke.material); Assert.NotNull(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture);
-        Array.Fill(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture.pixels, stroke.material.color);
-        Play.Release("click");
-    }
-
-    [Fact]
-    public void D13_LensCleaning_OnlyTheWetSpongeCleans()
-    {
-        NewGame();
-        GoTo(P.SinkSpot);
-        Use("/sponge_pickup");
-        GoTo(P.BoothSpot);
-        Use(P.Lens + "sponge_zoomslot");
-        Scrub();
-        Play.Press("free_mouse");
-        Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
-
-        GoTo(P.SinkSpot);
-        Use(P.Tap + "tap_water_slot");
-        Play.Wait(1.2f);
-        Play.Press("free_mouse");
-        Play.Wait(0.6f);
-        Assert.Equal("sponge_wet", Inventory.ActiveItem);
-        GoTo(P.BoothSpot);
-        Use(P.Lens + "sponge_zoomslot");
-        Scrub();
-        Play.Press("free_mouse");
-        Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
-        NoErrors();
-    }
-
-    static string Led(string led) => new[] { "led_off", "led_on", "led_green", "led_red" }.Single(s => On(P.Window + "photo_window/photo_window_panel/" + led + "/" + s));
-
-    // The player's way to the booth's papers: the visa printed at the office (with the number typed), the
-    // lens cleaned with the wet sponge.
+    // At the office: the ribbon into the printer, a number typed and entered, the visa printed.
     static void PrintVisa(params string[] number)
     {
         TakeRibbon();
@@ -238,6 +140,25 @@ public class PuzzleTests3 : IDisposable
         Play.Press("free_mouse");
     }
 
+    // The application ticket (the survey's) and the passport the player brings to the booth.
+    static void Papers()
+    {
+        Inventory.Obtain("visa_ticket");
+        Inventory.Obtain("passport");
+    }
+
+    // Scrubs the booth's lens in its close-up: a stroke across the glass. The stand-in draws nothing,
+    // so the test renders the sponge camera: the stroke's colour over the glass.
+    static void Scrub()
+    {
+        Play.Look(P.Lens + "sponge_collider");
+        Play.Hold("click");
+        LineRenderer stroke = Play.Find(P.Lens + "line_generator").GetComponentInChildren<LineRenderer>();
+        Array.Fill(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture.pixels, stroke.material.color);
+        Play.Release("click");
+    }
+
+    // The dry sponge from the sink, wet at its tap, scrubbed over the lens.
     static void CleanLens()
     {
         GoTo(P.SinkSpot);
@@ -251,12 +172,12 @@ public class PuzzleTests3 : IDisposable
         Play.Press("free_mouse");
     }
 
-    // Raises (or lowers) the booth's chair by dragging its handle left (or right), a step at a time.
-    static void Chair(int steps)
+    // Raises the booth's chair a step a drag (its handle dragged left).
+    static void RaiseChair(int steps)
     {
-        for (int i = 0; i < Math.Abs(steps); i++)
+        for (int i = 0; i < steps; i++)
         {
-            Drag(P.Chair + "chair_rota_part/chair_rota_slot", P.Chair + "chair_rota_part/rota_" + (steps > 0 ? "left" : "right") + "_collider");
+            Drag(P.Chair + "chair_rota_part/chair_rota_slot", P.Chair + "chair_rota_part/rota_left_collider");
             Play.Wait(1.6f);
         }
     }
@@ -276,34 +197,193 @@ public class PuzzleTests3 : IDisposable
         Play.Press("free_mouse");
     }
 
+    static string Led(string led) => new[] { "led_off", "led_on", "led_green", "led_red" }.Single(s => On(P.Window + "photo_window/photo_window_panel/" + led + "/" + s));
+    static string Drawer(string paper) => P.Window + "give_papers_drawer_1/drawer_content/" + paper;
+    static bool Said(string line) => FMODUnity.RuntimeManager.Started.Any(r => r.Path == "event:/DIALOG/Visa Machine Voice"
+        && r.Labels.TryGetValue("Visa Machine Voice", out string l) && l == line);
+
+    [Fact]
+    public void D11_TypingTheApplicationNumber_PrintsTheVisa()
+    {
+        NewGame();
+        PrintVisa("2", "7", "1", "8");
+        Assert.Equal(new[] { "visa_done_1" }, Enumerable.Range(0, Inventory.ItemCount).Select(Inventory.ItemInSlot));
+        Assert.True(Puzzle<VisaOfficePuzzle>().CorrectNumber);
+        Assert.True(Puzzle<VisaOfficePuzzle>().IsCompleted);
+
+        // The print saved the game: a load has the visa, the right number and the ribbon in.
+        Continue();
+        Assert.True(Inventory.HasItem("visa_done_1"));
+        Assert.True(Puzzle<VisaOfficePuzzle>().CorrectNumber && Puzzle<VisaOfficePuzzle>().IsCompleted);
+        Assert.True(Trigger(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1").on);
+        NoErrors();
+    }
+
+    [Fact]
+    public void D11_KeysWaitForTheRibbon_AWrongNumberPrintsAStolenVisa()
+    {
+        NewGame();
+        TakeRibbon();
+        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
+        Type("2");
+        Assert.Equal("", Display);
+        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
+        Type("2", "7", "1", "enter");
+        Assert.Equal("", Display);
+        Assert.False(Inventory.HasItemAnywhere("visa_done_1"));
+
+        Type("1", "1", "1", "1", "5", "enter");
+        Play.Wait(2.1f);
+        Assert.True(Inventory.HasItem("visa_done_1"));
+        Assert.True(Puzzle<VisaOfficePuzzle>().StolenVisa);
+        Assert.False(Puzzle<VisaOfficePuzzle>().IsCompleted);
+
+        // A reprint with the right number replaces it: still one visa, now the player's own.
+        Type("2", "7", "1", "8", "enter");
+        Play.Wait(2.1f);
+        Assert.Equal(1, Inventory.ItemCount);
+        Assert.False(Puzzle<VisaOfficePuzzle>().StolenVisa);
+        Assert.True(Puzzle<VisaOfficePuzzle>().IsCompleted);
+        NoErrors();
+    }
+
+    [Fact]
+    public void D12_WalkingThroughTheRotatingDoor_LoadsOnThatSide()
+    {
+        NewGame();
+        string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
+        Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), true);
+        Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), false);
+        Save();
+        Continue();
+        Assert.False(On(ins));
+        Assert.True(On(outs));
+
+        // Back in through the gate: one pass, one flip.
+        Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), true);
+        Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), false);
+        Save();
+        Continue();
+        Assert.True(On(ins));
+        Assert.False(On(outs));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D13_LensCleaning_OnlyTheWetSpongeCleans()
+    {
+        NewGame();
+        GoTo(P.SinkSpot);
+        Use("/sponge_pickup");
+        GoTo(P.BoothSpot);
+        Use(P.Lens + "sponge_zoomslot");
+        Scrub();
+        Play.Press("free_mouse");
+        Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+
+        GoTo(P.SinkSpot);
+        Use(P.Tap + "tap_water_slot");
+        Play.Wait(1.2f);
+        Play.Press("free_mouse");
+        Assert.Equal("sponge_wet", Inventory.ActiveItem);
+        GoTo(P.BoothSpot);
+        Use(P.Lens + "sponge_zoomslot");
+        Scrub();
+        Play.Press("free_mouse");
+        Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+        NoErrors();
+    }
+
     [Fact]
     public void D13_GoodPhotoAndPapers_OpenTheBoothDoor()
     {
         NewGame();
-        Inventory.Obtain("visa_ticket");
-        Inventory.Obtain("passport");
+        Papers();
         PrintVisa("2", "7", "1", "8");
         CleanLens();
-        Chair(3);
+        RaiseChair(3);
         TakePhoto();
         Assert.Equal("led_green", Led("leds/camera_led"));
         Play.Wait(7.5f);
         Insert("visa_ticket", "ticket_visa_reader_1");
         Insert("visa_done_1", "ticket_visa_reader_2");
         Play.Wait(8f);
-        Assert.True(On(P.Window + "give_papers_drawer_1/drawer_content/passport_done"));
-        Use(P.Window + "give_papers_drawer_1/drawer_content/passport_done");
+        Assert.Equal("led_green", Led("leds/visa_led"));
+        Assert.True(Said("Thank you"));
+        Use(Drawer("passport_done"));
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted);
-        Assert.True(Play.Find(P.Booth_ + "visa_check_booth_doors").GetComponent<Animation>().IsPlaying("visa_booth_rota_door_3"));
+        Assert.False(On(P.Booth_ + "visa_check_booth_doors/exit_blocker"));
         Assert.Equal("passport", Inventory.ActiveItem);
+
+        // The completion saved the game: a load has the door open, the chair at eye level, the lens done.
+        Continue();
+        Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted && Puzzle<PhotoBoothPuzzle>().GoodPhotoTakenAtLeastOnce);
+        Assert.False(On(P.Booth_ + "visa_check_booth_doors/exit_blocker"));
+        Assert.Equal(4.6f, Anim(P.Booth_ + "visa_check_chair")["visa_check_chair_up"].time, 3);
+        Assert.False(On(P.Lens));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D13_BadPhotoReturnsThePassport_AStolenVisaIsRefused()
+    {
+        NewGame();
+        Papers();
+        PrintVisa("1", "1", "1", "1");
+        GoTo(P.BoothSpot);
+        TakePhoto();
+        Assert.Equal("led_red", Led("leds/camera_led"));
+        Assert.Equal("led_red", Led("leds_2/camera_led"));
+        Play.Wait(4f);
+        Assert.True(Play.Find(P.Booth_ + "turn_off_landing_cat_collider").GetComponent<Collider>().enabled);
+        Assert.False(On(Drawer("visa")) || On(Drawer("ticket")));
+        Use(Drawer("passport"));
+        Assert.Equal(-1, Anim(P.Booth_ + "visa_check_booth_doors")["visa_booth_rota_door_2"].speed);
+
+        // Retaken with a clean lens at eye level, the photo passes, but the stolen visa does not.
+        CleanLens();
+        RaiseChair(3);
+        TakePhoto();
+        Assert.Equal("led_green", Led("leds/camera_led"));
+        Play.Wait(7.5f);
+        Insert("visa_ticket", "ticket_visa_reader_1");
+        Insert("visa_done_1", "ticket_visa_reader_2");
+        Play.Wait(12f);
+        Assert.Equal("led_red", Led("leds/visa_led"));
+        Assert.True(Said("Identity theft is not a joke"));
+        Assert.True(new[] { "visa", "ticket", "passport" }.All(p => On(Drawer(p))));
+        Assert.False(Puzzle<PhotoBoothPuzzle>().IsCompleted);
+        NoErrors();
+    }
+
+    [Fact]
+    public void D14_UsingTheDoorOfALatchedToilet_OpensTheLatch()
+    {
+        NewGame();
+        GoTo(P.Toilet1Spot);
+        string latch = P.Toilet1 + P.Latch, door = P.Toilet1 + "mobile_toilet_door_with_hole/mobile_toilet_slot";
+        Use(door);
+        Play.Wait(0.7f);
+        Assert.False(Trigger(latch).on);
+        Use(latch);
+        Assert.True(Trigger(latch).on);
+
+        // Saved latched, loaded latched; the door still opens it.
+        Save();
+        Continue();
+        Assert.True(Trigger(latch).on);
+        GoTo(P.Toilet1Spot);
+        Use(door);
+        Play.Wait(0.7f);
+        Assert.False(Trigger(latch).on);
         NoErrors();
     }
 
     static Animator Rod => Play.Find(Stage.FishingRoot + "fishing_spot_1_CINECAM/pole_hand_cam_container").GetComponent<Animator>();
     static bool RodIs(string state) => Rod.GetCurrentAnimatorStateInfo(0).IsName(state);
 
-    // The player travels to the fishing spot, a developer's side scene (the game's loader brings it in), and
-    // takes the rod.
+    // The player travels to the fishing spot, a developer's side scene (with the console switch on;
+    // the game's loader brings it in), and takes the rod.
     static void GoFishing()
     {
         Session.Launch();
@@ -325,25 +405,20 @@ public class PuzzleTests3 : IDisposable
         Assert.True(RodIs("P2 Start Catch Indication"));
     }
 
-    // Reels in with a click every interval seconds while the rod reels, then lets the rod settle.
-    static void Reel(float interval)
-    {
-        Play.Press("interact");
-        for (int i = 0; i < 40 && RodIs("P3 Reeling Mid"); i++)
-        {
-            Play.Wait(interval);
-            Play.Press("interact");
-        }
-        Play.Wait(1f);
-    }
-
     [Fact]
     public void D15_CastBiteAndReel_LandsAFish()
     {
         GoFishing();
         Assert.True(RodIs("P1 Loop"));
         Cast();
-        Reel(0.2f);
+        // Reeling: a click every 0.2 s while the rod reels.
+        Play.Press("interact");
+        for (int i = 0; i < 40 && RodIs("P3 Reeling Mid"); i++)
+        {
+            Play.Wait(0.2f);
+            Play.Press("interact");
+        }
+        Play.Wait(1f);
         Assert.True(RodIs("P3 Have a Fish loop"));
         NoErrors();
     }
@@ -368,6 +443,48 @@ public class PuzzleTests3 : IDisposable
         Assert.True(RodIs("P2 Loop"));
         Play.Press("free_mouse");
         Assert.True(RodIs("Idle"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D16_ToiletDials_OpenOnTheirCode()
+    {
+        NewGame();
+        GoTo(P.Toilet2Spot);
+        string dials = P.ToiletLock + "lock_dial_1_high/", closed = P.ToiletDial + "mobile_toilet_dial_closed";
+        Use(P.ToiletLock + "toilet_dial_CINECAM/toilet_dial_zoom_slot");
+        Turn(dials, 0, -3);
+        Turn(dials, 2, 4);
+        Assert.Equal(new[] { 7, 0, 4 }, Numbers(dials));
+        Assert.True(On(closed));
+        Turn(dials, 2, 1);
+        Assert.False(On(closed));
+        Assert.True(On(P.Toilet2));
+
+        // The lock saved the game: a load has the toilet open.
+        Continue();
+        Assert.False(On(closed));
+        Assert.True(On(P.Toilet2));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D16_DrawerDials_AreCheckedOnlyByItsHandle()
+    {
+        NewGame();
+        GoTo(P.OfficeSpot);
+        Use(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
+        Turn(DrawerDials, 0, 3);
+        Turn(DrawerDials, 1, 1);
+        Use(P.Drawer + "doc_drawer_handle");
+        Play.Wait(1.1f);
+        Assert.False(On(P.Drawer + "content/ink_ribbon"));
+        Turn(DrawerDials, 2, 4);
+        Assert.Equal(P.DrawerCode, Numbers(DrawerDials));
+        Assert.False(Anim(P.Drawer).isPlaying);
+        Use(P.Drawer + "doc_drawer_handle");
+        Play.Wait(1.1f);
+        Assert.True(On(P.Drawer + "content/ink_ribbon"));
         NoErrors();
     }
 }
