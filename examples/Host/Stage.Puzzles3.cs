@@ -21,7 +21,7 @@ namespace GameHost
             }
             Puz3.VisaOffice();
             Puz3.DialLocks();
-            Puz3.Booth();
+            Puz3.VisaBooth();
             Puz3.Sponge();
             Puz3.RotatingDoor();
             Puz3.Toilets();
@@ -33,9 +33,9 @@ namespace GameHost
             public const string Bay = "/PUZZLES/LANDING_BAY/";
             public const string Office = Bay + "visa_ticket_puzzle/visa_key_pad_1/";
             public const string Drawer = Bay + "office_document_drawer/drawer_2_container_dummy/drawer/";
-            public const string Booth_ = Bay + "visa_check_booth_puzzle/";
-            public const string Window = Booth_ + "visa_check_booth_photo_window_1/";
-            public const string Chair = Booth_ + "visa_check_chair/chair_level_0/chair_level_1/chair_level_2/";
+            public const string Booth = Bay + "visa_check_booth_puzzle/";
+            public const string Window = Booth + "visa_check_booth_photo_window_1/";
+            public const string Chair = Booth + "visa_check_chair/chair_level_0/chair_level_1/chair_level_2/";
             public const string Tap = Bay + "bay_sink_1/tap_base/tap_neck/";
             public const string Lens = Bay + "SPONGE_CONTAINER/";
             public const string Door = Bay + "landing_bay_rotating_door_puzzle/";
@@ -153,9 +153,9 @@ namespace GameHost
                 Dials(ToiletLock + "lock_dial_1_high/", dials, ToiletCode, ToiletDial + "mobile_toilet_dial_closed", Toilet2);
             }
 
-            public static void Booth()
+            public static void VisaBooth()
             {
-                At(Booth_, BoothSpot);
+                At(Booth, BoothSpot);
                 Vector3 front = BoothSpot + new Vector3(0, 1, 1.2f);
                 string panel = Window + "photo_window/photo_window_panel/";
                 foreach (string led in new[] { "approval", "visa", "passport", "camera" })
@@ -175,23 +175,23 @@ namespace GameHost
                 string[] readers = { "ticket_visa_reader_1", "ticket_visa_reader_2", "passport_reader" }, cards = { "card", "visa", "passport" };
                 for (int i = 0; i < 3; i++)
                 {
-                    At(Booth_ + readers[i], front + new Vector3(0.5f * i - 0.5f, 0, 0));
-                    Build.Clip(Booth_ + readers[i], $"check_booth_card_reader_{cards[i]}_insert", 0.5f);
-                    Build.Clip(Booth_ + readers[i], $"check_booth_card_reader_{cards[i]}_pullin", 0.5f);
-                    Slot(Booth_ + readers[i] + "/" + readers[i] + "_slot", front + new Vector3(0.5f * i - 0.5f, 0, 0));
+                    At(Booth + readers[i], front + new Vector3(0.5f * i - 0.5f, 0, 0));
+                    Build.Clip(Booth + readers[i], $"check_booth_card_reader_{cards[i]}_insert", 0.5f);
+                    Build.Clip(Booth + readers[i], $"check_booth_card_reader_{cards[i]}_pullin", 0.5f);
+                    Slot(Booth + readers[i] + "/" + readers[i] + "_slot", front + new Vector3(0.5f * i - 0.5f, 0, 0));
                 }
-                Build.Clip(Booth_ + "visa_check_booth_doors", "visa_booth_rota_door_2", 1f);
+                Build.Clip(Booth + "visa_check_booth_doors", "visa_booth_rota_door_2", 1f);
                 // Door 3 opens the way out: its blocker goes.
-                Build.Clip(Booth_ + "visa_check_booth_doors", "visa_booth_rota_door_3", 1f).Toggles("exit_blocker", false);
-                Build.Box(Booth_ + "visa_check_booth_doors/exit_blocker", 1f);
-                Build.Add<MeshCollider>(Booth_ + "visa_check_booth_doors/rota_door_right/rota_door_right_collider_2").enabled = false;
-                Build.Clip(Booth_ + "board_stewardess_waving_visa_booth/mouth_container", "mouth_talk", 0.3f);
-                Build.Clip(Booth_ + "visa_check_flash/lighds", "flash", 0.5f);
-                Build.Add<BoxCollider>(Booth_ + "turn_off_landing_cat_collider").enabled = false;
+                Build.Clip(Booth + "visa_check_booth_doors", "visa_booth_rota_door_3", 1f).Toggles("exit_blocker", false);
+                Build.Box(Booth + "visa_check_booth_doors/exit_blocker", 1f);
+                Build.Add<MeshCollider>(Booth + "visa_check_booth_doors/rota_door_right/rota_door_right_collider_2").enabled = false;
+                Build.Clip(Booth + "board_stewardess_waving_visa_booth/mouth_container", "mouth_talk", 0.3f);
+                Build.Clip(Booth + "visa_check_flash/lighds", "flash", 0.5f);
+                Build.Add<BoxCollider>(Booth + "turn_off_landing_cat_collider").enabled = false;
                 Slot(Bay + "visa_check_booth_button/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside", BoothSpot + new Vector3(-1.2f, 1, 0.6f));
 
                 // The chair: its clip stops at each height h at h * 1.5 + 0.1 s (height 0 its start, 4 its end).
-                string chair = Booth_ + "visa_check_chair";
+                string chair = Booth + "visa_check_chair";
                 At(chair, BoothSpot + new Vector3(1.2f, 0, 1));
                 AnimationClip up = Build.Clip(chair, "visa_check_chair_up", 6.1f);
                 for (int h = 1; h < 4; h++) up.AddEvent(new AnimationEvent { time = h * 1.5f + 0.1f, functionName = "Pause" });

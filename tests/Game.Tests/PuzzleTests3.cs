@@ -185,7 +185,7 @@ public class PuzzleTests3 : IDisposable
     static void Insert(string item, string reader)
     {
         Hold(item);
-        Use(P.Booth_ + reader + "/" + reader + "_slot");
+        Use(P.Booth + reader + "/" + reader + "_slot");
     }
 
     // The passport goes in, the player sits in the chair's view for the flash, and the booth gives its verdict.
@@ -312,14 +312,14 @@ public class PuzzleTests3 : IDisposable
         Assert.True(Said("Thank you"));
         Use(Drawer("passport_done"));
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted);
-        Assert.False(On(P.Booth_ + "visa_check_booth_doors/exit_blocker"));
+        Assert.False(On(P.Booth + "visa_check_booth_doors/exit_blocker"));
         Assert.Equal("passport", Inventory.ActiveItem);
 
         // The completion saved the game: a load has the door open, the chair at eye level, the lens done.
         Continue();
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted && Puzzle<PhotoBoothPuzzle>().GoodPhotoTakenAtLeastOnce);
-        Assert.False(On(P.Booth_ + "visa_check_booth_doors/exit_blocker"));
-        Assert.Equal(4.6f, Anim(P.Booth_ + "visa_check_chair")["visa_check_chair_up"].time, 3);
+        Assert.False(On(P.Booth + "visa_check_booth_doors/exit_blocker"));
+        Assert.Equal(4.6f, Anim(P.Booth + "visa_check_chair")["visa_check_chair_up"].time, 3);
         Assert.False(On(P.Lens));
         NoErrors();
     }
@@ -335,10 +335,10 @@ public class PuzzleTests3 : IDisposable
         Assert.Equal("led_red", Led("leds/camera_led"));
         Assert.Equal("led_red", Led("leds_2/camera_led"));
         Play.Wait(4f);
-        Assert.True(Play.Find(P.Booth_ + "turn_off_landing_cat_collider").GetComponent<Collider>().enabled);
+        Assert.True(Play.Find(P.Booth + "turn_off_landing_cat_collider").GetComponent<Collider>().enabled);
         Assert.False(On(Drawer("visa")) || On(Drawer("ticket")));
         Use(Drawer("passport"));
-        Assert.Equal(-1, Anim(P.Booth_ + "visa_check_booth_doors")["visa_booth_rota_door_2"].speed);
+        Assert.Equal(-1, Anim(P.Booth + "visa_check_booth_doors")["visa_booth_rota_door_2"].speed);
 
         // Retaken with a clean lens at eye level, the photo passes, but the stolen visa does not.
         CleanLens();
