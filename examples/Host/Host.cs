@@ -99,11 +99,11 @@ namespace GameHost
         static string Describe(GameObject go)
         {
             string s = "";
-            var text = go.GetComponent<UnityEngine.UI.Text>();
+            var button = go.GetComponent<UnityEngine.UI.Button>();
+            var text = go.GetComponent<UnityEngine.UI.Text>() ?? (button != null ? go.GetComponentInChildren<UnityEngine.UI.Text>(true) : null);
             if (text != null) s += $" text=\"{text.text}\"";
             var tmp = go.GetComponent<TMPro.TMP_Text>();
             if (tmp != null) s += $" text=\"{tmp.text}\"";
-            var button = go.GetComponent<UnityEngine.UI.Button>();
             if (button != null) s += button.interactable ? " [button]" : " [button, not interactable]";
             var toggle = go.GetComponent<UnityEngine.UI.Toggle>();
             if (toggle != null) s += $" on={toggle.isOn}";

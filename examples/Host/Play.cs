@@ -31,7 +31,17 @@ namespace GameHost
         /// <summary>
         /// Presses an action's control for one frame and lets it go on the next.
         /// </summary>
-        public static void Press(string action) => Tap(ControlOf(action));
+        public static void Press(string action)
+        {
+            Control control = ControlOf(action);
+            if (control.name.StartsWith("scroll/"))
+            {
+                // A wheel step lasts one frame.
+                Mouse.current.SetScroll(new Vector2(0, control.name == "scroll/up" ? 120 : -120));
+                Frames(2);
+            }
+            else Tap(control);
+        }
         public static void Hold(string action) { ControlOf(action).SetPressed(true); Frames(); }
         public static void Release(string action) { ControlOf(action).SetPressed(false); Frames(); }
         public static void Key(Key key) => Tap(Keyboard.current[key]);
