@@ -63,13 +63,6 @@ public class PhotoTests : IDisposable
     static LineGenerator Lines(int photo) => Photos.allPhotos[photo].transform.Find("line_generator").GetComponent<LineGenerator>();
     static void Confirm(bool yes) => Play.Click(yes ? "/CANVAS/popup_window/popup_buttons/popup_button_left" : "/CANVAS/popup_window/popup_buttons/popup_button_right");
 
-    // The mouse wheel ("previous" up, "next" down) for one frame.
-    static void Scroll(float y)
-    {
-        Mouse.current.SetScroll(new Vector2(0, y));
-        Play.Frames(2);
-    }
-
     // Raises the camera (if down), takes n photos, lowers it.
     static void TakePhotos(int n)
     {
@@ -140,7 +133,7 @@ public class PhotoTests : IDisposable
 
         // Zoom: the wheel narrows the view by 10 degrees a step from where the lens is, eased.
         float wide = Lens.m_Lens.FieldOfView;
-        Scroll(-1);
+        Play.Press("next");
         Play.Wait(1.5f);
         Assert.InRange(Lens.m_Lens.FieldOfView, wide - 10.5f, wide - 9.5f);
 
@@ -149,14 +142,14 @@ public class PhotoTests : IDisposable
         Assert.Equal("Focus", Text(Frame + "photomode_status/mode_text"));
         var dof = Lens.GetComponent<Cinemachine.PostFX.CinemachinePostProcessing>().m_Profile.GetSetting<UnityEngine.Rendering.PostProcessing.DepthOfField>();
         Assert.False(dof.enabled.value);
-        Scroll(-1);
+        Play.Press("next");
         Assert.True(dof.enabled.value);
 
         // Filter is skipped: Tilt. The wheel tilts a degree a step; the level follows; holding sprint resets.
         Play.Press("sprint");
         Assert.Equal(CameraProMode.Mode.Tilt, CameraProMode.currentMode);
-        Scroll(1);
-        Scroll(1);
+        Play.Press("previous");
+        Play.Press("previous");
         Assert.Equal((2f, 2f), (Lens.m_Lens.Dutch, Find(Frame + "water_level").GetComponent<Slider>().value));
         Play.Hold("sprint");
         Play.Wait(0.6f);
