@@ -148,7 +148,9 @@ namespace GameHost
             string tube = r + "boat_motor_petrol_tube/";
             Build.Make(tube).At(5, 1f, 1.5f);
             Build.Clip(tube, "boat_motor_petrol_tube_can_fill", 1.5f).Toggles("petrol_can");
-            Trigger(tube + "boat_petrol_tube_end_slot", responses: tube).Item = "petrol_can";
+            InteractTrigger drain = Trigger(tube + "boat_petrol_tube_end_slot", responses: tube);
+            drain.Item = "petrol_can";
+            drain.Repeatable = false;
             Obtainable(tube + "petrol_can", "petrol_can_full", inspect: true).Off();
             // Switches: the arrow-tower cable (shown when the ladder goes up), the lever put back
             // into the right arrow's box, and the light switches.
@@ -160,8 +162,7 @@ namespace GameHost
             Build.Make(ladder).At(122, 0, 105);
             Build.Make(ladder + "ladder_motor_controller_off");
             Build.Make(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot").At(0, 1.2f, 0);
-            InteractTrigger up = Trigger(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot", responses: r + "arrow_tower_cable_puzzle");
-            up.Repeatable = false;
+            Trigger(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot", responses: r + "arrow_tower_cable_puzzle").Repeatable = false;
             string lever = r + "hv_lever_arrow_3/";
             Build.Make(lever).At(-3, 1.2f, 5);
             Build.Make(lever + "hv_lever_insert_slot").At(0.3f, 0, 0);

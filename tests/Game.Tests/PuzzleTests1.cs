@@ -59,9 +59,20 @@ public class PuzzleTests1 : IDisposable
         EnterGame("resume_button");
     }
 
+    // Saves to a new slot through the esc menu.
+    static void SaveInEscMenu()
+    {
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "buttons/save_button");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
+        Play.Wait(0.4f);
+    }
+
     static void EnterGame(string menuButton)
     {
-        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/" + menuButton);
+        Play.Click(Stage.EscMenu + "buttons/" + menuButton);
         Play.Wait(6.5f);
         Play.Key(UnityEngine.InputSystem.Key.Space);
         Play.Frames(3);
@@ -220,7 +231,7 @@ public class PuzzleTests1 : IDisposable
     static int Reminders => RuntimeManager.Started.FindAll(e => e.Labels.TryGetValue("Welcome Machine Voice", out string l) && l == "Dont forget your ticket at the gate").Count;
 
     [Fact]
-    public void TicketOpensTheGateOnlyUntilThePlayerWalksThrough()
+    public void TicketOpensTheGateUntilThePlayerWalksThroughAndALoadKeepsItOut()
     {
         NewGame();
         Stand(Gate + "card_reader_1");
@@ -229,7 +240,7 @@ public class PuzzleTests1 : IDisposable
         Use(button);                 // no card: the reader only clicks
         Play.Wait(1.2f);
         Assert.False(GateOpen);
-        Inventory.Obtain("visa_ticket");
+        Inventory.Obtain("visa_ticket");   // as the survey machine gives it
         Use(slot);
         Play.Wait(1f);
         Assert.False(Play.Find(slot).GetComponent<InteractTrigger>().enabled);
@@ -237,6 +248,11 @@ public class PuzzleTests1 : IDisposable
         Play.Wait(1.2f);
         Assert.True(GateOpen);
         Assert.True(Active(Gate + "card_reader_1/ticket"));
+        SaveInEscMenu();
+        Reload();
+        Assert.True(GateOpen);
+        Assert.True(Active(Gate + "card_reader_1/ticket"));
+        Assert.False(Play.Find(slot).GetComponent<InteractTrigger>().enabled);
         int reminders = Reminders;
         GameObject zone = Play.Find(Gate + "card_reader_gate_close_collider");
         for (int i = 0; i < 2; i++)
@@ -404,7 +420,7 @@ public class PuzzleTests1 : IDisposable
             {
                 int mask = 0;
                 for (int j = 0; j < 7; j++)
-                    if (Active(Vending + $"vending_machine_on/number_display_1/display_numbers_{d}/number_part_{j}")) mask |= 1 << j;
+                    if (Play.Find(Vending + $"vending_machine_on/number_display_1/display_numbers_{d}/number_part_{j}").activeSelf) mask |= 1 << j;
                 s += mask + " ";
             }
             return s.Trim();
@@ -413,6 +429,7 @@ public class PuzzleTests1 : IDisposable
 
     static void Key(string key) => Use(Vending + "vending_machine_on/vending_machine_number_panel/button_" + key);
 
+    // The player has found the coins, walks up to the machine and puts them in one by one.
     static void InsertCoins(params string[] coins)
     {
         foreach (string c in coins) Inventory.Obtain(c);
@@ -444,7 +461,29 @@ public class PuzzleTests1 : IDisposable
     }
 
     [Fact]
-    public void WithoutPowerTheKeysOnlyClickButCancelStillGivesTheCoinsBack()
+    public void WrongCodeShowsDashesAndTooLittleMoneyShowsThePrice()
+    {
+        NewGame();
+        PowerUp();
+        InsertCoins("coin_20");
+        Key("0");
+        Key("2");                    // priced, but nothing behind it
+        Play.Wait(0.8f);
+        Assert.Equal("64 64 64", Display);
+        Play.Wait(1.8f);
+        Assert.Equal("0 91 63", Display);   // back to the 20 inside
+        Key("0");
+        Key("9");
+        Play.Wait(1.2f);
+        Assert.Equal("6 7 63", Display);    // the price, 170
+        Play.Wait(2.5f);
+        Assert.Equal("0 91 63", Display);
+        Assert.False(Active(Vending + "take_item/vending_machine_snack_1"));
+        Leave();
+    }
+
+    [Fact]
+    public void WithoutPowerTheKeysOnlyClickButCancelGivesBackTheCoinsALoadKept()
     {
         NewGame();
         InsertCoins("coin_50", "coin_20");
@@ -453,6 +492,11 @@ public class PuzzleTests1 : IDisposable
         Use(off + "button_9");
         Play.Wait(1.5f);
         Assert.False(Active(Vending + "take_item/vending_machine_snack_1"));
+        Leave();
+        SaveInEscMenu();
+        Reload();
+        Assert.Equal("0 7 63", Display);    // 70 inside
+        Zoom(Vending + "vending_machine_CINECAM/vending_machine_zoom_slot");
         Use(off + "button_cancle_base");
         Assert.True(Active(Vending + "coin_drop_component/coin_50"));
         Assert.True(Active(Vending + "coin_drop_component/coin_20"));
