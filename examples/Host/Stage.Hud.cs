@@ -48,13 +48,15 @@ namespace GameHost
 
             // Interface hint bar: the leave hint, the photo hint and five right-hand hints.
             const string ih = "/CANVAS/interface_hints/";
-            Build.Clip(ih, "interface_hints_awake", 0.3f);
+            Build.Clip(ih, "interface_hints_awake", 0.3f).Toggles("left_hints").Toggles("right_hints");
             const string left = ih + "left_hints/interface_hint_element_container_left/";
             HudKeys(left + "interface_hint_element_back/interface_hint_images/interface_hint_images");
             Build.Make(left + "interface_hint_element_back/interface_hint_text", HudText);
             HudHint(left + "interface_hint_element_left");
             for (int i = 0; i < 5; i++)
                 HudHint(ih + "right_hints/interface_hint_element_container_right/interface_hint_element_right" + (i == 0 ? "" : $" ({i})"));
+            Build.Make(ih + "left_hints").Off();
+            Build.Make(ih + "right_hints").Off();
 
             // Progress hint panel: open button, tip line and six hint slots.
             const string hw = "/CANVAS/hint_system/hints_window/";
@@ -93,7 +95,7 @@ namespace GameHost
             // Tooltip label (hidden), save icon (first child hidden), fps meter.
             Build.Make("/CANVAS/tooltip", typeof(RectTransform), typeof(LayoutElement)).Off();
             Build.Many("/CANVAS/tooltip", HudText, "Title", "Text");
-            Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 40;
+            Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 25;
             UISpriteAnimation spin = Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off().AddComponent<UISpriteAnimation>();
             spin.Image = spin.GetComponent<Image>();
             spin.SpriteArray = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
@@ -116,7 +118,8 @@ namespace GameHost
 
             // Seagulls: a flock that scatters on contact (a reset zone puts it back), and a perched gull on splines.
             const string flock = "/SEAGULLS/seagull_flock";
-            Build.Make(flock, typeof(SeagullFlyawayCollider)).At(20, 0, 20);
+            Build.Make(flock).At(20, 0, 20);
+            Build.Add<SeagullFlyawayCollider>(flock).duration = 3;
             for (int i = 0; i < 2; i++)
             {
                 Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);

@@ -20,7 +20,7 @@ namespace GameHost
         /// A close-up view: "CINECAM" holds the virtual camera at pos looking at target, its zoom slot
         /// the CineCamera and the InteractTrigger the player enters it by (a world slot, no collider).
         /// </summary>
-        static InteractTrigger CloseUp(string cinecam, string slot, Vector3 pos, Vector3 target, bool indicate = false)
+        static void CloseUp(string cinecam, string slot, Vector3 pos, Vector3 target)
         {
             var vcam = Build.Add<CinemachineVirtualCamera>(cinecam);
             vcam.transform.position = pos;
@@ -30,10 +30,7 @@ namespace GameHost
             // Behind the close-up camera, so the cursor inside the view never points at it.
             zoom.transform.position = pos + (pos - target).normalized * 0.3f;
             zoom.GetComponent<CineCamera>().VirtualCamera = vcam;
-            zoom.GetComponent<CineCamera>().IndicateSlots = indicate;
-            var trigger = zoom.GetComponent<InteractTrigger>();
-            trigger.Responses = new List<GameObject> { zoom };
-            return trigger;
+            zoom.GetComponent<InteractTrigger>().Responses = new List<GameObject> { zoom };
         }
 
         static BoxCollider BoxAt(string path, Vector3 local, Vector3 size, string layer = null)
@@ -87,7 +84,7 @@ namespace GameHost
             scatter.PingPong = false;
             scatter.Repeatable = false;
             Build.Clip(R + "/tape_roll_container", "tape_roll", 0.5f);
-            BoxAt(R + "/paper_puzzle_drag_plane", new Vector3(0, 0, 0), new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
+            BoxAt(R + "/paper_puzzle_drag_plane", Vector3.zero, new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
             CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.6f, 200), new Vector3(-200, 1, 200));
         }
 
@@ -142,24 +139,25 @@ namespace GameHost
         const string KnightRoot = "/PUZZLES/KISHVAR_GATE/town_station_electric_box_1";
 
         /// <summary>
-        /// The 4x4 panel (bottom-left corner empty) faces -X: rows go down, columns toward -Z, 0.1 apart.
+        /// The 4x4 panel (bottom-left corner empty) faces -X: rows go down, columns toward -Z, 0.25 apart
+        /// (centred at eye height and seen from 1 m, a slot's neighbours lie outside the 10-degree circle the interact key uses).
         /// </summary>
         static void KnightMove()
         {
             const string R = KnightRoot, W = R + "/wrench_transforms_layer_0/wrench_slot_";
-            Build.Make(R).At(-160, 1.5f, 200);
+            Build.Make(R).At(-160, 1.975f, 200);
             Build.Clip(R + "/station_energy_box_base/energy_box_door", "energy_wrench_box_close", 1f);
             for (int i = 0; i < 14; i++) Build.Make(R + "/station_energy_box_base/energy_box_door/wrenches_to_use/wrench_" + i);
             int[] cells = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 13, 14, 15 };
             for (int i = 0; i < 15; i++)
             {
-                Build.Make(W + i, typeof(InteractTrigger)).At(0, -(cells[i] / 4) * 0.1f, -(cells[i] % 4) * 0.1f);
+                Build.Make(W + i, typeof(InteractTrigger)).At(0, -(cells[i] / 4) * 0.25f, -(cells[i] % 4) * 0.25f);
                 Build.Clip(W + i + "/energy_wrench_prefab", "energy_wrench_place", 0.2f);
                 Build.Make(W + i + "/energy_wrench_prefab/wrench");
                 Build.Make(W + i + "/energy_wrench_prefab/wrench_hover");
                 Build.Clip(W + i + "/energy_wrench_panel_on", "wrench_puzzle_on_awake", 0.3f);
             }
-            BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.15f, -0.15f), new Vector3(0.0001f, 0.6f, 0.6f), "drag");
+            BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.375f, -0.375f), new Vector3(0.0001f, 1.2f, 1.2f), "drag");
             Build.Add<BigPanelHintSystem>(R + "/town_station_drag_collider").InputHints = new List<InterfaceInputHint>();
         }
     }

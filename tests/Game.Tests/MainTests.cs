@@ -26,11 +26,12 @@ public class MainTests : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= collect;
-        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = false;
+        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = InputManager.InvertMouse = false;
+        InputManager.CameraSensitivity = 1;
     }
     void collect(string message, string stack, LogType type)
     {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack.Split('\n')[0]);
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + string.Join("|", stack.Split('\n').Take(3)));
     }
 
     void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
@@ -45,8 +46,6 @@ public class MainTests : IDisposable
     /// </summary>
     internal static void NewGame()
     {
-        // A new process starts with the mouse captured; an earlier test may have freed it.
-        typeof(FreeMouse).GetField("freeMouse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Session.Launch();
         Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
         Play.Wait(6.5f);
@@ -133,10 +132,11 @@ public class MainTests : IDisposable
         Use(Box + "proxy_slot");
         Assert.Equal(1, calls);
 
-        // The lock needs the key selected, and keeps it.
+        // The lock needs the key selected (without it, it rattles), and keeps it.
         InteractTrigger lockSlot = Get<InteractTrigger>(Box + "lock_slot");
         Use(Box + "lock_slot");
         Assert.False(lockSlot.on);
+        Assert.True(Get<Animation>(Box + "lock").IsPlaying("lock_rattle"));
         Use("/OBTAINABLES/beach_tower_key");
         Use(Box + "lock_slot");
         Assert.True(lockSlot.on && Get<Animation>(Box + "lock").IsPlaying("lock_open"));
@@ -184,10 +184,15 @@ public class MainTests : IDisposable
         Assert.True(!Find(Zones + "inside_sign").activeSelf && Find(Zones + "outside_sign").activeSelf);
 
         // Fast travel: fade out, teleport turned to the target's heading, fade in.
+        Func<float> exposure = () => Get<UnityEngine.Rendering.PostProcessing.PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
+            .profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
         Walk(Zones + "travel_zone", true);
         Play.Wait(1.1f);
         Assert.Equal(new Vector3(10, 0, 10), QHelpers.Player.transform.position);
         Assert.Equal(90, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
+        Assert.True(exposure() < -5);
+        Play.Wait(1f);
+        Assert.Equal(0, exposure(), 3);
 
         // The trampoline: jumps on the net bounce higher, more so right after a bounce.
         AdvancedWalkerController walker = Get<AdvancedWalkerController>("/PLAYER");
@@ -226,6 +231,7 @@ public class MainTests : IDisposable
         Play.Press("inventory");
         Assert.True(ScreenManager.IsActive("inventory") && Find(Cams + "3D_CANVAS/inventory").activeSelf);
         Assert.Equal(7, Get<CinemachineVirtualCamera>(Cams + "inventory_camera_VC").Priority);
+        Assert.False(Get<AdvancedWalkerController>("/PLAYER").enabled);
         EventSystem.Hover(Find(Slots + "1/inventory_slot_collider"));
         Assert.Equal("Old key", Get<UnityEngine.UI.Text>("/CANVAS/inventory_item_name").text);
         Play.Click(Slots + "1/inventory_slot_collider");
@@ -233,6 +239,7 @@ public class MainTests : IDisposable
         Play.Press("inventory");
         Play.Wait(0.4f);
         Assert.False(ScreenManager.SomethingActive || Find(Cams + "3D_CANVAS/inventory").activeSelf);
+        Assert.True(Get<AdvancedWalkerController>("/PLAYER").enabled);
         Assert.Equal("old_key", Inventory.ActiveItem);
 
         // The in-game menu key reopens the last tab; the bar's close button closes it.
@@ -317,9 +324,12 @@ public class MainTests : IDisposable
         Assert.False(desk.IsActive || ScreenManager.SomethingActive);
         Assert.Equal("MainCamera_VC", live());
         Assert.True(CursorLock.IsLocked && !FreeMouse.Active);
-        // The entering trigger was reversed on leaving, so the next press enters again.
+        // The entering trigger was reversed on leaving, so the next press enters again. The board
+        // view keeps the cursor captured.
         Use(Box + "desk_sign");
         Assert.True(desk.IsActive);
+        Play.Click("/CANVAS/panel_navigation/right_nav_button");
+        Assert.True(CursorLock.IsLocked && !desk.IsActive);
         NoErrors();
     }
 
@@ -405,6 +415,7 @@ public class MainTests : IDisposable
         Assert.InRange(QHelpers.Player.transform.position.z, 3.3f, 3.7f);
 
         // Look: 10 px of mouse turn 5 degrees; at double sensitivity and inverted, 10 px up turn 10 down.
+        InputManager.CameraSensitivity = 1;
         Mouse.current.delta.SetValue(new Vector2(10, 0));
         Play.Frames();
         Assert.Equal(5, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -412,8 +423,6 @@ public class MainTests : IDisposable
         InputManager.InvertMouse = true;
         Mouse.current.delta.SetValue(new Vector2(0, 10));
         Play.Frames();
-        InputManager.CameraSensitivity = 1;
-        InputManager.InvertMouse = false;
         Assert.Equal(10, QHelpers.CameraControllerTransform.localEulerAngles.x, 1);
 
         // Crouch: held, then toggled; standing is refused inside the crouch zone. Each slowing

@@ -32,12 +32,14 @@ public static class Session
         InputSystem.Reset();
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        // Delayed callbacks and tweens of the last run end with its process.
+        // A new process has no timeouts or tweens pending from the last run, and a locked mouse.
         foreach (var (t, list) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
             ((System.Collections.IList)t.GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         RagequitPreventer.QuitPermitted = false;
+        typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
+        FMODUnity.RuntimeManager.Started.Clear();
         Stage.Register();
         Stage.Start();
     }
