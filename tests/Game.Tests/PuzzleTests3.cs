@@ -81,11 +81,7 @@ public class PuzzleTests3 : IDisposable
     // Scrolls to a carried item, so it is the one in hand.
     static void Hold(string item)
     {
-        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++)
-        {
-            UnityEngine.InputSystem.Mouse.current.SetScroll(new Vector2(0, -120));
-            Play.Frames(2);
-        }
+        for (int i = 0; i < 20 && Inventory.ActiveItem != item; i++) Play.Press("next");
         Assert.Equal(item, Inventory.ActiveItem);
     }
 
