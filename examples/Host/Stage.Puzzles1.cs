@@ -167,7 +167,8 @@ namespace GameHost
             Build.Make(lever).At(-3, 1.2f, 5);
             Build.Make(lever + "hv_lever_insert_slot").At(0.3f, 0, 0);
             Trigger(lever + "hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
-            Trigger(lever + "hv_lever_insert_slot", responses: lever + "hv_lever_rota_part/hv_lever").Item = "arrow_lever";
+            Build.Clip(lever, "hv_lever_put_back", 0.5f).Toggles("hv_lever_rota_part/hv_lever");
+            Trigger(lever + "hv_lever_insert_slot", responses: lever).Item = "arrow_lever";
             Obtainable("/OBTAINABLES/arrow_3_lever_container", "arrow_lever").At(124, 1, 102);
             Build.Make(r + "lifeguard_tower_lights").At(0, 1.2f, 5);
             Build.Make(r + "visa_office_lights").At(3, 1.2f, 5);

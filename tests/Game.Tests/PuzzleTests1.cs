@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using FMODUnity;
 using GameHost;
 using TMPro;
@@ -44,8 +43,6 @@ public class PuzzleTests1 : IDisposable
     // Launches the game, clicks New game, waits out the load screen and presses a key.
     static void NewGame()
     {
-        // A new process starts with the mouse captured; an earlier test may have freed it.
-        typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Session.Launch();
         EnterGame("save_button");
     }
@@ -53,8 +50,6 @@ public class PuzzleTests1 : IDisposable
     // Quits, starts the game again and continues from the latest save.
     static void Reload()
     {
-        if (FreeMouse.Active) Leave();
-        Play.Wait(2f);               // the save notification shows first
         Session.Restart();
         EnterGame("resume_button");
     }
@@ -358,7 +353,7 @@ public class PuzzleTests1 : IDisposable
         Pickup("/OBTAINABLES/arrow_3_lever_container");
         Stand(Energy + "hv_lever_arrow_3/hv_lever_insert_slot");
         Use(Energy + "hv_lever_arrow_3/hv_lever_insert_slot");
-        Play.Wait(0.2f);
+        Play.Wait(0.6f);
         Use(Energy + "hv_lever_arrow_3/hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
         Play.Wait(0.2f);
     }
