@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// Jobs B10-B19: the dev console, tutorial and progress hints, subtitles, voice and dialogue,
@@ -41,19 +42,6 @@ public class HudTests : IDisposable
     static bool Shown(string path) => Find(path).activeInHierarchy;
     static int Started(string path) => FMODUnity.RuntimeManager.Started.Count(r => r.Path == path);
     static Vector3 Player => QHelpers.Player.transform.position;
-
-    /// <summary>
-    /// Starts a new game as the player does: New game on the title menu, the load screen until it
-    /// asks for a key, then a key.
-    /// </summary>
-    static void NewGame()
-    {
-        Session.Launch();
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
-    }
 
     /// <summary>
     /// The player stands at a place (as after walking there), and the camera follows.

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// Jobs B1-B9: the main scene's start and the player in the world, played on the main scene's
@@ -39,19 +40,6 @@ public class MainTests : IDisposable
     static T Get<T>(string path) => Find(path).GetComponent<T>();
     static Transform Eyes => QHelpers.MainCamera.transform;
     static int Started(string path) => FMODUnity.RuntimeManager.Started.Count(r => r.Path == path);
-
-    /// <summary>
-    /// Starts a new game as the player does: New game on the title menu, the load screen until it
-    /// asks for a key, then a key.
-    /// </summary>
-    internal static void NewGame()
-    {
-        Session.Launch();
-        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
-    }
 
     /// <summary>
     /// Looks at an object and presses interact.

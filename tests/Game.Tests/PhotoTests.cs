@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// Jobs C1-C5: the photo camera, the notebook, drawing and writing on a photo, the photo in hand
@@ -43,16 +44,6 @@ public class PhotoTests : IDisposable
     }
 
     // ---- the player's moves and what the test reads ----
-
-    // New game from the title menu, through the load screen, a key.
-    static void NewGame()
-    {
-        Session.Launch();
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
-    }
 
     static PhotoSystem Photos => PhotoSystem.Instance;
     static GameObject Find(string path) => Play.Find(path);

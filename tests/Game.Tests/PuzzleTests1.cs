@@ -6,6 +6,7 @@ using GameHost;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// D1-D5: the survey machine, the ticket gate, the engineer's box, the generator with its power
@@ -39,39 +40,6 @@ public class PuzzleTests1 : IDisposable
     const string DeskLamp = Energy + "bay_tower_desk_lamp_1/lamp_element_1/lamp_element_2/lamp_head/lamp_lights/";
 
     // ---- the player's moves ----
-
-    // Launches the game, clicks New game, waits out the load screen and presses a key.
-    static void NewGame()
-    {
-        Session.Launch();
-        EnterGame("save_button");
-    }
-
-    // Quits, starts the game again and continues from the latest save.
-    static void Reload()
-    {
-        Session.Restart();
-        EnterGame("resume_button");
-    }
-
-    // Saves to a new slot through the esc menu.
-    static void SaveInEscMenu()
-    {
-        Play.Press("escmenu");
-        Play.Wait(0.4f);
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(0.4f);
-        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
-        Play.Wait(0.4f);
-    }
-
-    static void EnterGame(string menuButton)
-    {
-        Play.Click(Stage.EscMenu + "buttons/" + menuButton);
-        Play.Wait(6.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
-        Play.Frames(3);
-    }
 
     // Walks up to an object: 1.5 m in front of it.
     static void Stand(string path)
@@ -165,7 +133,7 @@ public class PuzzleTests1 : IDisposable
         Assert.True(Inventory.HasItemAnywhere("visa_ticket"));
         Assert.False(PhotoSystem.DontHaveCameraYet);
         Assert.True(Autosaved);
-        Reload();
+        Continue();
         Assert.True(Puzzle<SurveyPuzzle>().IsCompleted);
         Assert.False(Active(Survey + "survey_puzzle_body_hatch_panel"));
         Assert.True(Active(Survey + "survey_puzzle_body_hatch_panel_open"));
@@ -218,7 +186,7 @@ public class PuzzleTests1 : IDisposable
         Play.Walk(Play.Find(Gate + "card_reader_gate_close_collider"), true);
         Play.Wait(1.2f);
         Assert.True(GateOpen);
-        Reload();
+        Continue();
         Assert.True(GateOpen);
         Assert.False(Play.Find(Gate + "card_reader_2/card_reader_ticket_slot_inside").GetComponent<InteractTrigger>().enabled);
     }
@@ -244,7 +212,7 @@ public class PuzzleTests1 : IDisposable
         Assert.True(GateOpen);
         Assert.True(Active(Gate + "card_reader_1/ticket"));
         SaveInEscMenu();
-        Reload();
+        Continue();
         Assert.True(GateOpen);
         Assert.True(Active(Gate + "card_reader_1/ticket"));
         Assert.False(Play.Find(slot).GetComponent<InteractTrigger>().enabled);
@@ -303,7 +271,7 @@ public class PuzzleTests1 : IDisposable
         Slide(false);
         Play.Wait(1.2f);
         Assert.True(Puzzle<EngineerBoxPuzzle>().IsCompleted);
-        Reload();
+        Continue();
         Assert.True(Puzzle<EngineerBoxPuzzle>().IsCompleted);
         Assert.False(Active(Box + "engineers_box_door"));
     }
@@ -373,7 +341,7 @@ public class PuzzleTests1 : IDisposable
         Assert.True(Active(DeskLamp + "on"));
         Assert.True(Active(Vending + "vending_machine_on"));
         Assert.True(Autosaved);
-        Reload();
+        Continue();
         Assert.True(Puzzle<BenzinPuzzle>().IsGoodPower);
         Assert.True(Play.Find(Energy + "generator_1_container").GetComponent<Animation>().IsPlaying("generator_smooth_loop_1"));
         Assert.True(Active(Energy + "hv_lever_arrow_3/hv_lever_rota_part/hv_lever"));
@@ -489,7 +457,7 @@ public class PuzzleTests1 : IDisposable
         Assert.False(Active(Vending + "take_item/vending_machine_snack_1"));
         Leave();
         SaveInEscMenu();
-        Reload();
+        Continue();
         Assert.Equal("0 7 63", Display);    // 70 inside
         Zoom(Vending + "vending_machine_CINECAM/vending_machine_zoom_slot");
         Use(off + "button_cancle_base");

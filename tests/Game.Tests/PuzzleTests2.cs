@@ -7,6 +7,7 @@ using GameHost;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// Jobs D6-D10: the jigsaw map, the arrow-tower latch, the street telephone, the calendar and the
@@ -27,26 +28,6 @@ public class PuzzleTests2 : IDisposable
     void collect(string message, string stack, LogType type)
     {
         if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
-    }
-
-    // A new game as the player starts one: New game on the title menu, the load screen, a key.
-    static void NewGame()
-    {
-        Session.Launch();
-        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/save_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
-    }
-
-    // A new launch that loads the newest save with Continue.
-    static void Continue()
-    {
-        Session.Restart();
-        Play.Click("/CANVAS/esc_menu_container/esc_menu/buttons/resume_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
     }
 
     // The player walks up to a puzzle, standing there (nearby slots refresh twice a second).

@@ -5,6 +5,7 @@ using GameHost;
 using UnityEngine;
 using Xunit;
 using P = GameHost.Stage.Puz3;
+using static Session;
 
 /// <summary>
 /// Jobs D11-D16: the visa office, the rotating door, the visa check booth with its lens cleaning,
@@ -25,36 +26,6 @@ public class PuzzleTests3 : IDisposable
     }
 
     void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
-
-    // A new game as the player starts one: New game on the title menu, the load screen, a key.
-    static void NewGame()
-    {
-        Session.Launch();
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(6.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
-        Play.Frames(3);
-    }
-
-    // Saves in a new slot through the esc menu; Continue on the title menu of a new launch loads the newest save.
-    static void Save()
-    {
-        Play.Press("escmenu");
-        Play.Wait(0.4f);
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(0.4f);
-        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
-        Play.Wait(0.4f);
-    }
-
-    static void Continue()
-    {
-        Session.Restart();
-        Play.Click(Stage.EscMenu + "buttons/resume_button");
-        Play.Wait(6.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
-        Play.Frames(3);
-    }
 
     // The player walks to a puzzle's spot (facing it); the nearby slots refresh twice a second.
     static void GoTo(Vector3 spot)
@@ -250,7 +221,7 @@ public class PuzzleTests3 : IDisposable
         string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
         Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), true);
         Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), false);
-        Save();
+        SaveInEscMenu();
         Continue();
         Assert.False(On(ins));
         Assert.True(On(outs));
@@ -258,7 +229,7 @@ public class PuzzleTests3 : IDisposable
         // Back in through the gate: one pass, one flip.
         Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), true);
         Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), false);
-        Save();
+        SaveInEscMenu();
         Continue();
         Assert.True(On(ins));
         Assert.False(On(outs));
@@ -365,7 +336,7 @@ public class PuzzleTests3 : IDisposable
         Assert.True(Trigger(latch).on);
 
         // Saved latched, loaded latched; the door still opens it.
-        Save();
+        SaveInEscMenu();
         Continue();
         Assert.True(Trigger(latch).on);
         GoTo(P.Toilet1Spot);

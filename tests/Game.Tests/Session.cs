@@ -43,4 +43,44 @@ public static class Session
         Stage.Register();
         Stage.Start();
     }
+
+    /// <summary>
+    /// A new game as the player starts one: a launch, New game on the title menu, the load screen
+    /// until it asks for a key, then a key.
+    /// </summary>
+    public static void NewGame()
+    {
+        Launch();
+        EnterGame("save_button");
+    }
+
+    /// <summary>
+    /// A new launch on the same data that continues from the newest save.
+    /// </summary>
+    public static void Continue()
+    {
+        Restart();
+        EnterGame("resume_button");
+    }
+
+    /// <summary>
+    /// Saves to a new slot through the esc menu.
+    /// </summary>
+    public static void SaveInEscMenu()
+    {
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "buttons/save_button");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
+        Play.Wait(0.4f);
+    }
+
+    static void EnterGame(string menuButton)
+    {
+        Play.Click(Stage.EscMenu + "buttons/" + menuButton);
+        Play.Wait(6.5f);
+        Play.Key(Key.Space);
+        Play.Frames(3);
+    }
 }
