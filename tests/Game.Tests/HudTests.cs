@@ -16,26 +16,16 @@ using static Session;
 /// tooltips, cutscenes, footsteps, seagulls, small props and UI sounds, and the dev keys, played in
 /// the main scene (examples/Host/Stage.Hud.cs), and the rules they rest on.
 /// </summary>
-public class HudTests : IDisposable
+public class HudTests : GameTest
 {
     const string Console = "/CANVAS/console/", AnyKey = "/CANVAS/tutorial/any_key_hint/", Subtitle = "/CANVAS/subtitles_gui/text_content";
     const string Hints = "/CANVAS/hint_system/hints_window/", Props = "/PROPS/", Flock = "/SEAGULLS/seagull_flock/";
 
-    // Errors and exceptions the game logs during a test.
-    readonly List<string> errors = new List<string>();
-    public HudTests() => Application.logMessageReceived += collect;
-    public void Dispose()
+    public override void Dispose()
     {
-        Application.logMessageReceived -= collect;
+        base.Dispose();
         Config.Cheats.Console = Config.Logging.ColliderClicks = false;
-        Time.timeScale = 1;
     }
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
-    }
-
-    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
 
     static GameObject Find(string path) => Play.Find(path);
     static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
@@ -477,7 +467,8 @@ public class HudTests : IDisposable
         NewGame();
         Config.Cheats.Console = Config.Logging.ColliderClicks = true;
         var logged = new List<string>();
-        Application.logMessageReceived += (m, s, t) => logged.Add(m);
+        Application.LogCallback log = (m, s, t) => logged.Add(m);
+        Application.logMessageReceived += log;
         Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
         Use(Props + "desk_lamp");
         Assert.Contains(Props + "desk_lamp", logged);
@@ -494,6 +485,7 @@ public class HudTests : IDisposable
         Play.Key(Key.Numpad8);
         Play.Key(Key.Numpad7);
         Assert.Equal(before + 2, Files());
+        Application.logMessageReceived -= log;
         NoErrors();
     }
 }

@@ -15,27 +15,18 @@ using static Session;
 /// Jobs B1-B9: the main scene's start and the player in the world, played on the main scene's
 /// sandbox (examples/Host/Stage.Main.cs), and the trigger and inventory rules they rest on.
 /// </summary>
-public class MainTests : IDisposable
+public class MainTests : GameTest
 {
     const string Box = "/INTERACTABLES/SANDBOX/", Desk = Box + "desk/", Zones = "/INTERACTABLES/ZONES/";
     const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
     const string Slots = Cams + "3D_CANVAS/inventory/inventory_slots/inventory_slot_";
 
-    // Errors and exceptions the game logs during a test.
-    readonly List<string> errors = new List<string>();
-    public MainTests() => Application.logMessageReceived += collect;
-    public void Dispose()
+    public override void Dispose()
     {
-        Application.logMessageReceived -= collect;
-        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = InputManager.InvertMouse = false;
-        InputManager.CameraSensitivity = 1;
-    }
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + string.Join("|", stack.Split('\n').Take(3)));
+        base.Dispose();
+        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = false;
     }
 
-    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
     static GameObject Find(string path) => Play.Find(path);
     static T Get<T>(string path) => Find(path).GetComponent<T>();
     static Transform Eyes => QHelpers.MainCamera.transform;
@@ -403,7 +394,6 @@ public class MainTests : IDisposable
         Assert.InRange(QHelpers.Player.transform.position.z, 3.3f, 3.7f);
 
         // Look: 10 px of mouse turn 5 degrees; at double sensitivity and inverted, 10 px up turn 10 down.
-        InputManager.CameraSensitivity = 1;
         Mouse.current.delta.SetValue(new Vector2(10, 0));
         Play.Frames();
         Assert.Equal(5, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -454,9 +444,7 @@ public class MainTests : IDisposable
         Persistence.GetInstance.Autosave();
         Play.Frames();
         Persistence.GetInstance.LoadGameOnNewScene(0);
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
+        ThroughLoadScreen();
     }
 
     [Fact]

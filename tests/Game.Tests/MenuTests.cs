@@ -7,22 +7,14 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
+using static Session;
 
 /// <summary>
 /// Jobs A1-A10: the title menu, saving and loading, settings, key bindings, language, the esc menu
 /// and the quit guard, run as the player runs them.
 /// </summary>
-public class MenuTests : IDisposable
+public class MenuTests : GameTest
 {
-    // Errors and exceptions the game logs during a test.
-    readonly List<string> errors = new List<string>();
-    public MenuTests() => Application.logMessageReceived += collect;
-    public void Dispose() => Application.logMessageReceived -= collect;
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
-    }
-
     static GameObject Find(string path) => Play.Find(path.StartsWith("/") ? path : Stage.EscMenu + path);
     static string Label(string path) => Find(path + "/Text").GetComponent<Text>().text;
     static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
@@ -54,17 +46,6 @@ public class MenuTests : IDisposable
 
     static string Shown(string path) => Play.Find(path).GetComponent<TMPro.TMP_Text>().text;
     static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
-
-    /// <summary>
-    /// Starts a new game as the player does: New game on the title menu, the load screen until it
-    /// asks for a key, then a key.
-    /// </summary>
-    internal static void NewGame()
-    {
-        Session.Launch();
-        Click("buttons/save_button");
-        ThroughLoadScreen();
-    }
 
     static void ToggleEscMenu()
     {
@@ -105,16 +86,6 @@ public class MenuTests : IDisposable
             Confirm(true);
         }
         Play.Wait(0.4f);
-    }
-
-    /// <summary>
-    /// Waits out a load screen and presses a key.
-    /// </summary>
-    static void ThroughLoadScreen()
-    {
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
     }
 
     /// <summary>

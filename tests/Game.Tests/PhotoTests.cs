@@ -17,7 +17,7 @@ using static Session;
 /// last page, the challenge count). The camera waits for the survey unless the console cheat is on
 /// (PhotoSystem.DontHaveCameraYet); the tests turn the cheat on as a developer build does.
 /// </summary>
-public class PhotoTests : IDisposable
+public class PhotoTests : GameTest
 {
     const string Cams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container/";
     const string Book = Cams + "NotebookCamera_VC/NOTEBOOK/", Mesh = Book + "notebook_mesh/";
@@ -26,21 +26,12 @@ public class PhotoTests : IDisposable
     const string Canvas = "/CANVAS/PHOTOINTERACTION/", Sketch = Canvas + "sketch_panel/", Picker = Sketch + "color_picker/";
     const string Hands = Cams + "photo_hands_container/emily_photo_hands";
 
-    readonly List<string> errors = new List<string>();
-    public PhotoTests()
+    public PhotoTests() => Config.Cheats.Console = true;
+    public override void Dispose()
     {
-        Application.logMessageReceived += collect;
-        Config.Cheats.Console = true;
-    }
-    public void Dispose()
-    {
-        Application.logMessageReceived -= collect;
+        base.Dispose();
         Config.Cheats.Console = false;
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
+        NoErrors();
     }
 
     // ---- the player's moves and what the test reads ----
@@ -263,24 +254,14 @@ public class PhotoTests : IDisposable
         Play.Press("notebook");
 
         // Saved from the esc menu into a new slot.
-        Play.Press("escmenu");
-        Play.Wait(0.6f);
-        Play.Click(Stage.EscMenu + "buttons/save_button");
-        Play.Wait(0.4f);
-        Play.Type("photos");
-        Play.Click(Stage.EscMenu + "save_load/bottom_buttons/save_button");
-        Play.Wait(1);
+        SaveInEscMenu();
         string saves = Path.Combine(Session.DataPath, "Saved Games");
         // Photos go to the shared notebook folder once; drawings (blank ones are not kept) with the slot.
         Assert.Equal(ids.Select(id => id + ".png").OrderBy(f => f), Directory.GetFiles(Path.Combine(saves, "notebook")).Select(Path.GetFileName).OrderBy(f => f));
         Assert.Equal(new[] { ids[1] + ".drawing.png" }, Directory.GetFiles(Path.Combine(saves, "Slot1", "drawings")).Select(Path.GetFileName));
 
         // Quit, start again, Continue: the photos come back in order with the drawing, the row ticked.
-        Session.Restart();
-        Play.Click(Stage.EscMenu + "buttons/resume_button");
-        Play.Wait(6.5f);
-        Play.Key(Key.Space);
-        Play.Frames(3);
+        Continue();
         Assert.Equal(ids, Photos.allPhotos.Select(p => p.GetPhotoIdentifier().ID));
         var drawing = (Texture2D)Photos.allPhotos[1].transform.Find("polaroid_lineholder_final").GetComponent<Renderer>().materials[0].mainTexture;
         Assert.Equal(1024, drawing.width);

@@ -12,19 +12,13 @@ using static Session;
 /// D1-D5: the survey machine, the ticket gate, the engineer's box, the generator with its power
 /// and the boat motor, and the vending machine, played from a new game.
 /// </summary>
-public class PuzzleTests1 : IDisposable
+public class PuzzleTests1 : GameTest
 {
     // Errors and exceptions the game logs on the way fail the test.
-    readonly List<string> errors = new List<string>();
-    public PuzzleTests1() => Application.logMessageReceived += collect;
-    void collect(string message, string stack, LogType type)
+    public override void Dispose()
     {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
-    }
-    public void Dispose()
-    {
-        Application.logMessageReceived -= collect;
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        base.Dispose();
+        NoErrors();
     }
 
     const string Bay = "/PUZZLES/LANDING_BAY/";

@@ -13,7 +13,7 @@ using static Session;
 /// Jobs D6-D10: the jigsaw map, the arrow-tower latch, the street telephone, the calendar and the
 /// knight-move wrench panel, played as the player plays them (examples/Host/Stage.Puzzles2.cs).
 /// </summary>
-public class PuzzleTests2 : IDisposable
+public class PuzzleTests2 : GameTest
 {
     const string J = "/PUZZLES/LANDING_BAY/bay_tower_paper_puzzle/", A = "/PUZZLES/LANDING_BAY/bay_arrow_dial/";
     const string T = "/PUZZLES/LANDING_BAY/street_phone_booth_1/", C = "/PUZZLES/LANDING_BAY/office_calendar/";
@@ -21,14 +21,6 @@ public class PuzzleTests2 : IDisposable
     const string Tone = "event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Button Tone";
     // A knight's tour of the panel's 15 slots.
     static readonly int[] Tour = { 0, 6, 14, 9, 2, 11, 12, 4, 10, 3, 5, 13, 8, 1, 7 };
-
-    readonly List<string> errors = new List<string>();
-    public PuzzleTests2() => Application.logMessageReceived += collect;
-    public void Dispose() => Application.logMessageReceived -= collect;
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + stack);
-    }
 
     // The player walks up to a puzzle, standing there (nearby slots refresh twice a second).
     static void GoTo(float x, float z)

@@ -11,21 +11,13 @@ using static Session;
 /// Jobs D11-D16: the visa office, the rotating door, the visa check booth with its lens cleaning,
 /// the toilet latches, fishing and the dial locks, played as the player plays them.
 /// </summary>
-public class PuzzleTests3 : IDisposable
+public class PuzzleTests3 : GameTest
 {
-    readonly List<string> errors = new List<string>();
-    public PuzzleTests3() => Application.logMessageReceived += collect;
-    public void Dispose()
+    public override void Dispose()
     {
-        Application.logMessageReceived -= collect;
+        base.Dispose();
         Config.Cheats.Console = false;
     }
-    void collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
-    }
-
-    void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
 
     // The player walks to a puzzle's spot (facing it); the nearby slots refresh twice a second.
     static void GoTo(Vector3 spot)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GameHost;
@@ -32,13 +33,14 @@ public static class Session
         InputSystem.Reset();
         foreach (Type t in new[] { typeof(Persistence), typeof(MenuEventHandler) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        // A new process has no timeouts or tweens pending from the last run, and a locked mouse.
+        // A new process has no timeouts or tweens pending from the last run, a locked mouse and time at normal speed.
         foreach (var (t, list) in new[] { (typeof(Timeout), "pending"), (typeof(AnimController), "tweens") })
             ((System.Collections.IList)t.GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(MainMenu).GetField("alreadyStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         RagequitPreventer.QuitPermitted = false;
         typeof(FreeMouse).GetField("freeMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
+        Time.timeScale = 1;
         FMODUnity.RuntimeManager.Started.Clear();
         Stage.Register();
         Stage.Start();
@@ -79,8 +81,33 @@ public static class Session
     static void EnterGame(string menuButton)
     {
         Play.Click(Stage.EscMenu + "buttons/" + menuButton);
+        ThroughLoadScreen();
+    }
+
+    /// <summary>
+    /// Waits out a load screen until it asks for a key, then presses one.
+    /// </summary>
+    public static void ThroughLoadScreen()
+    {
         Play.Wait(6.5f);
         Play.Key(Key.Space);
         Play.Frames(3);
     }
+}
+
+/// <summary>
+/// A test class: it keeps the errors and exceptions the game logs during a test, with their stacks.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly List<string> errors = new List<string>();
+    protected GameTest() => Application.logMessageReceived += Collect;
+    public virtual void Dispose() => Application.logMessageReceived -= Collect;
+
+    void Collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) errors.Add(message + "\n" + stack);
+    }
+
+    protected void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
 }
