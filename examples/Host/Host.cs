@@ -64,7 +64,7 @@ namespace GameHost
                 case "key": Play.Key((Key)Enum.Parse(typeof(Key), arg, true)); break;
                 case "click": Play.Click(Need(arg)); break;
                 case "look": Play.Look(Need(arg)); break;
-                case "interact": Play.Look(Need(arg)); Play.Press("interact"); break;
+                case "interact": Play.Interact(Need(arg)); break;
                 case "type": Play.Type(arg); break;
                 case "submit": Play.Type(arg, true); break;
                 case "enter": Play.Walk(Need(arg), true); break;

@@ -90,8 +90,30 @@ namespace GameHost
         }
 
         /// <summary>
+        /// Looks at an object and presses interact.
+        /// </summary>
+        public static void Interact(string path) => Interact(Find(path));
+        public static void Interact(GameObject target)
+        {
+            Look(target);
+            Press("interact");
+        }
+
+        /// <summary>
+        /// Holds interact on one object and lets go looking at another (a drag slot onto its target).
+        /// </summary>
+        public static void Drag(string from, string to)
+        {
+            Look(from);
+            Hold("interact");
+            Look(to);
+            Release("interact");
+        }
+
+        /// <summary>
         /// The player walks into (or out of) a trigger zone: the stand-in reports the contact.
         /// </summary>
+        public static void Walk(string path, bool enter) => Walk(Find(path), enter);
         public static void Walk(GameObject zone, bool enter)
         {
             Physics.TriggerContact(QHelpers.Player.GetComponent<Collider>(), zone.GetComponent<Collider>(), enter);

@@ -42,12 +42,6 @@ public class HudTests : GameTest
         Play.Frames(2);
     }
 
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
     /// <summary>
     /// Types a command into the open console and presses Enter; a click gives the field focus.
     /// </summary>
@@ -106,7 +100,7 @@ public class HudTests : GameTest
     public void B11_FirstPickupShowsTheInventoryHintWithItsKeyAndTheHintBarShowsKeys()
     {
         NewGame();
-        Use("/OBTAINABLES/beach_tower_key");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
         Play.Wait(0.4f);
         Assert.True(Shown(AnyKey + "keys_text"));
         Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
@@ -117,19 +111,19 @@ public class HudTests : GameTest
         Play.Press("inventory");
 
         // The second item asks to scroll; the third asks nothing.
-        Use("/OBTAINABLES/petrol_can");
+        Play.Interact("/OBTAINABLES/petrol_can");
         Play.Wait(0.4f);
         Assert.Equal("Choose the item you hold", Text(AnyKey + "keys_text"));
         Assert.True(Shown(AnyKey + "key/interface_hint_images/scroll"));
-        Mouse.current.SetScroll(new Vector2(0, -1));
+        Play.Press("next");
         Play.Wait(0.4f);
         Assert.False(Shown(AnyKey + "keys_text"));
-        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Interact("/OBTAINABLES/petrol_tube_1");
         Play.Wait(0.4f);
         Assert.False(Shown(AnyKey + "keys_text"));
 
         // Inspecting fills the hint bar: the leave hint with free_mouse's mouse icon.
-        Use("/INTERACTABLES/SANDBOX/postcard");
+        Play.Interact("/INTERACTABLES/SANDBOX/postcard");
         Play.Wait(0.5f);
         const string back = "/CANVAS/interface_hints/left_hints/interface_hint_element_container_left/interface_hint_element_back/";
         Assert.Equal("Leave", Text(back + "interface_hint_text"));
@@ -141,21 +135,21 @@ public class HudTests : GameTest
     public void HintsAreDroppedWhileAnotherShowsEndAfter30sAndNeverShowTwice()
     {
         NewGame();
-        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), true);
+        Play.Walk("/TRIGGERS/crouch_hint_zone", true);
         Play.Wait(0.4f);
         Assert.Equal("Crouch", Text(AnyKey + "keys_text"));
         Assert.Equal("Left Control", Text(AnyKey + "key/interface_hint_images/tab_ctrl_alt/key_text"));
         // The pickup's hint is dropped while the crouch hint shows.
-        Use("/OBTAINABLES/beach_tower_key");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
         Assert.Equal("Crouch", Text(AnyKey + "keys_text"));
         Play.Wait(30);
         Assert.False(Shown(AnyKey + "keys_text"));
 
-        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), false);
-        Play.Walk(Find("/TRIGGERS/crouch_hint_zone"), true);
+        Play.Walk("/TRIGGERS/crouch_hint_zone", false);
+        Play.Walk("/TRIGGERS/crouch_hint_zone", true);
         Play.Wait(0.4f);
         Assert.False(Shown(AnyKey + "keys_text"));
-        Use("/OBTAINABLES/petrol_can");
+        Play.Interact("/OBTAINABLES/petrol_can");
         Play.Wait(0.4f);
         Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
         Assert.Equal(new[] { "crouch" }, Tutorial.SaveGame().ShownHints);
@@ -166,7 +160,7 @@ public class HudTests : GameTest
     public void B12_ProgressHintsRevealOneByOneAndAreRemembered()
     {
         NewGame();
-        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Interact("/OBTAINABLES/petrol_tube_1");
         Play.Press("inventory");
         Play.Click(Hints + "hints_button/hint_button");
         Assert.Equal("Ask for one hint at a time. Each one tells a little more.", Text(Hints + "hints/hint_tip/popup_text"));
@@ -199,7 +193,7 @@ public class HudTests : GameTest
     {
         // Twenty minutes pass in 5 s frames; the step is checked every minute.
         NewGame();
-        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Interact("/OBTAINABLES/petrol_tube_1");
         PlayerLoop.Run(1150, 5f);
         Assert.Equal("Open the inventory", Text(AnyKey + "keys_text"));
         PlayerLoop.Run(300, 5f);
@@ -207,7 +201,7 @@ public class HudTests : GameTest
 
         // A new game whose panel was opened is not nudged.
         NewGame();
-        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Interact("/OBTAINABLES/petrol_tube_1");
         Play.Press("inventory");
         Play.Click(Hints + "hints_button/hint_button");
         Play.Press("inventory");
@@ -221,7 +215,7 @@ public class HudTests : GameTest
     {
         NewGame();
         FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Emily Voice", 2);
-        Play.Walk(Find("/TRIGGERS/emily_uncle_zone"), true);
+        Play.Walk("/TRIGGERS/emily_uncle_zone", true);
         Play.Wait(0.5f);
         var line = FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/DIALOG/Emily Voice");
         Assert.Equal("My Uncle.. He went missing", line.Labels["Emily Voiceline"]);
@@ -300,7 +294,7 @@ public class HudTests : GameTest
     public void B15_CutsceneLocksTheScreenUntilItsAnimationEnds()
     {
         NewGame();
-        Play.Walk(Find("/TRIGGERS/pier_cutscene_zone"), true);
+        Play.Walk("/TRIGGERS/pier_cutscene_zone", true);
         Assert.True(ScreenManager.IsActive("cutscene"));
         Play.Press("escmenu");
         Assert.True(ScreenManager.IsActive("cutscene"));
@@ -348,7 +342,7 @@ public class HudTests : GameTest
         Assert.Equal(otherPerch, other.position);
         Play.Wait(1.6f);
         Assert.False(gull.gameObject.activeSelf);
-        Play.Walk(Find(Flock + "reset_zone"), true);
+        Play.Walk(Flock + "reset_zone", true);
         Assert.True(gull.gameObject.activeSelf);
         Assert.Equal(perch, gull.position);
 
@@ -374,8 +368,7 @@ public class HudTests : GameTest
     {
         NewGame();
         Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
-        Play.Look(Props + "desk_lamp");
-        Play.Press("interact");
+        Play.Interact(Props + "desk_lamp");
         Assert.False(Find(Props + "desk_lamp/light").activeSelf);
         Assert.True(Find(Props + "desk_lamp/light_off").activeSelf);
         Play.Press("interact");
@@ -470,7 +463,7 @@ public class HudTests : GameTest
         Application.LogCallback log = (m, s, t) => logged.Add(m);
         Application.logMessageReceived += log;
         Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
-        Use(Props + "desk_lamp");
+        Play.Interact(Props + "desk_lamp");
         Assert.Contains(Props + "desk_lamp", logged);
         Play.Key(Key.Insert);
         Assert.False(Find("/CANVAS").GetComponent<Canvas>().enabled);

@@ -32,26 +32,6 @@ public class MainTests : GameTest
     static Transform Eyes => QHelpers.MainCamera.transform;
     static int Started(string path) => FMODUnity.RuntimeManager.Started.Count(r => r.Path == path);
 
-    /// <summary>
-    /// Looks at an object and presses interact.
-    /// </summary>
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
-    /// <summary>
-    /// One notch of the mouse wheel: next scrolls down, previous up.
-    /// </summary>
-    static void Scroll(bool next)
-    {
-        Mouse.current.SetScroll(new Vector2(0, next ? -1 : 1));
-        Play.Frames();
-    }
-
-    static void Walk(string zone, bool enter) => Play.Walk(Find(zone), enter);
-
     [Fact]
     public void B1_NewGameStartsTheMainScene()
     {
@@ -81,19 +61,19 @@ public class MainTests : GameTest
     {
         NewGame();
         GameObject lamp = Find(Box + "lamp");
-        Use(Box + "toggle_slot");
+        Play.Interact(Box + "toggle_slot");
         Assert.False(lamp.activeSelf);
         Play.Press("interact");
         Assert.True(lamp.activeSelf);
 
         Animation door = Get<Animation>(Box + "door");
-        Use(Box + "door_slot");
+        Play.Interact(Box + "door_slot");
         Assert.True(door.IsPlaying("door_open") && door["door_open"].speed == 1);
         Play.Wait(0.6f);
         Play.Press("interact");
         Assert.Equal(-1, door["door_open"].speed);
 
-        Use(Box + "radio_slot");
+        Play.Interact(Box + "radio_slot");
         Assert.True(Get<AudioSource>(Box + "radio").isPlaying);
         // Looking from the radio to the bell moves the close indicator from one to the other.
         Play.Look(Box + "bell_slot");
@@ -108,24 +88,21 @@ public class MainTests : GameTest
 
         int calls = 0;
         Get<InteractTrigger>(Box + "proxy_slot").AddSimpleResponse(() => calls++, () => calls--);
-        Use(Box + "proxy_slot");
+        Play.Interact(Box + "proxy_slot");
         Assert.Equal(1, calls);
 
         // The lock needs the key selected (without it, it rattles), and keeps it.
         InteractTrigger lockSlot = Get<InteractTrigger>(Box + "lock_slot");
-        Use(Box + "lock_slot");
+        Play.Interact(Box + "lock_slot");
         Assert.False(lockSlot.on);
         Assert.True(Get<Animation>(Box + "lock").IsPlaying("lock_rattle"));
-        Use("/OBTAINABLES/beach_tower_key");
-        Use(Box + "lock_slot");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
+        Play.Interact(Box + "lock_slot");
         Assert.True(lockSlot.on && Get<Animation>(Box + "lock").IsPlaying("lock_open"));
         Assert.Equal(0, Inventory.ItemCount);
 
         // Drag mode: hold on the lever and sweep onto its drag target.
-        Play.Look(Box + "lever_slot");
-        Play.Hold("interact");
-        Play.Look(Box + "lever_drag");
-        Play.Release("interact");
+        Play.Drag(Box + "lever_slot", Box + "lever_drag");
         Assert.True(Get<InteractTrigger>(Box + "lever_slot").on && Get<Animation>(Box + "lever").IsPlaying("lever_pull"));
         NoErrors();
     }
@@ -140,32 +117,32 @@ public class MainTests : GameTest
         // Facing away from the zone's forward nothing fires; turning round inside fires once.
         walk.MaxHorizontalAngle = 45;
         QHelpers.CamHolder.GetComponent<CameraController>().SetRotationAngles(0, 180);
-        Walk(Zones + "walk_zone", true);
+        Play.Walk(Zones + "walk_zone", true);
         Assert.Equal(0, entries);
         QHelpers.CamHolder.GetComponent<CameraController>().SetRotationAngles(0, 0);
         Play.Frames(5);
         Assert.Equal(1, entries);
         Assert.False(Find(Zones + "walk_light").activeSelf);
-        Walk(Zones + "walk_zone", false);
+        Play.Walk(Zones + "walk_zone", false);
         Assert.Equal(0, entries);
         Assert.True(Find(Zones + "walk_light").activeSelf);
 
         Animation gate = Get<Animation>(Zones + "gate");
-        Walk(Zones + "area_zone", true);
+        Play.Walk(Zones + "area_zone", true);
         Assert.True(gate.IsPlaying("gate_open") && gate["gate_open"].speed == 1);
         Play.Wait(0.6f);
-        Walk(Zones + "area_zone", false);
+        Play.Walk(Zones + "area_zone", false);
         Assert.Equal(-1, gate["gate_open"].speed);
 
-        Walk(Zones + "sign_zone", true);
+        Play.Walk(Zones + "sign_zone", true);
         Assert.True(Find(Zones + "inside_sign").activeSelf && !Find(Zones + "outside_sign").activeSelf);
-        Walk(Zones + "sign_zone", false);
+        Play.Walk(Zones + "sign_zone", false);
         Assert.True(!Find(Zones + "inside_sign").activeSelf && Find(Zones + "outside_sign").activeSelf);
 
         // Fast travel: fade out, teleport turned to the target's heading, fade in.
         Func<float> exposure = () => Get<UnityEngine.Rendering.PostProcessing.PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
             .profile.GetSetting<UnityEngine.Rendering.PostProcessing.ColorGrading>().postExposure.value;
-        Walk(Zones + "travel_zone", true);
+        Play.Walk(Zones + "travel_zone", true);
         Play.Wait(1.1f);
         Assert.Equal(new Vector3(10, 0, 10), QHelpers.Player.transform.position);
         Assert.Equal(90, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -176,14 +153,14 @@ public class MainTests : GameTest
         // The trampoline: jumps on the net bounce higher, more so right after a bounce.
         AdvancedWalkerController walker = Get<AdvancedWalkerController>("/PLAYER");
         QHelpers.Player.transform.position = new Vector3(46, 1, -285);
-        Walk("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", true);
+        Play.Walk("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", true);
         Play.Press("jump");
         Assert.Equal(14, walker.jumpSpeed, 3);
         Assert.True(Get<Animation>("/ZONE_OBJECTS/LANDING_PLATFORM/landing_platform/landing_platform/landing_platform_new/landing_platform_net_1").isPlaying);
         Play.Wait(0.6f);
         Play.Press("jump");
         Assert.Equal(18.5f, walker.jumpSpeed, 3);
-        Walk("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", false);
+        Play.Walk("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", false);
         Play.Wait(0.6f);
         Play.Press("jump");
         Assert.Equal(10, walker.jumpSpeed, 3);
@@ -194,16 +171,16 @@ public class MainTests : GameTest
     public void B4_PickUpSelectAndEquipItems()
     {
         NewGame();
-        Use("/OBTAINABLES/beach_tower_key");
-        Use("/OBTAINABLES/petrol_can");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
+        Play.Interact("/OBTAINABLES/petrol_can");
         Assert.False(Find("/OBTAINABLES/petrol_can").activeSelf);
         Assert.True(ObtainablePersistence.HasBeenObtained("/OBTAINABLES/petrol_can"));
         Assert.Equal("petrol_can", Inventory.ActiveItem);
         Assert.Equal("Empty petrol can", Get<UnityEngine.UI.Text>("/CANVAS/selected_item/item_name").text);
         Assert.True(Get<Animation>("/CANVAS/pickup_notification").isPlaying);
-        Scroll(true);
+        Play.Press("next");
         Assert.Equal("old_key", Inventory.ActiveItem);
-        Scroll(false);
+        Play.Press("previous");
         Assert.Equal("petrol_can", Inventory.ActiveItem);
 
         // The 3D inventory: hovering a slot names its item, clicking inspects it, closing equips it.
@@ -237,7 +214,7 @@ public class MainTests : GameTest
         GameObject card = Find(Box + "postcard");
         Vector3 rest = card.transform.position;
         int sounds = Started("event:/SYSTEMS/inspectSounds");
-        Use(Box + "postcard");
+        Play.Interact(Box + "postcard");
         Play.Wait(0.5f);
         Assert.True(ScreenManager.IsActive("inspect_handler") && !CursorLock.IsLocked);
         Assert.Equal(10, Get<CinemachineVirtualCamera>(Cams + "inspect_camera_VC").Priority);
@@ -254,7 +231,7 @@ public class MainTests : GameTest
         Play.Release("interact");
         Assert.True(Quaternion.Angle(turned, card.transform.rotation) > 1);
 
-        Scroll(true);
+        Play.Press("next");
         Assert.True(Vector3.Distance(card.transform.position, Eyes.position) < distance - 0.02f);
 
         Play.Press("free_mouse");
@@ -272,7 +249,7 @@ public class MainTests : GameTest
         CineCamera desk = Get<CineCamera>(Desk + "desk_CINECAM/desk_zoom_slot");
         CineCamera shelf = Get<CineCamera>(Desk + "shelf_CINECAM/shelf_zoom_slot");
         Func<string> live = () => QHelpers.MainCamera.GetComponent<CinemachineBrain>().ActiveVirtualCamera.Name;
-        Use(Box + "desk_sign");
+        Play.Interact(Box + "desk_sign");
         Play.Frames();
         Assert.True(desk.IsActive && ScreenManager.IsActive("cinemanager"));
         Assert.Equal("desk_CINECAM", live());
@@ -280,7 +257,7 @@ public class MainTests : GameTest
         Assert.True(Find("/CANVAS/panel_navigation/left_nav_button").activeSelf && Find("/CANVAS/panel_navigation/right_nav_button").activeSelf);
 
         // Inside, the freed cursor clicks what it points at.
-        Use(Desk + "drawer_slot");
+        Play.Interact(Desk + "drawer_slot");
         Assert.True(Get<InteractTrigger>(Desk + "drawer_slot").on);
 
         Play.Click("/CANVAS/panel_navigation/left_nav_button");
@@ -305,7 +282,7 @@ public class MainTests : GameTest
         Assert.True(CursorLock.IsLocked && !FreeMouse.Active);
         // The entering trigger was reversed on leaving, so the next press enters again. The board
         // view keeps the cursor captured.
-        Use(Box + "desk_sign");
+        Play.Interact(Box + "desk_sign");
         Assert.True(desk.IsActive);
         Play.Click("/CANVAS/panel_navigation/right_nav_button");
         Assert.True(CursorLock.IsLocked && !desk.IsActive);
@@ -318,7 +295,7 @@ public class MainTests : GameTest
         NewGame();
         var got = new List<bool>();
         DragManager.AddSlot(Find(Desk + "dial/dial_slot"), up => got.Add(up));
-        Use(Box + "desk_sign");
+        Play.Interact(Box + "desk_sign");
         Play.Frames();
 
         Play.Look(Desk + "dial/dial_slot");
@@ -329,10 +306,7 @@ public class MainTests : GameTest
         Assert.False(DragManager.IsDragging());
         Play.Release("interact");
 
-        Play.Look(Desk + "dial/dial_slot");
-        Play.Hold("interact");
-        Play.Look(Desk + "dial/drag_colliders/down_collider");
-        Play.Release("interact");
+        Play.Drag(Desk + "dial/dial_slot", Desk + "dial/drag_colliders/down_collider");
         Assert.Equal(new[] { true, false }, got);
 
         // Releasing before the pointer reaches a direction cancels the drag.
@@ -368,7 +342,7 @@ public class MainTests : GameTest
         // In a close-up the pointer shows what is under it.
         Func<string, float> alpha = image => Get<UnityEngine.UI.Image>("/CANVAS/interact_indicators/cursor_mouse_indicator_hand/" + image).color.a;
         DragManager.AddSlot(Find(Desk + "dial/dial_slot"), up => { });
-        Use(Box + "desk_sign");
+        Play.Interact(Box + "desk_sign");
         Play.Look(Desk + "drawer_slot");
         Play.Wait(0.2f);
         Assert.Equal(1, alpha("slot_indicator_dot"));
@@ -413,10 +387,10 @@ public class MainTests : GameTest
         Play.Press("crouch");
         PlayerControl.SlowPlayer(true, 0.9f);
         Assert.Equal(3.15f, walker.movementSpeed, 3);
-        Walk("/temporary_crouch_zone", true);
+        Play.Walk("/temporary_crouch_zone", true);
         Play.Press("crouch");
         Assert.True(PlayerControl.Crouch.Active);
-        Walk("/temporary_crouch_zone", false);
+        Play.Walk("/temporary_crouch_zone", false);
         Play.Press("crouch");
         Assert.False(PlayerControl.Crouch.Active);
         Assert.Equal(6.3f, walker.movementSpeed, 3);
@@ -451,16 +425,16 @@ public class MainTests : GameTest
     public void B9_SaveAndLoadKeepPlayerTriggersAndPickups()
     {
         NewGame();
-        Use("/OBTAINABLES/beach_tower_key");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
         // Ordered triggers come back fired (the door too, reversed at the save), in their last
         // firing order (toggle, door, toggle again); the others take their saved state.
         foreach (string slot in new[] { "toggle_slot", "door_slot" }) Get<InteractTrigger>(Box + slot).OrderedSave = true;
-        Use(Box + "toggle_slot");
-        Use(Box + "door_slot");
-        Use(Box + "toggle_slot");
+        Play.Interact(Box + "toggle_slot");
+        Play.Interact(Box + "door_slot");
+        Play.Interact(Box + "toggle_slot");
         Play.Press("interact");
-        Use(Box + "door_slot");
-        Use(Box + "radio_slot");
+        Play.Interact(Box + "door_slot");
+        Play.Interact(Box + "radio_slot");
         // Toggle crouch, as the settings apply and store it.
         PlayerPrefs.SetInt("toggle_crouch", 1);
         PlayerControl.Crouch.ToggleCrouching = true;
@@ -490,7 +464,7 @@ public class MainTests : GameTest
         InteractTrigger trigger = Get<InteractTrigger>(Box + "door_slot");
         Animation door = Get<Animation>(Box + "door");
         trigger.enabled = false;
-        Use(Box + "door_slot");
+        Play.Interact(Box + "door_slot");
         Assert.False(trigger.on || door.isPlaying);
         trigger.enabled = true;
 
@@ -511,7 +485,7 @@ public class MainTests : GameTest
 
         // A dev trigger runs only with dev triggers on.
         Get<InteractTrigger>(Box + "toggle_slot").DevTrigger = true;
-        Use(Box + "toggle_slot");
+        Play.Interact(Box + "toggle_slot");
         Assert.True(Find(Box + "lamp").activeSelf);
         Config.Cheats.DevTriggers = true;
         Play.Press("interact");
@@ -527,7 +501,7 @@ public class MainTests : GameTest
         InteractTrigger trigger = Get<InteractTrigger>(Box + "proxy_slot");
         int calls = 0;
         trigger.AddSimpleResponse(() => calls++, () => calls--);
-        Use(Box + "proxy_slot");
+        Play.Interact(Box + "proxy_slot");
         Play.Press("interact");
         Assert.Equal(0, calls);
         trigger.PingPong = false;
@@ -539,8 +513,8 @@ public class MainTests : GameTest
         // A walk-in zone reverses on leaving only when ping-pong.
         WalkIntoTrigger walk = Get<WalkIntoTrigger>(Zones + "walk_zone");
         walk.PingPong = false;
-        Walk(Zones + "walk_zone", true);
-        Walk(Zones + "walk_zone", false);
+        Play.Walk(Zones + "walk_zone", true);
+        Play.Walk(Zones + "walk_zone", false);
         Assert.True(walk.on && !Find(Zones + "walk_light").activeSelf);
         NoErrors();
     }
@@ -550,15 +524,15 @@ public class MainTests : GameTest
     {
         NewGame();
         // [old_key] + petrol_can at 0 -> [petrol_can, old_key]; select old_key (1) + petrol_tube at 1.
-        Use("/OBTAINABLES/beach_tower_key");
-        Use("/OBTAINABLES/petrol_can");
-        Scroll(true);
-        Use("/OBTAINABLES/petrol_tube_1");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
+        Play.Interact("/OBTAINABLES/petrol_can");
+        Play.Press("next");
+        Play.Interact("/OBTAINABLES/petrol_tube_1");
         Assert.Equal(new[] { "petrol_can", "petrol_tube", "old_key" }, Enumerable.Range(0, 3).Select(Inventory.ItemInSlot));
         Assert.Equal("petrol_tube", Inventory.ActiveItem);
 
         // The lock wants the key, which is carried but not held; with NoItemSelect carrying is enough.
-        Use(Box + "lock_slot");
+        Play.Interact(Box + "lock_slot");
         Assert.False(Get<InteractTrigger>(Box + "lock_slot").on);
         Config.DevModes.NoItemSelect = true;
         Play.Press("interact");

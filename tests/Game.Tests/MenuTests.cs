@@ -285,15 +285,11 @@ public class MenuTests : GameTest
         Vector3 at = Play.Find(box + "engineers_box_CINECAM/engineers_box_zoom_slot").transform.position;
         QHelpers.Player.transform.position = new Vector3(at.x, 0, at.z - 1.5f);
         Play.Wait(0.6f);
-        Play.Look(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
-        Play.Press("interact");
+        Play.Interact(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
         Play.Wait(0.3f);
         foreach (bool right in new[] { true, false, false, true, true, true, false })
         {
-            Play.Look(latch + "box_latch");
-            Play.Hold("interact");
-            Play.Look(latch + "drag_colliders/drag_" + (right ? "right" : "left"));
-            Play.Release("interact");
+            Play.Drag(latch + "box_latch", latch + "drag_colliders/drag_" + (right ? "right" : "left"));
             Play.Wait(0.4f);
         }
         GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
@@ -451,8 +447,7 @@ public class MenuTests : GameTest
         // In game: a first pickup's hint, and the esc menu, follow a change back to English.
         Click("buttons/save_button");
         ThroughLoadScreen();
-        Play.Look("/OBTAINABLES/beach_tower_key");
-        Play.Press("interact");
+        Play.Interact("/OBTAINABLES/beach_tower_key");
         Assert.Equal("Inventar öffnen", Shown("/CANVAS/tutorial/any_key_hint/keys_text"));
         ToggleEscMenu();
         Assert.Equal("Weiter", Label("buttons/resume_button"));

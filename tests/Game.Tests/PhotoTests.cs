@@ -195,10 +195,7 @@ public class PhotoTests : GameTest
         Assert.Equal(Enumerable.Range(4, 8), Shown());
 
         // A drag from the notebook's corner to the right turns the page too.
-        Play.Look(Mesh + "next_button");
-        Play.Hold("interact");
-        Play.Look(Mesh + "drag_colliders/drag_right");
-        Play.Release("interact");
+        Play.Drag(Mesh + "next_button", Mesh + "drag_colliders/drag_right");
         Play.Wait(0.8f);
         Assert.Equal("3/3", Page);
         Assert.Equal(new[] { 12 }, Shown());
@@ -380,8 +377,7 @@ public class PhotoTests : GameTest
         NewGame();
         const string notice = "/READABLES/landing_notice/";
         Assert.All(new[] { 0, 1, 2 }, i => Assert.False(Find(notice + "line_" + i).GetComponent<TMP_Text>().enabled));
-        Play.Look(notice);
-        Play.Press("interact");
+        Play.Interact(notice);
         Play.Wait(0.6f);
         Assert.True(ScreenManager.IsActive("inspect_handler"));
         Assert.Equal(new[] { "Notice", "Visitors must register at the visa office.", "The last ferry leaves at sunset." },

@@ -43,17 +43,11 @@ public class PuzzleTests1 : GameTest
         Play.Wait(0.6f);
     }
 
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
     // Walks up to a close-up view and enters it.
     static void Zoom(string zoomSlot)
     {
         Stand(zoomSlot);
-        Use(zoomSlot);
+        Play.Interact(zoomSlot);
         Play.Wait(0.3f);
     }
 
@@ -64,18 +58,10 @@ public class PuzzleTests1 : GameTest
         Play.Wait(0.5f);
     }
 
-    static void Drag(string from, string to)
-    {
-        Play.Look(from);
-        Play.Hold("interact");
-        Play.Look(to);
-        Play.Release("interact");
-    }
-
     static void Pickup(string path)
     {
         Stand(path);
-        Use(path);
+        Play.Interact(path);
     }
 
     static bool Active(string path) => Play.Find(path).activeInHierarchy;
@@ -88,14 +74,14 @@ public class PuzzleTests1 : GameTest
 
     static void Cable(string side)
     {
-        Drag(Survey + "survey_cables/survey_cable_left_follow_object/cable_end_slot", Survey + "survey_cables/cable_slot_hover_" + side);
+        Play.Drag(Survey + "survey_cables/survey_cable_left_follow_object/cable_end_slot", Survey + "survey_cables/cable_slot_hover_" + side);
         Play.Wait(0.3f);
     }
 
     // Presses the answer button and waits until the next point is on the panel.
     static void Answer()
     {
-        Use(Survey + "survey_button_left/survey_button/survey_button_trigger_zoomin");
+        Play.Interact(Survey + "survey_button_left/survey_button/survey_button_trigger_zoomin");
         Play.Wait(2.2f);
     }
 
@@ -122,7 +108,7 @@ public class PuzzleTests1 : GameTest
         Assert.Equal("Please take your ticket from the printer.", Question);
         Answer();
         Assert.True(Active(Survey + "ticket_printer_component/ticket_obtainable"));
-        Use(Survey + "ticket_printer_component/ticket_obtainable");
+        Play.Interact(Survey + "ticket_printer_component/ticket_obtainable");
         Assert.True(Puzzle<SurveyPuzzle>().IsCompleted);
         Assert.True(Inventory.HasItemAnywhere("visa_ticket"));
         Assert.False(PhotoSystem.DontHaveCameraYet);
@@ -169,15 +155,15 @@ public class PuzzleTests1 : GameTest
         NewGame();
         Pickup("/INTERACTABLES/LANDING_BAY/office_desk_2/drawer_upper_right/content/med_card");
         Stand(Gate + "card_reader_2");
-        Use(Gate + "card_reader_2/card_reader_ticket_slot_inside");
+        Play.Interact(Gate + "card_reader_2/card_reader_ticket_slot_inside");
         Play.Wait(1f);
-        Use(Gate + "card_reader_2/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside");
+        Play.Interact(Gate + "card_reader_2/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside");
         Play.Wait(1.2f);
         Assert.True(GateOpen);
         Assert.True(Puzzle<TicketGatePuzzle>().IsCompleted);
         Assert.False(Inventory.HasItemAnywhere("med_card"));
         Assert.True(Autosaved);
-        Play.Walk(Play.Find(Gate + "card_reader_gate_close_collider"), true);
+        Play.Walk(Gate + "card_reader_gate_close_collider", true);
         Play.Wait(1.2f);
         Assert.True(GateOpen);
         Continue();
@@ -194,14 +180,14 @@ public class PuzzleTests1 : GameTest
         Stand(Gate + "card_reader_1");
         string button = Gate + "card_reader_1/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside";
         string slot = Gate + "card_reader_1/card_reader_ticket_slot_inside";
-        Use(button);                 // no card: the reader only clicks
+        Play.Interact(button);                 // no card: the reader only clicks
         Play.Wait(1.2f);
         Assert.False(GateOpen);
         Inventory.Obtain("visa_ticket");   // as the survey machine gives it
-        Use(slot);
+        Play.Interact(slot);
         Play.Wait(1f);
         Assert.False(Play.Find(slot).GetComponent<InteractTrigger>().enabled);
-        Use(button);
+        Play.Interact(button);
         Play.Wait(1.2f);
         Assert.True(GateOpen);
         Assert.True(Active(Gate + "card_reader_1/ticket"));
@@ -228,7 +214,7 @@ public class PuzzleTests1 : GameTest
 
     // ---- D3 engineer's box ----
 
-    static void Slide(bool right) => Drag(Box + "box_latch_slot/box_latch", Box + "box_latch_slot/drag_colliders/drag_" + (right ? "right" : "left"));
+    static void Slide(bool right) => Play.Drag(Box + "box_latch_slot/box_latch", Box + "box_latch_slot/drag_colliders/drag_" + (right ? "right" : "left"));
 
     [Fact]
     public void LatchSlidRightLeftLeftRightRightRightLeftOpensTheBox()
@@ -276,7 +262,7 @@ public class PuzzleTests1 : GameTest
     {
         Pickup("/OBTAINABLES/petrol_can");
         Stand(Tube);
-        Use(Tube);
+        Play.Interact(Tube);
         Play.Wait(2f);
         Play.Press("free_mouse");   // puts the inspected can away
         Play.Wait(1f);
@@ -286,11 +272,11 @@ public class PuzzleTests1 : GameTest
     {
         FillCanAtTheBoat();
         Stand(Hole);
-        Use(Hole);
+        Play.Interact(Hole);
         Play.Wait(1.6f);
         for (int i = 0; i < 3; i++)
         {
-            Use(Cord);
+            Play.Interact(Cord);
             Play.Wait(0.9f);
         }
         Play.Wait(1.2f);
@@ -307,16 +293,16 @@ public class PuzzleTests1 : GameTest
     {
         string ladder = Bay + "ladder_motor_controller_container/ladder_motor_controller_on/ladder_motor_controller_slot";
         Stand(ladder);
-        Use(ladder);
+        Play.Interact(ladder);
         Play.Wait(2.2f);
         string cable = Energy + "arrow_tower_cable_puzzle/cable_end_follow_object_rota_container/cable_end_follow_object/arrow_tower_disconnect_slot";
         Stand(cable);
-        Use(cable);
+        Play.Interact(cable);
         Pickup("/OBTAINABLES/arrow_3_lever_container");
         Stand(Energy + "hv_lever_arrow_3/hv_lever_insert_slot");
-        Use(Energy + "hv_lever_arrow_3/hv_lever_insert_slot");
+        Play.Interact(Energy + "hv_lever_arrow_3/hv_lever_insert_slot");
         Play.Wait(0.6f);
-        Use(Energy + "hv_lever_arrow_3/hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
+        Play.Interact(Energy + "hv_lever_arrow_3/hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
         Play.Wait(0.2f);
     }
 
@@ -349,7 +335,7 @@ public class PuzzleTests1 : GameTest
         Stand(Cord);
         for (int i = 0; i < 4; i++)
         {
-            Use(Cord);
+            Play.Interact(Cord);
             Play.Wait(0.9f);
         }
         Play.Wait(1.2f);
@@ -357,7 +343,7 @@ public class PuzzleTests1 : GameTest
         Assert.True(Active(DeskLamp + "off"));
         string cord = Motor + "pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/boat_motor_cord_slot";
         Stand(cord);
-        Use(cord);
+        Play.Interact(cord);
         Play.Wait(1.2f);
         Animation boat = Play.Find(Energy + "boat_motor_1_container").GetComponent<Animation>();
         Assert.True(boat.IsPlaying("boat_motor_working_loop"));
@@ -384,7 +370,7 @@ public class PuzzleTests1 : GameTest
         }
     }
 
-    static void Key(string key) => Use(Vending + "vending_machine_on/vending_machine_number_panel/button_" + key);
+    static void Key(string key) => Play.Interact(Vending + "vending_machine_on/vending_machine_number_panel/button_" + key);
 
     // The player has found the coins, walks up to the machine and puts them in one by one.
     static void InsertCoins(params string[] coins)
@@ -393,7 +379,7 @@ public class PuzzleTests1 : GameTest
         Zoom(Vending + "vending_machine_CINECAM/vending_machine_zoom_slot");
         foreach (string c in coins)
         {
-            Use(Vending + "vending_machine_coin_insert_slot");
+            Play.Interact(Vending + "vending_machine_coin_insert_slot");
             Play.Wait(0.6f);
         }
     }
@@ -409,7 +395,7 @@ public class PuzzleTests1 : GameTest
         Key("9");
         Play.Wait(3f);
         Assert.True(Active(Vending + "take_item/vending_machine_snack_1"));
-        Use(Vending + "vending_machine_take_snack_slot");
+        Play.Interact(Vending + "vending_machine_take_snack_slot");
         Play.Wait(1f);
         Assert.True(Inventory.HasItemAnywhere("sinister_snack_0"));
         Assert.False(Active(Vending + "take_item/vending_machine_snack_1"));
@@ -445,8 +431,8 @@ public class PuzzleTests1 : GameTest
         NewGame();
         InsertCoins("coin_50", "coin_20");
         string off = Vending + "vending_machine_off/vending_machine_number_panel/";
-        Use(off + "button_0");
-        Use(off + "button_9");
+        Play.Interact(off + "button_0");
+        Play.Interact(off + "button_9");
         Play.Wait(1.5f);
         Assert.False(Active(Vending + "take_item/vending_machine_snack_1"));
         Leave();
@@ -454,11 +440,11 @@ public class PuzzleTests1 : GameTest
         Continue();
         Assert.Equal("0 7 63", Display);    // 70 inside
         Zoom(Vending + "vending_machine_CINECAM/vending_machine_zoom_slot");
-        Use(off + "button_cancle_base");
+        Play.Interact(off + "button_cancle_base");
         Assert.True(Active(Vending + "coin_drop_component/coin_50"));
         Assert.True(Active(Vending + "coin_drop_component/coin_20"));
         Assert.False(Inventory.HasItemAnywhere("coin_50"));
-        Use(Vending + "vending_machine_coin_drop_slot");
+        Play.Interact(Vending + "vending_machine_coin_drop_slot");
         Assert.True(Inventory.HasItemAnywhere("coin_50"));
         Assert.True(Inventory.HasItemAnywhere("coin_20"));
         Assert.False(Active(Vending + "coin_drop_component/coin_50"));

@@ -29,27 +29,12 @@ public class PuzzleTests2 : GameTest
         Play.Wait(0.6f);
     }
 
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
     // Walks up to a close-up's slot and enters the view.
     static void Enter(string zoomSlot, float x, float z = 200)
     {
         GoTo(x, z);
-        Use(zoomSlot);
+        Play.Interact(zoomSlot);
         Play.Frames(2);
-    }
-
-    // Holds interact on a drag slot and turns onto a direction collider.
-    static void Drag(string from, string to)
-    {
-        Play.Look(from);
-        Play.Hold("interact");
-        Play.Look(to);
-        Play.Release("interact");
     }
 
     // Moves the free cursor onto a point of the world.
@@ -79,7 +64,7 @@ public class PuzzleTests2 : GameTest
     static void ScatterMap()
     {
         Enter(J + "bt_paper_puzzle_CINECAM/bt_paper_puzzle_zoom_slot", -201.5f);
-        Use(J + "paper_puzzle_element_scatter");
+        Play.Interact(J + "paper_puzzle_element_scatter");
         Play.Wait(1.3f);
     }
 
@@ -129,7 +114,7 @@ public class PuzzleTests2 : GameTest
         Carry(pieces[1], 1, at + Vector3.left * 0.1f);
         Assert.Equal(at, pieces[1].transform.position);
 
-        Use(J + "paper_puzzle_element_scatter");
+        Play.Interact(J + "paper_puzzle_element_scatter");
         Play.Wait(1.3f);
         // At its place but still a quarter turn off, piece 1 does not join; turned right, it does.
         Vector3 place = pieces[0].transform.position + Stage.JigsawSolved[1] - Stage.JigsawSolved[0];
@@ -154,10 +139,10 @@ public class PuzzleTests2 : GameTest
     static void EnterLatch() => Enter(A + "bay_arrow_dial_CINECAM/bay_arrow_dial_zoom_slot", -191.5f);
     static void Dial(int i, bool up)
     {
-        Drag(A + "latch_dial_slots/lock_dial_" + i, A + "latch_dial_slots/drag_colliders/drag_" + (up ? "up" : "down"));
+        Play.Drag(A + "latch_dial_slots/lock_dial_" + i, A + "latch_dial_slots/drag_colliders/drag_" + (up ? "up" : "down"));
         Play.Wait(0.25f);
     }
-    static void PressLatch() => Use(A + "latch/latch_slot");
+    static void PressLatch() => Play.Interact(A + "latch/latch_slot");
     // A dial shows its position as a 60-degree turn about X.
     static int[] Dials() => Enumerable.Range(0, 4).Select(i =>
         Enumerable.Range(0, 6).First(p => Quaternion.Angle(Play.Find(A + "latch_dials/lock_dial_" + i).transform.localRotation, Quaternion.Euler(p * 60, 0, 0)) < 1)).ToArray();
@@ -189,7 +174,7 @@ public class PuzzleTests2 : GameTest
     {
         foreach (int b in buttons)
         {
-            Use(T + "street_phone_panel/button_" + b);
+            Play.Interact(T + "street_phone_panel/button_" + b);
             Play.Wait(0.2f);
         }
     }
@@ -220,7 +205,7 @@ public class PuzzleTests2 : GameTest
     // The page clip playing and its direction, e.g. "3+" or "2-"; "" when still.
     static string Turning() => string.Join("", Enumerable.Range(1, 3).Where(i => Pages.IsPlaying("calendar_page_turn_" + i))
         .Select(i => i + (Pages["calendar_page_turn_" + i].speed > 0 ? "+" : "-")));
-    static void DragPage(bool up) => Drag(C + "office_calendar/drag_system_base", C + "office_calendar/drag_colliders/drag_" + (up ? "up" : "down"));
+    static void DragPage(bool up) => Play.Drag(C + "office_calendar/drag_system_base", C + "office_calendar/drag_colliders/drag_" + (up ? "up" : "down"));
 
     [Fact]
     public void D9_CalendarPagesTurnByDragAndKeys()
@@ -245,7 +230,7 @@ public class PuzzleTests2 : GameTest
     // Aims at a slot and presses interact: picks up there, or places the held wrench towards it.
     static void Wrench(int slot, float wait = 0.3f)
     {
-        Use(Slot(slot));
+        Play.Interact(Slot(slot));
         Play.Wait(wait);
     }
     static int Spares() => Enumerable.Range(0, 14).Count(i => On(K + "station_energy_box_base/energy_box_door/wrenches_to_use/wrench_" + i));
@@ -301,8 +286,8 @@ public class PuzzleTests2 : GameTest
         Play.Wait(0.4f);
         Assert.DoesNotContain("Please Insert Your Card", Labels(Tone, "Phone Button"));
         // A second key within 0.2 s of the last is not taken.
-        Use(T + "street_phone_panel/button_7");
-        Use(T + "street_phone_panel/button_8");
+        Play.Interact(T + "street_phone_panel/button_7");
+        Play.Interact(T + "street_phone_panel/button_8");
         Play.Wait(0.2f);
         Dial(0, 1, 2, 3, 4);
         Play.Wait(0.4f);

@@ -26,21 +26,6 @@ public class PuzzleTests3 : GameTest
         Play.Wait(0.6f);
     }
 
-    static void Use(string path)
-    {
-        Play.Look(path);
-        Play.Press("interact");
-    }
-
-    // Drags from a drag slot onto the collider of a direction.
-    static void Drag(string from, string to)
-    {
-        Play.Look(from);
-        Play.Hold("interact");
-        Play.Look(to);
-        Play.Release("interact");
-    }
-
     // Scrolls to a carried item, so it is the one in hand.
     static void Hold(string item)
     {
@@ -58,7 +43,7 @@ public class PuzzleTests3 : GameTest
     {
         for (int i = 0; i < Math.Abs(steps); i++)
         {
-            Drag(group + "dial_" + dial, group + "drag_colliders/drag_" + (steps > 0 ? "down" : "up"));
+            Play.Drag(group + "dial_" + dial, group + "drag_colliders/drag_" + (steps > 0 ? "down" : "up"));
             Play.Wait(0.15f);
         }
     }
@@ -71,18 +56,18 @@ public class PuzzleTests3 : GameTest
     static void TakeRibbon()
     {
         GoTo(P.OfficeSpot);
-        Use(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
+        Play.Interact(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
         for (int i = 0; i < 3; i++) Turn(DrawerDials, i, P.DrawerCode[i]);
-        Use(P.Drawer + "doc_drawer_handle");
+        Play.Interact(P.Drawer + "doc_drawer_handle");
         Play.Wait(1.1f);
         Play.Press("free_mouse");
         Play.Wait(0.6f);
-        Use(P.Drawer + "content/ink_ribbon");
+        Play.Interact(P.Drawer + "content/ink_ribbon");
     }
 
     static void Type(params string[] keys)
     {
-        foreach (string k in keys) Use(P.Office + "visa_key_pad_body/buttons/button_" + k);
+        foreach (string k in keys) Play.Interact(P.Office + "visa_key_pad_body/buttons/button_" + k);
     }
 
     static string Display => Play.Find(P.Office + "visa_key_pad_body/display").GetComponent<TMPro.TMP_Text>().text;
@@ -91,8 +76,8 @@ public class PuzzleTests3 : GameTest
     static void PrintVisa(params string[] number)
     {
         TakeRibbon();
-        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
-        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
+        Play.Interact(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
+        Play.Interact(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
         Type(number);
         Type("enter");
         Play.Wait(2.1f);
@@ -121,12 +106,12 @@ public class PuzzleTests3 : GameTest
     static void CleanLens()
     {
         GoTo(P.SinkSpot);
-        Use("/sponge_pickup");
-        Use(P.Tap + "tap_water_slot");
+        Play.Interact("/sponge_pickup");
+        Play.Interact(P.Tap + "tap_water_slot");
         Play.Wait(1.2f);
         Play.Press("free_mouse");
         GoTo(P.BoothSpot);
-        Use(P.Lens + "sponge_zoomslot");
+        Play.Interact(P.Lens + "sponge_zoomslot");
         Scrub();
         Play.Press("free_mouse");
     }
@@ -136,7 +121,7 @@ public class PuzzleTests3 : GameTest
     {
         for (int i = 0; i < steps; i++)
         {
-            Drag(P.Chair + "chair_rota_part/chair_rota_slot", P.Chair + "chair_rota_part/rota_left_collider");
+            Play.Drag(P.Chair + "chair_rota_part/chair_rota_slot", P.Chair + "chair_rota_part/rota_left_collider");
             Play.Wait(1.6f);
         }
     }
@@ -144,14 +129,14 @@ public class PuzzleTests3 : GameTest
     static void Insert(string item, string reader)
     {
         Hold(item);
-        Use(P.Booth + reader + "/" + reader + "_slot");
+        Play.Interact(P.Booth + reader + "/" + reader + "_slot");
     }
 
     // The passport goes in, the player sits in the chair's view for the flash, and the booth gives its verdict.
     static void TakePhoto()
     {
         Insert("passport", "passport_reader");
-        Use(P.Chair + "visa_check_chair_CINECAM/visa_check_chair_zoom_slot");
+        Play.Interact(P.Chair + "visa_check_chair_CINECAM/visa_check_chair_zoom_slot");
         Play.Wait(14f);
         Play.Press("free_mouse");
     }
@@ -183,10 +168,10 @@ public class PuzzleTests3 : GameTest
     {
         NewGame();
         TakeRibbon();
-        Use(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
+        Play.Interact(P.Office + "visa_key_pad_CINECAM/visa_key_pad_zoom_slot");
         Type("2");
         Assert.Equal("", Display);
-        Use(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
+        Play.Interact(P.Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1");
         Type("2", "7", "1", "enter");
         Assert.Equal("", Display);
         Assert.False(Inventory.HasItemAnywhere("visa_done_1"));
@@ -211,16 +196,16 @@ public class PuzzleTests3 : GameTest
     {
         NewGame();
         string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
-        Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), true);
-        Play.Walk(Play.Find(ins + "/exit_door_trigger_collider"), false);
+        Play.Walk(ins + "/exit_door_trigger_collider", true);
+        Play.Walk(ins + "/exit_door_trigger_collider", false);
         SaveInEscMenu();
         Continue();
         Assert.False(On(ins));
         Assert.True(On(outs));
 
         // Back in through the gate: one pass, one flip.
-        Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), true);
-        Play.Walk(Play.Find(outs + "/exit_door_trigger_collider"), false);
+        Play.Walk(outs + "/exit_door_trigger_collider", true);
+        Play.Walk(outs + "/exit_door_trigger_collider", false);
         SaveInEscMenu();
         Continue();
         Assert.True(On(ins));
@@ -233,20 +218,20 @@ public class PuzzleTests3 : GameTest
     {
         NewGame();
         GoTo(P.SinkSpot);
-        Use("/sponge_pickup");
+        Play.Interact("/sponge_pickup");
         GoTo(P.BoothSpot);
-        Use(P.Lens + "sponge_zoomslot");
+        Play.Interact(P.Lens + "sponge_zoomslot");
         Scrub();
         Play.Press("free_mouse");
         Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
 
         GoTo(P.SinkSpot);
-        Use(P.Tap + "tap_water_slot");
+        Play.Interact(P.Tap + "tap_water_slot");
         Play.Wait(1.2f);
         Play.Press("free_mouse");
         Assert.Equal("sponge_wet", Inventory.ActiveItem);
         GoTo(P.BoothSpot);
-        Use(P.Lens + "sponge_zoomslot");
+        Play.Interact(P.Lens + "sponge_zoomslot");
         Scrub();
         Play.Press("free_mouse");
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
@@ -269,7 +254,7 @@ public class PuzzleTests3 : GameTest
         Play.Wait(8f);
         Assert.Equal("led_green", Led("leds/visa_led"));
         Assert.True(Said("Thank you"));
-        Use(Drawer("passport_done"));
+        Play.Interact(Drawer("passport_done"));
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCompleted);
         Assert.False(On(P.Booth + "visa_check_booth_doors/exit_blocker"));
         Assert.Equal("passport", Inventory.ActiveItem);
@@ -296,7 +281,7 @@ public class PuzzleTests3 : GameTest
         Play.Wait(4f);
         Assert.True(Play.Find(P.Booth + "turn_off_landing_cat_collider").GetComponent<Collider>().enabled);
         Assert.False(On(Drawer("visa")) || On(Drawer("ticket")));
-        Use(Drawer("passport"));
+        Play.Interact(Drawer("passport"));
         Assert.Equal(-1, Anim(P.Booth + "visa_check_booth_doors")["visa_booth_rota_door_2"].speed);
 
         // Retaken with a clean lens at eye level, the photo passes, but the stolen visa does not.
@@ -321,10 +306,10 @@ public class PuzzleTests3 : GameTest
         NewGame();
         GoTo(P.Toilet1Spot);
         string latch = P.Toilet1 + P.Latch, door = P.Toilet1 + "mobile_toilet_door_with_hole/mobile_toilet_slot";
-        Use(door);
+        Play.Interact(door);
         Play.Wait(0.7f);
         Assert.False(Trigger(latch).on);
-        Use(latch);
+        Play.Interact(latch);
         Assert.True(Trigger(latch).on);
 
         // Saved latched, loaded latched; the door still opens it.
@@ -332,7 +317,7 @@ public class PuzzleTests3 : GameTest
         Continue();
         Assert.True(Trigger(latch).on);
         GoTo(P.Toilet1Spot);
-        Use(door);
+        Play.Interact(door);
         Play.Wait(0.7f);
         Assert.False(Trigger(latch).on);
         NoErrors();
@@ -352,7 +337,7 @@ public class PuzzleTests3 : GameTest
         Play.Key(UnityEngine.InputSystem.Key.Space);
         Play.Frames(3);
         GoTo(Stage.FishingSpot);
-        Use(Stage.FishingRoot + "fishing_spot_1_CINECAM/fishing_spot_1_zoom_slot");
+        Play.Interact(Stage.FishingRoot + "fishing_spot_1_CINECAM/fishing_spot_1_zoom_slot");
         Play.Wait(0.6f);
     }
 
@@ -411,7 +396,7 @@ public class PuzzleTests3 : GameTest
         NewGame();
         GoTo(P.Toilet2Spot);
         string dials = P.ToiletLock + "lock_dial_1_high/", closed = P.ToiletDial + "mobile_toilet_dial_closed";
-        Use(P.ToiletLock + "toilet_dial_CINECAM/toilet_dial_zoom_slot");
+        Play.Interact(P.ToiletLock + "toilet_dial_CINECAM/toilet_dial_zoom_slot");
         Turn(dials, 0, -3);
         Turn(dials, 2, 4);
         Assert.Equal(new[] { 7, 0, 4 }, Numbers(dials));
@@ -432,16 +417,16 @@ public class PuzzleTests3 : GameTest
     {
         NewGame();
         GoTo(P.OfficeSpot);
-        Use(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
+        Play.Interact(P.Drawer + "doc_drawer_CINECAM/doc_drawer_zoom_slot");
         Turn(DrawerDials, 0, 3);
         Turn(DrawerDials, 1, 1);
-        Use(P.Drawer + "doc_drawer_handle");
+        Play.Interact(P.Drawer + "doc_drawer_handle");
         Play.Wait(1.1f);
         Assert.False(On(P.Drawer + "content/ink_ribbon"));
         Turn(DrawerDials, 2, 4);
         Assert.Equal(P.DrawerCode, Numbers(DrawerDials));
         Assert.False(Anim(P.Drawer).isPlaying);
-        Use(P.Drawer + "doc_drawer_handle");
+        Play.Interact(P.Drawer + "doc_drawer_handle");
         Play.Wait(1.1f);
         Assert.True(On(P.Drawer + "content/ink_ribbon"));
         NoErrors();
