@@ -12,7 +12,6 @@ namespace GameHost
 {
     public static partial class Stage
     {
-        static readonly Type[] HudText = { typeof(RectTransform), typeof(TextMeshProUGUI) };
         static readonly Type[] HudImage = { typeof(RectTransform), typeof(Image) };
         static readonly Type[] HudButton = { typeof(RectTransform), typeof(Image), typeof(Button) };
 
@@ -27,10 +26,10 @@ namespace GameHost
             const string con = "/CANVAS/console/";
             Build.Clip(con, "console_open", 0.3f);
             Build.Make(con + "console_input", typeof(RectTransform), typeof(TMP_InputField));
-            Build.Make(con + "console_text", HudText);
+            Build.Make(con + "console_text", TmpUi);
             foreach (string b in new[] { "zones/landing", "zones/kishvar", "zones/zacks", "scenes/main", "scenes/night", "scenes/telescope", "scenes/temple" })
                 Build.Make(con + "dev_shuff/teleport_panel/" + b, HudButton);
-            Build.Make(con + "dev_shuff/add_all_items/Text", HudText);
+            Build.Make(con + "dev_shuff/add_all_items/Text", TmpUi);
             Build.Make(con + "dev_shuff/add_all_items", HudButton);
             Build.Add<CommandButton>(con + "dev_shuff/add_all_items").Command = "addallitems";
             Build.Add<MoveTextOnMouseClick>(con + "dev_shuff/add_all_items").text = Build.Make(con + "dev_shuff/add_all_items/Text").transform;
@@ -38,11 +37,11 @@ namespace GameHost
             // Tutorial pop-ups: the any-key hint and the movement hint; their clips show the texts.
             const string tut = "/CANVAS/tutorial/";
             Build.Clip(tut + "any_key_hint", "any_key_hint_awake", 0.3f).Toggles("keys_text");
-            Build.Make(tut + "any_key_hint/keys_text", HudText).Off();
+            Build.Make(tut + "any_key_hint/keys_text", TmpUi).Off();
             HudHint(tut + "any_key_hint/key");
             Build.Clip(tut + "start_movement_hints", "start_movement_awake", 0.3f).Toggles("wasd_keys");
-            Build.Make(tut + "start_movement_hints/mouse_look/keys_text", HudText);
-            Build.Make(tut + "start_movement_hints/wasd_keys/keys_text", HudText);
+            Build.Make(tut + "start_movement_hints/mouse_look/keys_text", TmpUi);
+            Build.Make(tut + "start_movement_hints/wasd_keys/keys_text", TmpUi);
             foreach (string k in new[] { "w", "a", "s", "d" }) HudHint(tut + "start_movement_hints/wasd_keys/" + k);
             Build.Make(tut + "start_movement_hints/wasd_keys").Off();
 
@@ -51,7 +50,7 @@ namespace GameHost
             Build.Clip(ih, "interface_hints_awake", 0.3f).Toggles("left_hints").Toggles("right_hints");
             const string left = ih + "left_hints/interface_hint_element_container_left/";
             HudKeys(left + "interface_hint_element_back/interface_hint_images/interface_hint_images");
-            Build.Make(left + "interface_hint_element_back/interface_hint_text", HudText);
+            Build.Make(left + "interface_hint_element_back/interface_hint_text", TmpUi);
             HudHint(left + "interface_hint_element_left");
             for (int i = 0; i < 5; i++)
                 HudHint(ih + "right_hints/interface_hint_element_container_right/interface_hint_element_right" + (i == 0 ? "" : $" ({i})"));
@@ -62,13 +61,12 @@ namespace GameHost
             const string hw = "/CANVAS/hint_system/hints_window/";
             Build.Clip(hw, "hints_window_open", 0.3f);
             Build.Make(hw + "hints_button/hint_button", HudButton);
-            Build.Make(hw + "hints/hint_tip/popup_text", HudText);
+            Build.Make(hw + "hints/hint_tip/popup_text", TmpUi);
             for (int i = 0; i < 6; i++)
             {
                 Build.Clip(hw + "hints/hint_" + i, "hint_reveal_1", 0.3f);
-                Build.Make(hw + "hints/hint_" + i + "/hint_button/Text", typeof(RectTransform), typeof(Text));
-                Build.Make(hw + "hints/hint_" + i + "/hint_button", HudButton);
-                Build.Make(hw + "hints/hint_" + i + "/popup_text", HudText);
+                Btn(hw + "hints/hint_" + i + "/hint_button");
+                Build.Make(hw + "hints/hint_" + i + "/popup_text", TmpUi);
             }
 
             // Subtitles (normal and plane): the fade clip shows the text, plus the swap clip.
@@ -76,25 +74,25 @@ namespace GameHost
             {
                 Build.Clip(s, "subtitles_awake", 0.3f).Toggles("text_content");
                 Build.Clip(s, "subtitles_text_swap_1", 1f);
-                Build.Make(s + "/text_content/subtitle_text", HudText);
+                Build.Make(s + "/text_content/subtitle_text", TmpUi);
                 Build.Make(s + "/text_content").Off();
             }
 
             // Dialogue system: the question and six answer buttons.
             const string dq = "/CANVAS/dialogue_system/dialogue_system_question";
             Build.Clip(dq, "subtitles_text_swap_1", 0.66f);
-            Build.Make(dq + "/text_content/subtitle_text", HudText);
+            Build.Make(dq + "/text_content/subtitle_text", TmpUi);
             for (int i = 0; i < 6; i++)
             {
                 string a = $"/CANVAS/dialogue_system/answers/dialogue_answer ({i})";
                 foreach (string clip in new[] { "dialogue_answer_awake", "dialogue_answer_click", "dialogue_answer_selection" }) Build.Clip(a, clip, 0.3f);
                 Build.Make(a + "/subtitle_text_frame", typeof(RectTransform), typeof(Image), typeof(ButtonEventProxy));
-                Build.Make(a + "/subtitle_text", HudText);
+                Build.Make(a + "/subtitle_text", TmpUi);
             }
 
             // Tooltip label (hidden), save icon (first child hidden), fps meter.
             Build.Make("/CANVAS/tooltip", typeof(RectTransform), typeof(LayoutElement)).Off();
-            Build.Many("/CANVAS/tooltip", HudText, "Title", "Text");
+            Build.Many("/CANVAS/tooltip", TmpUi, "Title", "Text");
             Build.Add<TooltipResizer>("/CANVAS/tooltip").WrapLimit = 25;
             UISpriteAnimation spin = Build.Make("/CANVAS/save_notification/save_icon", HudImage).Off().AddComponent<UISpriteAnimation>();
             spin.Image = spin.GetComponent<Image>();
@@ -194,7 +192,7 @@ namespace GameHost
         static void HudKeys(string path)
         {
             Build.Many(path, HudImage, "mouse_move", "click_mouse_move", "scroll", "right_click", "left_click", "middle_click");
-            foreach (string cap in new[] { "key", "tab_ctrl_alt", "space" }) Build.Make(path + "/" + cap + "/key_text", HudText);
+            foreach (string cap in new[] { "key", "tab_ctrl_alt", "space" }) Build.Make(path + "/" + cap + "/key_text", TmpUi);
         }
 
         /// <summary>
@@ -204,7 +202,7 @@ namespace GameHost
         {
             HudKeys(path + "/interface_hint_images");
             HudKeys(path + "/interface_hint_images_alt");
-            Build.Many(path, HudText, "per_text", "interface_hint_text", "interface_hint_text_double");
+            Build.Many(path, TmpUi, "per_text", "interface_hint_text", "interface_hint_text_double");
         }
 
         static SplineContainer HudSpline(string path, params Vector3[] knots)

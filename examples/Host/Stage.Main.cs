@@ -82,12 +82,8 @@ namespace GameHost
                 Build.Clip(slot, "inventory_slot_select", 0.2f);
                 Build.Box(slot + "/inventory_slot_collider", 0.1f);
                 Build.Add<ButtonEventProxy>(slot + "/inventory_slot_collider");
-                foreach (string item in Items)
-                {
-                    Build.Make(slot + "/inventory_slot_item/" + item, typeof(InspectHandler));
-                    Build.Box(slot + "/inventory_slot_item/" + item + "/" + item + "_model", 0.05f);
-                }
             }
+            foreach (string item in Items) InventoryItem(item);
             Build.Box(MainInv + "inventory_exit_colliders/EXIT_back", 0.05f);
             Build.Add<ButtonEventProxy>(MainInv + "inventory_exit_colliders/EXIT_back").gameObject.At(0, -0.3f, 0.5f);
 
@@ -102,9 +98,6 @@ namespace GameHost
             Build.Many("/CANVAS/ingame_menu_buttons/buttons", new[] { typeof(Button) }, "button_0", "button_1", "button_2", "button_3");
             Build.Make("/CANVAS/ui_line_renderer", typeof(RectTransform));
             Build.Make("/CANVAS/CROSSHAIRS/default/camera_height_crosshair");
-            Build.Many("/CANVAS/interact_indicators/cursor_mouse_indicator_hand", new[] { typeof(Image) }, "slot_indicator_dot",
-                "slot_indicator_cursor", "slot_indicator_hand", "slot_indicator_zoom", "slot_indicator_hand_open",
-                "slot_indicator_hand_grab", "slot_indicator_back", "slot_indicator_hand_click");
             foreach (string side in new[] { "left", "right" })
             {
                 Build.Add<ButtonEventProxy>("/CANVAS/panel_navigation/" + side + "_nav_button");
@@ -121,6 +114,20 @@ namespace GameHost
             foreach (string type in Enum.GetNames(typeof(InteractIndicator.InteractType)))
                 foreach (string clip in new[] { "{0}_awake", "dot_to_{0}", "cinedot_to_{0}", "{0}_click", "{0}_hold" })
                     Build.Clip(indicator, "slot_indicator_" + string.Format(clip, type.ToLower()), 0.2f);
+        }
+
+        /// <summary>
+        /// An item's object in each of the 3D inventory's slots, after those made before it (the
+        /// inventory reads the item names from slot 0's children in order).
+        /// </summary>
+        static void InventoryItem(string item)
+        {
+            for (int i = 0; i < 15; i++)
+            {
+                string p = MainInv + "inventory_slots/inventory_slot_" + i + "/inventory_slot_item/" + item;
+                Build.Make(p, typeof(InspectHandler));
+                Build.Box(p + "/" + item + "_model", 0.05f);
+            }
         }
 
         /// <summary>
@@ -196,10 +203,6 @@ namespace GameHost
             foreach (string door in new[] { "medical_tower_1/booth_door/key_container", "office_room_stuff/booth_door_office/key_container_office" })
                 Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/" + door + "/door_key_slot_collider").gameObject.At(0, 1, -60);
             Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/seagull_boss_puzzle/seagull_boss_jeno/seagull_boss_jeno_collider").gameObject.At(5, 1, -60);
-
-            // World props the graphics settings switch: the ocean variants and the terrain.
-            Build.Many("/WORLD_CORE", new Type[0], "OCEAN_low", "OCEAN_med", "OCEAN_high");
-            Build.Add<Terrain>("/WorldTerrain");
 
             // Walk-in zones (the host reports the player's contact) and the trampoline net.
             const string zones = "/INTERACTABLES/ZONES/";

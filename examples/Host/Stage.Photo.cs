@@ -48,13 +48,11 @@ namespace GameHost
                 Build.Make(cp + "/" + name + "/color_selection_frame", ui).Off();
             }
 
-            // The capture and notebook cameras under the player's camera.
+            // The capture camera under the player's camera (Player() makes it and the notebook's, at priority 0).
             Animator flash = Build.Make(PhotoCams + "/PhotoCamera_VC", typeof(CinemachineVirtualCamera), typeof(Animator), typeof(triggerPasser), typeof(Cinemachine.PostFX.CinemachinePostProcessing)).GetComponent<Animator>();
             flash.AddState("idle", 1);
             flash.AddState("camera_flash", 0.2f);
             flash.AddTransition("camera_flash", "idle");
-            Build.Make(PhotoCams + "/NotebookCamera_VC", typeof(CinemachineVirtualCamera));
-            foreach (string vc in new[] { "/PhotoCamera_VC", "/NotebookCamera_VC" }) Play.Find(PhotoCams + vc).GetComponent<CinemachineVirtualCamera>().Priority = 0;
 
             // The notebook: spawnPosition is NOTEBOOK, with the book's Animator on it.
             const string nb = PhotoCams + "/NotebookCamera_VC/NOTEBOOK", nm = nb + "/notebook_mesh", zp = nm + "/notebook_front/book_inside_left/zeropage_container";
@@ -76,8 +74,7 @@ namespace GameHost
             Build.Box(nm + "/previous_button").transform.localPosition = new Vector3(0, 0, -0.8f);
             foreach (string d in new[] { "drag_left", "drag_right" })
             {
-                Build.Box(nm + "/drag_colliders/" + d, 0.5f, true).gameObject.Layer("drag");
-                Play.Find(nm + "/drag_colliders/" + d).At(0, 0, d == "drag_right" ? 1 : -1);
+                Build.Box(nm + "/drag_colliders/" + d, 0.5f, true).gameObject.At(0, 0, d == "drag_right" ? 1 : -1).Layer("drag");
             }
             Build.Make(zp + "/notebook_inside_leaflet/left_side/texts");
             Build.Make(zp + "/notebook_inside_leaflet", typeof(Animator), typeof(ButtonEventProxy)).GetComponent<Animator>().AddState("closed", 1);
@@ -122,13 +119,12 @@ namespace GameHost
 
             // The photo system and its cameras.
             Build.Make("/ABEL_PHOTOGRAPHY/LineRenderer_Camera", typeof(Camera)).GetComponent<Camera>().targetTexture = drawing;
-            Build.Make("/ABEL_PHOTOGRAPHY/outside_photo_camera", typeof(Camera), typeof(PostProcessVolume))
-                .GetComponent<PostProcessVolume>().profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+            Build.Make("/ABEL_PHOTOGRAPHY/outside_photo_camera", typeof(Camera), typeof(PostProcessVolume));
             var ps = Build.Make("/ABEL_PHOTOGRAPHY", typeof(CameraProMode), typeof(PhotoSystem), typeof(PhotoInteractionCanvasHandler)).GetComponent<PhotoSystem>();
-            ps.photoPublic = Play.Find(ph);
-            ps.Findable = Play.Find(pf + "/Findable");
+            ps.photoPublic = Build.Make(ph);
+            ps.Findable = Build.Make(pf + "/Findable");
             ps.spawnPosition = book.transform;
-            ps.photoInteractionCanvas = Play.Find(pi);
+            ps.photoInteractionCanvas = Build.Make(pi);
             ps.timeouttimer = 1f;
             typeof(PhotoSystem).GetField("_cameraSounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(ps, new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Camera/CameraSounds" });
@@ -141,7 +137,7 @@ namespace GameHost
                 ps.mappings.Add(new PhotoSystem.StringCategoryMapping { str = str, category = cat });
                 Build.Make("/PHOTO_SIGHTS/" + str, typeof(ContentObject)).At(x, 1.6f, z).GetComponent<ContentObject>().Mapping = str;
             }
-            Play.Find(pf).Off();
+            Build.Make(pf).Off();
 
             // The photo in hand, and its twin under the main camera shown while another camera is live.
             foreach (string hands in new[] { PhotoCams + "/photo_hands_container/emily_photo_hands", "/Main Camera/photo_hands_vc_container/emily_photo_hands" })

@@ -19,6 +19,7 @@ namespace GameHost
             EngineerBox();
             Energy();
             Vending();
+            // Items of these puzzles that the main part's inventory lacks.
             foreach (string item in new[] { "med_card", "arrow_lever" })
                 InventoryItem(item);
         }
@@ -253,17 +254,6 @@ namespace GameHost
             cam.VirtualCamera.transform.position = cam.transform.parent.parent.position + viewAt;
             cam.transform.position = cam.VirtualCamera.transform.position + new Vector3(0, 0, 0.4f);
             return cam;
-        }
-
-        // Items of these puzzles that the main part's inventory lacks, in each of the 3D inventory's slots.
-        static void InventoryItem(string item)
-        {
-            for (int i = 0; i < 15; i++)
-            {
-                string p = $"/PLAYER/CameraRoot/CameraControls/camera_bob_container/3D_CANVAS/inventory/inventory_slots/inventory_slot_{i}/inventory_slot_item/{item}";
-                Build.Make(p, typeof(InspectHandler));
-                Build.Box(p + "/" + item + "_model", 0.05f);
-            }
         }
     }
 }

@@ -13,12 +13,7 @@ namespace GameHost
             // The booth's voice lines last long enough that its prompt ends after it starts waiting for documents.
             FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Visa Machine Voice", 2.5f);
             // The ink ribbon in each 3D inventory slot, as the main part makes the other items.
-            for (int i = 0; i < 15; i++)
-            {
-                string item = $"/PLAYER/CameraRoot/CameraControls/camera_bob_container/3D_CANVAS/inventory/inventory_slots/inventory_slot_{i}/inventory_slot_item/ink_ribbon";
-                Build.Make(item, typeof(InspectHandler));
-                Build.Box(item + "/model", 0.05f);
-            }
+            InventoryItem("ink_ribbon");
             Puz3.VisaOffice();
             Puz3.DialLocks();
             Puz3.VisaBooth();
