@@ -102,11 +102,9 @@ namespace CMF
         public bool IsInsideCollider(string name) => Physics.IsInside(gameObject, name);
     }
 
-    // Game addition. The real one sets the trigger on the head-bob Animator, which is art that is not here:
-    // the stand-in only records the last trigger.
+    // Game addition. The real one sets the trigger on the head-bob Animator, which is art that is not here.
     public static class AnimationControl
     {
-        public static string LastOutsideBob;
-        public static void OutsideBob(string trigger) { LastOutsideBob = trigger; }
+        public static void OutsideBob(string trigger) { }
     }
 }

@@ -134,8 +134,6 @@ namespace FMODUnity
         static readonly Dictionary<string, float> lengths = new();
         // A length <= 0 plays until stopped. Unset paths last 1 s.
         public static void SetEventLength(string path, float seconds) => lengths[path] = seconds;
-        public static List<EventRecord> Live(string path = null)
-            => handles.Values.Where(r => r.State != PLAYBACK_STATE.STOPPED && (path == null || r.Path == path)).ToList();
 
         static readonly Dictionary<int, EventRecord> handles = new();
         static int lastHandle;
@@ -214,8 +212,6 @@ namespace FMODUnity
             instance.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
             instance.start();
         }
-
-        public void Stop() => instance.stop(STOP_MODE.ALLOWFADEOUT);
 
         public bool IsPlaying()
         {

@@ -52,8 +52,8 @@ namespace TMPro
     }
 
     // Focus follows selection as in TMP: selecting (Select, a click, ActivateInputField) focuses it,
-    // deselecting ends the edit (onEndEdit). The stand-in player types by setting `text` (which
-    // raises onValueChanged on a change) and presses Enter with Submit().
+    // deselecting ends the edit. The stand-in player types by setting `text` (which raises
+    // onValueChanged on a change) and presses Enter with Submit() (onSubmit, while focused).
     public class TMP_InputField : Selectable, IPointerClickHandler
     {
         public class OnChangeEvent : UnityEvent<string> { }
@@ -61,13 +61,11 @@ namespace TMPro
 
         [SerializeField] string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent(), m_OnSubmit = new SubmitEvent();
+        [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent();
         bool m_Focused;
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public bool isFocused => m_Focused;
 
         public string text
         {
@@ -87,12 +85,7 @@ namespace TMPro
             EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
-        public void DeactivateInputField()
-        {
-            if (!m_Focused) return;
-            m_Focused = false;
-            m_OnEndEdit.Invoke(m_Text);
-        }
+        public void DeactivateInputField() => m_Focused = false;
 
         public void Submit()
         {

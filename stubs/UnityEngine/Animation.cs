@@ -19,9 +19,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        { float s = (v1 - v0) / (t1 - t0); return new AnimationCurve(new Keyframe(t0, v0, s, s), new Keyframe(t1, v1, s, s)); }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
         // Hermite between keys; an infinite tangent holds the value (stepped); clamped outside the keys.
         public float Evaluate(float time)
@@ -136,13 +133,12 @@ namespace UnityEngine
         internal bool fresh;
         bool on;
         float t;
-        public float speed = 1, weight;
+        public float speed = 1;
         public WrapMode wrapMode;
         public AnimationClip clip { get; internal set; }
         public string name { get; internal set; }
         public float length => clip.length;
         public float time { get => t; set { t = value; fresh = true; } }
-        public float normalizedTime { get => length > 0 ? t / length : 0; set => time = value * length; }
         public bool enabled { get => on; set { fresh |= value && !on; on = value; } }
         public static implicit operator bool(AnimationState s) => s != null;
 
@@ -208,13 +204,9 @@ namespace UnityEngine
             if (s == null) { Debug.LogWarning($"The animation state {animation} could not be played because it couldn't be found!"); return false; }
             foreach (var o in S) if (o != s) o.Stop();
             s.enabled = true;
-            s.weight = 1;
             return true;
         }
         public void CrossFade(string animation, float fadeLength = 0.3f) => Play(animation);
-        public void Stop() { foreach (var s in S) s.Stop(); }
-        public void Stop(string name) => this[name]?.Stop();
-        public void Rewind(string name = null) { foreach (var s in S) if (name == null || s.name == name) s.time = 0; }
         public void Sample() { foreach (var s in S.ToArray()) if (s.enabled) s.Sample(); }
     }
 

@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine's Camera: real projection math from the transform, fov/orthographicSize and aspect; nothing is drawn: Render fills targetTexture with flat grey (0.5, 0.5, 0.5, 1).
+// Stand-in for UnityEngine's Camera: real perspective projection from the transform, fieldOfView and aspect (orthographicSize is
+// kept, not used); nothing is drawn: Render fills targetTexture with flat grey (0.5, 0.5, 0.5, 1).
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
-        public bool orthographic, useOcclusionCulling = true;
-        public int cullingMask = -1;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f;
+        public bool useOcclusionCulling = true;
         public float[] layerCullDistances = new float[32];
         public RenderTexture targetTexture;
 
@@ -30,17 +30,17 @@ namespace UnityEngine
             if (targetTexture) System.Array.Fill(targetTexture.pixels, Graphics.Blank);
         }
 
-        // Half extents of the view at distance 1 (perspective) or absolute (orthographic).
+        // Half extents of the view at distance z.
         Vector2 HalfView(float z)
         {
-            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
+            float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
             return new Vector2(h * aspect, h);
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            Vector2 half = HalfView(orthographic ? 1f : p.z);
+            Vector2 half = HalfView(p.z);
             return new Vector3(0.5f + 0.5f * p.x / half.x, 0.5f + 0.5f * p.y / half.y, p.z);
         }
 
@@ -52,7 +52,7 @@ namespace UnityEngine
 
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
-            Vector2 half = HalfView(orthographic ? 1f : position.z);
+            Vector2 half = HalfView(position.z);
             Vector3 p = new Vector3((position.x - 0.5f) * 2f * half.x, (position.y - 0.5f) * 2f * half.y, position.z);
             return transform.position + transform.rotation * p;
         }
@@ -63,7 +63,7 @@ namespace UnityEngine
         public Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            return new Ray(origin, orthographic ? transform.forward : (origin - transform.position).normalized);
+            return new Ray(origin, (origin - transform.position).normalized);
         }
 
         public Ray ScreenPointToRay(Vector3 position) =>

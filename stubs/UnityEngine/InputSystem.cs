@@ -110,7 +110,7 @@ namespace UnityEngine.InputSystem
                 if (k != Key.None)
                 {
                     var n = k.ToString();
-                    keys[(int)k] = Add(n.StartsWith("Digit") ? n.Substring(5) : char.ToLowerInvariant(n[0]) + n.Substring(1), new KeyControl { keyCode = k });
+                    keys[(int)k] = Add(n.StartsWith("Digit") ? n.Substring(5) : char.ToLowerInvariant(n[0]) + n.Substring(1), new KeyControl());
                 }
             anyKey = Add("anyKey", new ButtonControl { source = () => keys.Any(c => c != null && c.now >= .5f) ? 1 : 0 });
         }
@@ -128,9 +128,6 @@ namespace UnityEngine.InputSystem
         public KeyControl numpad7Key => this[Key.Numpad7];
         public KeyControl numpad8Key => this[Key.Numpad8];
         public KeyControl numpad9Key => this[Key.Numpad9];
-
-        // Stand-in: holds or releases a key from the next frame on.
-        public void SetKey(Key key, bool down) => this[key].SetPressed(down);
     }
 
     public class Mouse : InputDevice
@@ -157,30 +154,25 @@ namespace UnityEngine.InputSystem
 
         public void WarpCursorPosition(Vector2 p) { position.SetValue(p); position.x.now = p.x; position.y.now = p.y; }
 
-        // Stand-in: button 0 left, 1 right, 2 middle; position holds, delta and scroll last one frame.
-        public void SetButton(int button, bool down) => (button == 0 ? leftButton : button == 1 ? rightButton : middleButton).SetPressed(down);
+        // Stand-in: position holds, scroll (like delta) lasts one frame.
         public void SetPosition(Vector2 p) => position.SetValue(p);
-        public void SetDelta(Vector2 d) => delta.SetValue(d);
         public void SetScroll(Vector2 s) => scroll.SetValue(s);
     }
 
-    // Null unless the host or a test sets one.
+    // Null unless the host or a test sets one. The controls without a property are reached through bindings.
     public class Gamepad : InputDevice
     {
         public static Gamepad current { get => InputSystem.gamepad; set => InputSystem.gamepad = value; }
-        public Vector2Control leftStick { get; }
         public Vector2Control rightStick { get; }
         public ButtonControl buttonSouth { get; }
-        public ButtonControl buttonEast { get; }
-        public ButtonControl startButton { get; }
 
         public Gamepad()
         {
-            leftStick = Add("leftStick", new Vector2Control(false));
+            Add("leftStick", new Vector2Control(false));
             rightStick = Add("rightStick", new Vector2Control(false));
             buttonSouth = Add("buttonSouth", new ButtonControl());
-            buttonEast = Add("buttonEast", new ButtonControl());
-            startButton = Add("start", new ButtonControl());
+            Add("buttonEast", new ButtonControl());
+            Add("start", new ButtonControl());
         }
     }
 }
@@ -189,7 +181,6 @@ namespace UnityEngine.InputSystem.Controls
 {
     public class AxisControl : InputControl
     {
-        public float ReadValue() => now;
         public float value => now;
     }
 
@@ -197,15 +188,11 @@ namespace UnityEngine.InputSystem.Controls
     {
         public bool isPressed => now >= .5f;
         public bool wasPressedThisFrame => now >= .5f && last < .5f;
-        public bool wasReleasedThisFrame => now < .5f && last >= .5f;
         // Stand-in: the state the next frame takes.
         public void SetPressed(bool down) => next = down ? 1 : 0;
     }
 
-    public class KeyControl : ButtonControl
-    {
-        public Key keyCode { get; internal set; }
-    }
+    public class KeyControl : ButtonControl { }
 
     public class Vector2Control : InputControl
     {

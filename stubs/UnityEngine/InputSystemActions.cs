@@ -159,7 +159,6 @@ namespace UnityEngine.InputSystem
             string cancelPath;
             Action<RebindingOperation> onComplete, onCancel;
             public InputAction action { get; }
-            public InputControl selectedControl { get; private set; }
 
             internal RebindingOperation(InputAction action, int bindingIndex) { this.action = action; this.bindingIndex = bindingIndex; }
 
@@ -177,7 +176,6 @@ namespace UnityEngine.InputSystem
                     onCancel?.Invoke(this);
                     return;
                 }
-                selectedControl = control;
                 action.ApplyBindingOverride(bindingIndex, "<" + control.device.name + ">/" + control.name);
                 onComplete?.Invoke(this);
             }

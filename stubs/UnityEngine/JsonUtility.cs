@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.JsonUtility: Newtonsoft.Json under Unity's serialization rules.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -33,7 +32,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
             return JsonConvert.DeserializeObject(json, type, settings);
         }
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, settings);
 
         // Fields only: public ones and [SerializeField] ones, not [NonSerialized], static, readonly or
         // UnityEngine.Object references; custom classes need [Serializable]; [SerializeReference] keeps the type.

@@ -9,7 +9,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -19,8 +18,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => objName; set => objName = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
         public override string ToString() => name;
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => id;
@@ -30,13 +27,10 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            if (t > 0) PlayerLoop.After(t, () => Destroy(obj));
-            else PlayerLoop.pendingDestroy.Add(obj);
+            if (!IsNull(obj)) PlayerLoop.pendingDestroy.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) => Kill(obj);
 
         internal static void Kill(Object obj)
         {
@@ -54,33 +48,12 @@ namespace UnityEngine
             go.transform.root.gameObject.MoveToScene(SceneManager.DontDestroyScene);
         }
 
-        protected virtual Object CloneObject() => (Object)MemberwiseClone();
-
-        public static T Instantiate<T>(T original) where T : Object => (T)CloneAny(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)CloneAny(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)CloneAny(original, parent, instantiateInWorldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)CloneAny(original, parent, false);
-            Transform t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) => CloneAny(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => CloneAny(original, parent, false);
-
-        static Object CloneAny(Object original, Transform parent, bool worldSpace)
+        // Copies a GameObject (or a component's GameObject) with its hierarchy.
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject srcGo = original is GameObject g ? g : (original as Component)?.gameObject;
-            if (srcGo == null)
-            {
-                Object copy = original.CloneObject();
-                copy.id = ++nextId;
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject srcGo = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<object, object>();
             GameObject clone = GameObject.CloneTree(srcGo, map);
             clone.name = srcGo.name + "(Clone)";
@@ -88,13 +61,13 @@ namespace UnityEngine
                 if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)pair.Value, map);
             Transform st = srcGo.transform;
             if (parent != null) clone.transform.SetParent(parent, false);
-            if (parent == null || worldSpace)
+            if (parent == null || instantiateInWorldSpace)
             {
                 clone.transform.position = st.position;
                 clone.transform.rotation = st.rotation;
             }
             clone.ActivateTree();
-            return original is GameObject ? clone : (Object)map[original];
+            return (T)(original is GameObject ? clone : map[original]);
         }
 
         static readonly Assembly stubAssembly = typeof(Object).Assembly;
@@ -145,14 +118,8 @@ namespace UnityEngine
             return v;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
-        {
-            if (typeof(Component).IsAssignableFrom(typeof(T)))
-                return All(typeof(T)).Where(c => !c.destroyed && (includeInactive || c.go.activeInHierarchy)).Cast<T>().ToArray();
-            return SceneManager.AllGameObjects().Where(g => includeInactive || g.activeInHierarchy).OfType<T>().ToArray();
-        }
+        public static T[] FindObjectsOfType<T>() where T : Component =>
+            All(typeof(T)).Where(c => !c.destroyed && c.go.activeInHierarchy).Cast<T>().ToArray();
 
         // Every component of a type in the loaded scenes, in hierarchy order, kept until the hierarchy changes.
         internal static int version;
@@ -181,19 +148,12 @@ namespace UnityEngine
             Attach(tr);
             SceneManager.AddRoot(this);
         }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         public Transform transform => tr;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
-        public Scene scene => new Scene(tr.root.gameObject.sceneData);
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
@@ -257,9 +217,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform)) return tr;
-            foreach (RequireComponent rc in type.GetCustomAttributes<RequireComponent>(true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
             if (type == typeof(RectTransform) || type.IsSubclassOf(typeof(RectTransform)))
             {
                 if (tr is RectTransform) return tr;
@@ -289,10 +246,8 @@ namespace UnityEngine
             foreach (Component c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) => comps.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         // As in Unity, the object it is called on is searched even when inactive; its children only when active or includeInactive.
@@ -317,12 +272,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = tr; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -332,16 +281,8 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in Tree()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         public static GameObject Find(string name) => SceneManager.FindPath(name, true);
-        public static GameObject FindWithTag(string tag) => SceneManager.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => SceneManager.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
         internal void MoveToScene(Scene.Data data)
         {
@@ -416,19 +357,12 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -453,12 +387,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.Start(this, routine);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null));
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.Stop(this, routine);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutinesOf(this);
-        public void Invoke(string methodName, float time) => PlayerLoop.After(time, () => { if (this) Lifecycle.Send(this, methodName, null); }, this);
-        public void CancelInvoke() => PlayerLoop.CancelTimers(this);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -471,25 +400,13 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal object waitFor;
         internal float resumeAt;
         internal int yieldFrame;
         internal bool done;
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => !p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => p(); }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -497,10 +414,6 @@ namespace UnityEngine
         internal Action work;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal void Finish() { progress = 1f; isDone = true; completed?.Invoke(this); }
     }
 
     // Calls Unity's messages (Awake, Start, Update, ...) by reflection, private ones and base classes' included.
@@ -520,13 +433,12 @@ namespace UnityEngine
 
         internal static bool Has(Component c, string name) => Find(c.GetType(), name) != null;
 
-        internal static object Call(Component c, string name)
+        internal static void Call(Component c, string name)
         {
             MethodInfo m = Find(c.GetType(), name);
-            if (m == null) return null;
-            try { return m.Invoke(c, null); }
+            if (m == null) return;
+            try { m.Invoke(c, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            return null;
         }
 
         internal static bool Send(Component c, string name, object value)

@@ -11,15 +11,14 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        // Local box of the shape; sphere and capsule use their bounding box.
-        internal virtual Vector3 LocalCenter => Vector3.zero;
+        // Local box of the shape, centred on the transform; a capsule uses its bounding box.
         internal virtual Vector3 LocalSize => Vector3.one;
 
         public Bounds bounds
         {
             get
             {
-                Vector3 c = LocalCenter, h = LocalSize * 0.5f;
+                Vector3 c = Vector3.zero, h = LocalSize * 0.5f;
                 Vector3 min = Vector3.one * float.PositiveInfinity, max = Vector3.one * float.NegativeInfinity;
                 for (int i = 0; i < 8; i++)
                 {
@@ -36,46 +35,18 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
-        internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => size;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize => Vector3.one * (2 * radius);
-    }
-
+    // Unity's default capsule: radius 0.5 and height 2 along y.
     public class CapsuleCollider : Collider
     {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public int direction = 1;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize
-        {
-            get
-            {
-                Vector3 s = Vector3.one * (2 * radius);
-                s[direction] = Mathf.Max(height, 2 * radius);
-                return s;
-            }
-        }
+        internal override Vector3 LocalSize => new Vector3(1, 2, 1);
     }
 
-    // Stand-in: the mesh is art that is not here, so the host gives the collider's local box.
-    public class MeshCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize => size;
-    }
+    // Stand-in: the mesh is art that is not here, so the collider is a unit box, as Collider's default.
+    public class MeshCollider : Collider { }
 
     // Non-kinematic bodies fall under gravity and keep their velocity (no collisions, no rotation).
     public class Rigidbody : Component
@@ -85,10 +56,10 @@ namespace UnityEngine
         bool kinematic;
         public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = Vector3.zero; } }
         public bool useGravity = true;
-        public float mass = 1f;
         public Vector3 velocity;
 
-        public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
+        // Mass 1.
+        public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
         public void AddTorque(Vector3 torque) { }
 
         static void Step()
@@ -127,14 +98,11 @@ namespace UnityEngine
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int value) => new LayerMask { m_Mask = value };
 
         // Stand-in: layer names are project settings; the host names the game's layers.
         public static void SetLayerName(int layer, string name) { names[layer] = name; }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
 
         public static int GetMask(params string[] layerNames)

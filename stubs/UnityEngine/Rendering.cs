@@ -69,16 +69,12 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             var block = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++) Array.Copy(pixels, (y + j) * width + x, block, j * blockWidth, blockWidth);
             return block;
         }
-
-        public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = Store(color);
 
         public void SetPixels(Color[] colors)
         {
@@ -204,8 +200,6 @@ namespace UnityEngine.Rendering
     {
         readonly Color[] data;
         internal AsyncGPUReadbackRequest(Color[] data) { this.data = data; }
-        public bool done => true;
-        public bool hasError => false;
         public void WaitForCompletion() { }
         public NativeArray<T> GetData<T>(int layer = 0) where T : struct => new NativeArray<T>((T[])(object)Array.ConvertAll(data, c => (Color32)c));
     }

@@ -45,7 +45,6 @@ namespace UnityEngine
             return own;
         }
 
-        public Material sharedMaterial { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set => material = value; }
         public Material[] materials => (Material[])Own().Clone();
 
         public Material material
@@ -79,8 +78,7 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[0];
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
+        public float startWidth = 1f, endWidth = 1f;
         public bool useWorldSpace = true;
 
         public int positionCount
@@ -95,25 +93,18 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
-        public void SetPositions(Vector3[] positions) => Array.Copy(positions, this.positions, Math.Min(positions.Length, this.positions.Length));
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
-    // Nothing is simulated: only the playing and emission flags are kept.
+    // Nothing is simulated: only the emission flag is kept.
     public class ParticleSystem : Component
     {
         bool emitting = true;
-        public bool isPlaying { get; private set; }
         public EmissionModule emission => new EmissionModule { system = this };
-        public void Play(bool withChildren = true) => isPlaying = true;
-        public void Stop(bool withChildren = true) => isPlaying = false;
 
         public struct EmissionModule
         {
@@ -125,7 +116,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public class Terrain : Behaviour

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
         internal sealed class Data
         {
             internal string name;
-            internal int buildIndex;
             internal int handle;
             internal bool isLoaded;
             internal readonly List<GameObject> roots = new List<GameObject>();
@@ -23,11 +22,7 @@ namespace UnityEngine.SceneManagement
         internal readonly Data data;
         internal Scene(Data data) { this.data = data; }
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
-        public int handle => data?.handle ?? 0;
         public bool isLoaded => data != null && data.isLoaded;
-        public int rootCount => data?.roots.Count ?? 0;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
         public static bool operator !=(Scene a, Scene b) => a.data != b.data;
@@ -43,13 +38,11 @@ namespace UnityEngine.SceneManagement
         static Scene.Data active, building;
         static string pendingSingle;
         static bool initialized;
-        internal static readonly Scene.Data DontDestroyScene = new Scene.Data { name = "DontDestroyOnLoad", handle = -1, isLoaded = true, buildIndex = -1 };
+        internal static readonly Scene.Data DontDestroyScene = new Scene.Data { name = "DontDestroyOnLoad", handle = -1, isLoaded = true };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        // Stand-in: the host registers a builder per scene name; its order is the build index.
+        // Stand-in: the host registers a builder per scene name.
         public static void Register(string name, Action build)
         {
             builders.RemoveAll(b => b.name == name);
@@ -60,12 +53,12 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (active == null) { active = NewData("Untitled", -1); loaded.Add(active); }
+                if (active == null) { active = NewData("Untitled"); loaded.Add(active); }
                 return active;
             }
         }
 
-        static Scene.Data NewData(string name, int index) => new Scene.Data { name = name, buildIndex = index, handle = ++nextHandle, isLoaded = true };
+        static Scene.Data NewData(string name) => new Scene.Data { name = name, handle = ++nextHandle, isLoaded = true };
 
         internal static void AddRoot(GameObject go)
         {
@@ -106,21 +99,9 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => builders.Count;
         public static Scene GetSceneAt(int i) => new Scene(loaded[i]);
         public static Scene GetActiveScene() => new Scene(ActiveData);
         public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
-        public static Scene GetSceneByBuildIndex(int i) => new Scene(loaded.FirstOrDefault(s => s.buildIndex == i));
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.data == null || !loaded.Contains(scene.data)) return false;
-            Scene.Data old = active;
-            active = scene.data;
-            activeSceneChanged?.Invoke(new Scene(old), scene);
-            return true;
-        }
-
-        static string NameOf(int index) => builders[index].name;
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -128,7 +109,6 @@ namespace UnityEngine.SceneManagement
             pendingSingle = sceneName;
             if (!PlayerLoop.InFrame) ProcessPending();
         }
-        public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadScene(NameOf(index), mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -137,15 +117,13 @@ namespace UnityEngine.SceneManagement
             PlayerLoop.asyncOps.Add(op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(NameOf(index), mode);
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int index) => UnloadSceneAsync(GetSceneByBuildIndex(index));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            if (scene.data == null) return null;
+            Scene.Data data = loaded.FirstOrDefault(s => s.name == sceneName);
+            if (data == null) return null;
             var op = new AsyncOperation { frames = 2 };
-            op.work = () => Unload(scene.data);
+            op.work = () => Unload(data);
             PlayerLoop.asyncOps.Add(op);
             return op;
         }
@@ -165,7 +143,7 @@ namespace UnityEngine.SceneManagement
             if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad); }
             if (mode == LoadSceneMode.Single)
                 foreach (Scene.Data s in loaded.ToList()) Unload(s);
-            Scene.Data data = NewData(name, index);
+            Scene.Data data = NewData(name);
             loaded.Add(data);
             Object.version++;
             if (mode == LoadSceneMode.Single || active == null) active = data;
@@ -187,7 +165,6 @@ namespace UnityEngine.SceneManagement
             loaded.Remove(s);
             Object.version++;
             if (active == s) active = loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(s));
         }
 
         static void RunInitializers(RuntimeInitializeLoadType when)

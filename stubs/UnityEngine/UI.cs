@@ -41,7 +41,7 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition;
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
     {
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
@@ -54,9 +54,8 @@ namespace UnityEngine.UI
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable())
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
+        // Nothing to do, but as in Unity the pointer up stops here (ExecuteHierarchy goes no higher).
         public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
