@@ -83,9 +83,9 @@ namespace UnityEngine.EventSystems
         // Walks up from root to the first object that handles T, sends it the event and returns it.
         public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
-            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
+            GameObject handler = GetEventHandler<T>(root);
+            Execute(handler, eventData, callbackFunction);
+            return handler;
         }
 
         public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler

@@ -58,7 +58,7 @@ namespace UnityEngine.InputSystem
         internal bool resets;
         internal Func<float> source;
         public string name { get; internal set; }
-        public string displayName { get; internal set; }
+        public string displayName => Display(name);
         public InputDevice device { get; internal set; }
         public string path => "/" + device.name + "/" + name;
         internal virtual float magnitude => Math.Abs(now);
@@ -78,7 +78,7 @@ namespace UnityEngine.InputSystem
 
         internal T Add<T>(string name, T c) where T : InputControl
         {
-            c.name = name; c.displayName = InputControl.Display(name); c.device = this;
+            c.name = name; c.device = this;
             all.Add(c); byName[name] = c;
             return c;
         }

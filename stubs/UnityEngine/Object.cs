@@ -187,16 +187,13 @@ namespace UnityEngine
             {
                 if (c.destroyed || !activeInHierarchy) continue;
                 if (!c.awoken) { c.awoken = true; Lifecycle.Call(c, "Awake"); }
-                if (c.IsEnabledFlag && !c.enabledCalled && activeInHierarchy) { c.enabledCalled = true; Lifecycle.Call(c, "OnEnable"); }
+                if (c.IsEnabledFlag && activeInHierarchy) c.SetEnabledCalled(true);
             }
         }
 
         internal void SleepComponents()
         {
-            foreach (Component c in comps.ToArray())
-            {
-                if (c.enabledCalled) { c.enabledCalled = false; Lifecycle.Call(c, "OnDisable"); }
-            }
+            foreach (Component c in comps.ToArray()) c.SetEnabledCalled(false);
             PlayerLoop.StopCoroutinesOf(this);
         }
 
@@ -235,7 +232,7 @@ namespace UnityEngine
             {
                 c.awoken = true;
                 Lifecycle.Call(c, "Awake");
-                if (!c.destroyed && c.IsEnabledFlag && activeInHierarchy && !c.enabledCalled) { c.enabledCalled = true; Lifecycle.Call(c, "OnEnable"); }
+                if (!c.destroyed && c.IsEnabledFlag && activeInHierarchy) c.SetEnabledCalled(true);
             }
             return c;
         }
@@ -314,7 +311,7 @@ namespace UnityEngine
         internal void KillComponent(Component c)
         {
             version++;
-            if (c.enabledCalled) { c.enabledCalled = false; Lifecycle.Call(c, "OnDisable"); }
+            c.SetEnabledCalled(false);
             if (c.awoken) Lifecycle.Call(c, "OnDestroy");
             c.destroyed = true;
             comps.Remove(c);
@@ -351,6 +348,14 @@ namespace UnityEngine
     {
         internal GameObject go;
         internal bool awoken, started, enabledCalled;
+
+        // OnEnable once when it turns on, OnDisable once when it turns off.
+        internal void SetEnabledCalled(bool on)
+        {
+            if (enabledCalled == on) return;
+            enabledCalled = on;
+            Lifecycle.Call(this, on ? "OnEnable" : "OnDisable");
+        }
         internal virtual bool IsEnabledFlag => true;
         internal virtual void AfterClone(Component original) { }
 
@@ -377,8 +382,7 @@ namespace UnityEngine
                 if (on == value) return;
                 on = value;
                 if (Lifecycle.Suspended || destroyed || go == null || !go.activeInHierarchy || !awoken) return;
-                if (value && !enabledCalled) { enabledCalled = true; Lifecycle.Call(this, "OnEnable"); }
-                else if (!value && enabledCalled) { enabledCalled = false; Lifecycle.Call(this, "OnDisable"); }
+                SetEnabledCalled(value);
             }
         }
         public bool isActiveAndEnabled => on && !destroyed && go.activeInHierarchy;

@@ -14,21 +14,7 @@ namespace UnityEngine
         // Local box of the shape, centred on the transform; a capsule uses its bounding box.
         internal virtual Vector3 LocalSize => Vector3.one;
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 c = Vector3.zero, h = LocalSize * 0.5f;
-                Vector3 min = Vector3.one * float.PositiveInfinity, max = Vector3.one * float.NegativeInfinity;
-                for (int i = 0; i < 8; i++)
-                {
-                    Vector3 p = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
-                    min = Vector3.Min(min, p);
-                    max = Vector3.Max(max, p);
-                }
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
+        public Bounds bounds => transform.WorldBox(Vector3.zero, LocalSize);
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }

@@ -59,18 +59,7 @@ namespace UnityEngine
             }
         }
 
-        // World-space box around localBounds through the transform.
-        public Bounds bounds
-        {
-            get
-            {
-                var b = new Bounds(transform.TransformPoint(localBounds.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(localBounds.center + Vector3.Scale(localBounds.extents,
-                        new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.WorldBox(localBounds.center, localBounds.size);
     }
 
     public class MeshRenderer : Renderer { }

@@ -67,32 +67,27 @@ namespace UnityEngine.SceneManagement
             go.sceneData.roots.Add(go);
         }
 
-        internal static IEnumerable<GameObject> AllGameObjects()
+        static IEnumerable<GameObject> Roots()
         {
             foreach (Scene.Data s in loaded.Concat(new[] { DontDestroyScene }).ToList())
-                foreach (GameObject r in s.roots.ToList())
-                    foreach (GameObject g in r.Tree()) if (!g.destroyed) yield return g;
+                foreach (GameObject r in s.roots.ToList()) yield return r;
         }
 
+        internal static IEnumerable<GameObject> AllGameObjects()
+        {
+            foreach (GameObject r in Roots())
+                foreach (GameObject g in r.Tree()) if (!g.destroyed) yield return g;
+        }
+
+        // "/A/B" starts at a scene root named A, "A/B" at any object named A.
         internal static GameObject FindPath(string path, bool activeOnly)
         {
-            if (path.StartsWith("/"))
+            bool absolute = path.StartsWith("/");
+            string[] parts = (absolute ? path.Substring(1) : path).Split('/');
+            foreach (GameObject g in absolute ? Roots() : AllGameObjects())
             {
-                string[] parts = path.Substring(1).Split('/');
-                foreach (Scene.Data s in loaded.Concat(new[] { DontDestroyScene }))
-                    foreach (GameObject r in s.roots.ToList())
-                    {
-                        if (r.name != parts[0] || r.destroyed) continue;
-                        Transform t = Transform.FindRelative(r.transform, parts, 1);
-                        if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
-                    }
-                return null;
-            }
-            string[] ps = path.Split('/');
-            foreach (GameObject g in AllGameObjects())
-            {
-                if (g.name != ps[0] || (activeOnly && !g.activeInHierarchy)) continue;
-                Transform t = Transform.FindRelative(g.transform, ps, 1);
+                if (g.name != parts[0] || g.destroyed || (activeOnly && !g.activeInHierarchy)) continue;
+                Transform t = Transform.FindRelative(g.transform, parts, 1);
                 if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
             }
             return null;
