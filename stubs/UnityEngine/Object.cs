@@ -122,12 +122,15 @@ namespace UnityEngine
             All(typeof(T)).Where(c => !c.destroyed && c.go.activeInHierarchy).Cast<T>().ToArray();
 
         // Every component of a type in the loaded scenes, in hierarchy order, kept until the hierarchy changes.
+        // The hierarchy is walked once per change; other types filter the list of all components.
         internal static int version;
         static readonly Dictionary<Type, (int version, Component[] all)> cache = new Dictionary<Type, (int, Component[])>();
         internal static Component[] All(Type type)
         {
             if (cache.TryGetValue(type, out var hit) && hit.version == version) return hit.all;
-            Component[] all = SceneManager.AllGameObjects().SelectMany(g => g.comps).Where(type.IsInstanceOfType).ToArray();
+            Component[] all = type == typeof(Component)
+                ? SceneManager.AllGameObjects().SelectMany(g => g.comps).ToArray()
+                : Array.FindAll(All(typeof(Component)), type.IsInstanceOfType);
             cache[type] = (version, all);
             return all;
         }
@@ -445,17 +448,24 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
 
+        // The choice depends on the value only through its type (null: any reference parameter), so it is kept per type.
+        static readonly Dictionary<(Type, string, Type), MethodInfo> sendCache = new Dictionary<(Type, string, Type), MethodInfo>();
+
         internal static bool Send(Component c, string name, object value)
         {
-            MethodInfo best = null;
-            for (Type t = c.GetType(); t != null && best == null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (m.Name != name || m.IsAbstract) continue;
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { best = m; break; }
-                    if (ps.Length == 0 && best == null) best = m;
-                }
+            var key = (c.GetType(), name, value?.GetType());
+            if (!sendCache.TryGetValue(key, out MethodInfo best))
+            {
+                for (Type t = c.GetType(); t != null && best == null; t = t.BaseType)
+                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (m.Name != name || m.IsAbstract) continue;
+                        ParameterInfo[] ps = m.GetParameters();
+                        if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { best = m; break; }
+                        if (ps.Length == 0 && best == null) best = m;
+                    }
+                sendCache[key] = best;
+            }
             if (best == null) return false;
             try { best.Invoke(c, best.GetParameters().Length == 1 ? new[] { value } : null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }

@@ -50,9 +50,9 @@ namespace UnityEngine
 
         static void Step()
         {
-            foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
+            foreach (Rigidbody r in Object.All(typeof(Rigidbody)))
             {
-                if (r.kinematic) continue;
+                if (r.kinematic || !r.gameObject.activeInHierarchy) continue;
                 if (r.useGravity) r.velocity += Physics.gravity * Time.deltaTime;
                 r.transform.position += r.velocity * Time.deltaTime;
             }
@@ -151,7 +151,7 @@ namespace UnityEngine
             Vector3 d = direction.normalized;
             if (d == Vector3.zero) return hits;
             bool triggers = qti == QueryTriggerInteraction.Collide || qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
-            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            foreach (Collider c in Object.All(typeof(Collider)))
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !triggers) continue;
                 Bounds b = c.bounds;

@@ -46,7 +46,6 @@ namespace UnityEngine
                         c.started = true;
                         Lifecycle.Call(c, "Start");
                     }
-                Pass(all, "FixedUpdate");
                 Pass(all, "Update");
                 RunCoroutines();
                 PreLateUpdate?.Invoke();
@@ -77,10 +76,11 @@ namespace UnityEngine
         static Component[] Live() => Object.All(typeof(Component));
         static bool Runs(Component c) => !c.destroyed && c.awoken && c.IsEnabledFlag && c.go.activeInHierarchy;
 
+        // The cheap lookup first: most components have no Update or LateUpdate.
         static void Pass(Component[] all, string message)
         {
             foreach (Component c in all)
-                if (c.started && Runs(c) && Lifecycle.Has(c, message)) Lifecycle.Call(c, message);
+                if (Lifecycle.Has(c, message) && c.started && Runs(c)) Lifecycle.Call(c, message);
         }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
