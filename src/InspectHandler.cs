@@ -67,7 +67,7 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
     public bool ClickDragable;
     private Animation anim;
     public Animation CustomAnim;
-    public List<GameObject> ToggleObjects = new List<GameObject>();
+    public List<GameObject> ToggleObjects;
 
     public static event ParamlessFunction GlobalExiting;
     public event ParamlessFunction Exiting;

@@ -27,12 +27,6 @@ public class PhotoHandHandler : MonoBehaviour
     private static float timeOfZoom;
     private GameObject outsideHand;
 
-    // Before Program's Start subscribes the esc menu, as PhotoSystem does.
-    void Awake()
-    {
-        InputManager.SubscribePress("escmenu", checkEscPutAway);
-    }
-
     void Start()
     {
         animator = GetComponent<Animator>();
@@ -41,6 +35,7 @@ public class PhotoHandHandler : MonoBehaviour
         pModel = photoTransform.Find("polaroid_model").GetComponent<MeshRenderer>();
         pLineholderFinal = photoTransform.Find("polaroid_lineholder_final").GetComponent<MeshRenderer>();
         InputManager.SubscribePress("photo_hand_inspect", () => { zoomHandler(); });
+        InputManager.SubscribePress("escmenu", checkEscPutAway);
         mySelf = gameObject;
         // The hand starts hidden. TakePhotoInHand activates it again.
         mySelf.SetActive(false);

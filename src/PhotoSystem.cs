@@ -86,13 +86,6 @@ public class PhotoSystem : MonoBehaviour
     private List<string> randomIzer = new List<string>();
 
 
-    // Subscribed before Program's Start subscribes the esc menu, so the Esc press that puts the
-    // camera away is flagged before the menu sees it.
-    void Awake()
-    {
-        InputManager.SubscribePress("escmenu", checkEscCloseCamera);
-    }
-
     void Start()
     {
         if (_cameraSounds.IsNull) { }
@@ -142,6 +135,8 @@ public class PhotoSystem : MonoBehaviour
         DragManager.AddSlot(notebookMesh.transform.Find("next_button").gameObject, PageTurner);
         DragManager.AddSlot(notebookMesh.transform.Find("previous_button").gameObject, PageTurner);
         testBlackTextureSize();
+
+        InputManager.SubscribePress("escmenu", checkEscCloseCamera);
 
         randomIzer = new List<string>()
         {

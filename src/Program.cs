@@ -3,11 +3,13 @@ using UnityEngine;
 /// <summary>
 /// The main scene's start, as MainMenu is the menu's and LoadScene the load scene's. Start brings
 /// up the scene's systems in the order they depend on each other, raises start so triggers
-/// register, then loads a pending save. Update pumps the per-frame systems.
+/// register. Update pumps the per-frame systems; its first pass, once every component has started,
+/// subscribes the esc menu and loads a pending save.
 /// </summary>
 public class Program : MonoBehaviour
 {
     public static event ParamlessFunction start;
+    bool started;
 
     void Awake()
     {
@@ -23,7 +25,6 @@ public class Program : MonoBehaviour
         CutsceneManager.Start();
         Chat.Start();
         ConfirmationDialog.Start();
-        EscMenu.Start();
         MenuEventHandler.Handler.Start();
         // Dialogues are read before the puzzles are built, because the survey takes one.
         DialogueManager.Start();
@@ -45,14 +46,20 @@ public class Program : MonoBehaviour
         // The hint steps read the puzzles.
         ProgressHints.Start();
         start?.Invoke();
-        // A pending save loads last, into everything above, a frame later once the scene's
-        // components have started (the photo system loads into what its Start sets up).
-        Timeout.NextFrame(Persistence.GetInstance.Start);
         PlayerControl.Control(false);
     }
 
     void Update()
     {
+        if (!started)
+        {
+            started = true;
+            // After the components' Start: the photo camera and the hand take an Esc press before
+            // the menu does.
+            EscMenu.Start();
+            // A pending save loads into everything above, before anything this frame reads it.
+            Persistence.GetInstance.Start();
+        }
         InputManager.Update();
         // Only while no screen is up: a free_mouse press that closes a screen (inspecting, the
         // inventory, a close-up) must not also free the mouse.

@@ -88,7 +88,7 @@ namespace GameHost
             var drawing = new RenderTexture(1024, 1024, 0);
             Build.Make(pf);
             Build.Box(ph, 0.4f);
-            Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler)).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler));
             Renderer Mesh(string path, int materials = 1, bool on = true)
             {
                 var r = Build.Add<MeshRenderer>(path);
@@ -151,7 +151,7 @@ namespace GameHost
             // A readable notice: inspected, it shows its translated lines.
             const string rd = "/READABLES/landing_notice";
             Build.Box(rd, 0.3f);
-            Build.Make(rd, typeof(InspectHandler)).At(-1.49f, 1.4f, 1.34f).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            Build.Make(rd, typeof(InspectHandler)).At(-1.49f, 1.4f, 1.34f);
             Build.Many(rd, new[] { typeof(TextMeshPro) }, "line_0", "line_1", "line_2");
             var reading = Build.Add<Reading>(rd);
             reading.TextFileName = new TextAsset("") { name = "landing_notice" };

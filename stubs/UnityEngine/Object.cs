@@ -70,7 +70,7 @@ namespace UnityEngine
             return (T)(original is GameObject ? clone : map[original]);
         }
 
-        static readonly Assembly stubAssembly = typeof(Object).Assembly;
+        internal static readonly Assembly stubAssembly = typeof(Object).Assembly;
 
         static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
         {
@@ -230,6 +230,7 @@ namespace UnityEngine
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            EmptyLists(c);
             Attach(c);
             if (!Lifecycle.Suspended && activeInHierarchy)
             {
@@ -238,6 +239,19 @@ namespace UnityEngine
                 if (!c.destroyed && c.IsEnabledFlag && activeInHierarchy) c.SetEnabledCalled(true);
             }
             return c;
+        }
+
+        // As Unity's serializer does, a script's serialized list and array fields start empty, never null.
+        static void EmptyLists(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t.Assembly != Object.stubAssembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    bool list = ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>));
+                    if (list && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+                        f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                }
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
