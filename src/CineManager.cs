@@ -127,6 +127,7 @@ public static class CineManager {
 		activeCamera = camera;
 		panelNavigations[Side.Left].SetActive(camera.LeftCamera != null);
 		panelNavigations[Side.Right].SetActive(camera.RightCamera != null);
+		eyeLevelCursor.SetActive(camera.DontGiveCursor);
 	}
 
 	private static void navigationClicked(Side side) {

@@ -19,8 +19,6 @@ public static class GameManager
     {
         GameStarting = false;
         GameEnding = false;
-        // The world indicators, held back while the load screen shows, follow the player's view.
-        InteractIndicator.Overridden = false;
         PlayerControl.Control(true);
     }
 

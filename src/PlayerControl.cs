@@ -3,13 +3,15 @@ using CMF;
 using UnityEngine;
 
 /// <summary>
-/// The player's movement, look and crouch. Control turns movement and look off while a screen is in
-/// front; each cause of slowing keeps its own factor, so one ending leaves the others.
+/// The player's movement, look and crouch. Control turns movement, crouch, look and the world's
+/// interaction off while a screen is in front; each cause of slowing keeps its own factor, so one
+/// ending leaves the others.
 /// </summary>
 public static class PlayerControl
 {
     public static Crouch Crouch;
     static Trampoline trampoline;
+    static bool inControl;
     static List<float> slowdowns = new List<float>();
     static float defaultSpeed;
 
@@ -25,12 +27,16 @@ public static class PlayerControl
 
     public static void Update()
     {
-        Crouch.Update();
+        if (inControl) Crouch.Update();
     }
 
     public static void Control(bool active)
     {
-        walker.enabled = active;
+        inControl = active;
+        // Flight keeps walking off.
+        walker.enabled = active && !QHelpers.Player.GetComponent<FreeFlight>().Flying;
+        // The world's slots wait behind a screen; a close-up's own slots are CineManager's.
+        InteractIndicator.Overridden = !active;
         // A screen in front puts the photo camera away; its key then takes an outside photo.
         PhotoSystem.Overridden = !active;
         // Free mouse keeps the cursor once the screen goes.

@@ -72,7 +72,6 @@ public class Program : MonoBehaviour
         MenuEventHandler.Handler.Update();
         PlayerControl.Update();
         ItemSelect.Update();
-        InventoryGUI.Update();
         PuzzleManager.Update();
         // Before the indicators, so the press that enters a close-up does not also click under the
         // freed cursor.
@@ -83,6 +82,13 @@ public class Program : MonoBehaviour
         ControllerMenu.Update();
         DragManager.Update();
         BigPanelHintSystem.Update();
+    }
+
+    // After the components' Update: a free_mouse press that ends an inspection (InspectHandler)
+    // does not also close the inventory.
+    void LateUpdate()
+    {
+        InventoryGUI.Update();
     }
 
     void OnDestroy()

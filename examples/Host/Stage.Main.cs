@@ -71,13 +71,14 @@ namespace GameHost
             Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer)).tag = "MainCamera";
             Build.Make("/FOCUSTARGET");
 
-            // 3D inventory: 15 slots in front of the camera, each holding one object per item.
+            // 3D inventory: 15 slots in front of the camera, past the 0.3 m that closing it checks
+            // for room, each holding one object per item.
             Build.Make(MainCams + "3D_CANVAS", typeof(RectTransform));
             Build.Clip(MainInv, "inventory_open", 0.3f);
             for (int i = 0; i < 15; i++)
             {
                 string slot = MainInv + "inventory_slots/inventory_slot_" + i;
-                Build.Make(slot).At(i % 5 * 0.12f - 0.24f, 0.1f - i / 5 * 0.12f, 0.5f);
+                Build.Make(slot).At(i % 5 * 0.12f - 0.24f, 0.1f - i / 5 * 0.12f, 0.8f);
                 Build.Clip(slot, "inventory_slot_open", 0.3f);
                 Build.Clip(slot, "inventory_slot_select", 0.2f);
                 Build.Box(slot + "/inventory_slot_collider", 0.1f);

@@ -230,13 +230,14 @@ namespace GameHost
         {
             if (collider) Build.Box(path, 0.05f);
             InteractTrigger t = Build.Add<InteractTrigger>(path);
-            t.Responses = new List<GameObject>();
             foreach (string p in responses) t.Responses.Add(Build.Make(p));
             return t;
         }
 
         static GameObject Obtainable(string path, string item, bool inspect = false)
         {
+            // Clickable by its collider, inside a close-up too (the survey's ticket).
+            Build.Box(path, 0.05f);
             GameObject go = Build.Make(path, inspect ? new[] { typeof(Obtainable), typeof(InspectHandler) } : new[] { typeof(Obtainable) });
             go.GetComponent<Obtainable>().Name = item;
             return go;

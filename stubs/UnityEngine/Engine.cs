@@ -150,7 +150,17 @@ namespace UnityEngine
     public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
-        public static CursorLockMode lockState { get; set; }
+        static CursorLockMode mode;
+        // As Unity does, locking puts the pointer at the window's centre.
+        public static CursorLockMode lockState
+        {
+            get => mode;
+            set
+            {
+                mode = value;
+                if (value == CursorLockMode.Locked) InputSystem.Mouse.current?.WarpCursorPosition(new Vector2(Screen.width / 2, Screen.height / 2));
+            }
+        }
         public static bool visible { get; set; } = true;
     }
 

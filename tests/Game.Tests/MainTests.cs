@@ -410,6 +410,44 @@ public class MainTests : GameTest
         NoErrors();
     }
 
+    [Fact]
+    public void AScreenInFrontKeepsTheWorldAndThePlayerStill()
+    {
+        NewGame();
+        // With the esc menu up, neither interact nor crouch reaches the world.
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Interact(Box + "toggle_slot");
+        Play.Hold("crouch");
+        Assert.True(Find(Box + "lamp").activeSelf);
+        Assert.False(PlayerControl.Crouch.Active);
+        Play.Release("crouch");
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+
+        // Inspecting from the 3D inventory, the first free_mouse puts the item back, the second
+        // closes the inventory, and the player stays where it stood.
+        Play.Interact("/OBTAINABLES/beach_tower_key");
+        Vector3 start = QHelpers.Player.transform.position;
+        Play.Press("inventory");
+        Play.Click(Slots + "0/inventory_slot_collider");
+        Play.Press("free_mouse");
+        Assert.True(ScreenManager.IsActive("inventory"));
+        Play.Press("free_mouse");
+        Assert.False(ScreenManager.SomethingActive);
+        Assert.Equal(start, QHelpers.Player.transform.position);
+
+        // Flying, a screen's close leaves walking off.
+        Config.Cheats.Flying = true;
+        Play.Key(Key.Z);
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Assert.False(Get<AdvancedWalkerController>("/PLAYER").enabled);
+        NoErrors();
+    }
+
     /// <summary>
     /// Autosaves, then loads that save the way the esc menu's load does.
     /// </summary>
