@@ -912,9 +912,10 @@ public class PhotoSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// The camera is unavailable until the SurveyPuzzle is completed, unless console cheats are on.
+    /// The camera is unavailable until the SurveyPuzzle is completed, unless console cheats are on
+    /// or the scene has no survey.
     /// </summary>
-    public static bool DontHaveCameraYet => !Config.Cheats.Console && !PuzzleManager.GetPuzzle<SurveyPuzzle>().IsCompleted;
+    public static bool DontHaveCameraYet => !Config.Cheats.Console && PuzzleManager.GetPuzzle<SurveyPuzzle>()?.IsCompleted == false;
 
     int completedChallenges;
     void visibilityDealer(GameObject newPhotoPublic)

@@ -19,6 +19,13 @@ public class Program : MonoBehaviour
 
     void Start()
     {
+        // A scene loaded directly (the console's scene command) has no load screen: no save is
+        // pending and the game begins at once.
+        bool direct = !QHelpers.LoadScene;
+        if (direct)
+        {
+            Persistence.GetInstance.StartNewGame();
+        }
         GameManager.GameStarting = true;
         ScreenManager.Start(PlayerControl.Control);
         PlayerControl.Start();
@@ -46,7 +53,14 @@ public class Program : MonoBehaviour
         // The hint steps read the puzzles.
         ProgressHints.Start();
         start?.Invoke();
-        PlayerControl.Control(false);
+        if (direct)
+        {
+            GameManager.BeginGame();
+        }
+        else
+        {
+            PlayerControl.Control(false);
+        }
     }
 
     void Update()

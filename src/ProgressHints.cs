@@ -619,7 +619,13 @@ public static class ProgressHints
     public static void LoadGame(ProgressHintsDTO dto)
     {
         // Loading builds the hint list here, which is why Start skips initialize for a loaded
-        // game; a null AskedHints leaves every count at zero.
+        // game; a null AskedHints leaves every count at zero. Outside the main scene there are no
+        // hint steps, as in Start.
+        if (!QHelpers.MainScene)
+        {
+            hints = new();
+            return;
+        }
         initialize();
 
         if (dto.AskedHints == null)

@@ -98,8 +98,17 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene(ActiveData);
         public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
 
+        // As Unity: a scene not in the build logs an error and loads nothing.
+        static bool InBuild(string name)
+        {
+            if (builders.Exists(b => b.name == name)) return true;
+            Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");
+            return false;
+        }
+
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
+            if (!InBuild(sceneName)) return;
             if (mode == LoadSceneMode.Additive) { Load(sceneName, mode); return; }
             pendingSingle = sceneName;
             if (!PlayerLoop.InFrame) ProcessPending();
@@ -107,6 +116,7 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
+            if (!InBuild(sceneName)) return null;
             var op = new AsyncOperation();
             op.work = () => Load(sceneName, mode);
             PlayerLoop.asyncOps.Add(op);
@@ -134,7 +144,6 @@ namespace UnityEngine.SceneManagement
         static void Load(string name, LoadSceneMode mode)
         {
             int index = builders.FindIndex(b => b.name == name);
-            if (index < 0) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");
             if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad); }
             if (mode == LoadSceneMode.Single)
                 foreach (Scene.Data s in loaded.ToList()) Unload(s);

@@ -326,16 +326,19 @@ public class PuzzleTests3 : GameTest
     static Animator Rod => Play.Find(Stage.FishingRoot + "fishing_spot_1_CINECAM/pole_hand_cam_container").GetComponent<Animator>();
     static bool RodIs(string state) => Rod.GetCurrentAnimatorStateInfo(0).IsName(state);
 
-    // The player travels to the fishing spot, a developer's side scene (with the console switch on;
-    // the game's loader brings it in), and takes the rod.
+    // From a new game the console's scene command takes the player to the fishing scene.
+    static void ToFishingScene()
+    {
+        NewGame();
+        Play.Press("console");
+        Play.Type("scene " + Stage.FishingScene, true);
+        Play.Frames(3);
+    }
+
+    // The player goes to the fishing spot and takes the rod.
     static void GoFishing()
     {
-        Session.Launch();
-        Config.Cheats.Console = true;
-        LoadScene.Load(Stage.FishingScene);
-        Play.Wait(1.5f);
-        Play.Key(UnityEngine.InputSystem.Key.Space);
-        Play.Frames(3);
+        ToFishingScene();
         GoTo(Stage.FishingSpot);
         Play.Interact(Stage.FishingRoot + "fishing_spot_1_CINECAM/fishing_spot_1_zoom_slot");
         Play.Wait(0.6f);
@@ -364,6 +367,20 @@ public class PuzzleTests3 : GameTest
         }
         Play.Wait(1f);
         Assert.True(RodIs("P3 Have a Fish loop"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void D15_ASaveInTheFishingSceneContinuesThereAndSavesAgain()
+    {
+        ToFishingScene();
+        Assert.True(QHelpers.Player.GetComponent<CMF.AdvancedWalkerController>().enabled && CursorLock.IsLocked);
+        SaveInEscMenu();
+        Continue();
+        Assert.Equal(Stage.FishingScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.NotNull(PuzzleManager.GetPuzzle<FishingPuzzle>());
+        SaveInEscMenu();
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "Saved Games", "Slot2", "screen.png")));
         NoErrors();
     }
 
