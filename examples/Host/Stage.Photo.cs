@@ -13,6 +13,8 @@ namespace GameHost
     {
         const string PhotoCams = "/PLAYER/CameraRoot/CameraControls/camera_bob_container";
         const string Hand = "emily_hand_left_container/emily_left_hand_pivot/emily_hand_left_joints/left_elbow/left_wrist/polaroid_transform_container/polaroid_transform";
+        // The layer only the line cameras see: the strokes and the baked strokes under them.
+        const int Lines = 31;
 
         // The photo camera, the notebook, photo drawing and the photo in hand, readables and photo sights.
         static void Photo()
@@ -88,7 +90,10 @@ namespace GameHost
             var drawing = new RenderTexture(1024, 1024, 0);
             Build.Make(pf);
             Build.Box(ph, 0.4f);
-            Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler)).GetComponent<InspectHandler>().ToggleObjects = new List<GameObject>();
+            // Inspected, the photo shows its drawing face (-x, where the line camera looks from) to the player.
+            var inspect = Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler)).GetComponent<InspectHandler>();
+            inspect.ToggleObjects = new List<GameObject>();
+            inspect.endRotation = new Vector3(0, -90, 0);
             Renderer Mesh(string path, int materials = 1, bool on = true)
             {
                 var r = Build.Add<MeshRenderer>(path);
@@ -97,13 +102,23 @@ namespace GameHost
                 return r;
             }
             Mesh(ph + "/polaroid_model", 2);
+            // The strokes and the holders lie in the photo's y-z plane, facing the line camera; a holder is a quad the size of
+            // that camera's view (0.186 world units each way at the notebook's scale, the photo's), on its axis.
             var lines = Build.Add<LineGenerator>(ph + "/line_generator");
             lines.enabled = false;
             lines.FinalHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_final");
             lines.PreviousHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_previous", 1, false);
             lines.RealtimeHolder = (MeshRenderer)Mesh(ph + "/polaroid_lineholder_realtime", 1, false);
+            foreach (Component c in new Component[] { lines, lines.FinalHolder, lines.PreviousHolder, lines.RealtimeHolder })
+            {
+                c.gameObject.At(0, 0.002f, 0).transform.localRotation = Quaternion.Euler(0, 90, 0);
+                if (c is Renderer holder) holder.localBounds = new Bounds(Vector3.zero, new Vector3(2, 2, 0) * 0.186f / 0.19567f);
+            }
+            lines.PreviousHolder.gameObject.layer = Lines;
             lines.renderTexture = drawing;
             lines.linePrefab = Build.Make(pf + "/line", typeof(LineRenderer), typeof(LineHandler));
+            lines.linePrefab.layer = Lines;
+            lines.linePrefab.GetComponent<LineRenderer>().useWorldSpace = false;
             lines.linePrefab.GetComponent<LineHandler>().lineRenderer = lines.linePrefab.GetComponent<LineRenderer>();
             Build.Add<TextGenerator>(ph + "/line_generator").textPrefab = Build.Make(pf + "/text_label", typeof(TextMeshPro));
             Build.Make(pf + "/text_label/Quad");
@@ -118,7 +133,8 @@ namespace GameHost
             Mesh(pf + "/Findable/checkwin", 1, false);
 
             // The photo system and its cameras.
-            Build.Make("/ABEL_PHOTOGRAPHY/LineRenderer_Camera", typeof(Camera)).GetComponent<Camera>().targetTexture = drawing;
+            Camera lineCamera = Build.Add<Camera>("/ABEL_PHOTOGRAPHY/LineRenderer_Camera");
+            (lineCamera.targetTexture, lineCamera.orthographic, lineCamera.cullingMask) = (drawing, true, 1 << Lines);
             Build.Make("/ABEL_PHOTOGRAPHY/outside_photo_camera", typeof(Camera), typeof(PostProcessVolume));
             var ps = Build.Make("/ABEL_PHOTOGRAPHY", typeof(CameraProMode), typeof(PhotoSystem), typeof(PhotoInteractionCanvasHandler)).GetComponent<PhotoSystem>();
             ps.photoPublic = Build.Make(ph);

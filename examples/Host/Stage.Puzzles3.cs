@@ -222,14 +222,24 @@ namespace GameHost
                 Build.Box(Lens + "sponge_collider", 0.3f).size = new Vector3(0.3f, 0.3f, 0.01f);
                 Slot(Lens + "sponge_zoomslot", glass + new Vector3(0, 0.3f, -0.2f));
                 View(Lens + "sponge_zoomslot/", "sponge_dirt", null, glass, "sponge_dirt_slot");
+                // The sponge camera sees the glass from the booth's side, as wide as the glass, and only the strokes and the
+                // baked strokes (previous_holder, a quad over the glass facing it).
                 var texture = new RenderTexture(128, 128, 0);
-                Build.Add<Camera>(Lens + "spongerenderer_camera").targetTexture = texture;
+                Camera cam = At(Lens + "spongerenderer_camera", glass + new Vector3(0, 0, 0.1f)).AddComponent<Camera>();
+                cam.transform.rotation = Quaternion.Euler(0, 180, 0);
+                (cam.targetTexture, cam.orthographic, cam.orthographicSize, cam.cullingMask) = (texture, true, 0.15f, 1 << Lines);
                 GameObject line = Build.Make(Lens + "sponge_line", typeof(LineRenderer), typeof(LineHandler));
-                line.GetComponent<LineHandler>().lineRenderer = line.GetComponent<LineRenderer>();
+                line.layer = Lines;
+                LineRenderer stroke = line.GetComponent<LineRenderer>();
+                (stroke.useWorldSpace, stroke.endWidth) = (false, 0.1f);
+                line.GetComponent<LineHandler>().lineRenderer = stroke;
                 LineGeneratorSponge gen = Build.Add<LineGeneratorSponge>(Lens + "line_generator");
                 gen.linePrefab = line;
                 gen.redMarker = new Material();
                 gen.PreviousHolder = Build.Add<MeshRenderer>(Lens + "previous_holder");
+                gen.PreviousHolder.gameObject.layer = Lines;
+                gen.PreviousHolder.transform.rotation = cam.transform.rotation;
+                gen.PreviousHolder.localBounds = new Bounds(Vector3.zero, new Vector3(0.3f, 0.3f, 0));
                 gen.renderTexture = texture;
             }
 

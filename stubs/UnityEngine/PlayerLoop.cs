@@ -53,6 +53,8 @@ namespace UnityEngine
                 PostLateUpdate?.Invoke();
                 foreach (Object o in pendingDestroy.ToList()) Object.Kill(o);
                 pendingDestroy.Clear();
+                foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+                    if (cam.enabled && cam.targetTexture) cam.Render();
                 foreach (AsyncOperation op in asyncOps.ToList())
                 {
                     op.frames++;

@@ -66,7 +66,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[0];
+        internal Vector3[] positions = new Vector3[0];
         public float startWidth = 1f, endWidth = 1f;
         public bool useWorldSpace = true;
 

@@ -53,6 +53,13 @@ public class PhotoTests : GameTest
         Play.Press("photo");
     }
 
+    // Moves the cursor by a few pixels over two frames, drawing while the button is held.
+    static void MoveMouse(float dx, float dy)
+    {
+        Mouse.current.SetPosition(Mouse.current.position.ReadValue() + new Vector2(dx, dy));
+        Play.Frames(2);
+    }
+
     static void OpenNotebook()
     {
         Play.Press("notebook");
@@ -243,8 +250,7 @@ public class PhotoTests : GameTest
         Play.Click(Sketch + "toggle");
         Play.Look(Photos.allPhotos[1]);
         Play.Hold("click");
-        Mouse.current.SetPosition(Mouse.current.position.ReadValue() + new Vector2(8, 4));
-        Play.Frames(2);
+        MoveMouse(8, 4);
         Play.Release("click");
         Play.Click(Sketch + "toggle");
         string[] ids = Photos.allPhotos.Select(p => p.GetPhotoIdentifier().ID).ToArray();
@@ -261,7 +267,7 @@ public class PhotoTests : GameTest
         Continue();
         Assert.Equal(ids, Photos.allPhotos.Select(p => p.GetPhotoIdentifier().ID));
         var drawing = (Texture2D)Photos.allPhotos[1].transform.Find("polaroid_lineholder_final").GetComponent<Renderer>().materials[0].mainTexture;
-        Assert.Equal(1024, drawing.width);
+        Assert.Contains(Color.red, drawing.pixels);
         Assert.Equal(Texture2D.blackTexture, Photos.allPhotos[0].transform.Find("polaroid_lineholder_final").GetComponent<Renderer>().materials[0].mainTexture);
         Assert.Equal(new[] { true, false, false }, Ticked());
     }
@@ -290,6 +296,7 @@ public class PhotoTests : GameTest
         Play.Hold("click");
         LineRenderer stroke = lines.GetComponentInChildren<LineRenderer>();
         Assert.Equal((Color.blue, 0.003f), (stroke.material.color, stroke.startWidth));
+        MoveMouse(8, 4);
         Play.Release("click");
         // A released stroke is baked into the drawing underneath.
         Assert.Null(lines.GetComponentInChildren<LineRenderer>());
@@ -312,10 +319,12 @@ public class PhotoTests : GameTest
         Play.Press("click");
         Assert.False(Photos.IsTypingToCurrentPhoto());
 
-        // Toggled off, the drawing is final and the photo's saved drawing holds it.
+        // Toggled off, the drawing is final and the photo's saved drawing holds the stroke.
         Play.Click(Sketch + "toggle");
         Assert.True(lines.FinalHolder.enabled);
-        Assert.True(photo.GetPhotoIdentifier().drawingTexture.Length > 1000);
+        var saved = new Texture2D(2, 2);
+        saved.LoadImage(photo.GetPhotoIdentifier().drawingTexture);
+        Assert.Contains(Color.blue, saved.pixels);
 
         // Clear asks first, then wipes strokes, labels and the drawing.
         Play.Click(Sketch + "toggle");

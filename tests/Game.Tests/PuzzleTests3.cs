@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameHost;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 using P = GameHost.Stage.Puz3;
 using static Session;
@@ -91,19 +92,32 @@ public class PuzzleTests3 : GameTest
         Inventory.Obtain("passport");
     }
 
-    // Scrubs the booth's lens in its close-up: a stroke across the glass. The stand-in draws nothing,
-    // so the test renders the sponge camera: the stroke's colour over the glass.
-    static void Scrub()
+    // Scrubs the booth's lens in its close-up: a stroke a list of points on the glass (x, y from its centre, in metres);
+    // the button goes down on the first and the held cursor moves to each next one over ten frames.
+    static void Scrub(params float[][] strokes)
     {
-        Play.Look(P.Lens + "sponge_collider");
-        Play.Hold("click");
-        LineRenderer stroke = Play.Find(P.Lens + "line_generator").GetComponentInChildren<LineRenderer>();
-        Array.Fill(Play.Find(P.Lens + "spongerenderer_camera").GetComponent<Camera>().targetTexture.pixels, stroke.material.color);
-        Play.Release("click");
+        Vector3 glass = Play.Find(P.Lens + "sponge_collider").transform.position;
+        Vector2 At(float[] s, int i) => QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(glass + new Vector3(s[i], s[i + 1], 0));
+        foreach (float[] s in strokes)
+        {
+            Mouse.current.SetPosition(At(s, 0));
+            Play.Hold("click");
+            for (int i = 2; i < s.Length; i += 2)
+                for (int f = 1; f <= 10; f++)
+                {
+                    Mouse.current.SetPosition(At(s, i - 2) + (At(s, i) - At(s, i - 2)) * (f / 10f));
+                    Play.Frames();
+                }
+            Play.Release("click");
+        }
     }
 
-    // The dry sponge from the sink, wet at its tap, scrubbed over the lens.
-    static void CleanLens()
+    // Three zigzag strokes over the whole glass.
+    static readonly float[][] Zigzags = { new[] { -0.14f, 0.12f, 0.14f, 0.08f, -0.14f, 0.04f }, new[] { -0.14f, 0, 0.14f, -0.04f, -0.14f, -0.08f },
+        new[] { 0.14f, -0.11f, -0.14f, -0.13f } };
+
+    // The dry sponge from the sink, wet at its tap, scrubbed over the lens (all of it unless given the strokes).
+    static void CleanLens(params float[][] strokes)
     {
         GoTo(P.SinkSpot);
         Play.Interact("/sponge_pickup");
@@ -112,7 +126,7 @@ public class PuzzleTests3 : GameTest
         Play.Press("free_mouse");
         GoTo(P.BoothSpot);
         Play.Interact(P.Lens + "sponge_zoomslot");
-        Scrub();
+        Scrub(strokes.Length > 0 ? strokes : Zigzags);
         Play.Press("free_mouse");
     }
 
@@ -221,7 +235,7 @@ public class PuzzleTests3 : GameTest
         Play.Interact("/sponge_pickup");
         GoTo(P.BoothSpot);
         Play.Interact(P.Lens + "sponge_zoomslot");
-        Scrub();
+        Scrub(Zigzags);
         Play.Press("free_mouse");
         Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
 
@@ -232,9 +246,19 @@ public class PuzzleTests3 : GameTest
         Assert.Equal("sponge_wet", Inventory.ActiveItem);
         GoTo(P.BoothSpot);
         Play.Interact(P.Lens + "sponge_zoomslot");
-        Scrub();
+        Scrub(Zigzags);
         Play.Press("free_mouse");
         Assert.True(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
+        NoErrors();
+    }
+
+    [Fact]
+    public void D13_TooLittleScrubbing_LeavesTheLensDirty()
+    {
+        NewGame();
+        // One short wipe low on the glass: most of it, and its middle, stay dirty.
+        CleanLens(new[] { -0.1f, -0.1f, 0, -0.1f });
+        Assert.False(Puzzle<PhotoBoothPuzzle>().IsCleaningDone);
         NoErrors();
     }
 
