@@ -87,6 +87,7 @@ public static class InterfaceHints
             // action. A non-matching call also hides all custom icons.
             if (setImages(input, selfDefinedSpecials))
             {
+                setImages("", unitySpecialInputs);
                 disableAllButtons();
                 return;
             }

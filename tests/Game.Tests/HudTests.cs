@@ -132,6 +132,27 @@ public class HudTests : GameTest
     }
 
     [Fact]
+    public void AHintBarIconReplacesTheMouseButtonShownBeforeIt()
+    {
+        // The camera's take-photo hint shows the left button; a photo inspected next puts the drag icon in that place.
+        NewGame();
+        Config.Cheats.Console = true;
+        const string slot = "/CANVAS/interface_hints/right_hints/interface_hint_element_container_right/interface_hint_element_right (3)/interface_hint_images/";
+        Play.Press("photo");
+        Play.Wait(0.7f);
+        Assert.True(Shown(slot + "left_click"));
+        Play.Press("click");
+        Play.Press("photo");
+        Play.Press("notebook");
+        Play.Wait(0.7f);
+        Play.Click(PhotoSystem.Instance.allPhotos[0]);
+        Play.Wait(0.5f);
+        Assert.True(Shown(slot + "click_mouse_move"));
+        Assert.False(Shown(slot + "left_click"));
+        NoErrors();
+    }
+
+    [Fact]
     public void HintsAreDroppedWhileAnotherShowsEndAfter30sAndNeverShowTwice()
     {
         NewGame();
