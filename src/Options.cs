@@ -689,9 +689,12 @@ public class Options
 
 	public void Reset(Tabs tab)
 	{
-		// Each reset is saved and its callback runs, as in Update.
+		// Each reset is saved and its callback runs, as in Update; held as one bulk change, so the
+		// resets don't mark the overall quality custom.
+		multiApplying = true;
 		foreach (var mod in settingsByTab[tab])
 			mod.Reset();
+		multiApplying = false;
 	}
 	void updateTexts()
 	{

@@ -348,6 +348,7 @@ public class MenuTests : GameTest
         Assert.Equal("Reset this tab to its defaults?", Popup);
         Confirm(true);
         Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal("High", Setting<Text>("graphics/quality", "number").text);
         Assert.Equal(0f, Exposure);
         Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
         Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
