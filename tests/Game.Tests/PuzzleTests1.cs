@@ -92,10 +92,9 @@ public class PuzzleTests1 : GameTest
         Zoom(Survey + "survey_puzzle_CINECAM/survey_puzzle_zoom_slot");
     }
 
-    [Fact]
-    public void SurveyAnsweredRightPrintsTheTicket()
+    // Answers every question right, up to the ticket.
+    static void AnswerRight()
     {
-        StartSurvey();
         Answer();                    // begin
         Answer();                    // enjoyed the flight: on to the questions
         Answer();                    // the picture: left is right
@@ -105,6 +104,13 @@ public class PuzzleTests1 : GameTest
         Cable("mid");
         Answer();                    // the hours: mid
         Answer();                    // enjoyed the survey
+    }
+
+    [Fact]
+    public void SurveyAnsweredRightPrintsTheTicket()
+    {
+        StartSurvey();
+        AnswerRight();
         Assert.Equal("Please take your ticket from the printer.", Question);
         Answer();
         Assert.True(Active(Survey + "ticket_printer_component/ticket_obtainable"));
@@ -142,6 +148,17 @@ public class PuzzleTests1 : GameTest
         Assert.False(Active(Survey + "survey_puzzle_body_hatch_panel"));
         Assert.True(Active(Survey + "survey_puzzle_body_hatch_panel_open"));
         Assert.False(Active(Survey + "ticket_printer_component/ticket_obtainable"));
+        Leave();
+
+        // A load keeps the hatch open, and the machine still prints the ticket.
+        SaveInEscMenu();
+        Continue();
+        Assert.False(Active(Survey + "survey_puzzle_body_hatch_panel"));
+        Assert.True(Active(Survey + "survey_puzzle_body_hatch_panel_open"));
+        Zoom(Survey + "survey_puzzle_CINECAM/survey_puzzle_zoom_slot");
+        AnswerRight();
+        Answer();
+        Assert.True(Active(Survey + "ticket_printer_component/ticket_obtainable"));
         Leave();
     }
 
