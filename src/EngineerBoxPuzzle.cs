@@ -95,6 +95,7 @@ public class EngineerBoxPuzzle : Puzzle
     {
         if (completed)
             Helpers.End(GoFind("").GetComponent<Animation>());
+        _TutorialComplete = completed;
     }
 
     private GameObject GoFind(string path)

@@ -268,9 +268,14 @@ public class PuzzleTests1 : GameTest
         Slide(false);
         Play.Wait(1.2f);
         Assert.True(Puzzle<EngineerBoxPuzzle>().IsCompleted);
+        Leave();
+        SaveInEscMenu();
         Continue();
         Assert.True(Puzzle<EngineerBoxPuzzle>().IsCompleted);
         Assert.False(Active(Box + "engineers_box_door"));
+        // Entering the loaded box shows no hint arrows.
+        Zoom(Box + "engineers_box_CINECAM/engineers_box_zoom_slot");
+        Assert.False(Active(Box + "box_latch_slot/puzzle_hint_direction_arrow_container"));
     }
 
     // ---- D4 generator, power and boat motor ----
