@@ -48,8 +48,8 @@ public class Teleport : MonoBehaviour
 		if (UnityEngine.InputSystem.Keyboard.current.numpad7Key.wasPressedThisFrame)
 		{
 			byte[] dat = I360Render.Capture(Config.Constants.VrPhotoWidth, false, null, true);
-			// Removing "/Assets" puts the file in a Recordings folder beside Assets; WriteAllBytes
-			// does not create that folder.
+			// Removing "/Assets" puts the file in a Recordings folder beside Assets.
+			Directory.CreateDirectory(Path.Combine(Application.dataPath.Replace("/Assets", ""), "Recordings"));
 			File.WriteAllBytes(Path.Combine(Application.dataPath.Replace("/Assets", ""), "Recordings", "360_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".png"), dat);
 		}
 	}

@@ -491,14 +491,12 @@ public class HudTests : GameTest
         Play.Key(Key.Insert);
         Assert.True(Find("/CANVAS").GetComponent<Canvas>().enabled);
 
-        // Screenshots go to Recordings under the working folder, 360 captures beside the data folder.
+        // Screenshots go to Recordings under the working folder, 360 captures beside the data folder, made if missing.
         string[] folders = { Path.GetFullPath("Recordings"), Path.Combine(Application.dataPath, "Recordings") };
-        foreach (string f in folders) Directory.CreateDirectory(f);
-        int Files() => folders.SelectMany(Directory.GetFiles).Distinct().Count();
-        int before = Files();
-        Play.Key(Key.Numpad8);
+        foreach (string f in folders.Where(Directory.Exists)) Directory.Delete(f, true);
         Play.Key(Key.Numpad7);
-        Assert.Equal(before + 2, Files());
+        Play.Key(Key.Numpad8);
+        Assert.Equal(2, folders.Where(Directory.Exists).SelectMany(Directory.GetFiles).Distinct().Count());
         Application.logMessageReceived -= log;
         NoErrors();
     }
