@@ -66,6 +66,10 @@ namespace CMF
         public event Action<Vector3> OnJump;
         internal float jumpEnd = float.NegativeInfinity;
         bool jumpKeyLocked;
+        Vector3 movementVelocity;
+
+        // The ground velocity of the last move; none while disabled.
+        public Vector3 GetMovementVelocity() => enabled ? movementVelocity : Vector3.zero;
 
         void Update()
         {
@@ -77,7 +81,7 @@ namespace CMF
             Vector3 forward = view.forward - up * Vector3.Dot(view.forward, up);
             Vector3 dir = right.normalized * input.GetHorizontalMovementInput() + forward.normalized * input.GetVerticalMovementInput();
             if (dir.magnitude > 1) dir.Normalize();
-            Vector3 velocity = dir * movementSpeed;
+            Vector3 velocity = movementVelocity = dir * movementSpeed;
             transform.position += velocity * Time.deltaTime;
 
             if (!input.IsJumpKeyPressed()) jumpKeyLocked = false;
@@ -102,9 +106,22 @@ namespace CMF
         public bool IsInsideCollider(string name) => Physics.IsInside(gameObject, name);
     }
 
-    // Game addition. The real one sets the trigger on the head-bob Animator, which is art that is not here.
-    public static class AnimationControl
+    // On the character beside its controller: each frame, the first Animator among its children (the body)
+    // gets its "walking" bool set while the controller moves the character along the ground.
+    public class AnimationControl : MonoBehaviour
     {
+        AdvancedWalkerController controller;
+        Animator animator;
+
+        void Awake()
+        {
+            controller = GetComponent<AdvancedWalkerController>();
+            animator = GetComponentInChildren<Animator>();
+        }
+
+        void Update() => animator.SetBool("walking", controller.GetMovementVelocity() != Vector3.zero);
+
+        // Game addition. The real one sets the trigger on the head-bob Animator, which is art that is not here.
         public static void OutsideBob(string trigger) { }
     }
 }

@@ -136,13 +136,15 @@ namespace GameHost
             perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 1.5f, 21), new Vector3(-19, 3, 22), new Vector3(-18, 3, 22));
             perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-22, 3, 18), new Vector3(-21, 1.5f, 19), new Vector3(-20, 0, 20));
 
-            // Footsteps: the player's body animator calls PlayFootstep; the ground below carries a surface tag.
+            // Footsteps: the player's body animator walks while the player moves and calls PlayFootstep; the ground
+            // below carries a surface tag.
             Animator body = Build.Add<Animator>("/PLAYER/player_body");
             body.AddState("idle", 1f, true);
             AnimationClip walk = body.AddState("walk", 1f, true);
             foreach (float t in new[] { 0.25f, 0.75f }) walk.AddEvent(new AnimationEvent { time = t, functionName = "PlayFootstep" });
             body.AddTransition("idle", "walk", boolName: "walking");
             body.AddTransition("walk", "idle", boolName: "walking", boolValue: false);
+            Build.Add<CMF.AnimationControl>("/PLAYER");
             FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
             steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
             HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });

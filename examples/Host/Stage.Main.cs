@@ -53,6 +53,8 @@ namespace GameHost
             player.tag = "Player";
             player.Layer("PLAYER");
             player.GetComponent<Rigidbody>().useGravity = false;
+            // The body comes first among the player's children: AnimationControl takes the first Animator.
+            Build.Make("/PLAYER/player_body");
             Build.Clip("/PLAYER", "player_crouch", 0.3f);
 
             GameObject controls = Build.Make("/PLAYER/CameraRoot/CameraControls", typeof(CameraController), typeof(CMF.CameraSystemInput));

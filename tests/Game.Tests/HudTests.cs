@@ -335,9 +335,8 @@ public class HudTests : GameTest
     public void B16_FootstepsTakeTheGroundTag()
     {
         NewGame();
-        Animator body = Find("/PLAYER/player_body").GetComponent<Animator>();
         int before = Started("event:/SOUND FX/Footsteps");
-        body.SetBool("walking", true);
+        Play.Hold("forward");
         Play.Wait(1);
         var steps = FMODUnity.RuntimeManager.Started.Where(r => r.Path == "event:/SOUND FX/Footsteps").Skip(before).ToList();
         Assert.Equal(2, steps.Count);
@@ -348,6 +347,11 @@ public class HudTests : GameTest
         Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
         Play.Wait(0.5f);
         Assert.Equal("Default", FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/SOUND FX/Footsteps").Labels["Footsteps"]);
+        // Standing still makes no steps.
+        Play.Release("forward");
+        before = Started("event:/SOUND FX/Footsteps");
+        Play.Wait(1);
+        Assert.Equal(before, Started("event:/SOUND FX/Footsteps"));
         NoErrors();
     }
 
