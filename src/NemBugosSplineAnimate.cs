@@ -5,8 +5,8 @@ using UnityEngine.Splines;
 // it. It starts paused; Play and Pause start and stop it. ElapsedTime is in seconds and
 // NormalizedTime is the share of the spline covered: with Loop it wraps to 0 at the end, with Once
 // it stops at exactly 1 and the transform is left alone from then on. A MaxSpeed of 0 holds it in
-// place.
-public class NemBugosSplineAnimate : MonoBehaviour
+// place. As a SplineAnimate, it is the one that DisableSplineAnimateIfNotVisible switches.
+public class NemBugosSplineAnimate : SplineAnimate
 {
     public enum LoopMode
     {

@@ -117,7 +117,9 @@ namespace GameHost
             // Seagulls: a flock that scatters on contact (a reset zone puts it back), and a perched gull on splines.
             const string flock = "/SEAGULLS/seagull_flock";
             Build.Make(flock).At(20, 0, 20);
-            Build.Add<SeagullFlyawayCollider>(flock).duration = 3;
+            SeagullFlyawayCollider flyaway = Build.Add<SeagullFlyawayCollider>(flock);
+            flyaway.duration = 3;
+            HudSet(flyaway, "_seagullEvent", new EventReference { Path = "event:/SOUND FX/Seagull" });
             for (int i = 0; i < 2; i++)
             {
                 Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);
@@ -131,7 +133,7 @@ namespace GameHost
 
             const string perch = "/SEAGULLS/seagull_perched";
             foreach (string clip in new[] { "seagull_test_idle", "seagull_takeoff_1", "seagull_flying_idle_2", "seagull_land_1" }) Build.Clip(perch, clip, 1f);
-            Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(SplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
+            Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
             Seagull perched = Build.Add<Seagull>(perch);
             perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 1.5f, 21), new Vector3(-19, 3, 22), new Vector3(-18, 3, 22));
             perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-22, 3, 18), new Vector3(-21, 1.5f, 19), new Vector3(-20, 0, 20));

@@ -362,6 +362,7 @@ public class HudTests : GameTest
         Transform gull = Find(Flock + "seagull_0").transform, other = Find(Flock + "seagull_1").transform;
         Vector3 perch = gull.position, otherPerch = other.position;
         Play.Walk(gull.gameObject, true);
+        Assert.Equal(1, Started("event:/SOUND FX/Seagull"));
         Play.Wait(1.5f);
         Assert.True(gull.position.y > perch.y + 0.3f);
         Assert.Equal(otherPerch, other.position);
@@ -377,14 +378,18 @@ public class HudTests : GameTest
         Stand(rest + Vector3.back * 2);
         Play.Wait(3);
         Assert.True(perched.position.y > rest.y + 1);
+        // Out of view it stops on its spline; seen again, it flies on.
+        Play.Look("/PLAYER_TRANSFORMS/player_pos_landing");
+        Vector3 seen = perched.position;
+        Play.Wait(1);
+        Assert.Equal(seen, perched.position);
+        Play.Look(perched.gameObject);
+        Play.Wait(0.5f);
+        Assert.NotEqual(seen, perched.position);
         Stand(Vector3.zero);
+        Play.Look(perched.gameObject);
         Play.Wait(7);
         Assert.Equal(rest, perched.position);
-        // Its spline animation runs only while it is in view.
-        Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
-        Assert.False(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
-        Play.Look(perched.gameObject);
-        Assert.True(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
         NoErrors();
     }
 
