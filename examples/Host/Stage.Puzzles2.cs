@@ -158,7 +158,8 @@ namespace GameHost
                 Build.Clip(W + i + "/energy_wrench_panel_on", "wrench_puzzle_on_awake", 0.3f);
             }
             BoxAt(R + "/town_station_drag_collider", new Vector3(0, -0.375f, -0.375f), new Vector3(0.0001f, 1.2f, 1.2f), "drag");
-            Build.Add<BigPanelHintSystem>(R + "/town_station_drag_collider").InputHints = new List<InterfaceInputHint>();
+            Build.Add<BigPanelHintSystem>(R + "/town_station_drag_collider").InputHints = new List<InterfaceInputHint> {
+                new InterfaceInputHint { Input = "undo", TextKey = "undo" }, new InterfaceInputHint { Input = "reset", TextKey = "reset" } };
         }
     }
 }

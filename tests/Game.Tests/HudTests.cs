@@ -202,6 +202,9 @@ public class HudTests : GameTest
         Play.Look("/PUZZLES/KISHVAR_GATE/town_station_electric_box_1/town_station_drag_collider");
         Play.Wait(0.5f);
         Assert.True(Shown("/CANVAS/interface_hints/right_hints"));
+        const string bar = "/CANVAS/interface_hints/right_hints/interface_hint_element_container_right/interface_hint_element_right";
+        Assert.Equal(("Start over", "R"), (Text(bar + "/interface_hint_text"), Text(bar + "/interface_hint_images/key/key_text")));
+        Assert.Equal("Undo", Text(bar + " (1)/interface_hint_text"));
         Assert.False(Shown("/CANVAS/interface_hints/left_hints/interface_hint_element_container_left/interface_hint_element_back"));
         Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
         Play.Wait(0.5f);
