@@ -177,7 +177,10 @@ namespace GameHost
             // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
-            Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f);
+            // Its clip starts the subtitles timed to it.
+            Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f).AddEvent(new AnimationEvent { time = 0, functionName = "Play" });
+            Build.Add<SubtitleTimings>("/TRIGGERS/pier_cutscene").Timings = new List<SubtitleTiming> {
+                new SubtitleTiming { StartTime = 0.3f, EndTime = 1.5f, YamlKey = "landing_bay.What" }, new SubtitleTiming { StartTime = 1.5f, EndTime = 2.8f, YamlKey = "landing_bay.Really" } };
             HudResponds(scene, "/TRIGGERS/pier_cutscene");
             HudResponds(HudZone("/TRIGGERS/crouch_hint_zone", 50), "/TRIGGERS/crouch_hint");
             Build.Add<TutorialResponse>("/TRIGGERS/crouch_hint").Input = "crouch";

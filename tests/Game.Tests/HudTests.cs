@@ -326,6 +326,8 @@ public class HudTests : GameTest
         Play.Hold("forward");
         Play.Wait(0.5f);
         Assert.Equal(at, Player);
+        // The cutscene's clip shows its timed subtitles.
+        Assert.Equal("What?", Text(Subtitle + "/subtitle_text"));
         Play.Wait(2.6f);
         Assert.False(ScreenManager.SomethingActive);
         Play.Wait(0.2f);
