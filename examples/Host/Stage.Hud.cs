@@ -174,7 +174,10 @@ namespace GameHost
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
             Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
-            // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
+            // Walk-in triggers: the movement hint on the first steps from the start (the player stands just
+            // outside it), a cutscene, a tutorial hint and a voice line.
+            HudResponds(HudZone("/TRIGGERS/start_movement_zone", 0).At(0, 0, 2), "/TRIGGERS/start_movement_hint");
+            Build.Add<TutorialResponse>("/TRIGGERS/start_movement_hint").Input = "start_movement";
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
             // Its clip starts the subtitles timed to it.
