@@ -223,6 +223,8 @@ namespace GameHost
             Build.Make(r + "take_item/vending_machine_snack_1");
             Obtainable(r + "take_item/vending_machine_snack_1_pickup", "sinister_snack_0", inspect: true);
             Zoom(r + "vending_machine_CINECAM/vending_machine_zoom_slot", new Vector3(0.1f, 1.2f, -1.2f));
+            // The 20 coin lies loose on the bay (the 100 is in the engineer's box, the 50 behind the toilet's dial lock).
+            Obtainable("/INTERACTABLES/LANDING_BAY/pickup_coin_20", "coin_20").At(115, 0.3f, 103);
         }
 
         // An InteractTrigger; a collider makes it a close-up slot, none a world slot with an indicator.
