@@ -129,6 +129,7 @@ namespace GameHost
                 string p = MainInv + "inventory_slots/inventory_slot_" + i + "/inventory_slot_item/" + item;
                 Build.Make(p, typeof(InspectHandler));
                 Build.Box(p + "/" + item + "_model", 0.05f);
+                Build.Add<MeshRenderer>(p + "/" + item + "_model").localBounds = new Bounds(Vector3.zero, Vector3.one * 0.05f);
             }
         }
 
