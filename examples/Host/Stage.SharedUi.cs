@@ -107,6 +107,9 @@ namespace GameHost
             Build.Many("/CANVAS/interact_indicators/cursor_mouse_indicator_hand", new[] { typeof(RectTransform), typeof(Image) }, "slot_indicator_dot",
                 "slot_indicator_cursor", "slot_indicator_hand", "slot_indicator_zoom", "slot_indicator_hand_open", "slot_indicator_hand_grab",
                 "slot_indicator_back", "slot_indicator_hand_click");
+            // The indicator images fade by hover type; the scene shows only the dot, the game's first one.
+            foreach (Image image in Build.Make("/CANVAS/interact_indicators/cursor_mouse_indicator_hand").GetComponentsInChildren<Image>())
+                if (image.name != "slot_indicator_dot") image.color = new Color(1, 1, 1, 0);
             Build.Make("/CANVAS/fps_meter", typeof(RectTransform));
             Build.Add<PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL");
         }

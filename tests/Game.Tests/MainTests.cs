@@ -350,6 +350,7 @@ public class MainTests : GameTest
         Play.Wait(0.2f);
         Assert.Equal(1, alpha("slot_indicator_hand_open"));
         Assert.Equal(0, alpha("slot_indicator_dot"));
+        Assert.Equal(0, alpha("slot_indicator_zoom"));
         Mouse.current.SetPosition(new Vector2(5, 5));
         Play.Wait(0.2f);
         Assert.Equal(1, alpha("slot_indicator_cursor"));
