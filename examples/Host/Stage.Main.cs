@@ -12,8 +12,9 @@ namespace GameHost
 {
     public static partial class Stage
     {
-        // The project's layer names (project settings): the ones the code asks for by name.
-        static readonly string[] layers = { "PLAYER", "drag", "static", "slot" };
+        // The project's layer names (project settings): the ones the code asks for by name, and the small
+        // details' layer that the detail distance setting culls.
+        static readonly string[] layers = { "PLAYER", "drag", "static", "slot", "details" };
 
         /// <summary>
         /// Items the inventory knows (one prebuilt object per item in each 3D inventory slot); the
@@ -31,6 +32,7 @@ namespace GameHost
             // First, so Program's Awake runs before any other component's.
             Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
             Player();
+            Build.Add<CullDistance>("/PROGRAM").DetailLayers = LayerMask.GetMask("details");
             SharedUi();
             Hud();
             Photo();

@@ -85,6 +85,7 @@ namespace UnityEngine
 
         int m_Mask;
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
 
         // Stand-in: layer names are project settings; the host names the game's layers.
         public static void SetLayerName(int layer, string name) { names[layer] = name; }

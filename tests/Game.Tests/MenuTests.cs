@@ -369,6 +369,7 @@ public class MenuTests : GameTest
         Setting<Slider>("graphics/antialiasing", "slider").value = 0;
         Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
         Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
+        Setting<Slider>("graphics/detail_distance", "slider").value = 0;
         Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
         Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
         Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
@@ -387,6 +388,7 @@ public class MenuTests : GameTest
             Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
         Assert.Equal(UnityEngine.Rendering.PostProcessing.PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
         Assert.Equal((4, 100f), (QualitySettings.GetQualityLevel(), Play.Find("/WorldTerrain").GetComponent<Terrain>().treeDistance));
+        Assert.Equal(30f, QHelpers.MainCamera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("details")]);
         Assert.Equal((120, 0), (Application.targetFrameRate, QualitySettings.vSyncCount));
         Assert.Equal("Custom", Setting<Text>("graphics/quality", "number").text);
         Assert.False(Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
