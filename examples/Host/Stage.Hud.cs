@@ -117,7 +117,9 @@ namespace GameHost
             // Seagulls: a flock that scatters on contact (a reset zone puts it back), and a perched gull on splines.
             const string flock = "/SEAGULLS/seagull_flock";
             Build.Make(flock).At(20, 0, 20);
-            Build.Add<SeagullFlyawayCollider>(flock).duration = 3;
+            SeagullFlyawayCollider flyaway = Build.Add<SeagullFlyawayCollider>(flock);
+            flyaway.duration = 3;
+            HudSet(flyaway, "_seagullEvent", new EventReference { Path = "event:/SOUND FX/Seagull" });
             for (int i = 0; i < 2; i++)
             {
                 Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);
@@ -131,18 +133,20 @@ namespace GameHost
 
             const string perch = "/SEAGULLS/seagull_perched";
             foreach (string clip in new[] { "seagull_test_idle", "seagull_takeoff_1", "seagull_flying_idle_2", "seagull_land_1" }) Build.Clip(perch, clip, 1f);
-            Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(SplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
+            Build.Make(perch, typeof(NemBugosSplineAnimate), typeof(DisableSplineAnimateIfNotVisible)).At(-20, 0, 20);
             Seagull perched = Build.Add<Seagull>(perch);
             perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 1.5f, 21), new Vector3(-19, 3, 22), new Vector3(-18, 3, 22));
             perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-22, 3, 18), new Vector3(-21, 1.5f, 19), new Vector3(-20, 0, 20));
 
-            // Footsteps: the player's body animator calls PlayFootstep; the ground below carries a surface tag.
+            // Footsteps: the player's body animator walks while the player moves and calls PlayFootstep; the ground
+            // below carries a surface tag.
             Animator body = Build.Add<Animator>("/PLAYER/player_body");
             body.AddState("idle", 1f, true);
             AnimationClip walk = body.AddState("walk", 1f, true);
             foreach (float t in new[] { 0.25f, 0.75f }) walk.AddEvent(new AnimationEvent { time = t, functionName = "PlayFootstep" });
             body.AddTransition("idle", "walk", boolName: "walking");
             body.AddTransition("walk", "idle", boolName: "walking", boolValue: false);
+            Build.Add<CMF.AnimationControl>("/PLAYER");
             FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
             steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
             HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
@@ -170,10 +174,16 @@ namespace GameHost
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
             Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
-            // Walk-in triggers: a cutscene, a tutorial hint and a voice line.
+            // Walk-in triggers: the movement hint on the first steps from the start (the player stands just
+            // outside it), a cutscene, a tutorial hint and a voice line.
+            HudResponds(HudZone("/TRIGGERS/start_movement_zone", 0).At(0, 0, 2), "/TRIGGERS/start_movement_hint");
+            Build.Add<TutorialResponse>("/TRIGGERS/start_movement_hint").Input = "start_movement";
             GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
-            Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f);
+            // Its clip starts the subtitles timed to it.
+            Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f).AddEvent(new AnimationEvent { time = 0, functionName = "Play" });
+            Build.Add<SubtitleTimings>("/TRIGGERS/pier_cutscene").Timings = new List<SubtitleTiming> {
+                new SubtitleTiming { StartTime = 0.3f, EndTime = 1.5f, YamlKey = "landing_bay.What" }, new SubtitleTiming { StartTime = 1.5f, EndTime = 2.8f, YamlKey = "landing_bay.Really" } };
             HudResponds(scene, "/TRIGGERS/pier_cutscene");
             HudResponds(HudZone("/TRIGGERS/crouch_hint_zone", 50), "/TRIGGERS/crouch_hint");
             Build.Add<TutorialResponse>("/TRIGGERS/crouch_hint").Input = "crouch";

@@ -12,8 +12,9 @@ namespace GameHost
 {
     public static partial class Stage
     {
-        // The project's layer names (project settings): the ones the code asks for by name.
-        static readonly string[] layers = { "PLAYER", "drag", "static", "slot" };
+        // The project's layer names (project settings): the ones the code asks for by name, and the small
+        // details' layer that the detail distance setting culls.
+        static readonly string[] layers = { "PLAYER", "drag", "static", "slot", "details" };
 
         /// <summary>
         /// Items the inventory knows (one prebuilt object per item in each 3D inventory slot); the
@@ -31,6 +32,7 @@ namespace GameHost
             // First, so Program's Awake runs before any other component's.
             Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
             Player();
+            Build.Add<CullDistance>("/PROGRAM").DetailLayers = LayerMask.GetMask("details");
             SharedUi();
             Hud();
             Photo();
@@ -53,6 +55,8 @@ namespace GameHost
             player.tag = "Player";
             player.Layer("PLAYER");
             player.GetComponent<Rigidbody>().useGravity = false;
+            // The body comes first among the player's children: AnimationControl takes the first Animator.
+            Build.Make("/PLAYER/player_body");
             Build.Clip("/PLAYER", "player_crouch", 0.3f);
 
             GameObject controls = Build.Make("/PLAYER/CameraRoot/CameraControls", typeof(CameraController), typeof(CMF.CameraSystemInput));
@@ -128,6 +132,7 @@ namespace GameHost
                 string p = MainInv + "inventory_slots/inventory_slot_" + i + "/inventory_slot_item/" + item;
                 Build.Make(p, typeof(InspectHandler));
                 Build.Box(p + "/" + item + "_model", 0.05f);
+                Build.Add<MeshRenderer>(p + "/" + item + "_model").localBounds = new Bounds(Vector3.zero, Vector3.one * 0.05f);
             }
         }
 

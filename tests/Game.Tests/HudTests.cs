@@ -132,6 +132,27 @@ public class HudTests : GameTest
     }
 
     [Fact]
+    public void AHintBarIconReplacesTheMouseButtonShownBeforeIt()
+    {
+        // The camera's take-photo hint shows the left button; a photo inspected next puts the drag icon in that place.
+        NewGame();
+        Config.Cheats.Console = true;
+        const string slot = "/CANVAS/interface_hints/right_hints/interface_hint_element_container_right/interface_hint_element_right (3)/interface_hint_images/";
+        Play.Press("photo");
+        Play.Wait(0.7f);
+        Assert.True(Shown(slot + "left_click"));
+        Play.Press("click");
+        Play.Press("photo");
+        Play.Press("notebook");
+        Play.Wait(0.7f);
+        Play.Click(PhotoSystem.Instance.allPhotos[0]);
+        Play.Wait(0.5f);
+        Assert.True(Shown(slot + "click_mouse_move"));
+        Assert.False(Shown(slot + "left_click"));
+        NoErrors();
+    }
+
+    [Fact]
     public void HintsAreDroppedWhileAnotherShowsEndAfter30sAndNeverShowTwice()
     {
         NewGame();
@@ -181,6 +202,9 @@ public class HudTests : GameTest
         Play.Look("/PUZZLES/KISHVAR_GATE/town_station_electric_box_1/town_station_drag_collider");
         Play.Wait(0.5f);
         Assert.True(Shown("/CANVAS/interface_hints/right_hints"));
+        const string bar = "/CANVAS/interface_hints/right_hints/interface_hint_element_container_right/interface_hint_element_right";
+        Assert.Equal(("Start over", "R"), (Text(bar + "/interface_hint_text"), Text(bar + "/interface_hint_images/key/key_text")));
+        Assert.Equal("Undo", Text(bar + " (1)/interface_hint_text"));
         Assert.False(Shown("/CANVAS/interface_hints/left_hints/interface_hint_element_container_left/interface_hint_element_back"));
         Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
         Play.Wait(0.5f);
@@ -302,6 +326,8 @@ public class HudTests : GameTest
         Play.Hold("forward");
         Play.Wait(0.5f);
         Assert.Equal(at, Player);
+        // The cutscene's clip shows its timed subtitles.
+        Assert.Equal("What?", Text(Subtitle + "/subtitle_text"));
         Play.Wait(2.6f);
         Assert.False(ScreenManager.SomethingActive);
         Play.Wait(0.2f);
@@ -314,9 +340,8 @@ public class HudTests : GameTest
     public void B16_FootstepsTakeTheGroundTag()
     {
         NewGame();
-        Animator body = Find("/PLAYER/player_body").GetComponent<Animator>();
         int before = Started("event:/SOUND FX/Footsteps");
-        body.SetBool("walking", true);
+        Play.Hold("forward");
         Play.Wait(1);
         var steps = FMODUnity.RuntimeManager.Started.Where(r => r.Path == "event:/SOUND FX/Footsteps").Skip(before).ToList();
         Assert.Equal(2, steps.Count);
@@ -327,6 +352,11 @@ public class HudTests : GameTest
         Stand(Find("/PLAYER_TRANSFORMS/player_pos_zacks").transform.position);
         Play.Wait(0.5f);
         Assert.Equal("Default", FMODUnity.RuntimeManager.Started.Last(r => r.Path == "event:/SOUND FX/Footsteps").Labels["Footsteps"]);
+        // Standing still makes no steps.
+        Play.Release("forward");
+        before = Started("event:/SOUND FX/Footsteps");
+        Play.Wait(1);
+        Assert.Equal(before, Started("event:/SOUND FX/Footsteps"));
         NoErrors();
     }
 
@@ -337,6 +367,7 @@ public class HudTests : GameTest
         Transform gull = Find(Flock + "seagull_0").transform, other = Find(Flock + "seagull_1").transform;
         Vector3 perch = gull.position, otherPerch = other.position;
         Play.Walk(gull.gameObject, true);
+        Assert.Equal(1, Started("event:/SOUND FX/Seagull"));
         Play.Wait(1.5f);
         Assert.True(gull.position.y > perch.y + 0.3f);
         Assert.Equal(otherPerch, other.position);
@@ -352,14 +383,18 @@ public class HudTests : GameTest
         Stand(rest + Vector3.back * 2);
         Play.Wait(3);
         Assert.True(perched.position.y > rest.y + 1);
+        // Out of view it stops on its spline; seen again, it flies on.
+        Play.Look("/PLAYER_TRANSFORMS/player_pos_landing");
+        Vector3 seen = perched.position;
+        Play.Wait(1);
+        Assert.Equal(seen, perched.position);
+        Play.Look(perched.gameObject);
+        Play.Wait(0.5f);
+        Assert.NotEqual(seen, perched.position);
         Stand(Vector3.zero);
+        Play.Look(perched.gameObject);
         Play.Wait(7);
         Assert.Equal(rest, perched.position);
-        // Its spline animation runs only while it is in view.
-        Play.Look("/PLAYER_TRANSFORMS/player_pos_kishvar");
-        Assert.False(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
-        Play.Look(perched.gameObject);
-        Assert.True(perched.GetComponent<UnityEngine.Splines.SplineAnimate>().enabled);
         NoErrors();
     }
 
@@ -470,14 +505,12 @@ public class HudTests : GameTest
         Play.Key(Key.Insert);
         Assert.True(Find("/CANVAS").GetComponent<Canvas>().enabled);
 
-        // Screenshots go to Recordings under the working folder, 360 captures beside the data folder.
+        // Screenshots go to Recordings under the working folder, 360 captures beside the data folder, made if missing.
         string[] folders = { Path.GetFullPath("Recordings"), Path.Combine(Application.dataPath, "Recordings") };
-        foreach (string f in folders) Directory.CreateDirectory(f);
-        int Files() => folders.SelectMany(Directory.GetFiles).Distinct().Count();
-        int before = Files();
-        Play.Key(Key.Numpad8);
+        foreach (string f in folders.Where(Directory.Exists)) Directory.Delete(f, true);
         Play.Key(Key.Numpad7);
-        Assert.Equal(before + 2, Files());
+        Play.Key(Key.Numpad8);
+        Assert.Equal(2, folders.Where(Directory.Exists).SelectMany(Directory.GetFiles).Distinct().Count());
         Application.logMessageReceived -= log;
         NoErrors();
     }

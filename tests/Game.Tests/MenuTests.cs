@@ -348,6 +348,7 @@ public class MenuTests : GameTest
         Assert.Equal("Reset this tab to its defaults?", Popup);
         Confirm(true);
         Assert.Equal(0, Setting<Slider>("graphics/brightness", "slider").value);
+        Assert.Equal("High", Setting<Text>("graphics/quality", "number").text);
         Assert.Equal(0f, Exposure);
         Assert.True(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
         Assert.True(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").isOn);
@@ -368,6 +369,7 @@ public class MenuTests : GameTest
         Setting<Slider>("graphics/antialiasing", "slider").value = 0;
         Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
         Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
+        Setting<Slider>("graphics/detail_distance", "slider").value = 0;
         Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
         Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
         Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
@@ -386,6 +388,7 @@ public class MenuTests : GameTest
             Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
         Assert.Equal(UnityEngine.Rendering.PostProcessing.PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
         Assert.Equal((4, 100f), (QualitySettings.GetQualityLevel(), Play.Find("/WorldTerrain").GetComponent<Terrain>().treeDistance));
+        Assert.Equal(30f, QHelpers.MainCamera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("details")]);
         Assert.Equal((120, 0), (Application.targetFrameRate, QualitySettings.vSyncCount));
         Assert.Equal("Custom", Setting<Text>("graphics/quality", "number").text);
         Assert.False(Play.Find("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL")
