@@ -102,7 +102,7 @@ namespace CMF
             return walker == null || Time.time >= walker.jumpEnd;
         }
 
-        // Game addition: true while this object's collider is in a trigger contact (Physics.TriggerContact) with a zone of that name.
+        // Game addition: true while this object's collider is in a trigger contact (its box overlapping the zone's) with a zone of that name.
         public bool IsInsideCollider(string name) => Physics.IsInside(gameObject, name);
     }
 

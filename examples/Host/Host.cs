@@ -18,10 +18,11 @@ namespace GameHost
         const string Help = @"Commands (one a line; # starts a comment):
   press <action> | hold <action> | release <action> | key <Key>   input actions and keys
   click <path>          click a UI element or object through the event system
-  look <path>           look at an object (turn the camera, or move a free cursor onto it)
+  mouse <dx> <dy>       move the mouse by that many pixels (turns a locked view, moves a free cursor)
+  look <path>           look at an object (mouse moves turn the view, or move a free cursor onto it)
   interact <path>       look at an object and press interact
   type <text> | submit <text>   type into the focused input field (submit also presses Enter)
-  enter <path> | leave <path>   the player walks into or out of a trigger zone
+  enter <path> | leave <path>   look at a trigger zone and walk into it, or back out of it
   wait <seconds> | frames <n>   let time pass
   show <path>           print an object's state and its children's
   scene                 print the loaded scenes
@@ -63,13 +64,14 @@ namespace GameHost
                 case "release": Play.Release(arg); break;
                 case "key": Play.Key((Key)Enum.Parse(typeof(Key), arg, true)); break;
                 case "click": Play.Click(Need(arg)); break;
+                case "mouse": Play.MoveMouse(new Vector2(Number(arg, 0), Number(arg, 1))); break;
                 case "look": Play.Look(Need(arg)); break;
                 case "interact": Play.Interact(Need(arg)); break;
                 case "type": Play.Type(arg); break;
                 case "submit": Play.Type(arg, true); break;
                 case "enter": Play.Walk(Need(arg), true); break;
                 case "leave": Play.Walk(Need(arg), false); break;
-                case "wait": Play.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "wait": Play.Wait(Number(arg, 0)); break;
                 case "frames": Play.Frames(int.Parse(arg)); break;
                 case "show": Show(Need(arg), 0); break;
                 case "scene":
@@ -84,6 +86,8 @@ namespace GameHost
         // The first frame of the game's own code in a stack trace.
         static string Where(string stack) =>
             stack.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("at ") && !l.Contains(" UnityEngine.") && !l.Contains(" System.")) is string at ? " (" + at + ")" : "";
+
+        static float Number(string arg, int i) => float.Parse(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)[i], CultureInfo.InvariantCulture);
 
         static GameObject Need(string path) => Play.Find(path) ?? throw new ArgumentException("no object at " + path);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -65,28 +66,54 @@ namespace GameHost
         }
 
         /// <summary>
-        /// Looks at an object: with the cursor locked the camera turns to it, with a free cursor
-        /// the mouse moves onto it.
+        /// Moves the mouse by that many pixels over a few frames: the look action's delta, and the
+        /// pointer while the cursor is free.
+        /// </summary>
+        public static void MoveMouse(Vector2 by)
+        {
+            const int steps = 5;
+            for (int i = 0; i < steps; i++)
+            {
+                Mouse.current.Move(by / steps);
+                Frames();
+            }
+        }
+
+        /// <summary>
+        /// Looks at an object: with a free cursor the mouse moves onto it (a UI element where it
+        /// sits on the screen); with the cursor locked the mouse turns the view until it faces the
+        /// object or stops turning, learning how far a pixel turns it.
         /// </summary>
         public static void Look(string path) => Look(Find(path));
         public static void Look(GameObject target)
         {
             Collider col = target.GetComponent<Collider>();
             Vector3 point = col != null ? col.bounds.center : target.transform.position;
-            Camera cam = QHelpers.MainCamera.GetComponent<Camera>();
-            if (CursorLock.IsLocked)
+            Camera cam = Camera.main;
+            Vector2 perDegree = new Vector2(2, 2);
+            if (!CursorLock.IsLocked)
+                MoveMouse((target.transform is RectTransform ? (Vector2)target.transform.position : cam.WorldToScreenPoint(point)) - Mouse.current.position.ReadValue());
+            else for (int i = 0; i < 10; i++)
             {
-                Transform holder = QHelpers.CameraControllerTransform;
-                Quaternion look = Quaternion.LookRotation(point - cam.transform.position);
-                Quaternion parent = holder.parent != null ? holder.parent.rotation : Quaternion.identity;
-                Vector3 e = (Quaternion.Inverse(parent) * look).eulerAngles;
-                holder.GetComponent<CMF.CameraController>().SetRotationAngles(e.x > 180 ? e.x - 360 : e.x, e.y);
+                Vector2 off = Off(cam.transform, point);
+                if (off.magnitude < 0.05f) break;
+                Vector2 by = new Vector2(off.x * perDegree.x, off.y * perDegree.y);
+                MoveMouse(by);
+                Vector2 turned = off - Off(cam.transform, point);
+                if (turned.magnitude < 0.01f) break;
+                if (Mathf.Abs(turned.x) > 0.01f) perDegree.x = by.x / turned.x;
+                if (Mathf.Abs(turned.y) > 0.01f) perDegree.y = by.y / turned.y;
             }
-            else
-            {
-                Mouse.current.SetPosition(cam.WorldToScreenPoint(point));
-            }
-            Frames(2);
+            // The view rests on it a frame.
+            Frames();
+        }
+
+        // Degrees the view must turn right and up to face a point.
+        static Vector2 Off(Transform view, Vector3 point)
+        {
+            Vector3 to = point - view.position;
+            return new Vector2(Vector3.SignedAngle(Vector3.ProjectOnPlane(view.forward, Vector3.up), Vector3.ProjectOnPlane(to, Vector3.up), Vector3.up),
+                Vector3.Angle(view.forward, Vector3.up) - Vector3.Angle(to, Vector3.up));
         }
 
         /// <summary>
@@ -111,13 +138,25 @@ namespace GameHost
         }
 
         /// <summary>
-        /// The player walks into (or out of) a trigger zone: the stand-in reports the contact.
+        /// The player walks into a trigger zone, looking at it and holding forward until inside, or
+        /// out of it, looking at it and backing away until outside; a walk that stops getting
+        /// nearer (or farther) ends there.
         /// </summary>
         public static void Walk(string path, bool enter) => Walk(Find(path), enter);
         public static void Walk(GameObject zone, bool enter)
         {
-            Physics.TriggerContact(QHelpers.Player.GetComponent<Collider>(), zone.GetComponent<Collider>(), enter);
-            Frames();
+            Collider me = QHelpers.Player.GetComponent<Collider>(), it = zone.GetComponent<Collider>();
+            float Gap() => Vector3.ProjectOnPlane(it.bounds.center - me.transform.position, Vector3.up).magnitude;
+            Look(zone);
+            string way = enter ? "forward" : "backward";
+            Hold(way);
+            for (float gap = Gap(), i = 0; i < 3600 && me.bounds.Intersects(it.bounds) != enter; i++)
+            {
+                Frames();
+                if (enter ? Gap() >= gap : Gap() <= gap) break;
+                gap = Gap();
+            }
+            Release(way);
         }
 
         /// <summary>
@@ -132,17 +171,26 @@ namespace GameHost
         }
 
         /// <summary>
-        /// Finds an object by absolute path, inactive ones too.
+        /// Finds an object by absolute path, inactive ones too; a segment "name#n" takes the n-th
+        /// child of that name (1 = the first), a plain name the first whose path goes on.
         /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+            string[] parts = path.Trim('/').Split('/');
             for (int i = 0; i < SceneManager.sceneCount; i++)
-                foreach (GameObject root in SceneManager.GetSceneAt(i).GetRootGameObjects())
-                {
-                    Transform t = root.name != parts[0] ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                    if (t != null) return t.gameObject;
-                }
+                if (Find(SceneManager.GetSceneAt(i).GetRootGameObjects().Select(g => g.transform), parts, 0) is Transform t) return t.gameObject;
+            return null;
+        }
+
+        static Transform Find(IEnumerable<Transform> among, string[] parts, int i)
+        {
+            string name = parts[i];
+            int hash = name.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            IEnumerable<Transform> named = among.Where(t => t.name == name);
+            if (n > 0) named = named.Skip(n - 1).Take(1);
+            foreach (Transform t in named)
+                if ((i + 1 == parts.Length ? t : Find(t.Cast<Transform>(), parts, i + 1)) is Transform hit) return hit;
             return null;
         }
     }

@@ -176,18 +176,18 @@ namespace GameHost
 
             // Walk-in triggers: the movement hint on the first steps from the start (the player stands just
             // outside it), a cutscene, a tutorial hint and a voice line.
-            HudResponds(HudZone("/TRIGGERS/start_movement_zone", 0).At(0, 0, 2), "/TRIGGERS/start_movement_hint");
+            HudResponds(HudZone("/TRIGGERS/start_movement_zone", 0, 2), "/TRIGGERS/start_movement_hint");
             Build.Add<TutorialResponse>("/TRIGGERS/start_movement_hint").Input = "start_movement";
-            GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 40);
+            GameObject scene = HudZone("/TRIGGERS/pier_cutscene_zone", 14, -5);
             scene.GetComponent<WalkIntoTrigger>().Cutscene = true;
             // Its clip starts the subtitles timed to it.
             Build.Clip("/TRIGGERS/pier_cutscene", "pier_cutscene", 3f).AddEvent(new AnimationEvent { time = 0, functionName = "Play" });
             Build.Add<SubtitleTimings>("/TRIGGERS/pier_cutscene").Timings = new List<SubtitleTiming> {
                 new SubtitleTiming { StartTime = 0.3f, EndTime = 1.5f, YamlKey = "landing_bay.What" }, new SubtitleTiming { StartTime = 1.5f, EndTime = 2.8f, YamlKey = "landing_bay.Really" } };
             HudResponds(scene, "/TRIGGERS/pier_cutscene");
-            HudResponds(HudZone("/TRIGGERS/crouch_hint_zone", 50), "/TRIGGERS/crouch_hint");
+            HudResponds(HudZone("/TRIGGERS/crouch_hint_zone", -2, -3), "/TRIGGERS/crouch_hint");
             Build.Add<TutorialResponse>("/TRIGGERS/crouch_hint").Input = "crouch";
-            HudResponds(HudZone("/TRIGGERS/emily_uncle_zone", 60), "/TRIGGERS/emily_uncle");
+            HudResponds(HudZone("/TRIGGERS/emily_uncle_zone", 5, -14), "/TRIGGERS/emily_uncle");
             EmilyVoicePlayer emily = Build.Add<EmilyVoicePlayer>("/TRIGGERS/emily_uncle");
             emily.Event = new EventReference { Path = "event:/DIALOG/Emily Voice" };
             emily.Param = new ParamRef { Name = "Emily Voiceline", Value = 0 };
@@ -225,11 +225,11 @@ namespace GameHost
         }
 
         /// <summary>
-        /// A walk-in trigger zone at x along the beach.
+        /// A walk-in trigger zone, each on its own way from the start (the crouch hint's by the pickups).
         /// </summary>
-        static GameObject HudZone(string path, float x)
+        static GameObject HudZone(string path, float x, float z)
         {
-            Build.Box(path, 2f, true).gameObject.At(x, 0, 0);
+            Build.Box(path, 2f, true).gameObject.At(x, 0, z);
             return Build.Make(path, typeof(WalkIntoTrigger));
         }
 

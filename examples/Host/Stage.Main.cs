@@ -5,6 +5,7 @@ using Cinemachine.PostFX;
 using CMF;
 using FMODUnity;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 
@@ -72,7 +73,10 @@ namespace GameHost
                 Build.Add<CinemachineVirtualCamera>(MainCams + vc).Priority = vc == "MainCamera_VC" ? 5 : 0;
             Build.Make(MainCams + "escmenu_camera_VC", typeof(CinemachinePostProcessing));
 
-            Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer)).tag = "MainCamera";
+            // Near enough to see an inspected object, 0.28 m from the eyes.
+            GameObject main = Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer), typeof(PhysicsRaycaster));
+            main.tag = "MainCamera";
+            main.GetComponent<Camera>().nearClipPlane = 0.05f;
             Build.Make("/FOCUSTARGET");
 
             // 3D inventory: 15 slots in front of the camera, past the 0.3 m that closing it checks
@@ -210,26 +214,26 @@ namespace GameHost
                 Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/" + door + "/door_key_slot_collider").gameObject.At(0, 1, -60);
             Build.Add<InteractTrigger>("/PUZZLES/LANDING_BAY/seagull_boss_puzzle/seagull_boss_jeno/seagull_boss_jeno_collider").gameObject.At(5, 1, -60);
 
-            // Walk-in zones (the host reports the player's contact) and the trampoline net.
+            // Walk-in zones a few metres from the start, each its own way, and the trampoline net.
             const string zones = "/INTERACTABLES/ZONES/";
-            Build.Box(zones + "walk_zone", 2f, true);
+            Build.Box(zones + "walk_zone", 2f, true).gameObject.At(0, 0, -8);
             Build.Add<WalkIntoTrigger>(zones + "walk_zone").Responses = new List<GameObject> { Build.Make(zones + "walk_light") };
             Build.Clip(zones + "gate", "gate_open", 0.5f);
-            Build.Box(zones + "area_zone", 2f, true);
+            Build.Box(zones + "area_zone", 2f, true).gameObject.At(8, 0, 0);
             Build.Add<AreaBasedAnimation>(zones + "area_zone").Animation = Build.Add<Animation>(zones + "gate");
-            Build.Box(zones + "sign_zone", 2f, true);
+            Build.Box(zones + "sign_zone", 2f, true).gameObject.At(-8, 0, 0);
             EnableOnTriggerEnter sign = Build.Add<EnableOnTriggerEnter>(zones + "sign_zone");
             sign.Tag = "Player";
             sign.ObjectWhenInside = Build.Make(zones + "inside_sign");
             sign.ObjectWhenOutside = Build.Make(zones + "outside_sign");
-            Build.Box(zones + "travel_zone", 2f, true);
+            Build.Box(zones + "travel_zone", 2f, true).gameObject.At(-8, 0, -8);
             FastTravel travel = Build.Add<FastTravel>(zones + "travel_zone");
             travel.FadeTime = 1f;
             travel.Target = Build.Make(zones + "travel_target").At(10, 0, 10).transform;
             travel.Target.eulerAngles = new Vector3(0, 90, 0);
             Build.Box("/ZONE_OBJECTS/LANDING_PLATFORM/player_bounce_zone", 4f, true).gameObject.At(46, 1, -285);
             Build.Clip("/ZONE_OBJECTS/LANDING_PLATFORM/landing_platform/landing_platform/landing_platform_new/landing_platform_net_1", "net_bounce", 0.5f);
-            Build.Box("/temporary_crouch_zone", 2f, true);
+            Build.Box("/temporary_crouch_zone", 2f, true).gameObject.At(-6, 0, 6);
             Build.Add<TriggerEnterExitProxy>("/temporary_crouch_zone");
         }
     }

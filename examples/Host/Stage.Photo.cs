@@ -89,8 +89,8 @@ namespace GameHost
             const string pf = "/ABEL_PHOTOGRAPHY/prefabs", ph = pf + "/polaroid_base";
             var drawing = new RenderTexture(1024, 1024, 0);
             Build.Make(pf);
-            Build.Box(ph, 0.4f);
-            // Inspected, the photo shows its drawing face (-x, where the line camera looks from) to the player.
+            // Thin across its drawing face (-x, where the line camera looks from), which it shows to the player inspected.
+            Build.Box(ph, 0.4f).size = new Vector3(0.01f, 0.4f, 0.4f);
             Build.Make(ph, typeof(ButtonEventProxy), typeof(InspectHandler)).GetComponent<InspectHandler>().endRotation = new Vector3(0, -90, 0);
             Renderer Mesh(string path, int materials = 1, bool on = true)
             {
@@ -121,9 +121,10 @@ namespace GameHost
             Build.Add<TextGenerator>(ph + "/line_generator").textPrefab = Build.Make(pf + "/text_label", typeof(TextMeshPro));
             Build.Make(pf + "/text_label/Quad");
             Mesh(ph + "/realtime_tip", 1, false);
+            // The category marks sit along the photo's lower edge, just in front of its face.
             foreach (string c in Enum.GetNames(typeof(PhotoSystem.Category)))
             {
-                Mesh(ph + "/category/" + c, 1, false);
+                Mesh(ph + "/category/" + c, 1, false).gameObject.At(-0.03f, -0.15f, 0.1f * (int)Enum.Parse(typeof(PhotoSystem.Category), c) - 0.15f);
                 Build.Box(ph + "/category/" + c, 0.05f).enabled = false;
                 Build.Add<TooltipManager>(ph + "/category/" + c);
             }

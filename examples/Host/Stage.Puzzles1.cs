@@ -216,8 +216,8 @@ namespace GameHost
                 Build.Clip(r + "coin_insert_component/coin_" + coin, "coin_insert_" + coin, 0.5f);
             }
             Build.Box(r + "vending_machine_coin_insert_slot", 0.05f).transform.localPosition = new Vector3(0.3f, 1.2f, -0.3f);
-            Build.Box(r + "vending_machine_coin_drop_slot", 0.08f).transform.localPosition = new Vector3(0.3f, 0.8f, -0.3f);
-            Build.Box(r + "vending_machine_take_snack_slot", 0.2f).transform.localPosition = new Vector3(-0.1f, 0.5f, -0.3f);
+            Build.Box(r + "vending_machine_coin_drop_slot", 0.08f).transform.localPosition = new Vector3(0.3f, 1f, -0.3f);
+            Build.Box(r + "vending_machine_take_snack_slot", 0.2f).transform.localPosition = new Vector3(-0.1f, 0.95f, -0.3f);
             foreach (int s in new[] { 1, 3, 5, 6, 7, 9, 10 })
                 Build.Clip(r + "spirals/spirals_" + s, "spiral_turn", 2f);
             Build.Make(r + "take_item/vending_machine_snack_1");

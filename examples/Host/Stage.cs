@@ -11,10 +11,18 @@ namespace GameHost
 
         public static void Register()
         {
-            SceneManager.Register(QHelpers.SceneName(Scenes.Menu), () => { Build.Begin(); Menu(); });
-            SceneManager.Register(QHelpers.SceneName(Scenes.Load), () => { Build.Begin(); Load(); });
-            SceneManager.Register(QHelpers.SceneName(Scenes.Main), () => { Build.Begin(); MainScene(); });
-            SceneManager.Register(FishingScene, () => { Build.Begin(); Fishing(); });
+            SceneManager.Register(QHelpers.SceneName(Scenes.Menu), () => Scene(Menu));
+            SceneManager.Register(QHelpers.SceneName(Scenes.Load), () => Scene(Load));
+            SceneManager.Register(QHelpers.SceneName(Scenes.Main), () => Scene(MainScene));
+            SceneManager.Register(FishingScene, () => Scene(Fishing));
+        }
+
+        // Every scene has its event system.
+        static void Scene(System.Action build)
+        {
+            Build.Begin();
+            build();
+            Build.Make("/EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         }
 
         /// <summary>

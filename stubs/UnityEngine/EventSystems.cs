@@ -1,6 +1,9 @@
-// Stand-in for UnityEngine.EventSystems (EventSystem, pointer event data, ExecuteEvents, handler interfaces, UIBehaviour).
+// Stand-in for UnityEngine.EventSystems (EventSystem with its input module's mouse pointer, pointer event data, ExecuteEvents,
+// handler interfaces, raycasters, UIBehaviour).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.InputSystem;
 
 namespace UnityEngine.EventSystems
 {
@@ -45,6 +48,21 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
+
+    // The colliders under the pointer through the camera on this object, nearest first.
+    public class PhysicsRaycaster : BaseRaycaster
+    {
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            foreach (var hit in Physics.RaycastAll(GetComponent<Camera>().ScreenPointToRay(eventData.position)))
+                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject });
+        }
     }
 
     public static class ExecuteEvents
@@ -96,9 +114,12 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    // One per scene in Unity; here `current` also makes one on first use when the scene has none.
-    // The static Hover/Unhover/Click/BeginDrag/DragTo/EndDrag are the stand-in's player: they send the
-    // events the way Unity's input module does for a mouse over, press and release on a target.
+    // One per scene in Unity; here `current` also makes one on first use when no scene has one.
+    // Each frame the current one does its input module's part for the mouse: with a free cursor the
+    // topmost object under the pointer (UI before 3D) gets enter and exit, and the left button presses,
+    // clicks and drags (past 10 pixels) on it; a locked cursor points at nothing, as in Unity.
+    // The static Click/BeginDrag/EndDrag are the stand-in's player: they send the events the way the
+    // input module does for a press and release on a target, wherever the pointer is.
     public class EventSystem : UIBehaviour
     {
         static EventSystem s_Current;
@@ -106,7 +127,7 @@ namespace UnityEngine.EventSystems
         {
             get
             {
-                if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
+                if (s_Current == null) s_Current = FindObjectsOfType<EventSystem>().FirstOrDefault() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
         }
@@ -174,8 +195,43 @@ namespace UnityEngine.EventSystems
             e.pointerPress = e.pointerDrag = m_ClickHandler = null;
         }
 
-        public static void Hover(GameObject target) => current.enter(target);
-        public static void Unhover() => current.enter(null);
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var r in FindObjectsOfType<BaseRaycaster>().OrderBy(r => r is PhysicsRaycaster))
+                if (r.isActiveAndEnabled) r.Raycast(eventData, raycastResults);
+        }
+
+        void Update()
+        {
+            if (current != this) return;
+            var e = pointer;
+            var left = Mouse.current.leftButton;
+            bool locked = Cursor.lockState == CursorLockMode.Locked;
+            Vector2 at = locked ? new Vector2(-1, -1) : Mouse.current.position.ReadValue();
+            e.delta = at - e.position;
+            e.position = at;
+            var hits = new List<RaycastResult>();
+            if (!locked) RaycastAll(e, hits);
+            GameObject over = hits.Count > 0 ? hits[0].gameObject : null;
+            enter(over);
+            if (left.wasPressedThisFrame) press(over, at, PointerEventData.InputButton.Left);
+            else if (left.wasReleasedThisFrame) release(over);
+            if (!left.isPressed || e.pointerDrag == null || e.delta == Vector2.zero || locked) return;
+            if (!e.dragging && (at - e.pressPosition).sqrMagnitude >= 100)
+            {
+                e.dragging = true;
+                ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.beginDragHandler);
+            }
+            if (!e.dragging) return;
+            if (e.pointerPress != e.pointerDrag)
+            {
+                ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
+                e.eligibleForClick = false;
+                e.pointerPress = null;
+            }
+            ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.dragHandler);
+        }
 
         // Pointer enter, down, up, click (when down and up are on the same click handler), then exit
         // unless the target was hovered before.
@@ -189,7 +245,7 @@ namespace UnityEngine.EventSystems
             if (!hovered) es.enter(null);
         }
 
-        // Press on target at position and start dragging; DragTo moves (delta = the move); EndDrag releases.
+        // Press on target at position and start dragging; EndDrag releases.
         public static void BeginDrag(GameObject target, Vector2 position)
         {
             var es = current;
@@ -199,14 +255,6 @@ namespace UnityEngine.EventSystems
             e.eligibleForClick = false;
             e.dragging = e.pointerDrag != null;
             ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.beginDragHandler);
-        }
-
-        public static void DragTo(Vector2 position)
-        {
-            var e = current.pointer;
-            e.delta = position - e.position;
-            e.position = position;
-            if (e.dragging) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.dragHandler);
         }
 
         public static void EndDrag()

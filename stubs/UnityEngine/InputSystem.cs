@@ -156,6 +156,13 @@ namespace UnityEngine.InputSystem
 
         // Stand-in: position holds, scroll (like delta) lasts one frame.
         public void SetPosition(Vector2 p) => position.SetValue(p);
+        // Stand-in: a motion for the next frame; the pointer goes with it, kept on the screen, unless the cursor is locked.
+        public void Move(Vector2 by)
+        {
+            delta.SetValue(by);
+            if (Cursor.lockState != CursorLockMode.Locked)
+                SetPosition(new Vector2(Mathf.Clamp(position.x.next + by.x, 0, Screen.width), Mathf.Clamp(position.y.next + by.y, 0, Screen.height)));
+        }
         public void SetScroll(Vector2 s) => scroll.SetValue(s);
     }
 
@@ -188,6 +195,7 @@ namespace UnityEngine.InputSystem.Controls
     {
         public bool isPressed => now >= .5f;
         public bool wasPressedThisFrame => now >= .5f && last < .5f;
+        public bool wasReleasedThisFrame => now < .5f && last >= .5f;
         // Stand-in: the state the next frame takes.
         public void SetPressed(bool down) => next = down ? 1 : 0;
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Physics module (colliders, Rigidbody, raycasts against world boxes, layers, host-given trigger contacts).
+// Stand-in for UnityEngine's Physics module (colliders, Rigidbody, raycasts against world boxes, layers, trigger contacts from overlapping boxes).
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,9 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        // The physics step runs each frame once there are colliders.
+        static Collider() { PlayerLoop.EarlyUpdate += Physics.Step; }
+
         public bool enabled = true;
         public bool isTrigger;
 
@@ -182,21 +185,13 @@ namespace UnityEngine
             return hits;
         }
 
-        // Stand-in, no simulation: the host or a test says when a mover's collider enters or leaves a trigger zone.
-        // Like Unity, OnTriggerEnter/OnTriggerExit go to both objects (each gets the other collider), and
-        // OnTriggerStay goes to both every frame while the contact lasts and both colliders are enabled and active.
-        static readonly List<(Collider mover, Collider zone)> contacts = new List<(Collider, Collider)>();
+        // Each frame, as Unity's physics step: a collider on a Rigidbody's object and an enabled collider on an active object
+        // whose world boxes overlap, one of them a trigger, are in contact. OnTriggerEnter goes to both objects (each gets the
+        // other collider) when the contact begins, OnTriggerStay each frame it lasts, OnTriggerExit when the boxes part; a
+        // collider that is disabled, deactivated or destroyed leaves its contacts with no exit, as in Unity.
+        static List<(Collider mover, Collider zone)> contacts = new List<(Collider, Collider)>();
 
-        static Physics() { PlayerLoop.EarlyUpdate += Stay; }
-
-        public static void TriggerContact(Collider mover, Collider zone, bool enter)
-        {
-            if (enter) { if (!contacts.Contains((mover, zone))) contacts.Add((mover, zone)); }
-            else contacts.Remove((mover, zone));
-            string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
-            zone.gameObject.SendMessage(message, mover, SendMessageOptions.DontRequireReceiver);
-            mover.gameObject.SendMessage(message, zone, SendMessageOptions.DontRequireReceiver);
-        }
+        static bool Live(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
         internal static bool IsInside(GameObject mover, string zoneName)
         {
@@ -205,15 +200,28 @@ namespace UnityEngine
             return false;
         }
 
-        static void Stay()
+        internal static void Step()
         {
-            contacts.RemoveAll(c => c.mover == null || c.zone == null);
-            foreach (var (m, z) in contacts.ToArray())
-            {
-                if (m == null || z == null || !m.enabled || !z.enabled || !m.gameObject.activeInHierarchy || !z.gameObject.activeInHierarchy) continue;
-                z.gameObject.SendMessage("OnTriggerStay", m, SendMessageOptions.DontRequireReceiver);
-                m.gameObject.SendMessage("OnTriggerStay", z, SendMessageOptions.DontRequireReceiver);
-            }
+            var now = new List<(Collider, Collider)>();
+            foreach (Rigidbody r in Object.All(typeof(Rigidbody)))
+                foreach (Collider m in r.gameObject.GetComponents<Collider>())
+                {
+                    if (!Live(m)) continue;
+                    Bounds box = m.bounds;
+                    foreach (Collider z in Object.All(typeof(Collider)))
+                        if (z != m && (m.isTrigger || z.isTrigger) && Live(z) && box.Intersects(z.bounds) && !now.Contains((z, m))) now.Add((m, z));
+                }
+            var was = contacts;
+            contacts = now;
+            foreach (var p in was)
+                if (!now.Contains(p)) Send(p, "OnTriggerExit");
+            foreach (var p in now) Send(p, was.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
+        }
+
+        static void Send((Collider mover, Collider zone) p, string message)
+        {
+            if (Live(p.zone) && Live(p.mover)) p.zone.gameObject.SendMessage(message, p.mover, SendMessageOptions.DontRequireReceiver);
+            if (Live(p.zone) && Live(p.mover)) p.mover.gameObject.SendMessage(message, p.zone, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

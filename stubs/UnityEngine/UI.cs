@@ -148,9 +148,9 @@ namespace UnityEngine.UI
     // eventData.position, topmost (last drawn) first. Stand-in convention: screen and world are the
     // same plane, so a graphic covers its rect (pivot-relative, unscaled) around the x/y of its world
     // position. Graphics on plain Transforms are never hit.
-    public class GraphicRaycaster : UIBehaviour
+    public class GraphicRaycaster : BaseRaycaster
     {
-        public virtual void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var graphics = GetComponentsInChildren<Graphic>();
             for (int i = graphics.Length - 1; i >= 0; i--)

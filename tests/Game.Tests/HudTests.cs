@@ -300,8 +300,10 @@ public class HudTests : GameTest
         Play.Press("photo");
         Play.Press("notebook");
         Play.Wait(0.7f);
-        GameObject mark = PhotoSystem.Instance.allPhotos[0].transform.Find("category/Animal").gameObject;
-        EventSystem.Hover(mark);
+        // The photo inspected, its mark hovered.
+        Play.Click(PhotoSystem.Instance.allPhotos[0]);
+        Play.Wait(1f);
+        Play.Look(PhotoSystem.Instance.allPhotos[0].transform.Find("category/Animal").gameObject);
         Play.Wait(0.5f);
         Assert.False(Shown("/CANVAS/tooltip"));
         Play.Wait(0.3f);
@@ -309,7 +311,7 @@ public class HudTests : GameTest
         Assert.Equal("Seagull", Text("/CANVAS/tooltip/Title"));
         Assert.Equal("A gull resting by the water.", Text("/CANVAS/tooltip/Text"));
         Assert.True(Find("/CANVAS/tooltip").GetComponent<UnityEngine.UI.LayoutElement>().enabled);
-        EventSystem.Unhover();
+        Play.MoveMouse(new Vector2(300, 0));
         Assert.False(Shown("/CANVAS/tooltip"));
         NoErrors();
     }

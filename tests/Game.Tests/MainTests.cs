@@ -114,13 +114,11 @@ public class MainTests : GameTest
         WalkIntoTrigger walk = Get<WalkIntoTrigger>(Zones + "walk_zone");
         int entries = 0;
         walk.AddSimpleResponse(() => entries++, () => entries--);
-        // Facing away from the zone's forward nothing fires; turning round inside fires once.
+        // Walking in against the zone's forward nothing fires; turning round inside fires once.
         walk.MaxHorizontalAngle = 45;
-        QHelpers.CamHolder.GetComponent<CameraController>().SetRotationAngles(0, 180);
         Play.Walk(Zones + "walk_zone", true);
         Assert.Equal(0, entries);
-        QHelpers.CamHolder.GetComponent<CameraController>().SetRotationAngles(0, 0);
-        Play.Frames(5);
+        Play.Look(Box + "toggle_slot");
         Assert.Equal(1, entries);
         Assert.False(Find(Zones + "walk_light").activeSelf);
         Play.Walk(Zones + "walk_zone", false);
@@ -188,7 +186,7 @@ public class MainTests : GameTest
         Assert.True(ScreenManager.IsActive("inventory") && Find(Cams + "3D_CANVAS/inventory").activeSelf);
         Assert.Equal(7, Get<CinemachineVirtualCamera>(Cams + "inventory_camera_VC").Priority);
         Assert.False(Get<AdvancedWalkerController>("/PLAYER").enabled);
-        EventSystem.Hover(Find(Slots + "1/inventory_slot_collider"));
+        Play.Look(Slots + "1/inventory_slot_collider");
         Assert.Equal("Old key", Get<UnityEngine.UI.Text>("/CANVAS/inventory_item_name").text);
         Play.Click(Slots + "1/inventory_slot_collider");
         Assert.True(Get<InspectHandler>(Slots + "1/inventory_slot_item/old_key").isActive);
@@ -223,11 +221,9 @@ public class MainTests : GameTest
         Assert.Equal(0.284f, distance, 2);
 
         Quaternion turned = card.transform.rotation;
+        Play.Look(card);
         Play.Hold("interact");
-        EventSystem.BeginDrag(card, new Vector2(400, 300));
-        EventSystem.DragTo(new Vector2(440, 300));
-        Play.Frames();
-        EventSystem.EndDrag();
+        Play.MoveMouse(new Vector2(40, 0));
         Play.Release("interact");
         Assert.True(Quaternion.Angle(turned, card.transform.rotation) > 1);
 
