@@ -85,7 +85,7 @@ namespace GameHost
             scatter.Repeatable = false;
             Build.Clip(R + "/tape_roll_container", "tape_roll", 0.5f);
             BoxAt(R + "/paper_puzzle_drag_plane", Vector3.zero, new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
-            CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.6f, 200), new Vector3(-200, 1, 200));
+            CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.7f, 200), new Vector3(-200, 1, 200));
         }
 
         const string LatchRoot = "/PUZZLES/LANDING_BAY/bay_arrow_dial";

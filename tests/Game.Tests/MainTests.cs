@@ -327,11 +327,11 @@ public class MainTests : GameTest
         Assert.True(Find("/CANVAS/interact_indicators/cursor_mouse_indicator_hand").activeSelf && !Find("/CANVAS/CROSSHAIRS/default").activeSelf);
 
         // At the left edge the view turns left and the edge lights up.
-        Mouse.current.SetPosition(new Vector2(1, Screen.height / 2));
+        Play.MoveMouse(new Vector2(-Screen.width, 0));
         Play.Wait(0.5f);
         Assert.InRange(QHelpers.CameraControllerTransform.localEulerAngles.y, 300, 320);
         Assert.Equal(1, Get<Animation>("/CANVAS/mouse_only_borders/left")["mouse_border_glow"].speed);
-        Mouse.current.SetPosition(middle);
+        Play.MoveMouse(middle - Mouse.current.position.ReadValue());
         Play.Press("free_mouse");
         Assert.True(CursorLock.IsLocked && look.enabled && Find("/CANVAS/CROSSHAIRS/default").activeSelf);
 
@@ -347,7 +347,7 @@ public class MainTests : GameTest
         Assert.Equal(1, alpha("slot_indicator_hand_open"));
         Assert.Equal(0, alpha("slot_indicator_dot"));
         Assert.Equal(0, alpha("slot_indicator_zoom"));
-        Mouse.current.SetPosition(new Vector2(5, 5));
+        Play.MoveMouse(new Vector2(5, 5) - Mouse.current.position.ReadValue());
         Play.Wait(0.2f);
         Assert.Equal(1, alpha("slot_indicator_cursor"));
         NoErrors();
@@ -365,13 +365,11 @@ public class MainTests : GameTest
         Assert.InRange(QHelpers.Player.transform.position.z, 3.3f, 3.7f);
 
         // Look: 10 px of mouse turn 5 degrees; at double sensitivity and inverted, 10 px up turn 10 down.
-        Mouse.current.delta.SetValue(new Vector2(10, 0));
-        Play.Frames();
+        Play.MoveMouse(new Vector2(10, 0));
         Assert.Equal(5, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
         InputManager.CameraSensitivity = 2;
         InputManager.InvertMouse = true;
-        Mouse.current.delta.SetValue(new Vector2(0, 10));
-        Play.Frames();
+        Play.MoveMouse(new Vector2(0, 10));
         Assert.Equal(10, QHelpers.CameraControllerTransform.localEulerAngles.x, 1);
 
         // Crouch: held, then toggled; standing is refused inside the crouch zone. Each slowing
@@ -475,12 +473,13 @@ public class MainTests : GameTest
         PlayerControl.Crouch.ToggleCrouching = true;
         Play.Press("crouch");
         QHelpers.Player.transform.position = new Vector3(1, 0, 2);
-        QHelpers.CamHolder.GetComponent<CameraController>().SetRotationAngles(10, 30);
+        Play.Look(Box + "radio_slot");
+        float yaw = QHelpers.CameraControllerTransform.localEulerAngles.y;
 
         SaveAndLoad();
         Assert.True(Persistence.GetInstance.LoadedGame);
         Assert.Equal(new Vector3(1, 0, 2), QHelpers.Player.transform.position);
-        Assert.Equal(30, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
+        Assert.Equal(yaw, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
         Assert.True(PlayerControl.Crouch.Active);
         Assert.Equal(3.5f, Get<AdvancedWalkerController>("/PLAYER").movementSpeed);
         Assert.False(Find("/OBTAINABLES/beach_tower_key").activeSelf);

@@ -53,13 +53,6 @@ public class PhotoTests : GameTest
         Play.Press("photo");
     }
 
-    // Moves the cursor by a few pixels over two frames, drawing while the button is held.
-    static void MoveMouse(float dx, float dy)
-    {
-        Mouse.current.SetPosition(Mouse.current.position.ReadValue() + new Vector2(dx, dy));
-        Play.Frames(2);
-    }
-
     static void OpenNotebook()
     {
         Play.Press("notebook");
@@ -250,7 +243,7 @@ public class PhotoTests : GameTest
         Play.Click(Sketch + "toggle");
         Play.Look(Photos.allPhotos[1]);
         Play.Hold("click");
-        MoveMouse(8, 4);
+        Play.MoveMouse(new Vector2(8, 4));
         Play.Release("click");
         Play.Click(Sketch + "toggle");
         string[] ids = Photos.allPhotos.Select(p => p.GetPhotoIdentifier().ID).ToArray();
@@ -296,7 +289,7 @@ public class PhotoTests : GameTest
         Play.Hold("click");
         LineRenderer stroke = lines.GetComponentInChildren<LineRenderer>();
         Assert.Equal((Color.blue, 0.003f), (stroke.material.color, stroke.startWidth));
-        MoveMouse(8, 4);
+        Play.MoveMouse(new Vector2(8, 4));
         Play.Release("click");
         // A released stroke is baked into the drawing underneath.
         Assert.Null(lines.GetComponentInChildren<LineRenderer>());

@@ -40,8 +40,7 @@ public class PuzzleTests2 : GameTest
     // Moves the free cursor onto a point of the world.
     static void Point(Vector3 world)
     {
-        Mouse.current.SetPosition(QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(world));
-        Play.Frames(2);
+        Play.MoveMouse((Vector2)QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(world) - Mouse.current.position.ReadValue());
     }
 
     static T Puzzle<T>() where T : Puzzle => PuzzleManager.GetPuzzle<T>();
