@@ -1,6 +1,7 @@
 /// <summary>
-/// Build switches and tuning values. The switches are off in a release build, but for the 3D
-/// inventory; the console and tests may change them.
+/// Build switches and tuning values. The console cheat is on in a development build only; the other
+/// switches are off in a release build, but for the 3D inventory. The console and tests may change
+/// them.
 /// </summary>
 public static class Config
 {
@@ -9,7 +10,7 @@ public static class Config
         /// <summary>
         /// Developer console, dev keys and the photo camera before the survey is done.
         /// </summary>
-        public static bool Console;
+        public static bool Console = UnityEngine.Debug.isDebugBuild;
         /// <summary>
         /// Lets triggers marked DevTrigger fire.
         /// </summary>

@@ -1,6 +1,7 @@
 // Stand-in for the FMOD Studio Unity integration (FMOD, FMOD.Studio, FMODUnity): events play for a set length.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using FMOD.Studio;
@@ -36,7 +37,7 @@ namespace FMOD.Studio
 
         public bool isValid() => rec != null;
         // Restarts from 0 when already playing; STARTING until the next PostLateUpdate, then PLAYING.
-        public RESULT start() => set(r => { r.Time = 0; r.Length = RuntimeManager.LengthOf(r.Path); r.State = PLAYBACK_STATE.STARTING; RuntimeManager.Started.Add(r.started = r.Snapshot()); });
+        public RESULT start() => set(r => { r.Time = 0; r.Length = RuntimeManager.LengthOf(r.Path); r.State = PLAYBACK_STATE.STARTING; RuntimeManager.Started.Add(r.started = r.Snapshot()); RuntimeManager.fresh.Add(r); });
         // ALLOWFADEOUT stops at once too.
         public RESULT stop(STOP_MODE mode) => set(r => r.State = PLAYBACK_STATE.STOPPED);
         public RESULT release() => set(r => r.Released = true);
@@ -138,8 +139,10 @@ namespace FMODUnity
         static readonly Dictionary<int, EventRecord> handles = new();
         static int lastHandle;
 
-        // Playback advances by Time.unscaledDeltaTime after LateUpdate; paused instances hold.
+        // Playback advances by Time.unscaledDeltaTime after LateUpdate; paused instances hold. Each start of the frame
+        // is then logged as one line, "FMOD <path> <parameter>=<value or label>...", so the host shows what is heard.
         static RuntimeManager() => PlayerLoop.PostLateUpdate += tick;
+        internal static readonly List<EventRecord> fresh = new();
 
         static void tick()
         {
@@ -156,6 +159,10 @@ namespace FMODUnity
                     r.State = PLAYBACK_STATE.STOPPED;
                 Sweep(h);
             }
+            foreach (var r in fresh)
+                Debug.Log("FMOD " + r.started.Path + string.Concat(r.started.Values.Select(v => $" {v.Key}={v.Value.ToString(CultureInfo.InvariantCulture)}"))
+                    + string.Concat(r.started.Labels.Select(l => $" {l.Key}={l.Value}")));
+            fresh.Clear();
         }
 
         internal static EventRecord Get(int handle) => handles.TryGetValue(handle, out var r) ? r : null;

@@ -21,17 +21,25 @@ namespace GameHost
   mouse <dx> <dy>       move the mouse by that many pixels (turns a locked view, moves a free cursor)
   look <path>           look at an object (mouse moves turn the view, or move a free cursor onto it)
   interact <path>       look at an object and press interact
+  slide <value> <path>  drag a slider to a value
+  choose <index> <path> open a dropdown and pick its entry (0 = the first)
   type <text> | submit <text>   type into the focused input field (submit also presses Enter)
+  gamepad               connect a gamepad
+  stick <x> <y> <seconds>   deflect the gamepad stick bound to look (-1 to 1) for a time
+  pad <control>         press a gamepad control for a frame (buttonSouth, start, ...)
   enter <path> | leave <path>   look at a trigger zone and walk into it, or back out of it
   wait <seconds> | frames <n>   let time pass
   show <path>           print an object's state and its children's
   scene                 print the loaded scenes
-  quit                  ask the application to quit";
+  quit                  ask the application to quit
+Paths are absolute (/A/B/C); a segment name#n takes the n-th child of that name (1 = the first).";
 
         public static int Main(string[] args)
         {
             Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "data");
-            if (args.Length > 1) SystemInfo.graphicsDeviceName = args[1];
+            // --development runs as a development build; the other argument names the graphics device.
+            Debug.isDebugBuild = args.Skip(1).Contains("--development");
+            if (args.Skip(1).FirstOrDefault(a => a != "--development") is string device) SystemInfo.graphicsDeviceName = device;
             Application.logMessageReceived += (message, stack, type) =>
                 Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}{Where(stack)}");
             Stage.Register();
@@ -67,6 +75,11 @@ namespace GameHost
                 case "mouse": Play.MoveMouse(new Vector2(Number(arg, 0), Number(arg, 1))); break;
                 case "look": Play.Look(Need(arg)); break;
                 case "interact": Play.Interact(Need(arg)); break;
+                case "slide": Play.Slide(Need(Rest(arg)), Number(arg, 0)); break;
+                case "choose": Play.Choose(Need(Rest(arg)), (int)Number(arg, 0)); break;
+                case "gamepad": Play.PlugGamepad(); break;
+                case "stick": Play.Stick(new Vector2(Number(arg, 0), Number(arg, 1)), Number(arg, 2)); break;
+                case "pad": Play.Pad(arg); break;
                 case "type": Play.Type(arg); break;
                 case "submit": Play.Type(arg, true); break;
                 case "enter": Play.Walk(Need(arg), true); break;
@@ -86,6 +99,9 @@ namespace GameHost
         // The first frame of the game's own code in a stack trace.
         static string Where(string stack) =>
             stack.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("at ") && !l.Contains(" UnityEngine.") && !l.Contains(" System.")) is string at ? " (" + at + ")" : "";
+
+        // The path after a command's first argument.
+        static string Rest(string arg) => arg.Split(new[] { ' ' }, 2).Last();
 
         static float Number(string arg, int i) => float.Parse(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)[i], CultureInfo.InvariantCulture);
 

@@ -3,7 +3,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Controls;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Control = UnityEngine.InputSystem.Controls.ButtonControl;
 
 namespace GameHost
@@ -64,6 +66,53 @@ namespace GameHost
             EventSystem.Click(target);
             Frames();
         }
+
+        /// <summary>
+        /// Drags a slider's handle to a value: pressed on the slider, moved there, let go. A hidden
+        /// or disabled slider does not move.
+        /// </summary>
+        public static void Slide(string path, float value) => Slide(Find(path), value);
+        public static void Slide(GameObject slider, float value)
+        {
+            EventSystem.BeginDrag(slider, Mouse.current.position.ReadValue());
+            if (Usable(slider.GetComponent<Slider>())) slider.GetComponent<Slider>().value = value;
+            EventSystem.EndDrag();
+            Frames();
+        }
+
+        /// <summary>
+        /// Opens a dropdown with a click and clicks its entry at index (0 = the first).
+        /// </summary>
+        public static void Choose(string path, int index) => Choose(Find(path), index);
+        public static void Choose(GameObject dropdown, int index)
+        {
+            EventSystem.Click(dropdown);
+            if (Usable(dropdown.GetComponent<Dropdown>())) dropdown.GetComponent<Dropdown>().value = index;
+            Frames();
+        }
+
+        static bool Usable(Selectable control) => control.IsActive() && control.IsInteractable();
+
+        /// <summary>
+        /// Connects a gamepad; Stick deflects the stick bound to look for a time, Pad presses one of
+        /// its controls by name (buttonSouth, start...) for a frame.
+        /// </summary>
+        public static void PlugGamepad()
+        {
+            Gamepad.current = new Gamepad();
+            Frames();
+        }
+
+        public static void Stick(Vector2 to, float seconds)
+        {
+            var stick = InputManager.GetInputAction("look").controls.OfType<Vector2Control>().First(c => c.device is Gamepad);
+            stick.SetValue(to);
+            Wait(seconds);
+            stick.SetValue(Vector2.zero);
+            Frames();
+        }
+
+        public static void Pad(string control) => Tap((Control)Gamepad.current[control]);
 
         /// <summary>
         /// Moves the mouse by that many pixels over a few frames: the look action's delta, and the

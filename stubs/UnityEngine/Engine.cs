@@ -38,6 +38,8 @@ namespace UnityEngine
 
     public static class Debug
     {
+        // Stand-in: the host says whether it runs as a development build.
+        public static bool isDebugBuild { get; set; }
         public static void Log(object message) => Application.Log(message?.ToString() ?? "Null", "", LogType.Log);
         public static void LogWarning(object message) => Application.Log(message?.ToString() ?? "Null", "", LogType.Warning);
         public static void LogError(object message) => Application.Log(message?.ToString() ?? "Null", Environment.StackTrace, LogType.Error);

@@ -84,6 +84,8 @@ namespace UnityEngine.InputSystem
         }
 
         internal void Step() { foreach (var c in all) c.Step(); }
+
+        public InputControl this[string path] => byName.TryGetValue(path, out var c) ? c : throw new KeyNotFoundException($"Cannot find control '{path}' as child of '{name}'");
     }
 
     public enum Key
@@ -178,8 +180,8 @@ namespace UnityEngine.InputSystem
             Add("leftStick", new Vector2Control(false));
             rightStick = Add("rightStick", new Vector2Control(false));
             buttonSouth = Add("buttonSouth", new ButtonControl());
-            Add("buttonEast", new ButtonControl());
-            Add("start", new ButtonControl());
+            foreach (var b in new[] { "buttonEast", "buttonWest", "buttonNorth", "start", "select", "leftShoulder", "rightShoulder", "leftTrigger", "rightTrigger", "leftStickPress", "rightStickPress" })
+                Add(b, new ButtonControl());
         }
     }
 }

@@ -439,17 +439,12 @@ public class HudTests : GameTest
         Play.Press("escmenu");
 
         // The gamepad cursor in the esc menu: the stick moves it, and interact clicks what is under it.
-        Gamepad.current = new Gamepad();
+        Play.PlugGamepad();
         Play.Press("escmenu");
         Assert.True(Shown("/3d_canvas_camera/3d_canvas/3d_canvas_middle/controller_cursor"));
-        Gamepad.current.rightStick.SetValue(Vector2.right);
-        Play.Wait(0.3f);
-        Gamepad.current.rightStick.SetValue(Vector2.zero);
+        Play.Stick(Vector2.right, 0.3f);
         int downs = Started("event:/SOUND FX/Buttons/MouseDown");
-        Gamepad.current.buttonSouth.SetPressed(true);
-        Play.Frames();
-        Gamepad.current.buttonSouth.SetPressed(false);
-        Play.Frames();
+        Play.Pad("buttonSouth");
         Assert.Equal(downs + 1, Started("event:/SOUND FX/Buttons/MouseDown"));
 
         // A camera shake fades out.

@@ -314,7 +314,7 @@ public class MenuTests : GameTest
         Assert.True(Find(Stage.Content + "graphics").activeInHierarchy);
         Assert.False(Find(Stage.Content + "gameplay").activeSelf);
         Assert.False(Interactable("settings/bottom_buttons/apply_button"));
-        Setting<Slider>("graphics/brightness", "slider").value = 20;
+        Play.Slide(Stage.Content + "graphics/brightness/slider", 20);
         Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
         Assert.Equal(0.4f, Exposure, 3);
         Assert.True(Interactable("settings/bottom_buttons/apply_button"));
@@ -325,7 +325,7 @@ public class MenuTests : GameTest
         Click("settings/buttons/controls");
         Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
         Click("settings/buttons/audio");
-        Setting<Slider>("audio/master_volume", "slider").value = 40;
+        Play.Slide(Stage.Content + "audio/master_volume/slider", 40);
         Assert.Equal(0.4f, Volume("bus:/"), 3);
         Assert.Equal(20, PlayerPrefs.GetInt("brightness"));
 
@@ -340,7 +340,7 @@ public class MenuTests : GameTest
         // A resolution picked by hand unticks native and applies; default resets the open tab only,
         // after confirmation.
         OpenSettings("graphics");
-        Setting<Dropdown>("graphics/resolution", "Dropdown").value = 3;
+        Play.Choose(Stage.Content + "graphics/resolution/Dropdown", 3);
         Assert.False(Setting<Toggle>("graphics/native_res", "checkbox").isOn);
         Click("settings/bottom_buttons/apply_button");
         Assert.Equal((1600, 900), (Screen.width, Screen.height));
@@ -362,27 +362,27 @@ public class MenuTests : GameTest
         NewGame();
         ToggleEscMenu();
         OpenSettings("graphics");
-        Setting<Slider>("graphics/field_of_view", "slider").value = 70;
-        Setting<Slider>("graphics/antialiasing", "slider").value = 1;
+        Play.Slide(Stage.Content + "graphics/field_of_view/slider", 70);
+        Play.Slide(Stage.Content + "graphics/antialiasing/slider", 1);
         var layer = QHelpers.MainCamera.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
         Assert.Equal(UnityEngine.Rendering.PostProcessing.SubpixelMorphologicalAntialiasing.Quality.Low, layer.subpixelMorphologicalAntialiasing.quality);
-        Setting<Slider>("graphics/antialiasing", "slider").value = 0;
-        Setting<Slider>("graphics/shadow_quality", "slider").value = 4;
-        Setting<Slider>("graphics/foliage_distance", "slider").value = 0;
-        Setting<Slider>("graphics/detail_distance", "slider").value = 0;
-        Setting<Dropdown>("graphics/fps_cap", "Dropdown").value = 3;
+        Play.Slide(Stage.Content + "graphics/antialiasing/slider", 0);
+        Play.Slide(Stage.Content + "graphics/shadow_quality/slider", 4);
+        Play.Slide(Stage.Content + "graphics/foliage_distance/slider", 0);
+        Play.Slide(Stage.Content + "graphics/detail_distance/slider", 0);
+        Play.Choose(Stage.Content + "graphics/fps_cap/Dropdown", 3);
         Play.Click(Setting<Toggle>("graphics/vsync", "checkbox").gameObject);
         Play.Click(Setting<Toggle>("graphics/ambient_occlusion", "checkbox").gameObject);
         Click("settings/buttons/gameplay");
         Play.Click(Setting<Toggle>("gameplay/subtitles", "checkbox").gameObject);
         Play.Click(Setting<Toggle>("gameplay/headbob", "checkbox").gameObject);
         Click("settings/buttons/controls");
-        Setting<Slider>("controls/camera_sensitivity", "slider").value = 25;
+        Play.Slide(Stage.Content + "controls/camera_sensitivity/slider", 25);
         Play.Click(Setting<Toggle>("controls/invert_y", "checkbox").gameObject);
         Play.Click(Setting<Toggle>("controls/toggle_crouch", "checkbox").gameObject);
         Click("settings/buttons/audio");
-        Setting<Slider>("audio/music_volume", "slider").value = 50;
-        Setting<Slider>("audio/sound_effects", "slider").value = 30;
+        Play.Slide(Stage.Content + "audio/music_volume/slider", 50);
+        Play.Slide(Stage.Content + "audio/sound_effects/slider", 30);
 
         foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC" })
             Assert.Equal(70f, QHelpers.HeadBobContainer.transform.Find(vc).GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Lens.FieldOfView);
@@ -440,7 +440,7 @@ public class MenuTests : GameTest
         Session.Launch();
         OpenSettings("gameplay");
         Assert.Equal(new[] { "English", "Deutsch" }, Setting<Dropdown>("gameplay/text_language", "Dropdown").options.Select(o => o.text));
-        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 1;
+        Play.Choose(Stage.Content + "gameplay/text_language/Dropdown", 1);
         Assert.Equal(("Fortsetzen", "Neues Spiel"), (Label("buttons/resume_button"), Label("buttons/save_button")));
         Assert.Equal("Hoch", Setting<Text>("graphics/quality", "number").text);
         Relaunch();
@@ -455,7 +455,7 @@ public class MenuTests : GameTest
         ToggleEscMenu();
         Assert.Equal("Weiter", Label("buttons/resume_button"));
         OpenSettings("gameplay");
-        Setting<Dropdown>("gameplay/text_language", "Dropdown").value = 0;
+        Play.Choose(Stage.Content + "gameplay/text_language/Dropdown", 0);
         Assert.Equal(("Open the inventory", "Resume"), (Shown("/CANVAS/tutorial/any_key_hint/keys_text"), Label("buttons/resume_button")));
         Assert.Empty(errors);
     }
