@@ -218,10 +218,11 @@ namespace UnityEngine
             foreach (var p in now) Send(p, was.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
         }
 
+        // To the zone, then the mover, while both still take part (the first handler may switch one off).
         static void Send((Collider mover, Collider zone) p, string message)
         {
-            if (Live(p.zone) && Live(p.mover)) p.zone.gameObject.SendMessage(message, p.mover, SendMessageOptions.DontRequireReceiver);
-            if (Live(p.zone) && Live(p.mover)) p.mover.gameObject.SendMessage(message, p.zone, SendMessageOptions.DontRequireReceiver);
+            foreach (var (to, other) in new[] { (p.zone, p.mover), (p.mover, p.zone) })
+                if (Live(to) && Live(other)) to.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
