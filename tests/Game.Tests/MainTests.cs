@@ -321,7 +321,6 @@ public class MainTests : GameTest
         NewGame();
         CameraController look = QHelpers.CamHolder.GetComponent<CameraController>();
         Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
-        Mouse.current.SetPosition(middle);
         Play.Press("free_mouse");
         Assert.True(FreeMouse.Active && !CursorLock.IsLocked && !look.enabled);
         Assert.True(Find("/CANVAS/interact_indicators/cursor_mouse_indicator_hand").activeSelf && !Find("/CANVAS/CROSSHAIRS/default").activeSelf);

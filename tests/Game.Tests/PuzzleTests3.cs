@@ -93,21 +93,16 @@ public class PuzzleTests3 : GameTest
     }
 
     // Scrubs the booth's lens in its close-up: a stroke a list of points on the glass (x, y from its centre, in metres);
-    // the button goes down on the first and the held cursor moves to each next one over ten frames.
+    // the button goes down on the first and the held mouse moves to each next one.
     static void Scrub(params float[][] strokes)
     {
         Vector3 glass = Play.Find(P.Lens + "sponge_collider").transform.position;
         Vector2 At(float[] s, int i) => QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(glass + new Vector3(s[i], s[i + 1], 0));
         foreach (float[] s in strokes)
         {
-            Mouse.current.SetPosition(At(s, 0));
+            Play.MoveMouse(At(s, 0) - Mouse.current.position.ReadValue());
             Play.Hold("click");
-            for (int i = 2; i < s.Length; i += 2)
-                for (int f = 1; f <= 10; f++)
-                {
-                    Mouse.current.SetPosition(At(s, i - 2) + (At(s, i) - At(s, i - 2)) * (f / 10f));
-                    Play.Frames();
-                }
+            for (int i = 2; i < s.Length; i += 2) Play.MoveMouse(At(s, i) - At(s, i - 2));
             Play.Release("click");
         }
     }
