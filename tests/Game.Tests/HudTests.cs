@@ -383,6 +383,7 @@ public class HudTests : GameTest
         Transform perched = Find("/SEAGULLS/seagull_perched").transform;
         Vector3 rest = perched.position;
         Stand(rest + Vector3.back * 2);
+        Play.Look(perched.gameObject);
         Play.Wait(3);
         Assert.True(perched.position.y > rest.y + 1);
         // Out of view it stops on its spline; seen again, it flies on.

@@ -284,7 +284,7 @@ public class PhotoTests : GameTest
         Assert.True(PhotoInteractionCanvasHandler.IsDrawing && lines.enabled);
         Assert.Equal(photo.transform, PhotoSystem.lineRendererCamera.transform.parent);
         Play.Click(Picker + "color_picker_colors/blue_color");
-        Find(Picker + "size_slider").GetComponent<Slider>().value = 3;
+        Play.Slide(Picker + "size_slider", 3);
         Play.Look(photo);
         Play.Hold("click");
         LineRenderer stroke = lines.GetComponentInChildren<LineRenderer>();
