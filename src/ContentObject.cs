@@ -5,7 +5,7 @@ using UnityEngine;
 public class ContentObject : MonoBehaviour
 {
     public string Mapping;
-    public float MaxDistance = 50f;
+    const float MAX_DISTANCE = 50f;
 
     void Start()
     {
@@ -13,7 +13,7 @@ public class ContentObject : MonoBehaviour
     }
 
     // In view means: active, in front of the photo (main) camera, inside its frame, within
-    // MaxDistance, and no static object between the camera and the middle of the object.
+    // MAX_DISTANCE, and no static object between the camera and the middle of the object.
     public string VisibilityCheck()
     {
         if (!isActiveAndEnabled)
@@ -26,7 +26,7 @@ public class ContentObject : MonoBehaviour
         Vector3 point = objectRenderer ? objectRenderer.bounds.center : transform.position;
 
         Vector3 v = camera.WorldToViewportPoint(point);
-        if (v.z <= 0 || v.z > MaxDistance || v.x < 0 || v.x > 1 || v.y < 0 || v.y > 1)
+        if (v.z <= 0 || v.z > MAX_DISTANCE || v.x < 0 || v.x > 1 || v.y < 0 || v.y > 1)
         {
             return null;
         }

@@ -10,17 +10,9 @@ public class Obtainable : MonoBehaviour
 
     void Start()
     {
-        InteractionManager.AddSlot(gameObject, clicked);
+        // A disabled Obtainable shows no indicator and cannot be taken by the player.
+        InteractionManager.AddSlot(gameObject, () => { if (enabled) Clicked(); });
         InteractIndicator.AddSlot(gameObject, null, InteractIndicator.InteractType.Pickup);
-    }
-
-    void clicked()
-    {
-        // A disabled Obtainable shows no indicator and cannot be taken.
-        if (enabled)
-        {
-            Clicked();
-        }
     }
 
     public void Clicked()

@@ -10,7 +10,6 @@ using UnityEngine;
 public static class PlayerControl
 {
     public static Crouch Crouch;
-    static Trampoline trampoline;
     static bool inControl;
     static List<float> slowdowns = new List<float>();
     static float defaultSpeed;
@@ -20,7 +19,7 @@ public static class PlayerControl
     public static void Start()
     {
         Crouch = new Crouch();
-        trampoline = new Trampoline();
+        new Trampoline();
         slowdowns.Clear();
         defaultSpeed = walker.movementSpeed;
     }

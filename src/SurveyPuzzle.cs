@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FMOD;
 using FMOD.Studio;
 using FMODUnity;
 using TMPro;

@@ -4,11 +4,10 @@ using UnityEngine;
 // The visa printer in the office. With the ink ribbon inserted, the player types the application
 // number from the visa ticket and presses enter, and the printer hands out the visa. Any other
 // number also prints one, but in someone else's name: the photo booth rejects it.
-[System.Serializable]
 public class VisaOfficePuzzle : Puzzle
 {
-    private const string ApplicationNumber = "2718";
-    private const string Visa = "visa_done_1";
+    private const string APPLICATION_NUMBER = "2718";
+    private const string VISA = "visa_done_1";
 
     // Both describe the last printed visa and are read by PhotoBoothPuzzle. Neither is set before
     // the first print.
@@ -43,13 +42,13 @@ public class VisaOfficePuzzle : Puzzle
         {
             // A visa still inside the booth's reader must be taken back first, so only one visa
             // ever exists.
-            if (enteredNumber.Length == ApplicationNumber.Length && !PuzzleManager.AllInsideIntems().Contains(Visa))
-                printVisa(enteredNumber == ApplicationNumber);
+            if (enteredNumber.Length == APPLICATION_NUMBER.Length && !PuzzleManager.AllInsideIntems().Contains(VISA))
+                printVisa(enteredNumber == APPLICATION_NUMBER);
             enteredNumber = "";
         }
         else if (key == "clear")
             enteredNumber = "";
-        else if (enteredNumber.Length < ApplicationNumber.Length)
+        else if (enteredNumber.Length < APPLICATION_NUMBER.Length)
             enteredNumber += key;
 
         display.text = enteredNumber;
@@ -62,14 +61,14 @@ public class VisaOfficePuzzle : Puzzle
         printing = true;
         CorrectNumber = correct;
         StolenVisa = !correct;
-        Inventory.RemoveItem(Visa);
+        Inventory.RemoveItem(VISA);
 
         Animation printer = GoFind("visa_key_pad_1").GetComponent<Animation>();
         printer.Play();
         Timeout.SetTimeout(Helpers.DefaultState(printer).length, () =>
         {
             printing = false;
-            Inventory.Obtain(Visa);
+            Inventory.Obtain(VISA);
             if (correct)
                 PuzzleCompleted(true);
         });

@@ -157,7 +157,7 @@ namespace GameHost
             }
 
             // Props by the zacks teleport spot: a lamp switched by clicks, a board lit while looked at, a
-            // mailbox opened and closed by clicks with its sounds from animation events; the camera noise profile.
+            // mailbox opened and closed by clicks with its sounds from animation events.
             const string props = "/PROPS/";
             Build.Box(props + "desk_lamp", 0.5f).gameObject.At(-61, 1.6f, 122);
             EnableOnClick lamp = Build.Add<EnableOnClick>(props + "desk_lamp");
@@ -172,7 +172,6 @@ namespace GameHost
             (mailbox.Animation, mailbox.PingPong, mailbox.Repeatable) = (mailbox.GetComponent<Animation>(), true, true);
             HudSet(Build.Add<EasyFmodPlayer>(props + "mailbox"), "_oneShot", new[] {
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
-            Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
             // Walk-in triggers: the movement hint on the first steps from the start (the player stands just
             // outside it), a cutscene, a tutorial hint and a voice line.

@@ -17,7 +17,8 @@ namespace UnityEngine
         public static event Func<bool> wantsToQuit;
 
         public static string persistentDataPath { get => dataDir; set { dataDir = value; PlayerPrefs.Reset(); } }
-        public static string dataPath => AppContext.BaseDirectory;
+        // Stand-in: the host's folder unless a test sets another.
+        public static string dataPath { get; set; } = AppContext.BaseDirectory;
         public static int targetFrameRate { get; set; } = -1;
         // Stand-in: whether Quit went through.
         public static bool HasQuit { get; private set; }

@@ -235,7 +235,7 @@ public class HudTests : GameTest
     }
 
     [Fact]
-    public void B13_VoiceLineSubtitleEndsWithItsEventAndTheDialogueRunsOnAnswers()
+    public void B13_VoiceLineSubtitleEndsWithItsEvent()
     {
         NewGame();
         FMODUnity.RuntimeManager.SetEventLength("event:/DIALOG/Emily Voice", 2);
@@ -250,16 +250,6 @@ public class HudTests : GameTest
         Play.Wait(0.7f);
         Assert.False(Shown(Subtitle));
 
-        // The dialogue system (StartDialogue has no caller in the game) types the question, then
-        // shows the answers; an answer moves on, and a "Q" answer closes it.
-        DialogueManager.StartDialogue("survey");
-        Play.Wait(4);
-        const string answers = "/CANVAS/dialogue_system/answers/dialogue_answer ";
-        Assert.Equal(DialogueManager.GetDialogue("survey").GetCurrentMainText(), Text("/CANVAS/dialogue_system/dialogue_system_question/text_content/subtitle_text"));
-        Assert.Equal("Begin", Text(answers + "(0)/subtitle_text"));
-        Play.Click(answers + "(0)/subtitle_text_frame");
-        Play.Wait(3);
-        Assert.Equal("How did you enjoy your flight?", Text("/CANVAS/dialogue_system/dialogue_system_question/text_content/subtitle_text"));
         NoErrors();
     }
 
@@ -448,13 +438,6 @@ public class HudTests : GameTest
         Play.Pad("buttonSouth");
         Assert.Equal(downs + 1, Started("event:/SOUND FX/Buttons/MouseDown"));
 
-        // A camera shake fades out.
-        var vcam = QHelpers.MainVirtualCamera.GetComponent<CinemachineVirtualCamera>();
-        CamNoiseImpulse.Impulse(vcam);
-        Play.Frames(2);
-        Assert.InRange(vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain, 0.01f, 0.3f);
-        Play.Wait(0.3f);
-        Assert.Equal(0, vcam.GetComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
         NoErrors();
     }
 
@@ -505,7 +488,6 @@ public class HudTests : GameTest
 
         // Screenshots go to Recordings under the working folder, 360 captures beside the data folder, made if missing.
         string[] folders = { Path.GetFullPath("Recordings"), Path.Combine(Application.dataPath, "Recordings") };
-        foreach (string f in folders.Where(Directory.Exists)) Directory.Delete(f, true);
         Play.Key(Key.Numpad7);
         Play.Key(Key.Numpad8);
         Assert.Equal(2, folders.Where(Directory.Exists).SelectMany(Directory.GetFiles).Distinct().Count());

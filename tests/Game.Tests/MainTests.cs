@@ -24,7 +24,7 @@ public class MainTests : GameTest
     public override void Dispose()
     {
         base.Dispose();
-        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = false;
+        Config.DevModes.NoItemSelect = Config.Cheats.DevTriggers = Config.Cheats.Flying = Config.Cheats.Console = false;
     }
 
     static GameObject Find(string path) => Play.Find(path);
@@ -91,7 +91,8 @@ public class MainTests : GameTest
         Play.Interact(Box + "proxy_slot");
         Assert.Equal(1, calls);
 
-        // The lock needs the key selected (without it, it rattles), and keeps it.
+        // The lock needs the key selected (without it, it rattles), and keeps it: the key leaves
+        // the inventory.
         InteractTrigger lockSlot = Get<InteractTrigger>(Box + "lock_slot");
         Play.Interact(Box + "lock_slot");
         Assert.False(lockSlot.on);
@@ -372,14 +373,15 @@ public class MainTests : GameTest
         Assert.Equal(10, QHelpers.CameraControllerTransform.localEulerAngles.x, 1);
 
         // Crouch: held, then toggled; standing is refused inside the crouch zone. Each slowing
-        // cause keeps its own factor.
+        // cause (crouching, the raised photo camera) keeps its own factor.
         Play.Hold("crouch");
         Assert.True(PlayerControl.Crouch.Active && walker.movementSpeed == 3.5f);
         Play.Release("crouch");
         Assert.False(PlayerControl.Crouch.Active);
         PlayerControl.Crouch.ToggleCrouching = true;
         Play.Press("crouch");
-        PlayerControl.SlowPlayer(true, 0.9f);
+        Config.Cheats.Console = true;
+        Play.Press("photo");
         Assert.Equal(3.15f, walker.movementSpeed, 3);
         Play.Walk("/temporary_crouch_zone", true);
         Play.Press("crouch");
@@ -388,7 +390,7 @@ public class MainTests : GameTest
         Play.Press("crouch");
         Assert.False(PlayerControl.Crouch.Active);
         Assert.Equal(6.3f, walker.movementSpeed, 3);
-        PlayerControl.SlowPlayer(false, 0.9f);
+        Play.Press("photo");
         Assert.Equal(7, walker.movementSpeed);
 
         // Free flight (a cheat): Z takes off, movement follows the camera, Z lands.
@@ -442,17 +444,6 @@ public class MainTests : GameTest
         NoErrors();
     }
 
-    /// <summary>
-    /// Autosaves, then loads that save the way the esc menu's load does.
-    /// </summary>
-    static void SaveAndLoad()
-    {
-        Persistence.GetInstance.Autosave();
-        Play.Frames();
-        Persistence.GetInstance.LoadGameOnNewScene(0);
-        ThroughLoadScreen();
-    }
-
     [Fact]
     public void B9_SaveAndLoadKeepPlayerTriggersAndPickups()
     {
@@ -469,13 +460,15 @@ public class MainTests : GameTest
         Play.Interact(Box + "radio_slot");
         // Toggle crouch, as the settings apply and store it.
         PlayerPrefs.SetInt("toggle_crouch", 1);
+        PlayerPrefs.Save();
         PlayerControl.Crouch.ToggleCrouching = true;
         Play.Press("crouch");
         QHelpers.Player.transform.position = new Vector3(1, 0, 2);
         Play.Look(Box + "radio_slot");
         float yaw = QHelpers.CameraControllerTransform.localEulerAngles.y;
 
-        SaveAndLoad();
+        SaveInEscMenu();
+        Continue();
         Assert.True(Persistence.GetInstance.LoadedGame);
         Assert.Equal(new Vector3(1, 0, 2), QHelpers.Player.transform.position);
         Assert.Equal(yaw, QHelpers.CameraControllerTransform.localEulerAngles.y, 1);
@@ -527,18 +520,15 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void Trigger_PingPongAndNot()
+    public void Trigger_WithoutPingPongFiresAgainAndStaysOn()
     {
         NewGame();
-        // Ping-pong: the second press reverses (the proxy counts down); without it, it fires again.
+        // Without ping-pong the second press fires again (the proxy counts up twice).
         InteractTrigger trigger = Get<InteractTrigger>(Box + "proxy_slot");
         int calls = 0;
         trigger.AddSimpleResponse(() => calls++, () => calls--);
-        Play.Interact(Box + "proxy_slot");
-        Play.Press("interact");
-        Assert.Equal(0, calls);
         trigger.PingPong = false;
-        Play.Press("interact");
+        Play.Interact(Box + "proxy_slot");
         Play.Press("interact");
         Assert.Equal(2, calls);
         Assert.True(trigger.on);

@@ -277,36 +277,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void A5_PuzzleAutosaveQuicksaveAndChapterSave()
-    {
-        NewGame();
-        // The engineer's box: up to its close-up, then seven slides of its latch complete it.
-        const string box = "/PUZZLES/LANDING_BAY/engineers_box_1/", latch = box + "box_latch_slot/";
-        Vector3 at = Play.Find(box + "engineers_box_CINECAM/engineers_box_zoom_slot").transform.position;
-        QHelpers.Player.transform.position = new Vector3(at.x, 0, at.z - 1.5f);
-        Play.Wait(0.6f);
-        Play.Interact(box + "engineers_box_CINECAM/engineers_box_zoom_slot");
-        Play.Wait(0.3f);
-        foreach (bool right in new[] { true, false, false, true, true, true, false })
-        {
-            Play.Drag(latch + "box_latch", latch + "drag_colliders/drag_" + (right ? "right" : "left"));
-            Play.Wait(0.4f);
-        }
-        GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
-        Assert.StartsWith("Autosave - ", Meta(0).Name);
-        Assert.False(icon.activeSelf);
-        Play.Wait(1.2f);
-        Assert.True(icon.activeSelf);
-
-        // Quicksave and chapter save take a new slot above the highest.
-        Persistence.GetInstance.Quicksave();
-        Persistence.GetInstance.ChapterSave("landing");
-        Assert.StartsWith("Quicksave - ", Meta(1).Name);
-        Assert.Equal("Autosave - Landing bay", Meta(2).Name);
-        Assert.Empty(errors);
-    }
-
-    [Fact]
     public void A6_SettingsApplyStoreReadBackAndReset()
     {
         Session.Launch();

@@ -59,6 +59,18 @@ public class PhotoTests : GameTest
         Play.Wait(0.7f);
     }
 
+    // From a new game, a photo taken and opened in the notebook.
+    static GameObject FirstPhotoOpen()
+    {
+        NewGame();
+        TakePhotos(1);
+        OpenNotebook();
+        GameObject photo = Photos.allPhotos[0];
+        Play.Click(photo);
+        Play.Wait(0.5f);
+        return photo;
+    }
+
     // The photos the open notebook shows.
     static int[] Shown() => Enumerable.Range(0, Photos.allPhotos.Count).Where(i => Photos.allPhotos[i].activeInHierarchy).ToArray();
 
@@ -270,12 +282,7 @@ public class PhotoTests : GameTest
     [Fact]
     public void C3_DrawEraseWriteAndClearOnAPhoto()
     {
-        NewGame();
-        TakePhotos(1);
-        OpenNotebook();
-        GameObject photo = Photos.allPhotos[0];
-        Play.Click(photo);
-        Play.Wait(0.5f);
+        GameObject photo = FirstPhotoOpen();
         LineGenerator lines = Lines(0);
         Assert.False(lines.enabled);
 
@@ -345,12 +352,7 @@ public class PhotoTests : GameTest
     [Fact]
     public void C4_PhotoInHandZoomsAndEscPutsItAway()
     {
-        NewGame();
-        TakePhotos(1);
-        OpenNotebook();
-        GameObject photo = Photos.allPhotos[0];
-        Play.Click(photo);
-        Play.Wait(0.5f);
+        GameObject photo = FirstPhotoOpen();
         Play.Click(Canvas + "hand_button");
         Play.Wait(0.3f);
         // The notebook closes and the hand holds this photo.

@@ -233,8 +233,9 @@ public class PuzzleTests1 : GameTest
 
     static void Slide(bool right) => Play.Drag(Box + "box_latch_slot/box_latch", Box + "box_latch_slot/drag_colliders/drag_" + (right ? "right" : "left"));
 
+    // A5 too: completing the box autosaves to slot 0, and the save icon shows after the delay.
     [Fact]
-    public void LatchSlidRightLeftLeftRightRightRightLeftOpensTheBox()
+    public void LatchSlidRightLeftLeftRightRightRightLeftOpensTheBoxAndAutosaves()
     {
         NewGame();
         Zoom(Box + "engineers_box_CINECAM/engineers_box_zoom_slot");
@@ -244,10 +245,13 @@ public class PuzzleTests1 : GameTest
             Slide(right);
             Play.Wait(0.4f);
         }
+        GameObject icon = Play.Find("/CANVAS/save_notification").transform.GetChild(0).gameObject;
+        Assert.True(Autosaved);
+        Assert.False(icon.activeSelf);
         Play.Wait(1.2f);
+        Assert.True(icon.activeSelf);
         Assert.True(Puzzle<EngineerBoxPuzzle>().IsCompleted);
         Assert.False(Active(Box + "engineers_box_door"));
-        Assert.True(Autosaved);
         Leave();
         Pickup(Box + "pickup_coin_100");
         Assert.True(Inventory.HasItemAnywhere("coin_100"));

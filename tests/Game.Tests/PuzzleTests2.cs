@@ -163,6 +163,12 @@ public class PuzzleTests2 : GameTest
         Assert.True(Anim(A).IsPlaying("arrow_dial_open"));
         Assert.True(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
         Assert.True(SavedCompleted<ArrowTowerLatchPuzzle>());
+        // Its autosave loads it open.
+        Play.Wait(1f);
+        Continue();
+        Assert.True(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
+        Assert.Equal(1f, Anim(A)["arrow_dial_open"].time);
+        Assert.Equal(new[] { 0, 0, 0, 0 }, Dials());
         Assert.Empty(errors);
     }
 
@@ -194,6 +200,15 @@ public class PuzzleTests2 : GameTest
         Play.Wait(4f);
         Assert.Equal(new[] { "Great Negative" }, Labels("event:/DIALOG/Emily Voice", "Emily Voiceline"));
         Assert.Equal("Dial Tone", Labels(Tone, "Phone Button").Last());
+        // The telephone keeps nothing: after a load it still calls.
+        Play.Press("free_mouse");
+        Play.Wait(0.5f);
+        SaveInEscMenu();
+        Continue();
+        EnterPhone();
+        Dial(0, 1, 2, 3, 4, 5, 6);
+        Play.Wait(0.4f);
+        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
         Assert.Empty(errors);
     }
 
@@ -354,7 +369,7 @@ public class PuzzleTests2 : GameTest
     // --- Save and load ---
 
     [Fact]
-    public void LoadRestoresPageLatchPanelMapAndPhone()
+    public void LoadRestoresPagePanelAndMap()
     {
         NewGame();
         EnterCalendar();
@@ -365,20 +380,11 @@ public class PuzzleTests2 : GameTest
         Play.Press("free_mouse");
         GoToPanel();
         foreach (int slot in Tour) Wrench(slot);
-        EnterLatch();
-        Dial(2, false);
-        Dial(1, true);
-        Dial(3, true);
-        Dial(3, true);
-        PressLatch();
         Play.Wait(1f);
         Continue();
 
         Assert.Equal(3, Saved<CalendarPuzzle>().GetProperty("currentPage").GetInt32());
         Assert.Equal(0.6f, Pages["calendar_page_turn_3"].time);
-        Assert.True(Puzzle<ArrowTowerLatchPuzzle>().IsCompleted);
-        Assert.Equal(1f, Anim(A)["arrow_dial_open"].time);
-        Assert.Equal(new[] { 0, 0, 0, 0 }, Dials());
         Assert.True(Puzzle<KnightMovePuzzle>().IsCompleted);
         Assert.Equal(1f, Anim(K + "station_energy_box_base/energy_box_door")["energy_wrench_box_close"].time);
         Assert.Equal(0, Spares());
@@ -393,15 +399,11 @@ public class PuzzleTests2 : GameTest
         EnterCalendar();
         Play.Press("backward");
         Assert.Equal("3-", Turning());
-        // The finished map loads finished; the telephone, which keeps nothing, still calls.
+        // The finished map loads finished.
         Continue();
         Assert.False(On(J + "paper_puzzle_elements"));
         Assert.False(On(J + "bt_paper_puzzle_CINECAM"));
         Assert.True(On(J + "paper_puzzle_elements_done"));
-        EnterPhone();
-        Dial(0, 1, 2, 3, 4, 5, 6);
-        Play.Wait(0.4f);
-        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
         Assert.Empty(errors);
     }
 }

@@ -257,12 +257,9 @@ public class PuzzleTests3 : GameTest
         NoErrors();
     }
 
-    [Fact]
-    public void D13_GoodPhotoAndPapers_OpenTheBoothDoor()
+    // With a clean lens and the chair at eye level the photo passes; then the ticket and the visa go in.
+    static void GoodPhotoThenPapers()
     {
-        NewGame();
-        Papers();
-        PrintVisa("2", "7", "1", "8");
         CleanLens();
         RaiseChair(3);
         TakePhoto();
@@ -270,6 +267,15 @@ public class PuzzleTests3 : GameTest
         Play.Wait(7.5f);
         Insert("visa_ticket", "ticket_visa_reader_1");
         Insert("visa_done_1", "ticket_visa_reader_2");
+    }
+
+    [Fact]
+    public void D13_GoodPhotoAndPapers_OpenTheBoothDoor()
+    {
+        NewGame();
+        Papers();
+        PrintVisa("2", "7", "1", "8");
+        GoodPhotoThenPapers();
         Play.Wait(8f);
         Assert.Equal("led_green", Led("leds/visa_led"));
         Assert.True(Said("Thank you"));
@@ -304,13 +310,7 @@ public class PuzzleTests3 : GameTest
         Assert.Equal(-1, Anim(P.Booth + "visa_check_booth_doors")["visa_booth_rota_door_2"].speed);
 
         // Retaken with a clean lens at eye level, the photo passes, but the stolen visa does not.
-        CleanLens();
-        RaiseChair(3);
-        TakePhoto();
-        Assert.Equal("led_green", Led("leds/camera_led"));
-        Play.Wait(7.5f);
-        Insert("visa_ticket", "ticket_visa_reader_1");
-        Insert("visa_done_1", "ticket_visa_reader_2");
+        GoodPhotoThenPapers();
         Play.Wait(12f);
         Assert.Equal("led_red", Led("leds/visa_led"));
         Assert.True(Said("Identity theft is not a joke"));

@@ -10,7 +10,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// A launch of the game as a player starts it, in a fresh temp data folder: the process-wide
+/// A launch of the game as a player starts it, from a fresh temp folder that holds its data and is
+/// its working folder (the dev keys' captures go there): the process-wide
 /// state a new process would not have is reset, the scenes are registered and the menu loads.
 /// </summary>
 public static class Session
@@ -21,6 +22,8 @@ public static class Session
     {
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
+        Directory.SetCurrentDirectory(DataPath);
+        Application.dataPath = Path.Combine(DataPath, "Game_Data");
         Restart();
     }
 
