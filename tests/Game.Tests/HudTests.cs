@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Cinemachine;
 using GameHost;
 using TMPro;
 using UnityEngine;
