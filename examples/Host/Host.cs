@@ -42,8 +42,7 @@ Paths are absolute (/A/B/C); a segment name#n takes the n-th child of that name 
             if (args.Skip(1).FirstOrDefault(a => a != "--development") is string device) SystemInfo.graphicsDeviceName = device;
             Application.logMessageReceived += (message, stack, type) =>
                 Console.WriteLine(type == LogType.Log ? message : $"[{type}] {message}{Where(stack)}");
-            Stage.Register();
-            Stage.Start();
+            Start();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -59,6 +58,17 @@ Paths are absolute (/A/B/C); a segment name#n takes the n-th child of that name 
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// What the player does at launch: the scenes are registered, the menu scene loads and its
+        /// first frames run.
+        /// </summary>
+        public static void Start()
+        {
+            Stage.Register();
+            SceneManager.LoadScene(QHelpers.SceneName(Scenes.Menu));
+            Play.Frames(2);
         }
 
         static void Run(string line)

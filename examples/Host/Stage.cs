@@ -24,14 +24,5 @@ namespace GameHost
             build();
             Build.Make("/EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         }
-
-        /// <summary>
-        /// What the player does at launch: the menu scene loads and its first frames run.
-        /// </summary>
-        public static void Start()
-        {
-            SceneManager.LoadScene(QHelpers.SceneName(Scenes.Menu));
-            Play.Frames(2);
-        }
     }
 }

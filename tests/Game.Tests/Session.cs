@@ -42,8 +42,7 @@ public static class Session
         typeof(Application).GetProperty("HasQuit").SetValue(null, false);
         Time.timeScale = 1;
         FMODUnity.RuntimeManager.Started.Clear();
-        Stage.Register();
-        Stage.Start();
+        Host.Start();
     }
 
     /// <summary>
