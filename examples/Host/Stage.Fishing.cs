@@ -13,11 +13,7 @@ namespace GameHost
         // main scene's survey), with the player, the shared UI, the HUD and the photo parts.
         static void Fishing()
         {
-            Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
-            Player();
-            SharedUi();
-            Hud();
-            Photo();
+            Playable();
 
             const string spot = FishingRoot + "fishing_spot_1_CINECAM/", rod = spot + "pole_hand_cam_container/";
             Build.Make(spot).transform.position = FishingSpot + new Vector3(0, 1.2f, 1.2f);

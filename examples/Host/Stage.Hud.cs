@@ -119,7 +119,7 @@ namespace GameHost
             Build.Make(flock).At(20, 0, 20);
             SeagullFlyawayCollider flyaway = Build.Add<SeagullFlyawayCollider>(flock);
             flyaway.duration = 3;
-            HudSet(flyaway, "_seagullEvent", new EventReference { Path = "event:/SOUND FX/Seagull" });
+            SetField(flyaway, "_seagullEvent", new EventReference { Path = "event:/SOUND FX/Seagull" });
             for (int i = 0; i < 2; i++)
             {
                 Build.Box(flock + "/seagull_" + i, 1f, true).gameObject.At(i, 0, 0);
@@ -149,7 +149,7 @@ namespace GameHost
             Build.Add<CMF.AnimationControl>("/PLAYER");
             FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
             steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
-            HudSet(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
+            SetField(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
             foreach (var (ground, tag, x, z) in new[] { ("landing_pier", "Wood", 0, 0), ("kishvar_beach", "Sand", 100, 40) })
             {
                 GameObject patch = Build.Box("/GROUND/" + ground, 1f).gameObject.At(x, -0.55f, z);
@@ -170,7 +170,7 @@ namespace GameHost
             open.AddEvent(new AnimationEvent { time = 0.4f, functionName = "playSound", stringParameter = "reverse", intParameter = 1 });
             PlayAnimationOnClick mailbox = Build.Add<PlayAnimationOnClick>(props + "mailbox");
             (mailbox.Animation, mailbox.PingPong, mailbox.Repeatable) = (mailbox.GetComponent<Animation>(), true, true);
-            HudSet(Build.Add<EasyFmodPlayer>(props + "mailbox"), "_oneShot", new[] {
+            SetField(Build.Add<EasyFmodPlayer>(props + "mailbox"), "_oneShot", new[] {
                 new EventReference { Path = "event:/SOUND FX/Props/Mailbox Open" }, new EventReference { Path = "event:/SOUND FX/Props/Mailbox Close" } });
             Resources.Register("6D Wobble", new NoiseSettings { name = "6D Wobble" });
 
@@ -235,8 +235,5 @@ namespace GameHost
 
         static void HudResponds(GameObject trigger, string response) =>
             trigger.GetComponent<WalkIntoTrigger>().Responses = new List<GameObject> { Build.Make(response) };
-
-        static void HudSet(object target, string field, object value) =>
-            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
     }
 }

@@ -30,13 +30,7 @@ namespace GameHost
 
         static void MainScene()
         {
-            // First, so Program's Awake runs before any other component's.
-            Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
-            Player();
-            Build.Add<CullDistance>("/PROGRAM").DetailLayers = LayerMask.GetMask("details");
-            SharedUi();
-            Hud();
-            Photo();
+            Playable();
             Puzzles1();
             Puzzles2();
             Puzzles3();

@@ -141,8 +141,7 @@ namespace GameHost
             ps.spawnPosition = book.transform;
             ps.photoInteractionCanvas = Build.Make(pi);
             ps.timeouttimer = 1f;
-            typeof(PhotoSystem).GetField("_cameraSounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(ps, new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Camera/CameraSounds" });
+            SetField(ps, "_cameraSounds", new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Camera/CameraSounds" });
             ps._notebookSounds = new EventReference { Path = "event:/SOUND FX/Animations/Unique Animation/Notebook/NotebookSounds" };
             // Photo sights, one a quarter turn from the next around the start (Puzzle ones last: they get no leaflet row).
             var sights = new (string str, PhotoSystem.Category cat, float x, float z)[] { ("seagull", PhotoSystem.Category.Animal, -20, 0),

@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace GameHost
@@ -24,5 +25,23 @@ namespace GameHost
             build();
             Build.Make("/EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         }
+
+        /// <summary>
+        /// What a scene the player plays in starts with: Program first, so its Awake runs before any
+        /// other component's, then the player, the shared UI, the HUD and the photo parts.
+        /// </summary>
+        static void Playable()
+        {
+            Build.Make("/PROGRAM", typeof(Program), typeof(CullDistance));
+            Player();
+            Build.Add<CullDistance>("/PROGRAM").DetailLayers = LayerMask.GetMask("details");
+            SharedUi();
+            Hud();
+            Photo();
+        }
+
+        // Sets a private serialized field.
+        static void SetField(object target, string field, object value) =>
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
     }
 }
