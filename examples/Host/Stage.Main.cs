@@ -141,40 +141,30 @@ namespace GameHost
         /// </summary>
         static void World()
         {
-            GameObject Spot(string path, int k) => Build.Make(path).At(2f * Mathf.Sin(k * 24 * Mathf.Deg2Rad), 1.4f, 2f * Mathf.Cos(k * 24 * Mathf.Deg2Rad));
-            InteractTrigger Slot(string name, int k, params GameObject[] responses)
-            {
-                InteractTrigger t = Build.Add<InteractTrigger>(MainBox + name);
-                Spot(MainBox + name, k);
-                t.Responses = new List<GameObject>(responses);
-                return t;
-            }
+            Vector3 Spot(int k) => new Vector3(2f * Mathf.Sin(k * 24 * Mathf.Deg2Rad), 1.4f, 2f * Mathf.Cos(k * 24 * Mathf.Deg2Rad));
 
-            Slot("toggle_slot", 0, Build.Make(MainBox + "lamp"));
+            Slot(MainBox + "toggle_slot", Spot(0), false, MainBox + "lamp");
             Build.Clip(MainBox + "door", "door_open", 0.5f);
-            Slot("door_slot", 1, Build.Make(MainBox + "door"));
-            Slot("radio_slot", 2, Build.Make(MainBox + "radio", typeof(AudioSource)));
+            Slot(MainBox + "door_slot", Spot(1), false, MainBox + "door");
+            Build.Add<AudioSource>(MainBox + "radio");
+            Slot(MainBox + "radio_slot", Spot(2), false, MainBox + "radio");
             Build.Add<StudioEventEmitter>(MainBox + "bell").EventReference = RuntimeManager.PathToEventReference("event:/SANDBOX/bell");
-            Slot("bell_slot", 3, Build.Make(MainBox + "bell"));
+            Slot(MainBox + "bell_slot", Spot(3), false, MainBox + "bell");
             Build.Clip(MainBox + "lock", "lock_open", 0.5f);
-            InteractTrigger lockSlot = Slot("lock_slot", 5, Build.Make(MainBox + "lock"));
+            InteractTrigger lockSlot = Slot(MainBox + "lock_slot", Spot(5), false, MainBox + "lock");
             lockSlot.Item = "old_key";
             lockSlot.NoItemClip = Build.Clip(MainBox + "lock", "lock_rattle", 0.3f);
             lockSlot.NoItemAnimation = Build.Add<Animation>(MainBox + "lock");
             Build.Clip(MainBox + "lever", "lever_pull", 0.5f);
-            InteractTrigger lever = Slot("lever_slot", 6, Build.Make(MainBox + "lever"));
+            InteractTrigger lever = Slot(MainBox + "lever_slot", Spot(6), false, MainBox + "lever");
             lever.DragTargetCollider = Build.Box(MainBox + "lever_drag", 0.2f);
             lever.DragTargetCollider.gameObject.At(lever.transform.position.x, 2.2f, lever.transform.position.z).Layer("drag");
-            Slot("proxy_slot", 7);
+            Slot(MainBox + "proxy_slot", Spot(7));
 
             string[] obtainables = { "beach_tower_key", "petrol_can", "petrol_tube_1" };
             string[] names = { "old_key", "petrol_can", "petrol_tube" };
-            for (int i = 0; i < 3; i++)
-            {
-                Build.Add<Obtainable>("/OBTAINABLES/" + obtainables[i]).Name = names[i];
-                Spot("/OBTAINABLES/" + obtainables[i], 8 + i);
-            }
-            Spot(MainBox + "postcard", 12).transform.localScale = new Vector3(0.2f, 0.15f, 0.01f);
+            for (int i = 0; i < 3; i++) Pickup("/OBTAINABLES/" + obtainables[i], names[i], Spot(8 + i));
+            At(MainBox + "postcard", Spot(12)).transform.localScale = new Vector3(0.2f, 0.15f, 0.01f);
             Build.Make(MainBox + "postcard", typeof(MeshRenderer), typeof(BoxCollider), typeof(InspectHandler));
 
             // The close-up desk, 40 m ahead: its view is entered from a slot by the player.
@@ -182,20 +172,12 @@ namespace GameHost
             Build.Make(desk).At(0, 0, 40);
             var views = new List<CineCamera>();
             foreach (string view in new[] { "shelf", "desk", "board" })
-            {
-                CinemachineVirtualCamera vc = Build.Add<CinemachineVirtualCamera>(desk + view + "_CINECAM");
-                vc.Priority = 0;
-                vc.gameObject.At(views.Count * 3 - 3, 1.5f, -1.5f);
-                views.Add(Build.Add<CineCamera>(desk + view + "_CINECAM/" + view + "_zoom_slot"));
-                views[views.Count - 1].VirtualCamera = vc;
-            }
+                views.Add(CloseUp(desk + view + "_CINECAM/" + view + "_", new Vector3(views.Count * 3 - 3, 1.5f, 40), null, new Vector3(0, 0, -1.5f)));
             views[0].RightCamera = views[2].LeftCamera = views[1];
             views[2].DontGiveCursor = true;
             views[1].LeftCamera = views[0];
             views[1].RightCamera = views[2];
-            InteractTrigger enter = Build.Add<InteractTrigger>(desk + "desk_CINECAM/desk_zoom_slot");
-            enter.Responses = new List<GameObject> { enter.gameObject };
-            enter.InteractIndicatorPosition = Spot(MainBox + "desk_sign", 4);
+            Slot(desk + "desk_CINECAM/desk_zoom_slot", null, false, desk + "desk_CINECAM/desk_zoom_slot").InteractIndicatorPosition = At(MainBox + "desk_sign", Spot(4));
             Build.Clip(desk + "drawer", "drawer_open", 0.5f);
             Build.Box(desk + "drawer_slot", 0.2f).gameObject.At(0.3f, 1.2f, 0);
             Build.Add<InteractTrigger>(desk + "drawer_slot").Responses = new List<GameObject> { Build.Make(desk + "drawer") };

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cinemachine;
 using FMODUnity;
 using TMPro;
 using UnityEngine;
@@ -55,12 +54,12 @@ namespace GameHost
             string button = r + "survey_button_left/survey_button/";
             Build.Make(r + "survey_button_left/survey_button", typeof(MeshRenderer)).At(-0.4f, 1.5f, 0);
             Build.Many(button, new[] { typeof(Light) }, "survey_button_light", "survey_button_light_2");
-            Trigger(button + "survey_button_trigger");
-            Trigger(button + "survey_button_trigger_zoomin", collider: true);
+            Slot(button + "survey_button_trigger");
+            Slot(button + "survey_button_trigger_zoomin", box: true);
             Build.Make(r + "ticket_printer_component").At(0.4f, 1f, 0);
             Build.Clip(r + "ticket_printer_component", "ticket_printer_print", 1f).Toggles("ticket_obtainable");
-            Obtainable(r + "ticket_printer_component/ticket_obtainable", "visa_ticket").Off();
-            Zoom(r + "survey_puzzle_CINECAM/survey_puzzle_zoom_slot", new Vector3(0, 1.3f, -0.8f));
+            Pickup(r + "ticket_printer_component/ticket_obtainable", "visa_ticket").Off();
+            CloseUp(r + "survey_puzzle_CINECAM/survey_puzzle_", new Vector3(100, 1.3f, 100), new Vector3(100, 1.3f, 99.6f), new Vector3(0, 0, -0.8f)).IndicateSlots = true;
         }
 
         static void TicketGate()
@@ -73,9 +72,9 @@ namespace GameHost
                 string reader = r + readers[i];
                 Build.Make(reader).At(-0.5f + i, 1.2f, 0);
                 Build.Make(reader + "/card_reader_ticket_slot_inside").At(0, 0.1f, 0);
-                Trigger(reader + "/card_reader_ticket_slot_inside").Item = i == 0 ? "visa_ticket" : "med_card";
+                Slot(reader + "/card_reader_ticket_slot_inside").Item = i == 0 ? "visa_ticket" : "med_card";
                 Build.Make(reader + "/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside").At(0, -0.1f, 0);
-                Trigger(reader + "/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside");
+                Slot(reader + "/card_reader_button_slot/card_reader_survey_button/card_button_slot_inside");
             }
             Build.Clip(r + "card_reader_1", "card_reader_card_insert", 0.8f);
             // The push carries the ticket out of the reader, where it can be taken back.
@@ -84,14 +83,14 @@ namespace GameHost
             Build.Clip(r + "card_reader_2", "card_reader_med_card_insert_outside", 0.8f);
             Build.Clip(r + "card_reader_2", "card_reader_med_card_button_push", 0.8f);
             Build.Clip(r + "card_reader_2", "card_reader_button_push_no_card", 0.4f);
-            Obtainable(r + "card_reader_1/ticket", "visa_ticket").At(0, 0.2f, 0).Off();
+            Pickup(r + "card_reader_1/ticket", "visa_ticket").At(0, 0.2f, 0).Off();
             foreach (string gate in new[] { "platform_rod_gate_1", "platform_rod_gate_2" })
             {
                 Build.Make(r + "platform_rod_gate_1_container/" + gate + "/rod_closed");
                 Build.Clip(r + "platform_rod_gate_1_container/" + gate, "platform_rod_gate_close", 1f).Toggles("rod_closed", false);
             }
             Build.Box(r + "card_reader_gate_close_collider", 2f, true).gameObject.At(0, 1, 2);
-            Obtainable("/INTERACTABLES/LANDING_BAY/office_desk_2/drawer_upper_right/content/med_card", "med_card").At(106, 1, 100);
+            Pickup("/INTERACTABLES/LANDING_BAY/office_desk_2/drawer_upper_right/content/med_card", "med_card").At(106, 1, 100);
             Build.Add<WalkIntoTrigger>(r + "card_reader_gate_close_collider");
         }
 
@@ -102,7 +101,7 @@ namespace GameHost
             // The box's door hides the coin inside until the box opens.
             Build.Clip(r, "engineers_box_open", 1f).Toggles("engineers_box_door", false);
             Build.Box(r + "engineers_box_door", 0.4f).gameObject.At(0, 1.2f, 0).Layer("static");
-            Obtainable(r + "pickup_coin_100", "coin_100").At(0, 1.2f, 0.3f);
+            Pickup(r + "pickup_coin_100", "coin_100").At(0, 1.2f, 0.3f);
             string latch = r + "box_latch_slot/";
             Build.Make(latch).At(0, 1.3f, -0.25f);
             Build.Clip(latch, "engineers_box_slide_right", 0.3f);
@@ -114,7 +113,7 @@ namespace GameHost
                 Build.Box(latch + "drag_colliders/" + side, 0.2f, true).size = new Vector3(0.2f, 1f, 0.01f);
                 Build.Make(latch + "drag_colliders/" + side).At(x, 0, 0.05f).Layer("drag");
             }
-            Zoom(r + "engineers_box_CINECAM/engineers_box_zoom_slot", new Vector3(0, 1.3f, -0.8f));
+            CloseUp(r + "engineers_box_CINECAM/engineers_box_", new Vector3(120, 1.3f, 100), new Vector3(120, 1.3f, 99.6f), new Vector3(0, 0, -0.8f)).IndicateSlots = true;
         }
 
         static void Energy()
@@ -126,9 +125,9 @@ namespace GameHost
             foreach (var (clip, length) in new[] { ("generator_off_pullup_1", 0.8f), ("generator_pullup_1", 0.8f), ("generator_pullup_2", 0.8f), ("generator_pullup_3", 0.8f), ("generator_overload_1", 2f), ("generator_smooth_loop_1", 2f) })
                 Build.Clip(gen, clip, length, clip.EndsWith("loop_1") ? WrapMode.Loop : WrapMode.Default);
             Build.Make(gen + "generator_1/generator_tank_1/tank_body_cap_container/bay_generator_hole_slot").At(0, 1f, 0);
-            Trigger(gen + "generator_1/generator_tank_1/tank_body_cap_container/bay_generator_hole_slot");
+            Slot(gen + "generator_1/generator_tank_1/tank_body_cap_container/bay_generator_hole_slot");
             Build.Make(gen + "generator_1/pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/bay_generator_cord_slot").At(0.5f, 0.6f, 0);
-            Trigger(gen + "generator_1/pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/bay_generator_cord_slot");
+            Slot(gen + "generator_1/pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/bay_generator_cord_slot");
             Build.Clip(r + "generator_1_petrol_can_fill", "generator_1_petrol_can_fill", 1.5f);
             // Boat motor: cord, propeller handle, switch, and the petrol tube that fills the can.
             string boat = r + "boat_motor_1_container/";
@@ -137,45 +136,45 @@ namespace GameHost
             Build.Clip(boat, "boat_motor_working_loop", 1f, WrapMode.Loop);
             string motor = boat + "boat_motor_1/";
             Build.Make(motor + "pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/boat_motor_cord_slot").At(0, 1f, 0);
-            Trigger(motor + "pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/boat_motor_cord_slot");
+            Slot(motor + "pull_cord_1/pull_cord_rota_pivot/pull_cord_handle/boat_motor_cord_slot");
             Build.Make(motor + "propeller_container").At(0, 0.5f, 0.5f);
             Build.Clip(motor + "propeller_container", "boat_motor_propeller_on_timed", 1f);
             Build.Clip(motor + "propeller_container", "boat_Motor_propeller_on_timed_no_petrol", 1f);
-            Trigger(motor + "propeller_container/boat_motor_handle_rod/boat_motor_handle_slot");
+            Slot(motor + "propeller_container/boat_motor_handle_rod/boat_motor_handle_slot");
             Build.Make(motor + "boat_rota_switch_1").At(0.5f, 1f, 0);
-            Trigger(motor + "boat_rota_switch_1/rota_switch_rota/boat_rota_switch");
+            Slot(motor + "boat_rota_switch_1/rota_switch_rota/boat_rota_switch");
             Build.Add<ParticleSystem>(motor + "generator_smoke");
             Build.Add<StudioEventEmitter>(motor + "boat_motor_on_loop_FMOD").EventReference.Path = "event:/SOUND FX/Boat Motor Loop";
             string tube = r + "boat_motor_petrol_tube/";
             Build.Make(tube).At(5, 1f, 1.5f);
             Build.Clip(tube, "boat_motor_petrol_tube_can_fill", 1.5f).Toggles("petrol_can");
-            InteractTrigger drain = Trigger(tube + "boat_petrol_tube_end_slot", responses: tube);
+            InteractTrigger drain = Slot(tube + "boat_petrol_tube_end_slot", responses: tube);
             drain.Item = "petrol_can";
             drain.Repeatable = false;
-            Obtainable(tube + "petrol_can", "petrol_can_full", inspect: true).Off();
+            Pickup(tube + "petrol_can", "petrol_can_full", inspect: true).Off();
             // Switches: the arrow-tower cable (shown when the ladder goes up), the lever put back
             // into the right arrow's box, and the light switches.
             string cable = "arrow_tower_cable_puzzle/cable_end_follow_object_rota_container/cable_end_follow_object/arrow_tower_disconnect_slot";
             Build.Make(r + "arrow_tower_cable_puzzle").At(-5, 3f, 5);
-            Trigger(r + cable, responses: r + cable).Repeatable = false;
+            Slot(r + cable, responses: r + cable).Repeatable = false;
             Build.Clip(r + "arrow_tower_cable_puzzle", "arrow_tower_ladder_up", 2f).Toggles(cable.Substring(cable.IndexOf('/') + 1));
             string ladder = Bay + "ladder_motor_controller_container/";
             Build.Make(ladder).At(122, 0, 105);
             Build.Make(ladder + "ladder_motor_controller_off");
             Build.Make(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot").At(0, 1.2f, 0);
-            Trigger(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot", responses: r + "arrow_tower_cable_puzzle").Repeatable = false;
+            Slot(ladder + "ladder_motor_controller_on/ladder_motor_controller_slot", responses: r + "arrow_tower_cable_puzzle").Repeatable = false;
             string lever = r + "hv_lever_arrow_3/";
             Build.Make(lever).At(-3, 1.2f, 5);
             Build.Make(lever + "hv_lever_insert_slot").At(0.3f, 0, 0);
-            Trigger(lever + "hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
+            Slot(lever + "hv_lever_rota_part/hv_lever/hv_lever_arrow_trigger");
             Build.Clip(lever, "hv_lever_put_back", 0.5f).Toggles("hv_lever_rota_part/hv_lever");
-            Trigger(lever + "hv_lever_insert_slot", responses: lever).Item = "arrow_lever";
-            Obtainable("/OBTAINABLES/arrow_3_lever_container", "arrow_lever").At(124, 1, 102);
+            Slot(lever + "hv_lever_insert_slot", responses: lever).Item = "arrow_lever";
+            Pickup("/OBTAINABLES/arrow_3_lever_container", "arrow_lever").At(124, 1, 102);
             Build.Make(r + "lifeguard_tower_lights").At(0, 1.2f, 5);
             Build.Make(r + "visa_office_lights").At(3, 1.2f, 5);
-            Trigger(r + "lifeguard_tower_lights/switches/light_switch/light_switch_rota_1/light_switch_slot");
-            Trigger(r + "visa_office_lights/switches/light_switch_2/light_switch_rota_1/light_switch_slot");
-            Trigger(r + "visa_office_lights/switches/light_switch_1/light_switch_rota_1/light_switch_slot").transform.localPosition = new Vector3(0.5f, 0, 0);
+            Slot(r + "lifeguard_tower_lights/switches/light_switch/light_switch_rota_1/light_switch_slot");
+            Slot(r + "visa_office_lights/switches/light_switch_2/light_switch_rota_1/light_switch_slot");
+            Slot(r + "visa_office_lights/switches/light_switch_1/light_switch_rota_1/light_switch_slot").transform.localPosition = new Vector3(0.5f, 0, 0);
             var lamps = new List<string> { "landing_arrow_lights_left/", "landing_arrow_lights_right/" };
             foreach (string l in new[] { "lifeguard_tower_lights/ceiling_hanging_lamp_1 (14)", "visa_office_lights/ceiling_hanging_lamp_1 (13)", "visa_office_lights/ceiling_hanging_lamp_1 (11)", "visa_office_lights/ceiling_hanging_lamp_1 (12)" })
                 lamps.Add(l + "/light/bulb_");
@@ -221,42 +220,10 @@ namespace GameHost
             foreach (int s in new[] { 1, 3, 5, 6, 7, 9, 10 })
                 Build.Clip(r + "spirals/spirals_" + s, "spiral_turn", 2f);
             Build.Make(r + "take_item/vending_machine_snack_1");
-            Obtainable(r + "take_item/vending_machine_snack_1_pickup", "sinister_snack_0", inspect: true);
-            Zoom(r + "vending_machine_CINECAM/vending_machine_zoom_slot", new Vector3(0.1f, 1.2f, -1.2f));
+            Pickup(r + "take_item/vending_machine_snack_1_pickup", "sinister_snack_0", inspect: true);
+            CloseUp(r + "vending_machine_CINECAM/vending_machine_", new Vector3(140.1f, 1.2f, 100), new Vector3(140.1f, 1.2f, 99.2f), new Vector3(0, 0, -1.2f)).IndicateSlots = true;
             // The 20 coin lies loose on the bay (the 100 is in the engineer's box, the 50 behind the toilet's dial lock).
-            Obtainable("/INTERACTABLES/LANDING_BAY/pickup_coin_20", "coin_20").At(115, 0.3f, 103);
-        }
-
-        // An InteractTrigger; a collider makes it a close-up slot, none a world slot with an indicator.
-        static InteractTrigger Trigger(string path, bool collider = false, params string[] responses)
-        {
-            if (collider) Build.Box(path, 0.05f);
-            InteractTrigger t = Build.Add<InteractTrigger>(path);
-            foreach (string p in responses) t.Responses.Add(Build.Make(p));
-            return t;
-        }
-
-        static GameObject Obtainable(string path, string item, bool inspect = false)
-        {
-            // Clickable by its collider, inside a close-up too (the survey's ticket).
-            Build.Box(path, 0.05f);
-            GameObject go = Build.Make(path, inspect ? new[] { typeof(Obtainable), typeof(InspectHandler) } : new[] { typeof(Obtainable) });
-            go.GetComponent<Obtainable>().Name = item;
-            return go;
-        }
-
-        // A close-up view: its zoom slot is a world slot whose trigger enters it; the view's
-        // virtual camera sits at viewAt (local to the puzzle root), facing +z.
-        static CineCamera Zoom(string path, Vector3 viewAt)
-        {
-            CineCamera cam = Build.Add<CineCamera>(path);
-            Trigger(path, responses: path);
-            cam.IndicateSlots = true;
-            cam.VirtualCamera = Build.Add<CinemachineVirtualCamera>(path + "_VC");
-            cam.VirtualCamera.Priority = 0;
-            cam.VirtualCamera.transform.position = cam.transform.parent.parent.position + viewAt;
-            cam.transform.position = cam.VirtualCamera.transform.position + new Vector3(0, 0, 0.4f);
-            return cam;
+            Pickup("/INTERACTABLES/LANDING_BAY/pickup_coin_20", "coin_20").At(115, 0.3f, 103);
         }
     }
 }

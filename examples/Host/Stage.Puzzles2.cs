@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cinemachine;
 using UnityEngine;
 
 namespace GameHost
@@ -14,23 +13,6 @@ namespace GameHost
             Telephone();
             Calendar();
             KnightMove();
-        }
-
-        /// <summary>
-        /// A close-up view: "CINECAM" holds the virtual camera at pos looking at target, its zoom slot
-        /// the CineCamera and the InteractTrigger the player enters it by (a world slot, no collider).
-        /// </summary>
-        static void CloseUp(string cinecam, string slot, Vector3 pos, Vector3 target)
-        {
-            var vcam = Build.Add<CinemachineVirtualCamera>(cinecam);
-            vcam.transform.position = pos;
-            vcam.transform.rotation = Quaternion.LookRotation(target - pos);
-            vcam.m_Priority = 0;
-            GameObject zoom = Build.Make(cinecam + "/" + slot, typeof(CineCamera), typeof(InteractTrigger));
-            // Behind the close-up camera, so the cursor inside the view never points at it.
-            zoom.transform.position = pos + (pos - target).normalized * 0.3f;
-            zoom.GetComponent<CineCamera>().VirtualCamera = vcam;
-            zoom.GetComponent<InteractTrigger>().Responses = new List<GameObject> { zoom };
         }
 
         static BoxCollider BoxAt(string path, Vector3 local, Vector3 size, string layer = null)
@@ -78,14 +60,13 @@ namespace GameHost
             }
             Build.Make(R + "/paper_puzzle_elements_done", typeof(InspectHandler));
             Build.Make(R + "/paper_puzzle_elements_done/paper_puzzle_part_0").transform.localPosition = JigsawSolved[0];
-            var scatter = Build.Add<InteractTrigger>(R + "/paper_puzzle_element_scatter");
+            var scatter = Slot(R + "/paper_puzzle_element_scatter", null, false, R);
             BoxAt(R + "/paper_puzzle_element_scatter", new Vector3(0.3f, 0.01f, 0.18f), new Vector3(0.08f, 0.02f, 0.08f));
-            scatter.Responses = new List<GameObject> { Build.Make(R) };
             scatter.PingPong = false;
             scatter.Repeatable = false;
             Build.Clip(R + "/tape_roll_container", "tape_roll", 0.5f);
             BoxAt(R + "/paper_puzzle_drag_plane", Vector3.zero, new Vector3(1.2f, 0.0001f, 0.8f), "drag").isTrigger = true;
-            CloseUp(R + "/bt_paper_puzzle_CINECAM", "bt_paper_puzzle_zoom_slot", new Vector3(-200, 1.7f, 200), new Vector3(-200, 1, 200));
+            CloseUp(R + "/bt_paper_puzzle_CINECAM/bt_paper_puzzle_", new Vector3(-200, 1, 200), new Vector3(-200, 2, 200), new Vector3(0, 0.7f, 0));
         }
 
         const string LatchRoot = "/PUZZLES/LANDING_BAY/bay_arrow_dial";
@@ -104,7 +85,7 @@ namespace GameHost
             DragColliders(R + "/latch_dial_slots");
             BoxAt(R + "/latch/latch_slot", new Vector3(0, -0.15f, 0), new Vector3(0.02f, 0.06f, 0.2f));
             Build.Make(R + "/dial_audio_source");
-            CloseUp(R + "/bay_arrow_dial_CINECAM", "bay_arrow_dial_zoom_slot", new Vector3(-190.6f, 1, 200), new Vector3(-190, 1, 200));
+            CloseUp(R + "/bay_arrow_dial_CINECAM/bay_arrow_dial_", new Vector3(-190, 1, 200), new Vector3(-190.9f, 1, 200), new Vector3(-0.6f, 0, 0));
         }
 
         const string PhoneRoot = "/PUZZLES/LANDING_BAY/street_phone_booth_1";
@@ -121,7 +102,7 @@ namespace GameHost
             }
             // The recorded call runs past its subtitle (2.3 s after the seventh key, for 2.5 s).
             FMODUnity.RuntimeManager.SetEventLength("event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Button Tone", 6f);
-            CloseUp(R + "/street_phone_CINECAM (1)", "street_phone_zoom_slot", new Vector3(-180.5f, 1, 200), new Vector3(-180, 1, 200));
+            CloseUp(R + "/street_phone_CINECAM (1)/street_phone_", new Vector3(-180, 1, 200), new Vector3(-180.8f, 1, 200), new Vector3(-0.5f, 0, 0));
         }
 
         const string CalendarRoot = "/PUZZLES/LANDING_BAY/office_calendar";
@@ -133,7 +114,7 @@ namespace GameHost
             BoxAt(R + "/office_calendar/drag_system_base", Vector3.zero, new Vector3(0.01f, 0.3f, 0.3f));
             DragColliders(R + "/office_calendar");
             for (int i = 1; i <= 3; i++) Build.Clip(R + "/office_calendar/pages", "calendar_page_turn_" + i, 0.6f);
-            CloseUp(R + "/calendar_CINECAM", "calendar_zoom_slot", new Vector3(-170.6f, 1, 200), new Vector3(-170, 1, 200));
+            CloseUp(R + "/calendar_CINECAM/calendar_", new Vector3(-170, 1, 200), new Vector3(-170.9f, 1, 200), new Vector3(-0.6f, 0, 0));
         }
 
         const string KnightRoot = "/PUZZLES/KISHVAR_GATE/town_station_electric_box_1";

@@ -1,5 +1,4 @@
 using System.Linq;
-using Cinemachine;
 using TMPro;
 using UnityEngine;
 
@@ -45,46 +44,9 @@ namespace GameHost
             public static readonly Vector3 OfficeSpot = new Vector3(20, 0, 0), BoothSpot = new Vector3(30, 0, 0), SinkSpot = new Vector3(36, 0, 0),
                 DoorSpot = new Vector3(0, 0, 20), Toilet1Spot = new Vector3(-20, 0, 0), Toilet2Spot = new Vector3(-26, 0, 0);
 
-            static GameObject At(string path, Vector3 world)
-            {
-                GameObject go = Build.Make(path);
-                go.transform.position = world;
-                return go;
-            }
-
-            // An InteractTrigger; world slots have no collider (the indicators pick them), slots inside a close-up have a box.
-            static InteractTrigger Slot(string path, Vector3 world, bool box = false, params string[] responses)
-            {
-                At(path, world);
-                if (box) Build.Box(path, 0.06f);
-                InteractTrigger t = Build.Add<InteractTrigger>(path);
-                t.Responses = responses.Select(r => Build.Make(r)).ToList();
-                return t;
-            }
-
-            // A close-up: "<dir>/<name>_CINECAM/<name>_zoom_slot" enters it, its camera "<dir>/<name>_CINECAM/<name>_vcamera" looks at target from 0.5 m.
-            // Without a slot position the view has no trigger of its own (code enters it).
-            static CineCamera View(string dir, string name, Vector3? slot, Vector3 target, string slotName = null)
-            {
-                string root = dir + name + "_CINECAM/", path = root + (slotName ?? name + "_zoom_slot");
-                if (slot != null) Slot(path, slot.Value, false, path);
-                CineCamera cam = Build.Add<CineCamera>(path);
-                cam.VirtualCamera = At(root + name + "_vcamera", target - new Vector3(0, 0, 0.5f)).AddComponent<CinemachineVirtualCamera>();
-                cam.VirtualCamera.Priority = 0;
-                return cam;
-            }
-
             static void Leds(string root, params string[] states)
             {
                 foreach (string s in states) Build.Make(root + "/" + s).SetActive(s == "led_off");
-            }
-
-            static Obtainable Pickup(string path, string item, Vector3 world)
-            {
-                At(path, world);
-                Obtainable o = Build.Add<Obtainable>(path);
-                o.Name = item;
-                return o;
             }
 
             // A dial lock: dials "<group>/dial_<i>" (stops 0-9 on a 1 s loop) dragged up or down on "<group>/drag_colliders".
@@ -117,7 +79,7 @@ namespace GameHost
                 Vector3 pad = OfficeSpot + new Vector3(0, 1.2f, 1.2f);
                 At(Office, pad);
                 Build.Clip(Office, "visa_key_pad_print", 2f);
-                View(Office, "visa_key_pad", pad + new Vector3(0, -0.3f, -0.1f), pad);
+                CloseUp(Office + "visa_key_pad_CINECAM/visa_key_pad_", pad, pad + new Vector3(0, -0.3f, -0.1f));
                 Build.Make(Office + "visa_key_pad_body/ribbon").Off();
                 Slot(Office + "visa_key_pad_body/visa_key_pad_ribbon_slot_1", pad + new Vector3(0.15f, 0.12f, 0), true, Office + "visa_key_pad_body/ribbon").Item = "ink_ribbon";
                 Build.Add<TextMeshPro>(Office + "visa_key_pad_body/display");
@@ -135,15 +97,15 @@ namespace GameHost
                 Vector3 drawer = OfficeSpot + new Vector3(1.2f, 0.9f, 1.2f);
                 At(Drawer, drawer);
                 Build.Clip(Drawer, "doc_drawer_open", 1f).Toggles("content/ink_ribbon");
-                Pickup(Drawer + "content/ink_ribbon", "ink_ribbon", drawer + new Vector3(0, 0, -0.1f)).gameObject.Off();
-                View(Drawer, "doc_drawer", drawer + new Vector3(0, 0.2f, -0.3f), drawer);
+                Pickup(Drawer + "content/ink_ribbon", "ink_ribbon", drawer + new Vector3(0, 0, -0.1f)).Off();
+                CloseUp(Drawer + "doc_drawer_CINECAM/doc_drawer_", drawer, drawer + new Vector3(0, 0.2f, -0.3f));
                 Dials(Drawer + "doc_drawer_dial/", drawer, DrawerCode, Drawer).CheckOnClick =
                     Build.Box(Drawer + "doc_drawer_handle", 0.06f);
                 Build.Make(Drawer + "doc_drawer_handle").transform.position = drawer + new Vector3(0, -0.12f, 0);
 
                 Vector3 dials = Toilet2Spot + new Vector3(0, 1.2f, 1.2f);
                 At(ToiletLock, dials);
-                View(ToiletLock, "toilet_dial", dials + new Vector3(0, -0.2f, -0.1f), dials);
+                CloseUp(ToiletLock + "toilet_dial_CINECAM/toilet_dial_", dials, dials + new Vector3(0, -0.2f, -0.1f));
                 Build.Make(Toilet2).Off();
                 Dials(ToiletLock + "lock_dial_1_high/", dials, ToiletCode, ToiletDial + "mobile_toilet_dial_closed", Toilet2);
             }
@@ -201,7 +163,7 @@ namespace GameHost
                     Build.Box(Chair + "chair_rota_part/" + n, 0.3f, true);
                 }
                 Build.Add<FMODUnity.StudioEventEmitter>(Chair + "chair_rota_FMOD");
-                View(Chair, "visa_check_chair", BoothSpot + new Vector3(0.8f, 1, 0.6f), front);
+                CloseUp(Chair + "visa_check_chair_CINECAM/visa_check_chair_", front, BoothSpot + new Vector3(0.8f, 1, 0.6f));
             }
 
             // The dry sponge lies by the sink; the tap wets it; the wet one scrubs the booth's lens.
@@ -211,9 +173,7 @@ namespace GameHost
                 Vector3 tap = SinkSpot + new Vector3(0, 1, 1.2f);
                 Slot(Tap + "tap_water_slot", tap, false, Tap + "sponge_container").Item = "sponge";
                 Build.Clip(Tap + "sponge_container", "sponge_wetting", 1f);
-                At(Tap + "sponge_container/sponges_container/sponge_wet", tap + new Vector3(0, -0.3f, 0));
-                Build.Add<InspectHandler>(Tap + "sponge_container/sponges_container/sponge_wet");
-                Pickup(Tap + "sponge_container/sponges_container/sponge_wet", "sponge_wet", tap + new Vector3(0, -0.3f, 0)).enabled = false;
+                Pickup(Tap + "sponge_container/sponges_container/sponge_wet", "sponge_wet", tap + new Vector3(0, -0.3f, 0), true).GetComponent<Obtainable>().enabled = false;
 
                 Vector3 glass = BoothSpot + new Vector3(0.4f, 1.5f, 1.2f);
                 At(Lens, glass);
@@ -221,7 +181,7 @@ namespace GameHost
                 Build.Make(Lens + "sponge/sponge_wet");
                 Build.Box(Lens + "sponge_collider", 0.3f).size = new Vector3(0.3f, 0.3f, 0.01f);
                 Slot(Lens + "sponge_zoomslot", glass + new Vector3(0, 0.3f, -0.2f));
-                View(Lens + "sponge_zoomslot/", "sponge_dirt", null, glass, "sponge_dirt_slot");
+                CloseUp(Lens + "sponge_zoomslot/sponge_dirt_CINECAM/sponge_dirt_", glass, null, slot: "slot");
                 // The sponge camera sees the glass from the booth's side, as wide as the glass, and only the strokes and the
                 // baked strokes (previous_holder, a quad over the glass facing it).
                 var texture = new RenderTexture(128, 128, 0);

@@ -248,7 +248,7 @@ public class MainTests : GameTest
         Play.Interact(Box + "desk_sign");
         Play.Frames();
         Assert.True(desk.IsActive && ScreenManager.IsActive("cinemanager"));
-        Assert.Equal("desk_CINECAM", live());
+        Assert.Equal("desk_vcamera", live());
         Assert.True(FreeMouse.Active && !CursorLock.IsLocked);
         Assert.True(Find("/CANVAS/panel_navigation/left_nav_button").activeSelf && Find("/CANVAS/panel_navigation/right_nav_button").activeSelf);
 
@@ -259,7 +259,7 @@ public class MainTests : GameTest
         Play.Click("/CANVAS/panel_navigation/left_nav_button");
         Assert.True(shelf.IsActive && !desk.IsActive);
         Play.Frames();
-        Assert.Equal("shelf_CINECAM", live());
+        Assert.Equal("shelf_vcamera", live());
         Assert.False(Find("/CANVAS/panel_navigation/left_nav_button").activeSelf);
         Play.Click("/CANVAS/panel_navigation/right_nav_button");
         Assert.True(desk.IsActive && !shelf.IsActive);
