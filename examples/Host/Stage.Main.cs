@@ -71,7 +71,7 @@ namespace GameHost
             Build.Make(MainCams, typeof(Animator));
             foreach (string vc in new[] { "MainCamera_VC", "escmenu_camera_VC", "inventory_camera_VC", "inspect_camera_VC", "PhotoCamera_VC", "NotebookCamera_VC" })
                 Build.Add<CinemachineVirtualCamera>(MainCams + vc).Priority = vc == "MainCamera_VC" ? 5 : 0;
-            Build.Make(MainCams + "escmenu_camera_VC", typeof(CinemachinePostProcessing));
+            Build.Add<CinemachinePostProcessing>(MainCams + "escmenu_camera_VC").m_Profile.AddSettings(typeof(DepthOfField));
 
             // Near enough to see an inspected object, 0.28 m from the eyes.
             GameObject main = Build.Make("/Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(PostProcessLayer), typeof(PhysicsRaycaster));

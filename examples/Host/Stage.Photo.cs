@@ -52,6 +52,7 @@ namespace GameHost
 
             // The capture camera under the player's camera (Player() makes it and the notebook's, at priority 0).
             Animator flash = Build.Make(PhotoCams + "/PhotoCamera_VC", typeof(CinemachineVirtualCamera), typeof(Animator), typeof(triggerPasser), typeof(Cinemachine.PostFX.CinemachinePostProcessing)).GetComponent<Animator>();
+            Build.Add<Cinemachine.PostFX.CinemachinePostProcessing>(PhotoCams + "/PhotoCamera_VC").m_Profile.AddSettings(typeof(DepthOfField));
             flash.AddState("idle", 1);
             flash.AddState("camera_flash", 0.2f);
             flash.AddTransition("camera_flash", "idle");
@@ -135,6 +136,8 @@ namespace GameHost
             Camera lineCamera = Build.Add<Camera>("/ABEL_PHOTOGRAPHY/LineRenderer_Camera");
             (lineCamera.targetTexture, lineCamera.orthographic, lineCamera.cullingMask) = (drawing, true, 1 << Lines);
             Build.Make("/ABEL_PHOTOGRAPHY/outside_photo_camera", typeof(Camera), typeof(PostProcessVolume));
+            foreach (var effect in new[] { typeof(LensDistortion), typeof(ChromaticAberration), typeof(Bloom) })
+                Build.Add<PostProcessVolume>("/ABEL_PHOTOGRAPHY/outside_photo_camera").profile.AddSettings(effect);
             var ps = Build.Make("/ABEL_PHOTOGRAPHY", typeof(CameraProMode), typeof(PhotoSystem), typeof(PhotoInteractionCanvasHandler)).GetComponent<PhotoSystem>();
             ps.photoPublic = Build.Make(ph);
             ps.Findable = Build.Make(pf + "/Findable");

@@ -111,7 +111,8 @@ namespace GameHost
             foreach (Image image in Build.Make("/CANVAS/interact_indicators/cursor_mouse_indicator_hand").GetComponentsInChildren<Image>())
                 if (image.name != "slot_indicator_dot") image.color = new Color(1, 1, 1, 0);
             Build.Make("/CANVAS/fps_meter", typeof(RectTransform));
-            Build.Add<PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL");
+            foreach (var effect in new[] { typeof(ColorGrading), typeof(AmbientOcclusion), typeof(ChromaticAberration), typeof(MotionBlur), typeof(Grain) })
+                Build.Add<PostProcessVolume>("/POST_PROCESSING_VOLUMES/forest_day_post_processing_layer_volume_GLOBAL").profile.AddSettings(effect);
         }
 
         static void Shows(AnimationClip clip, string path) =>

@@ -1,9 +1,10 @@
 // Stand-in for Unity's Post Processing Stack v2: volumes, profiles, layers and effect settings as data holders.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Rendering.PostProcessing
 {
-    public class ParameterOverride<T> { public bool overrideState; public T value; }
+    public class ParameterOverride<T> { public T value; }
     public sealed class FloatParameter : ParameterOverride<float> { }
     public sealed class BoolParameter : ParameterOverride<bool> { }
 
@@ -30,12 +31,12 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 
-        // Unity's returns null for an effect the profile lacks; the scene's profiles are not here and callers
-        // dereference the result, so a missing effect is added, enabled, as the editor's AddSettings does.
-        public T GetSetting<T>() where T : PostProcessEffectSettings
+        // Null for an effect the profile lacks, as in Unity; the scene's profiles get theirs through AddSettings.
+        public T GetSetting<T>() where T : PostProcessEffectSettings => settings.OfType<T>().FirstOrDefault();
+
+        public PostProcessEffectSettings AddSettings(System.Type type)
         {
-            foreach (var s in settings) if (s is T found) return found;
-            var added = CreateInstance<T>();
+            var added = (PostProcessEffectSettings)System.Activator.CreateInstance(type);
             added.enabled.value = true;
             settings.Add(added);
             return added;
@@ -60,16 +61,16 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public sealed class PostProcessLayer : MonoBehaviour
     {
-        public enum Antialiasing { None, FastApproximateAntialiasing, SubpixelMorphologicalAntialiasing, TemporalAntialiasing }
+        public enum Antialiasing { None, SubpixelMorphologicalAntialiasing }
         public Antialiasing antialiasingMode;
         public SubpixelMorphologicalAntialiasing subpixelMorphologicalAntialiasing = new SubpixelMorphologicalAntialiasing();
         PostProcessProfile m_Overrides;
 
-        // The layer's own override of an effect, over whatever the volumes give.
+        // The layer's own override of an effect, over whatever the volumes give; the layer has one for every effect.
         public T GetSettings<T>() where T : PostProcessEffectSettings
         {
             if (m_Overrides == null) m_Overrides = ScriptableObject.CreateInstance<PostProcessProfile>();
-            return m_Overrides.GetSetting<T>();
+            return m_Overrides.GetSetting<T>() ?? (T)m_Overrides.AddSettings(typeof(T));
         }
     }
 }
