@@ -11,13 +11,13 @@ namespace FMOD
 {
     public enum RESULT { OK, ERR_INVALID_HANDLE, ERR_EVENT_NOTFOUND }
 
-    // Stand-in: only the position is kept.
-    public struct ATTRIBUTES_3D { public Vector3 position; }
+    // Stand-in: positions are not kept.
+    public struct ATTRIBUTES_3D { }
 }
 
 namespace FMOD.Studio
 {
-    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+    public enum PLAYBACK_STATE { PLAYING, STOPPED, STARTING }
     public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
 
     // A handle into RuntimeManager's table: copyable, equal by handle, invalid once released and stopped.
@@ -42,9 +42,10 @@ namespace FMOD.Studio
         public RESULT stop(STOP_MODE mode) => set(r => r.State = PLAYBACK_STATE.STOPPED);
         public RESULT release() => set(r => r.Released = true);
         public RESULT setPaused(bool paused) => set(r => r.Paused = paused);
-        public RESULT setVolume(float volume) => set(r => r.Volume = volume);
-        public RESULT setPitch(float pitch) => set(r => r.Pitch = pitch);
-        public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => set(r => r.Position = attributes.position);
+        // Volume, pitch and position do not change what the stand-in plays.
+        public RESULT setVolume(float volume) => set(r => { });
+        public RESULT setPitch(float pitch) => set(r => { });
+        public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => set(r => { });
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => set(r => r.Values[name] = value);
         public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false) => set(r => r.Labels[name] = label);
 
@@ -78,11 +79,11 @@ namespace FMOD.Studio
 
     public struct System
     {
-        // Every path exists unless RuntimeManager.Missing holds it.
+        // The loaded banks hold the events given to RuntimeManager.AddBankEvents.
         public RESULT getEvent(string path, out EventDescription _event)
         {
             _event = new EventDescription { path = path };
-            return RuntimeManager.Missing.Contains(path) ? RESULT.ERR_EVENT_NOTFOUND : RESULT.OK;
+            return RuntimeManager.InBank(path) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
     }
 }
@@ -108,11 +109,10 @@ namespace FMODUnity
     {
         public string Path;
         public Dictionary<string, string> Labels = new();
-        public Dictionary<string, float> Values = new();
-        public Vector3 Position;
-        public float Volume = 1, Pitch = 1, Time, Length;
-        public bool Paused, Released;
-        public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
+        internal Dictionary<string, float> Values = new();
+        internal float Time, Length;
+        internal bool Paused, Released;
+        internal PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
         internal EventRecord started;
 
         internal EventRecord Snapshot()
@@ -131,7 +131,6 @@ namespace FMODUnity
 
         // Stand-in API for the host and tests.
         public static readonly List<EventRecord> Started = new();
-        public static readonly HashSet<string> Missing = new();
         static readonly Dictionary<string, float> lengths = new();
         // A length <= 0 plays until stopped. Unset paths last 1 s.
         public static void SetEventLength(string path, float seconds) => lengths[path] = seconds;
@@ -150,7 +149,7 @@ namespace FMODUnity
             {
                 if (r.State == PLAYBACK_STATE.STARTING)
                 {
-                    // Labels and positions set in the frame of the start belong to that start.
+                    // Labels and values set in the frame of the start belong to that start.
                     int i = RuntimeManager.Started.IndexOf(r.started);
                     if (i >= 0) RuntimeManager.Started[i] = r.started = r.Snapshot();
                     r.State = PLAYBACK_STATE.PLAYING;
@@ -182,13 +181,17 @@ namespace FMODUnity
         public static void PlayOneShot(EventReference eventReference, Vector3 position = default)
         {
             var i = CreateInstance(eventReference);
-            i.set3DAttributes(RuntimeUtils.To3DAttributes(position));
             i.start();
             i.release();
         }
 
         public static Bus GetBus(string path) => new Bus { path = path };
         public static EventDescription GetEventDescription(EventReference eventReference) => new EventDescription { path = eventReference.Path };
+
+        // Stand-in: the events of the loaded banks (the bank files are not here).
+        static readonly HashSet<string> bank = new();
+        public static void AddBankEvents(params string[] paths) => bank.UnionWith(paths);
+        internal static bool InBank(string path) => bank.Contains(path);
 
         // Stand-in: the labels of an event's labelled parameter, in FMOD's order (the event's data is not here).
         static readonly Dictionary<(string, string), string[]> labels = new();
@@ -199,8 +202,8 @@ namespace FMODUnity
 
     public static class RuntimeUtils
     {
-        public static FMOD.ATTRIBUTES_3D To3DAttributes(Vector3 position) => new FMOD.ATTRIBUTES_3D { position = position };
-        public static FMOD.ATTRIBUTES_3D To3DAttributes(GameObject go) => To3DAttributes(go.transform.position);
+        public static FMOD.ATTRIBUTES_3D To3DAttributes(Vector3 position) => default;
+        public static FMOD.ATTRIBUTES_3D To3DAttributes(GameObject go) => default;
     }
 
     public class StudioEventEmitter : MonoBehaviour
@@ -210,13 +213,12 @@ namespace FMODUnity
         EventInstance instance;
         public EventInstance EventInstance => instance;
 
-        // Creates the instance on first use, then (re)starts it at the emitter's position.
+        // Creates the instance on first use, then (re)starts it.
         public void Play()
         {
             if (EventReference.IsNull) return;
             if (!instance.isValid()) instance = RuntimeManager.CreateInstance(EventReference);
             foreach (var p in Params) instance.setParameterByName(p.Name, p.Value);
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
             instance.start();
         }
 

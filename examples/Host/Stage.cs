@@ -11,6 +11,8 @@ namespace GameHost
 
         public static void Register()
         {
+            // The sound banks' inspect events: the shared one; no placeholder item (AudioName "default") has its own.
+            FMODUnity.RuntimeManager.AddBankEvents("event:/SYSTEMS/inspectSounds");
             SceneManager.Register(QHelpers.SceneName(Scenes.Menu), () => Scene(Menu));
             SceneManager.Register(QHelpers.SceneName(Scenes.Load), () => Scene(Load));
             SceneManager.Register(QHelpers.SceneName(Scenes.Main), () => Scene(MainScene));
