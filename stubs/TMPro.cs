@@ -8,7 +8,6 @@ namespace TMPro
 {
     public struct TMP_CharacterInfo
     {
-        public char character;
         public float xAdvance;
     }
 
@@ -24,7 +23,7 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = "";
         public virtual string text { get => m_text; set => m_text = value; }
-        public float fontSize = 36f;
+        const float fontSize = 36f;
         protected virtual float unitsPerPoint => 1f;
 
         public TMP_TextInfo textInfo
@@ -37,7 +36,7 @@ namespace TMPro
                 for (int i = 0; i < s.Length; i++)
                 {
                     x = s[i] == '\n' ? 0 : x + advance;
-                    info.characterInfo[i] = new TMP_CharacterInfo { character = s[i], xAdvance = x };
+                    info.characterInfo[i] = new TMP_CharacterInfo { xAdvance = x };
                 }
                 return info;
             }

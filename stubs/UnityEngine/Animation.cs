@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public struct Keyframe
     {
@@ -20,7 +20,7 @@ namespace UnityEngine
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
 
-        // Hermite between keys; an infinite tangent holds the value (stepped); clamped outside the keys.
+        // Hermite between keys; clamped outside the keys.
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0;
@@ -29,7 +29,6 @@ namespace UnityEngine
             {
                 Keyframe k0 = keys[i - 1], k1 = keys[i];
                 if (time >= k1.time) continue;
-                if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
                 float d = k1.time - k0.time, s = (time - k0.time) / d, s2 = s * s, s3 = s2 * s;
                 return (2 * s3 - 3 * s2 + 1) * k0.value + (s3 - 2 * s2 + s) * d * k0.outTangent
                     + (3 * s2 - 2 * s3) * k1.value + (s3 - s2) * d * k1.inTangent;
@@ -51,14 +50,12 @@ namespace UnityEngine
     public class AnimationEvent
     {
         public string functionName, stringParameter = "";
-        public float time, floatParameter;
+        public float time;
         public int intParameter;
-        public Object objectReferenceParameter;
-        public SendMessageOptions messageOptions;
         public AnimationState animationState;
         public AnimatorClipInfo animatorClipInfo;
 
-        // Calls functionName on every MonoBehaviour of go (private too) with no argument or the one its parameter takes.
+        // Calls functionName on every MonoBehaviour of go (private too) with no argument, the string or int parameter, or the event.
         internal void Send(GameObject go, AnimationClip clip)
         {
             bool received = false;
@@ -70,14 +67,13 @@ namespace UnityEngine
                     if (m == null) continue;
                     var p = m.GetParameters();
                     var type = p.Length == 0 ? null : p[0].ParameterType;
-                    object arg = type == null ? null : type == typeof(string) ? stringParameter : type == typeof(int) ? intParameter
-                        : type == typeof(float) ? floatParameter : typeof(Object).IsAssignableFrom(type) ? objectReferenceParameter : (object)this;
+                    object arg = type == null ? null : type == typeof(string) ? stringParameter : type == typeof(int) ? intParameter : (object)this;
                     received = true;
                     try { m.Invoke(mb, p.Length == 0 ? null : new[] { arg }); }
                     catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                     break;
                 }
-            if (!received && messageOptions == SendMessageOptions.RequireReceiver)
+            if (!received)
                 Debug.LogError($"AnimationEvent '{functionName}' on animation '{clip.name}' has no receiver! Are you missing a component?");
         }
     }
@@ -213,7 +209,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string state;
-        public float normalizedTime, length;
+        public float normalizedTime;
         public bool IsName(string name) => name == state || name == "Base Layer." + state;
     }
 
@@ -268,7 +264,7 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo { state = current, normalizedTime = norm, length = State(current)?.length ?? 0 };
+            => new AnimatorStateInfo { state = current, normalizedTime = norm };
 
         void Tick(float dt)
         {

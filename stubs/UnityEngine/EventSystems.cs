@@ -31,7 +31,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
@@ -169,12 +169,12 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(t.gameObject, e, ExecuteEvents.pointerEnterHandler);
         }
 
-        void press(GameObject target, Vector2 position, PointerEventData.InputButton button)
+        // The left button: the only one the stand-in presses.
+        void press(GameObject target, Vector2 position)
         {
             var e = pointer;
             e.position = e.pressPosition = position;
             e.delta = Vector2.zero;
-            e.button = button;
             e.eligibleForClick = true;
             e.clickCount = 1;
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(target) != m_Selected) SetSelectedGameObject(null, e);
@@ -215,7 +215,7 @@ namespace UnityEngine.EventSystems
             if (!locked) RaycastAll(e, hits);
             GameObject over = hits.Count > 0 ? hits[0].gameObject : null;
             enter(over);
-            if (left.wasPressedThisFrame) press(over, at, PointerEventData.InputButton.Left);
+            if (left.wasPressedThisFrame) press(over, at);
             else if (left.wasReleasedThisFrame) release(over);
             if (!left.isPressed || e.pointerDrag == null || e.delta == Vector2.zero || locked) return;
             if (!e.dragging && (at - e.pressPosition).sqrMagnitude >= 100)
@@ -235,12 +235,12 @@ namespace UnityEngine.EventSystems
 
         // Pointer enter, down, up, click (when down and up are on the same click handler), then exit
         // unless the target was hovered before.
-        public static void Click(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+        public static void Click(GameObject target)
         {
             var es = current;
             bool hovered = es.pointer.pointerEnter == target;
             es.enter(target);
-            es.press(target, es.pointer.position, button);
+            es.press(target, es.pointer.position);
             es.release(target);
             if (!hovered) es.enter(null);
         }
@@ -250,7 +250,7 @@ namespace UnityEngine.EventSystems
         {
             var es = current;
             es.enter(target);
-            es.press(target, position, PointerEventData.InputButton.Left);
+            es.press(target, position);
             var e = es.pointer;
             e.eligibleForClick = false;
             e.dragging = e.pointerDrag != null;

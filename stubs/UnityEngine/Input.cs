@@ -3,10 +3,7 @@ namespace UnityEngine
 {
     public static class Input
     {
-        public static bool GetMouseButtonDown(int button)
-        {
-            var m = InputSystem.Mouse.current;
-            return (button == 0 ? m.leftButton : button == 1 ? m.rightButton : m.middleButton).wasPressedThisFrame;
-        }
+        // The game asks for the left button (0) only.
+        public static bool GetMouseButtonDown(int button) => button == 0 && InputSystem.Mouse.current.leftButton.wasPressedThisFrame;
     }
 }

@@ -139,8 +139,6 @@ namespace UnityEngine.InputSystem
         public Vector2Control delta { get; }
         public Vector2Control scroll { get; }
         public ButtonControl leftButton { get; }
-        public ButtonControl rightButton { get; }
-        public ButtonControl middleButton { get; }
 
         public Mouse()
         {
@@ -148,39 +146,37 @@ namespace UnityEngine.InputSystem
             delta = Add("delta", new Vector2Control(true));
             scroll = Add("scroll", new Vector2Control(true));
             leftButton = Add("leftButton", new ButtonControl());
-            rightButton = Add("rightButton", new ButtonControl());
-            middleButton = Add("middleButton", new ButtonControl());
+            // The other buttons are reached through bindings.
+            Add("rightButton", new ButtonControl());
+            Add("middleButton", new ButtonControl());
             Add("scroll/up", new ButtonControl { source = () => scroll.y.now > 0 ? 1 : 0 });
             Add("scroll/down", new ButtonControl { source = () => scroll.y.now < 0 ? 1 : 0 });
         }
 
         public void WarpCursorPosition(Vector2 p) { position.SetValue(p); position.x.now = p.x; position.y.now = p.y; }
 
-        // Stand-in: position holds, scroll (like delta) lasts one frame.
-        public void SetPosition(Vector2 p) => position.SetValue(p);
-        // Stand-in: a motion for the next frame; the pointer goes with it, kept on the screen, unless the cursor is locked.
+        // Stand-in: a motion for the next frame; the pointer goes with it (and then holds), kept on the screen, unless the
+        // cursor is locked.
         public void Move(Vector2 by)
         {
             delta.SetValue(by);
             if (Cursor.lockState != CursorLockMode.Locked)
-                SetPosition(new Vector2(Mathf.Clamp(position.x.next + by.x, 0, Screen.width), Mathf.Clamp(position.y.next + by.y, 0, Screen.height)));
+                position.SetValue(new Vector2(Mathf.Clamp(position.x.next + by.x, 0, Screen.width), Mathf.Clamp(position.y.next + by.y, 0, Screen.height)));
         }
+        // Stand-in: scroll (like delta) lasts one frame.
         public void SetScroll(Vector2 s) => scroll.SetValue(s);
     }
 
-    // Null unless the host or a test sets one. The controls without a property are reached through bindings.
+    // Null unless the host or a test sets one. Its controls are reached through bindings and by name.
     public class Gamepad : InputDevice
     {
         public static Gamepad current { get => InputSystem.gamepad; set => InputSystem.gamepad = value; }
-        public Vector2Control rightStick { get; }
-        public ButtonControl buttonSouth { get; }
 
         public Gamepad()
         {
             Add("leftStick", new Vector2Control(false));
-            rightStick = Add("rightStick", new Vector2Control(false));
-            buttonSouth = Add("buttonSouth", new ButtonControl());
-            foreach (var b in new[] { "buttonEast", "buttonWest", "buttonNorth", "start", "select", "leftShoulder", "rightShoulder", "leftTrigger", "rightTrigger", "leftStickPress", "rightStickPress" })
+            Add("rightStick", new Vector2Control(false));
+            foreach (var b in new[] { "buttonSouth", "buttonEast", "buttonWest", "buttonNorth", "start", "select", "leftShoulder", "rightShoulder", "leftTrigger", "rightTrigger", "leftStickPress", "rightStickPress" })
                 Add(b, new ButtonControl());
         }
     }

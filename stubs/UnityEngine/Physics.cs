@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         internal Collider m_Collider;
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -111,7 +110,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public static bool queriesHitTriggers = true;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -154,14 +152,14 @@ namespace UnityEngine
             var hits = new List<RaycastHit>();
             Vector3 d = direction.normalized;
             if (d == Vector3.zero) return hits;
-            bool triggers = qti == QueryTriggerInteraction.Collide || qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            // UseGlobal follows the project's setting, Unity's default: queries hit triggers.
+            bool triggers = qti != QueryTriggerInteraction.Ignore;
             foreach (Collider c in Object.All(typeof(Collider)))
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !triggers) continue;
                 Bounds b = c.bounds;
                 Vector3 min = b.min, max = b.max;
                 float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
-                int axis = 0;
                 bool miss = false;
                 for (int i = 0; i < 3 && !miss; i++)
                 {
@@ -172,14 +170,12 @@ namespace UnityEngine
                     }
                     float t1 = (min[i] - origin[i]) / d[i], t2 = (max[i] - origin[i]) / d[i];
                     if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                    if (t1 > tNear) { tNear = t1; axis = i; }
+                    tNear = Mathf.Max(tNear, t1);
                     tFar = Mathf.Min(tFar, t2);
                     miss = tNear > tFar;
                 }
                 if (miss || tNear < 0 || tNear > maxDistance) continue;
-                Vector3 normal = Vector3.zero;
-                normal[axis] = d[axis] > 0 ? -1 : 1;
-                hits.Add(new RaycastHit { m_Collider = c, point = origin + d * tNear, normal = normal, distance = tNear });
+                hits.Add(new RaycastHit { m_Collider = c, point = origin + d * tNear, distance = tNear });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;

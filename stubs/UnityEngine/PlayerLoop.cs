@@ -21,8 +21,8 @@ namespace UnityEngine
 
     public static class PlayerLoop
     {
-        public static event Action EarlyUpdate, PreLateUpdate, PostLateUpdate;
-        public static bool InFrame { get; private set; }
+        internal static event Action EarlyUpdate, PreLateUpdate, PostLateUpdate;
+        internal static bool InFrame { get; private set; }
 
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<AsyncOperation> asyncOps = new List<AsyncOperation>();

@@ -37,7 +37,6 @@ namespace UnityEngine.SceneManagement
         static int nextHandle;
         static Scene.Data active, building;
         static string pendingSingle;
-        static bool initialized;
         internal static readonly Scene.Data DontDestroyScene = new Scene.Data { name = "DontDestroyOnLoad", handle = -1, isLoaded = true };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -144,7 +143,6 @@ namespace UnityEngine.SceneManagement
         static void Load(string name, LoadSceneMode mode)
         {
             int index = builders.FindIndex(b => b.name == name);
-            if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad); }
             if (mode == LoadSceneMode.Single)
                 foreach (Scene.Data s in loaded.ToList()) Unload(s);
             Scene.Data data = NewData(name);
@@ -158,7 +156,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject r in data.roots.ToList()) r.ActivateTree();
             Time.levelLoadTime = Time.time;
             sceneLoaded?.Invoke(new Scene(data), mode);
-            if (initialized && !afterRan) { afterRan = true; RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad); }
+            if (!afterRan) { afterRan = true; RunInitializers(); }
         }
         static bool afterRan;
 
@@ -171,7 +169,7 @@ namespace UnityEngine.SceneManagement
             if (active == s) active = loaded.FirstOrDefault();
         }
 
-        static void RunInitializers(RuntimeInitializeLoadType when)
+        static void RunInitializers()
         {
             string stubs = typeof(Object).Assembly.GetName().Name;
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
@@ -179,12 +177,7 @@ namespace UnityEngine.SceneManagement
                 if (!a.GetReferencedAssemblies().Any(r => r.Name == stubs)) continue;
                 foreach (Type t in a.GetTypes())
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        var attr = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (attr == null) continue;
-                        bool before = attr.loadType != RuntimeInitializeLoadType.AfterSceneLoad;
-                        if (before == (when == RuntimeInitializeLoadType.BeforeSceneLoad)) m.Invoke(null, null);
-                    }
+                        if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null) m.Invoke(null, null);
             }
         }
     }

@@ -5,11 +5,11 @@ using Unity.Mathematics;
 
 namespace UnityEngine.Splines
 {
-    public enum TangentMode { AutoSmooth, Linear, Mirrored, Continuous, Broken }
+    public enum TangentMode { AutoSmooth }
 
     public struct BezierKnot
     {
-        public float3 Position, TangentIn, TangentOut;
+        public float3 Position, TangentIn;
         public quaternion Rotation;
     }
 
