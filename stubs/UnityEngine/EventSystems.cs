@@ -176,7 +176,6 @@ namespace UnityEngine.EventSystems
             e.position = e.pressPosition = position;
             e.delta = Vector2.zero;
             e.eligibleForClick = true;
-            e.clickCount = 1;
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(target) != m_Selected) SetSelectedGameObject(null, e);
             var pressed = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
             m_ClickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
