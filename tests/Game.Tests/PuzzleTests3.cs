@@ -205,18 +205,20 @@ public class PuzzleTests3 : GameTest
     {
         NewGame();
         string ins = P.Door + "landing_bay_rotating_door_ins", outs = P.Door + "landing_bay_rotating_door_outs";
-        Play.Walk(ins + "/exit_door_trigger_collider", true);
-        Play.Walk(ins + "/exit_door_trigger_collider", false);
-        SaveInEscMenu();
-        Continue();
+        // Walks through the door on one side, then saves and continues.
+        void PassThenContinue(string side)
+        {
+            Play.Walk(side + "/exit_door_trigger_collider", true);
+            Play.Walk(side + "/exit_door_trigger_collider", false);
+            SaveInEscMenu();
+            Continue();
+        }
+        PassThenContinue(ins);
         Assert.False(On(ins));
         Assert.True(On(outs));
 
         // Back in through the gate: one pass, one flip.
-        Play.Walk(outs + "/exit_door_trigger_collider", true);
-        Play.Walk(outs + "/exit_door_trigger_collider", false);
-        SaveInEscMenu();
-        Continue();
+        PassThenContinue(outs);
         Assert.True(On(ins));
         Assert.False(On(outs));
         NoErrors();
