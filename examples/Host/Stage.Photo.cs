@@ -83,8 +83,12 @@ namespace GameHost
             Build.Make(zp + "/notebook_inside_leaflet", typeof(Animator), typeof(ButtonEventProxy)).GetComponent<Animator>().AddState("closed", 1);
             Build.Make(zp + "/addon_container");
             Build.Many(nm + "/notebook_back_body/marker_sideholder", new[] { typeof(Animator) }, "marker_0", "marker_1", "marker_2");
+            // The book's face is its x-z plane (x down the screen): the exits are strips along its top and bottom edges, outside the pages.
             foreach (string e in new[] { "exit_top", "exit_bottom" })
-                Build.Make(nb + "/exit_colliders/" + e, typeof(BoxCollider), typeof(ButtonEventProxy));
+            {
+                Build.Box(nb + "/exit_colliders/" + e).size = new Vector3(0.4f, 0.2f, 2);
+                Build.Add<ButtonEventProxy>(nb + "/exit_colliders/" + e).gameObject.At(e == "exit_top" ? -1.2f : 1.2f, 0, 0);
+            }
 
             // Prefabs: the photo, the leaflet row, a drawn line and a text label (kept under an inactive holder).
             const string pf = "/ABEL_PHOTOGRAPHY/prefabs", ph = pf + "/polaroid_base";

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Physics module (colliders, Rigidbody, raycasts against world boxes, layers, trigger contacts from overlapping boxes).
+// Stand-in for UnityEngine's Physics module (colliders, Rigidbody, raycasts against colliders' own boxes, layers, trigger contacts from overlapping boxes).
 using System;
 using System.Collections.Generic;
 
@@ -145,7 +145,7 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
 
-        // Every enabled collider on an active object whose world box the ray enters within maxDistance, nearest first.
+        // Every enabled collider on an active object whose own (oriented) box the ray enters within maxDistance, nearest first.
         // As in Unity, a collider containing the origin is not hit.
         static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction qti)
         {
@@ -157,18 +157,19 @@ namespace UnityEngine
             foreach (Collider c in Object.All(typeof(Collider)))
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !triggers) continue;
-                Bounds b = c.bounds;
-                Vector3 min = b.min, max = b.max;
+                // The ray in the collider's own space, so a turned box is tested as it stands; t stays the world distance.
+                Vector3 o = c.transform.InverseTransformPoint(origin), ld = c.transform.InverseTransformPoint(origin + d) - o;
+                Vector3 max = c.LocalSize * 0.5f, min = -max;
                 float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
                 bool miss = false;
                 for (int i = 0; i < 3 && !miss; i++)
                 {
-                    if (Mathf.Abs(d[i]) < 1e-9f)
+                    if (Mathf.Abs(ld[i]) < 1e-9f)
                     {
-                        miss = origin[i] < min[i] || origin[i] > max[i];
+                        miss = o[i] < min[i] || o[i] > max[i];
                         continue;
                     }
-                    float t1 = (min[i] - origin[i]) / d[i], t2 = (max[i] - origin[i]) / d[i];
+                    float t1 = (min[i] - o[i]) / ld[i], t2 = (max[i] - o[i]) / ld[i];
                     if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
                     tNear = Mathf.Max(tNear, t1);
                     tFar = Mathf.Min(tFar, t2);

@@ -283,6 +283,8 @@ public class HudTests : GameTest
         // A photo of the seagull sight (the camera before the survey needs the console cheat).
         Config.Cheats.Console = true;
         Play.Look("/PHOTO_SIGHTS/seagull");
+        // The view a little off the world's axes, the gull still in the frame.
+        Play.MoveMouse(new Vector2(-37, 0));
         Play.Press("photo");
         Play.Wait(0.7f);
         Play.Press("click");

@@ -59,10 +59,11 @@ public class PhotoTests : GameTest
         Play.Wait(0.7f);
     }
 
-    // From a new game, a photo taken and opened in the notebook.
+    // From a new game, a photo taken with the view turned 45° off the world's axes and opened in the notebook.
     static GameObject FirstPhotoOpen()
     {
         NewGame();
+        Play.MoveMouse(new Vector2(90, 0));
         TakePhotos(1);
         OpenNotebook();
         GameObject photo = Photos.allPhotos[0];
