@@ -382,9 +382,11 @@ public class PhotoSystem : MonoBehaviour
     private void exitClicked()
     {
         // With no photo inspected this leaves the notebook. Otherwise the inspected photo is faded
-        // back.
+        // back, and an addon (-2), released, fades itself back.
         if (ActivePhoto == -1)
             ScreenManager.RequestBackground();
+        else if (ActivePhoto == -2)
+            InspectHandler.activeFadeGO = null;
         else
             allPhotos[ActivePhoto].GetComponent<InspectHandler>().FadeBack();
     }

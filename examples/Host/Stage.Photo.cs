@@ -81,7 +81,9 @@ namespace GameHost
             }
             Build.Make(zp + "/notebook_inside_leaflet/left_side/texts");
             Build.Make(zp + "/notebook_inside_leaflet", typeof(Animator), typeof(ButtonEventProxy)).GetComponent<Animator>().AddState("closed", 1);
-            Build.Make(zp + "/addon_container");
+            // An addon on the first page, inspected like a photo.
+            Build.Box(zp + "/addon_container/ferry_ticket", 0.2f);
+            Build.Make(zp + "/addon_container/ferry_ticket", typeof(ButtonEventProxy), typeof(InspectHandler));
             Build.Many(nm + "/notebook_back_body/marker_sideholder", new[] { typeof(Animator) }, "marker_0", "marker_1", "marker_2");
             // The book's face is its x-z plane (x down the screen): the exits are strips along its top and bottom edges, outside the pages.
             foreach (string e in new[] { "exit_top", "exit_bottom" })

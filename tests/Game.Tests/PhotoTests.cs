@@ -243,6 +243,17 @@ public class PhotoTests : GameTest
         OpenNotebook();
         Play.Press("photo");
         Assert.False(PhotoSystem.IsCameraOpen);
+
+        // Once the leaflet the notebook hint opens is out, an exit puts back an inspected addon and
+        // keeps the notebook open; the next exit leaves it.
+        Play.Wait(0.4f);
+        Play.Click(Mesh + "notebook_front/book_inside_left/zeropage_container/addon_container/ferry_ticket");
+        Play.Wait(0.5f);
+        Play.Click(Book + "exit_colliders/exit_top");
+        Play.Wait(0.5f);
+        Assert.Equal((-1, true), (Photos.ActivePhoto, ScreenManager.IsActive("notebook")));
+        Play.Click(Book + "exit_colliders/exit_top");
+        Assert.False(ScreenManager.IsActive("notebook"));
     }
 
     [Fact]
