@@ -574,6 +574,8 @@ public class PhotoSystem : MonoBehaviour
             allPhotos[j].transform.localScale = previousPositions[j].localScale;
         }
 
+        foreach (Transform previous in previousPositions)
+            Destroy(previous.gameObject);
         previousPositions.Clear();
 
         // PhotoNumber must stay equal to the list index, because ActivePhoto and PhotoClicked(int)
@@ -708,8 +710,6 @@ public class PhotoSystem : MonoBehaviour
     {
         if (open && !QHelpers.Player.GetComponent<Mover>().IsGrounded()) return false;
 
-        QHelpers.Player.GetComponent<Rigidbody>().isKinematic = open;
-
         ConfirmationDialog.CancelDialog();
         if (animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_back") || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_next"))
             return false;
@@ -722,6 +722,7 @@ public class PhotoSystem : MonoBehaviour
             return false;
         }
 
+        QHelpers.Player.GetComponent<Rigidbody>().isKinematic = open;
         spawnPosition.gameObject.SetActive(open);
         if (bob)
             CMF.AnimationControl.OutsideBob(open ? "NOTEBOOK_BOB" : "REVERSE_NOTEBOOK_BOB");
@@ -1121,16 +1122,16 @@ public class PhotoSystem : MonoBehaviour
 
     public PhotoSystemDTO SaveGame(string path, string slotpath)
     {
-        // Disk writes run on a separate thread. The identifier list returned for the DTO is built
-        // on the calling thread.
-        Thread thread = new Thread(() => asyncSave(path, slotpath));
-        thread.Start();
+        // The identifier list returned for the DTO is built on the calling thread. Disk writes run
+        // from it on a separate thread, so photos taken or deleted meanwhile do not reach them.
         List<PhotoIdentifier> ids = new List<PhotoIdentifier>();
         
         foreach (GameObject go in allPhotos)
         {
             ids.Add(go.GetPhotoIdentifier());
         }
+        Thread thread = new Thread(() => asyncSave(path, slotpath, ids));
+        thread.Start();
 
         return new PhotoSystemDTO()
         {
@@ -1138,7 +1139,7 @@ public class PhotoSystem : MonoBehaviour
         };
     } 
 
-    private void asyncSave(string path, string slotPath)
+    private void asyncSave(string path, string slotPath, List<PhotoIdentifier> ids)
     {
         if (!Directory.Exists(notebookPath(path))) Directory.CreateDirectory(notebookPath(path));
         if (!Directory.Exists(slotPath + "/drawings")) Directory.CreateDirectory(slotPath + "/drawings");
@@ -1147,9 +1148,8 @@ public class PhotoSystem : MonoBehaviour
         // drawings that are now blank, do not survive the save.
         foreach (FileInfo file in new DirectoryInfo(slotPath + "/drawings").GetFiles()) file.Delete();
 
-        foreach (GameObject go in allPhotos)
+        foreach (PhotoIdentifier id in ids)
         {
-            PhotoIdentifier id = go.GetPhotoIdentifier();
             // A photo's PNG is named by its ID and written only once. Later saves never overwrite
             // an existing file with that ID.
             if (!File.Exists(notebookPath(path) + "/" + id.ID + ".png"))

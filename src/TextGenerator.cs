@@ -87,6 +87,8 @@ public class TextGenerator : MonoBehaviour
         TextMeshPro tmp = currentText.GetComponent<TextMeshPro>();
 
         tmp.text = text;
+        // The text info is rebuilt with the mesh, so it is forced now to describe the new text.
+        tmp.ForceMeshUpdate();
 
         TMP_TextInfo textInfo = tmp.textInfo;
 

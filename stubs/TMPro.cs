@@ -41,6 +41,9 @@ namespace TMPro
                 return info;
             }
         }
+
+        // textInfo above is laid out from the text when read, so there is no mesh to bring up to date.
+        public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
