@@ -69,9 +69,10 @@ public static class ConfirmationDialog {
         }
         on = false;
         Helpers.PlayReverse(confirmParent.GetComponent<Animation>());
-        // The window is hidden only after the reverse clip has had time to play.
+        // The window is hidden only after the reverse clip has had time to play, and not when a
+        // new question has opened meanwhile.
         Timeout.SetTimeout(Helpers.DefaultState(confirmParent.GetComponent<Animation>()).length,
-            () => confirmParent.SetActive(false));
+            () => { if (!on) confirmParent.SetActive(false); });
         cancelCallback();
     }
 

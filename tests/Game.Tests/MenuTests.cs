@@ -236,6 +236,10 @@ public class MenuTests : GameTest
         ClickSlot(Meta(2).Name);
         Click("save_load/bottom_buttons/delete_button");
         Assert.Equal("Delete this save?", Popup);
+        // Asked again right after a cancel, the question stays up to be answered.
+        Confirm(false);
+        Click("save_load/bottom_buttons/delete_button");
+        Play.Wait(0.4f);
         Confirm(true);
         Assert.False(Directory.Exists(SlotDir(2)));
         Assert.Equal(new[] { "renamed" }, Slots());
