@@ -51,7 +51,7 @@ public class LoadScene : MonoBehaviour {
     Timeout.Update();
     if (doneLoading) {
       if (InputManager.IsKeyPress("interact")
-      || Keyboard.current.anyKey.isPressed
+      || Keyboard.current.anyKey.wasPressedThisFrame
       || InputManager.IsKeyPress("free_mouse")) {
         // Any key continues, but only after the minimum time has passed and the scene is loaded.
         beginGame();
