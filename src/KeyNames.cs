@@ -46,7 +46,7 @@ public static class KeyNames {
 			{ "joystickbutton2", "ʘ" }, // X/Square
 			{ "joystickbutton3", "Υ" }, // A/Cross
 			{ "joystickbutton7", "START" }, // Start/Settings
-			{ "joystickbutton4", "֎" },
+			{ "joystickbutton4", "ʛ" }, // LB/L1
 			{ "joystickbutton1", "ʙ" }, // B/Circle
 			{ "joystickbutton6", "BACK" }, // Select/Options
 			{ "joystickbutton5", "ʜ" }, // RB/R1
