@@ -110,10 +110,11 @@ public class BindingsManager {
             action.PerformInteractiveRebinding(bindingId)
                 .WithCancelingThrough("<Keyboard>/escape")
                 .OnCancel(operation => {
-                    // Cancelling only re-enables the action and hides the popup, so nothing is
-                    // saved.
+                    // Cancelling only re-enables the action, hides the popup and frees the
+                    // operation, so nothing is saved.
                     action.Enable();
                     setBindGui(false);
+                    operation.Dispose();
                 })
                 .OnComplete(operation => {
                     // If the binding is delete remove it by applying empty path to override
@@ -124,6 +125,7 @@ public class BindingsManager {
                     keybindsChanged();
                     action.Enable();
                     setBindGui(false);
+                    operation.Dispose();
                     // Runs last, so a duplicate prompt appears after labels are refreshed and the
                     // new binding is saved.
                     checkDuplicateButtons(action, action.bindings[bindingId].effectivePath);
