@@ -34,6 +34,7 @@ public class MainMenu : MonoBehaviour {
         Timeout.Update();
         AnimController.Update();
         CrosshairAndCursor.Update();
+        MenuEventHandler.Handler.Update();
         
         if (InputManager.IsKeyPress("escmenu")) MenuEventHandler.Handler.HideOptions();
     }
