@@ -180,7 +180,11 @@ public class Persistence
         RenderTexture.active = null;
 
         QHelpers.MainVirtualCamera.transform.parent.Find("escmenu_camera_VC").GetComponent<CinemachinePostProcessing>().m_Profile.GetSetting<DepthOfField>().active = true;
-        return screenShot.EncodeToPNG();
+        byte[] png = screenShot.EncodeToPNG();
+        // Both textures serve this capture alone, so they are freed once it is encoded.
+        UnityEngine.Object.Destroy(rt);
+        UnityEngine.Object.Destroy(screenShot);
+        return png;
     }
 
     /// <summary>
