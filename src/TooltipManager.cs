@@ -21,7 +21,7 @@ public class TooltipManager : MonoBehaviour,  IPointerEnterHandler, IPointerExit
     [HideInInspector]
     static Transform activeTooltip;
     static RectTransform rectTransform;
-    static int timeoutID;
+    int timeoutID;
 
     public string TooltipLookup = "";
     string gotText = "";
@@ -115,7 +115,7 @@ public class TooltipManager : MonoBehaviour,  IPointerEnterHandler, IPointerExit
 
 
     /// <summary>
-    /// Disabling hides the tooltip and cancels a pending show.
+    /// Disabling hides its tooltip and cancels its pending show.
     /// </summary>
     public void OnDisable()
     {
@@ -138,8 +138,12 @@ public class TooltipManager : MonoBehaviour,  IPointerEnterHandler, IPointerExit
     }
     void exitCall()
     {
-        Hide();
-        activeTooltip = null;
+        // Only the instance showing the label hides it; each cancels only its own pending show.
+        if (activeTooltip == transform)
+        {
+            Hide();
+            activeTooltip = null;
+        }
         Timeout.CancelTimeout(timeoutID);
     }
     void OnDestroy() { 
