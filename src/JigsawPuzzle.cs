@@ -554,13 +554,13 @@ public class JigsawPuzzle : Puzzle
 
         Vector3 pos = transform.localPosition;
         if (pos.x > 0.375f)
-            transform.localPosition = Helpers.ReplaceX(pos, 0.375f);
+            transform.localPosition = pos = Helpers.ReplaceX(pos, 0.375f);
         if (pos.x < -0.41f)
-            transform.localPosition = Helpers.ReplaceX(pos, -0.41f);
+            transform.localPosition = pos = Helpers.ReplaceX(pos, -0.41f);
         if (pos.z > 0.22f)
-            transform.localPosition = Helpers.ReplaceZ(pos, 0.22f);
+            transform.localPosition = pos = Helpers.ReplaceZ(pos, 0.22f);
         if (pos.z < -0.24f)
-            transform.localPosition = Helpers.ReplaceZ(pos, -0.24f);
+            transform.localPosition = pos = Helpers.ReplaceZ(pos, -0.24f);
         // Two corner regions are also excluded; a group inside one is pushed out along the nearer
         // edge, e.g. x 0.3, z -0.12 moves z to -0.1.
         if (pos.x > 0.26 && pos.z < -0.1f)

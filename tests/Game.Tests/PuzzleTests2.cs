@@ -125,9 +125,14 @@ public class PuzzleTests2 : GameTest
         Assert.Same(pieces[0].transform.parent, pieces[1].transform.parent);
         Assert.True(Anim(J + "tape_roll_container").isPlaying);
 
-        // Carried past the board's corner, a piece stops at its edges.
-        Carry(pieces[3], 0, Play.Find(J + "paper_puzzle_elements").transform.TransformPoint(new Vector3(0.55f, 0, 0.35f)));
+        // Carried past the board's corner, a piece stops at its edges, while held too.
+        Play.Look(pieces[3]);
+        Play.Hold("interact");
+        Point(Play.Find(J + "paper_puzzle_elements").transform.TransformPoint(new Vector3(0.55f, 0, 0.35f)));
         Vector3 local = pieces[3].transform.parent.localPosition;
+        Assert.Equal((0.375f, 0.22f), (local.x, local.z));
+        Play.Release("interact");
+        local = pieces[3].transform.parent.localPosition;
         Assert.Equal((0.375f, 0.22f), (local.x, local.z));
         Assert.False(Puzzle<JigsawPuzzle>().IsCompleted);
         Assert.Empty(errors);
