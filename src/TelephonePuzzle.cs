@@ -19,6 +19,7 @@ public class TelephonePuzzle : Puzzle
     private bool inCall;
     private int timeoutID;
     private int subtitleTOID;
+    private int callTOID;
     private int animationID;
     
     private const string TELEPHONE_EVENT = "event:/SOUND FX/Animations/Unique Animation/Telephone/Telephone Mechanical";
@@ -59,6 +60,10 @@ public class TelephonePuzzle : Puzzle
     private void putDownPhone()
     {
         stringSequence = "";
+        // Hanging up ends a call: its recording fades with the tone below, and nothing follows it.
+        inCall = false;
+        Timeout.CancelTimeout(callTOID);
+        Timeout.CancelTimeout(subtitleTOID);
         // Fades the button tone from 1 to 0 over 0.4 s, then stops it and plays the hang-up sound.
         animationID = AnimController.Animation(0.4f, 1, 0, value => {
             SoundManager.SetVolume(TELEPHONE_BUTTON_EVENT, value);
@@ -142,6 +147,8 @@ public class TelephonePuzzle : Puzzle
         SoundManager.StopPlaying(TELEPHONE_BUTTON_EVENT, STOP_MODE.IMMEDIATE); // ends all dial sfx
         stringSequence = "";
         inCall = false;
+        // A call still waiting for its recording does not get it.
+        Timeout.CancelTimeout(callTOID);
         // a dial tone starts playing again (to simulate emily vanishing)
         if (!buttonPressing)
         {
@@ -162,7 +169,7 @@ public class TelephonePuzzle : Puzzle
             inCall = true;
             stringSequence = ""; // reset the string since screen clearing may not be available
             // then we play the pick up sound, which cuts dial sfx and more importantly the subtitle
-            Timeout.SetTimeout(0.3f, () => {
+            callTOID = Timeout.SetTimeout(0.3f, () => {
                 // Shows 2.3 s after the release for 2.5 s; cancelled below if the recording ends
                 // first.
                 subtitleTOID = Timeout.SetTimeout(2f, () => { // after 2 seconds the subtitles appear
@@ -172,6 +179,7 @@ public class TelephonePuzzle : Puzzle
                 var sfx = SoundManager.Param(SoundManager.Play(TELEPHONE_BUTTON_EVENT), "Phone Button", "Please Insert Your Card");
                 // The call ends only when the recording finishes, which runs past the subtitle.
                 SoundManager.WaitForEndThen(sfx, () => {
+                    if (!inCall) return; // already ended by the hang-up
                     Timeout.CancelTimeout(subtitleTOID);
                     endCall(); // audible and visible end
                     EmilyVoicePlayer.Play("event:/DIALOG/Emily Voice", "Great Negative");

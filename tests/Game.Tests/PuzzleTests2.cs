@@ -315,6 +315,13 @@ public class PuzzleTests2 : GameTest
         Dial(3);
         Dial(12);
         Assert.Equal(new[] { "Please Insert Your Card", "Dial Tone" }, Labels(Tone, "Phone Button").TakeLast(2));
+        // Hanging up in a call ends it: no dial tone or voice line follows with the receiver down.
+        Dial(0, 1, 2, 3, 4, 5, 6);
+        Play.Wait(0.4f);
+        Play.Press("free_mouse");
+        Play.Wait(7f);
+        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
+        Assert.Single(Labels("event:/DIALOG/Emily Voice", "Emily Voiceline")); // the end key's call only
         Assert.Empty(errors);
     }
 
