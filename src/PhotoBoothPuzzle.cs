@@ -436,11 +436,15 @@ public class PhotoBoothPuzzle : Puzzle
     private void giveFinalPassport()
     {
         // Read by checkDrawerEmpty to open the final door and complete the puzzle. Slots are
-        // cleared, so inserted documents are not returned.
+        // cleared, so inserted documents are not returned; the drawer brings the finished passport.
         finalPassportGiven = true;
         machineState = MachineState.Idle;
         itemsInSlots = new string[3];
-        Timeout.SetTimeout(2f, () => { GoFind("visa_check_booth_photo_window_1/give_papers_drawer_1").GetComponent<Animation>().Play("visa_check_give_papers_done"); });
+        Timeout.SetTimeout(2f, () =>
+        {
+            GoFind("visa_check_booth_photo_window_1/give_papers_drawer_1").GetComponent<Animation>().Play("visa_check_give_papers_done");
+            returnableObjects[3].SetActive(true);
+        });
         Timeout.SetTimeout(2f, () => { playVoice("Thank you"); });
     }
 

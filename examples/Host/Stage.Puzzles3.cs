@@ -122,7 +122,7 @@ namespace GameHost
 
                 string drawer = Window + "give_papers_drawer_1";
                 Build.Clip(drawer, "visa_check_give_papers_fail", 1f);
-                Build.Clip(drawer, "visa_check_give_papers_done", 1f).Toggles("drawer_content/passport_done");
+                Build.Clip(drawer, "visa_check_give_papers_done", 1f);
                 Build.Clip(drawer, "visa_check_give_papers_reset", 0.5f);
                 string[] papers = { "visa", "ticket", "passport", "passport_done" }, paperItems = { "visa_done_1", "visa_ticket", "passport", "passport" };
                 for (int i = 0; i < papers.Length; i++)
