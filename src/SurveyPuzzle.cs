@@ -474,8 +474,8 @@ public class SurveyPuzzle : Puzzle
     public override void LoadState()
     {
         // Restores the end state of the point 5 sequence without replaying it: boot-in jumped to
-        // its end and the hatch swapped the same way. Once completed, both flags are set so the
-        // hint arrows stay hidden and no second ticket prints.
+        // its end and the hatch swapped and marked open the same way. Once completed, both flags
+        // are set so the hint arrows stay hidden and no second ticket prints.
         if (completed || SmallDoorOpen)
         {
             GoFind("").GetComponent<Animation>().End("survey_puzzle_boot_in");
@@ -483,6 +483,7 @@ public class SurveyPuzzle : Puzzle
             GameObject newHatch = Object.Instantiate(GoFind("survey_puzzle_body_hatch_panel"), GoFind("survey_puzzle_body_hatch_panel").transform.parent);
             GoFind("survey_puzzle_body_hatch_panel").SetActive(false);
             newHatch.name = "survey_puzzle_body_hatch_panel_open";
+            SmallDoorOpen = true;
         }
         if (completed)
         {

@@ -120,7 +120,7 @@ public class PuzzleTests1 : GameTest
         Assert.False(PhotoSystem.DontHaveCameraYet);
         Assert.True(Autosaved);
         Continue();
-        Assert.True(Puzzle<SurveyPuzzle>().IsCompleted);
+        Assert.True(Puzzle<SurveyPuzzle>().IsCompleted && Puzzle<SurveyPuzzle>().SmallDoorOpen);
         Assert.False(Active(Survey + "survey_puzzle_body_hatch_panel"));
         Assert.True(Active(Survey + "survey_puzzle_body_hatch_panel_open"));
         Assert.False(Active(Survey + "ticket_printer_component/ticket_obtainable"));
