@@ -415,8 +415,11 @@ public class PuzzleTests3 : GameTest
         Play.Press("interact");
         Play.Wait(0.6f);
         Assert.True(RodIs("P1 Loop"));
-
+        // The pulled cast's fish never bites: long after, a new cast waits 10 s or more for its own.
+        Play.Wait(25f);
+        float cast = Time.time;
         Cast();
+        Assert.True(Time.time - cast >= 10f);
         Play.Press("interact");
         Play.Wait(1.5f);
         Assert.True(RodIs("P1 Loop"));
