@@ -64,7 +64,7 @@ public class LineGeneratorSponge : MonoBehaviour
 
         // Four texels around the centre texel (64, 88): 10 above, 8 below, 6 left and 6 right.
         // pixelChecker needs all five to be green.
-        pixelCoordinates = new Vector2Int[] { new Vector2Int(64, 78), new Vector2Int(64, 96), new Vector2Int(58, 88), new Vector2Int(72, 88) };
+        pixelCoordinates = new Vector2Int[] { new Vector2Int(64, 78), new Vector2Int(64, 96), new Vector2Int(58, 88), new Vector2Int(70, 88) };
         // Every name passed to soundSubPlayer must be added here first, because the dictionary
         // indexer throws on an unknown key.
         eventPlayedCheck.Add("Great Negative", false);
@@ -205,6 +205,7 @@ public class LineGeneratorSponge : MonoBehaviour
 
         // Color comparison uses Unity's near-equality, so alpha must be 1 as well.
         if (middle != Color.green) {
+            Destroy(snapshot);
             return;
         }
         foreach (var coord in pixelCoordinates)
@@ -213,10 +214,12 @@ public class LineGeneratorSponge : MonoBehaviour
 
             if (pixelColor != Color.green)
             {
+                Destroy(snapshot);
                 return;
             }
 
         }
+        Destroy(snapshot);
         // This can run in the same doneChecker call as the average check. Both paths may report
         // completion.
         PuzzleManager.GetPuzzle<PhotoBoothPuzzle>().CleaningCompleted();
