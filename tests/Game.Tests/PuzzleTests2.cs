@@ -125,9 +125,14 @@ public class PuzzleTests2 : GameTest
         Assert.Same(pieces[0].transform.parent, pieces[1].transform.parent);
         Assert.True(Anim(J + "tape_roll_container").isPlaying);
 
-        // Carried past the board's corner, a piece stops at its edges.
-        Carry(pieces[3], 0, Play.Find(J + "paper_puzzle_elements").transform.TransformPoint(new Vector3(0.55f, 0, 0.35f)));
+        // Carried past the board's corner, a piece stops at its edges, while held too.
+        Play.Look(pieces[3]);
+        Play.Hold("interact");
+        Point(Play.Find(J + "paper_puzzle_elements").transform.TransformPoint(new Vector3(0.55f, 0, 0.35f)));
         Vector3 local = pieces[3].transform.parent.localPosition;
+        Assert.Equal((0.375f, 0.22f), (local.x, local.z));
+        Play.Release("interact");
+        local = pieces[3].transform.parent.localPosition;
         Assert.Equal((0.375f, 0.22f), (local.x, local.z));
         Assert.False(Puzzle<JigsawPuzzle>().IsCompleted);
         Assert.Empty(errors);
@@ -310,6 +315,13 @@ public class PuzzleTests2 : GameTest
         Dial(3);
         Dial(12);
         Assert.Equal(new[] { "Please Insert Your Card", "Dial Tone" }, Labels(Tone, "Phone Button").TakeLast(2));
+        // Hanging up in a call ends it: no dial tone or voice line follows with the receiver down.
+        Dial(0, 1, 2, 3, 4, 5, 6);
+        Play.Wait(0.4f);
+        Play.Press("free_mouse");
+        Play.Wait(7f);
+        Assert.Equal("Please Insert Your Card", Labels(Tone, "Phone Button").Last());
+        Assert.Single(Labels("event:/DIALOG/Emily Voice", "Emily Voiceline")); // the end key's call only
         Assert.Empty(errors);
     }
 
