@@ -28,11 +28,16 @@ public class FootstepManager : MonoBehaviour
     {
         
         // jumpsounds is one instance reused for every jump. Without an event reference it stays
-        // invalid, and jump clips fall through to the normal step logic.
+        // invalid, and jump and land clips fall through to the normal step logic.
         if (!_footsteps.IsNull)
         {
             jumpsounds = RuntimeManager.CreateInstance(_footsteps);
         }
+    }
+
+    private void OnDestroy()
+    {
+        jumpsounds.release();
     }
 
     private void Start()
@@ -70,7 +75,7 @@ public class FootstepManager : MonoBehaviour
         }
 
         //FootstepLand if the player is in the air
-        if (footsteps.isValid())
+        if (jumpsounds.isValid())
         {
             // A landing plays the land label, then a surface step at 0.7 volume.
             if (animationEvent.animatorClipInfo.clip.name == "basic_land_anim")

@@ -107,7 +107,8 @@ namespace CMF
     }
 
     // On the character beside its controller: each frame, the first Animator among its children (the body)
-    // gets its "walking" bool set while the controller moves the character along the ground.
+    // gets its "walking" bool set while the controller moves the character along the ground, and its
+    // "IsGrounded" bool while the character's Mover is grounded.
     public class AnimationControl : MonoBehaviour
     {
         AdvancedWalkerController controller;
@@ -119,7 +120,11 @@ namespace CMF
             animator = GetComponentInChildren<Animator>();
         }
 
-        void Update() => animator.SetBool("walking", controller.GetMovementVelocity() != Vector3.zero);
+        void Update()
+        {
+            animator.SetBool("walking", controller.GetMovementVelocity() != Vector3.zero);
+            animator.SetBool("IsGrounded", GetComponent<Mover>().IsGrounded());
+        }
 
         // Game addition. The real one sets the trigger on the head-bob Animator, which is art that is not here.
         public static void OutsideBob(string trigger) { }

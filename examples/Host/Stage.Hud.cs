@@ -138,18 +138,26 @@ namespace GameHost
             perched.TakeOffSpline = HudSpline("/SEAGULLS/seagull_takeoff_spline", new Vector3(-20, 0, 20), new Vector3(-20, 1.5f, 21), new Vector3(-19, 3, 22), new Vector3(-18, 3, 22));
             perched.LandSpline = HudSpline("/SEAGULLS/seagull_land_spline", new Vector3(-22, 3, 18), new Vector3(-21, 1.5f, 19), new Vector3(-20, 0, 20));
 
-            // Footsteps: the player's body animator walks while the player moves and calls PlayFootstep; the ground
-            // below carries a surface tag.
+            // Footsteps: the player's body animator walks while the player moves, jumps and lands, and calls
+            // PlayFootstep; the ground below carries a surface tag.
             Animator body = Build.Add<Animator>("/PLAYER/player_body");
             body.AddState("idle", 1f, true);
             AnimationClip walk = body.AddState("walk", 1f, true);
             foreach (float t in new[] { 0.25f, 0.75f }) walk.AddEvent(new AnimationEvent { time = t, functionName = "PlayFootstep" });
+            foreach (string state in new[] { "basic_jump_anim", "basic_land_anim" })
+                body.AddState(state, 0.2f).AddEvent(new AnimationEvent { time = 0, functionName = "PlayFootstep" });
+            body.AddTransition("", "basic_jump_anim", boolName: "IsGrounded", boolValue: false);
+            body.AddTransition("basic_jump_anim", "basic_land_anim", boolName: "IsGrounded");
+            body.AddTransition("basic_land_anim", "idle");
             body.AddTransition("idle", "walk", boolName: "walking");
             body.AddTransition("walk", "idle", boolName: "walking", boolValue: false);
             Build.Add<CMF.AnimationControl>("/PLAYER");
+            // The event reference is in place before the manager's Awake, as a scene's serialized value is.
+            GameObject bodyObject = Build.Make("/PLAYER/player_body").Off();
             FootstepManager steps = Build.Add<FootstepManager>("/PLAYER/player_body");
             steps.validTags = new[] { "Grass", "Wood", "Metal", "Sand" };
             SetField(steps, "_footsteps", new EventReference { Path = "event:/SOUND FX/Footsteps" });
+            bodyObject.SetActive(true);
             foreach (var (ground, tag, x, z) in new[] { ("landing_pier", "Wood", 0, 0), ("kishvar_beach", "Sand", 100, 40) })
             {
                 GameObject patch = Build.Box("/GROUND/" + ground, 1f).gameObject.At(x, -0.55f, z);

@@ -350,6 +350,12 @@ public class HudTests : GameTest
         before = Started("event:/SOUND FX/Footsteps");
         Play.Wait(1);
         Assert.Equal(before, Started("event:/SOUND FX/Footsteps"));
+        // A jump plays its label and the landing its own, also once the jump's step has ended.
+        FMODUnity.RuntimeManager.SetEventLength("event:/SOUND FX/Footsteps", 0.2f);
+        Play.Press("jump");
+        Play.Wait(1);
+        var labels = FMODUnity.RuntimeManager.Started.Where(r => r.Path == "event:/SOUND FX/Footsteps").Skip(before).Select(s => s.Labels["Footsteps"]);
+        Assert.Equal(new[] { "FootstepJump", "Default", "FootstepLand", "Default" }, labels);
         NoErrors();
     }
 
