@@ -88,7 +88,12 @@ public static class Tutorial
         // specialHint both detects a special hint and plays its display.
         if (!specialHint(hint))
         {
-            if (InputManager.GetInputAction(hint).controls.Count < 1 || InputManager.GetInputAction(hint).controls[0] == null) return;
+            // A hint whose input has no bound control is not shown, and does not block later ones.
+            if (InputManager.GetInputAction(hint).controls.Count < 1 || InputManager.GetInputAction(hint).controls[0] == null)
+            {
+                currentHint = "";
+                return;
+            }
 
             Helpers.PlayForward(hintParent.GetComponent<Animation>());
             UpdateTexts();

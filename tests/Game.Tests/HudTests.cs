@@ -99,6 +99,18 @@ public class HudTests : GameTest
     public void B11_FirstPickupShowsTheInventoryHintWithItsKeyAndTheHintBarShowsKeys()
     {
         NewGame();
+        // With crouch's key cleared in the settings, its hint has no key to show and blocks no later one.
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "buttons/settings_button");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "settings/buttons/controls");
+        Play.Click(Stage.Content + "controls/crouch/button_1");
+        Play.Key(Key.Delete);
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Walk("/TRIGGERS/crouch_hint_zone", true);
+        Stand(Vector3.zero);
         Play.Interact("/OBTAINABLES/beach_tower_key");
         Play.Wait(0.4f);
         Assert.True(Shown(AnyKey + "keys_text"));
