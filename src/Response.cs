@@ -39,7 +39,7 @@ public abstract class Response : MonoBehaviour {
         obj.AddComponent<AudioResponse>();
       }
 
-      if (obj.GetComponent<FMODUnity.StudioEventEmitter>() && obj.GetComponents<FMODUnity.StudioEventEmitter>().Length == 1) {
+      if (obj.GetComponent<FMODUnity.StudioEventEmitter>() && obj.GetComponents<FMODUnity.StudioEventEmitter>().Length == 1 && !obj.GetComponent<FmodPulseResponse>()) {
         obj.AddComponent<FmodPulseResponse>();
       }
 

@@ -136,7 +136,7 @@ namespace GameHost
 
         /// <summary>
         /// Around the player's start, 2 m from the eyes, the things B2-B9 are played on: triggers
-        /// with each kind of response, an item lock, a drag lever, obtainables and an inspectable;
+        /// with each kind of response (two on the bell), an item lock, a drag lever, obtainables and an inspectable;
         /// a close-up desk with two neighbour views far off; the walk-in zones.
         /// </summary>
         static void World()
@@ -150,6 +150,7 @@ namespace GameHost
             Slot(MainBox + "radio_slot", Spot(2), false, MainBox + "radio");
             Build.Add<StudioEventEmitter>(MainBox + "bell").EventReference = RuntimeManager.PathToEventReference("event:/SANDBOX/bell");
             Slot(MainBox + "bell_slot", Spot(3), false, MainBox + "bell");
+            Slot(MainBox + "bell_rope_slot", Spot(13), false, MainBox + "bell");
             Build.Clip(MainBox + "lock", "lock_open", 0.5f);
             InteractTrigger lockSlot = Slot(MainBox + "lock_slot", Spot(5), false, MainBox + "lock");
             lockSlot.Item = "old_key";

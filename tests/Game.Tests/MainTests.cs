@@ -85,6 +85,9 @@ public class MainTests : GameTest
         Play.Press("interact");
         Assert.Equal(bells + 1, Started("event:/SANDBOX/bell"));
         Assert.True(bellDot.IsPlaying("slot_indicator_hand_click"));
+        // A second trigger on the same bell rings it once too.
+        Play.Interact(Box + "bell_rope_slot");
+        Assert.Equal(bells + 2, Started("event:/SANDBOX/bell"));
 
         int calls = 0;
         Get<InteractTrigger>(Box + "proxy_slot").AddSimpleResponse(() => calls++, () => calls--);
