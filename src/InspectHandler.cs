@@ -180,8 +180,8 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
             }
 
             // Another object took over, or the slot was cleared. FadeBack clears isActive, so this
-            // runs once.
-            if (activeFadeGO != gameObject)
+            // runs once, and not after a zoom out has faded back this frame.
+            if (isActive && activeFadeGO != gameObject)
             {
                 FadeBack();
             }
@@ -365,14 +365,17 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
 
         if (fadeIn)
         {
-            // Recomputed every frame so the target follows camera movement during the fade.
+            // Recomputed every frame so the target follows camera movement during the fade. The
+            // rotation is kept, as a drag during the fade turns the target (OnBeginDrag, OnDrag).
+            Quaternion targetRotation = endTransform.Rotation;
             ForceResetTarget();
+            endTransform.Rotation = targetRotation;
             transform.LerpTowards(fadeStartTransform, endTransform, t);
         }
         else
         {
             transform.LerpTowards(fadeStartTransform, originalTransform, t, true);
-            if (fadeDuration - elapsedTime < 0.15f)
+            if (!inPlace && fadeDuration - elapsedTime < 0.15f)
             {
                 InspectAudio.PutDown(AudioName);
                 inPlace = true;
@@ -640,6 +643,11 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
             activeFadeGO = gameObject;
             isActive = true;
             StartFade();
+            // StartFade faded back a pickup out of range.
+            if (!isActive)
+            {
+                return;
+            }
 
             if (!ScreenManager.IsActive("inspect_handler") && iAmMaster)
             {
