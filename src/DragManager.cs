@@ -106,6 +106,8 @@ public static class DragManager {
     }
 
     private static void dragComplete(bool up) {
+		// A drag with no callback (ActLikeDraggingSomething) lasts until interact is released.
+		if(currentlyDragging.Callback == null) return;
 		currentlyDragging.Callback(up);
         stopDragging();
 	}

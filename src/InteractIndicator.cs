@@ -277,9 +277,9 @@ public static class InteractIndicator
                 // applies after release.
                 if (slot != CurrentInteractSlot || customReleaseAnimPlayed)
                 {
-                    // If the collider is inactive, the indicator is removed at once without the
-                    // fade-out.
-                    if (slot.NewVisibility == Visibility.Far && !slot.ColliderGameObject.activeInHierarchy)
+                    // If the collider is inactive or destroyed, the indicator is removed at once
+                    // without the fade-out.
+                    if (slot.NewVisibility == Visibility.Far && (slot.ColliderGameObject == null || !slot.ColliderGameObject.activeInHierarchy))
                     {
                         Object.Destroy(slot.CurrentIndicator);
                     }
@@ -310,7 +310,7 @@ public static class InteractIndicator
                 }
             }
 
-            if (slot.CurrentVisibility != Visibility.Far || slot.Destroying)
+            if ((slot.CurrentVisibility != Visibility.Far || slot.Destroying) && slot.ColliderGameObject != null)
             {
                 slot.CurrentIndicator.transform.position =
                     QHelpers.MainCamera.GetComponent<Camera>().WorldToScreenPoint(slot.IndicatorTransform.position);
@@ -478,7 +478,7 @@ public static class InteractIndicator
         foreach (var slot in slots)
         {
             if (slot.CurrentVisibility != Visibility.Far || slot.Destroying || slot.CustomRange ||
-                distanceFromPlayer(slot) < 5 * Config.Constants.InteractDotRange)
+                slot.ColliderGameObject != null && distanceFromPlayer(slot) < 5 * Config.Constants.InteractDotRange)
             {
                 closeSlots.Add(slot);
             }
@@ -510,7 +510,7 @@ public static class InteractIndicator
 
     private static void log(Slot slot, string message)
     {
-        if (slot.ColliderGameObject.name == DEBUG_SLOT)
+        if (slot.ColliderGameObject != null && slot.ColliderGameObject.name == DEBUG_SLOT)
         {
             Log.Verbose(message);
         }

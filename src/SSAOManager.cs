@@ -55,7 +55,7 @@ public static class SSAOManager
         }
         else if (distance <= 0.05f)
         {
-            value /= 0.5f;
+            value /= 1.5f;
         }
         setIntensity(value);
     }
