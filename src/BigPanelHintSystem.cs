@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class BigPanelHintSystem : MonoBehaviour
 {
-	public bool Active => activeSystem == this;
+	public bool Active => active && activeSystem == this;
 	public List<InterfaceInputHint> InputHints;
 
 	public static bool active;
@@ -30,9 +30,8 @@ public class BigPanelHintSystem : MonoBehaviour
 		if (Raycaster.DragRaycast(out RaycastHit hit))
 		{
 			BigPanelHintSystem panel = hit.transform.GetComponent<BigPanelHintSystem>();
-			// Moving straight from one panel to another keeps the first panel's hints, since
-			// active is already true.
-			if (panel && !active)
+			// Moving straight from one panel to another shows the new panel's hints.
+			if (panel && (!active || panel != activeSystem))
 			{
 				InterfaceHints.SetUI(active = true, panel.InputHints, false, false);
 				activeSystem = panel;

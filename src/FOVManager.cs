@@ -42,6 +42,8 @@ public static class FOVManager
         // 0.5 give 35. Passing 1 ends the zoom.
         targetFov = settingsFov * multiplier;
         zoomed = multiplier != 1;
+        // A running kick fade would overwrite the zoom.
+        AnimController.StopAnim(fovAnimId);
         updateFov(targetFov);
     }
 

@@ -113,11 +113,12 @@ public static class InteractionManager
             MouseNotOver();
         }
         
+        // Every binding of a newly hovered object gets true once; none gets it again while
+        // hovering.
+        bool entering = currentMouseOver == null;
         foreach (var binding in mouseOverBindings)
         {
-            // This avoids repeated true calls while hovering. With several bindings for one
-            // object, only the last gets the later false.
-            if (binding.Trigger == obj && currentMouseOver != binding)
+            if (binding.Trigger == obj && entering)
             {
                 binding.Callback(true);
                 currentMouseOver = binding;
@@ -129,7 +130,9 @@ public static class InteractionManager
     {
         if (currentMouseOver != null)
         {
-            currentMouseOver.Callback(false);
+            // Every binding of the hovered object gets false.
+            foreach (var binding in mouseOverBindings.Where(b => b.Trigger == currentMouseOver.Trigger).ToList())
+                binding.Callback(false);
             currentMouseOver = null;
         }
     }

@@ -177,7 +177,7 @@ public static class InventoryGUI {
     for(int i = 0; i < MAX_SLOT_NUM; i++) {
       foreach(string thing in validItems) {
         slots[i][thing].SetActive(
-          hasObjectInSlot(i + DEVitemOffset) &&
+          hasObjectInSlot(i) &&
           Inventory.ItemInSlot(i + DEVitemOffset) == thing
         );
         // Displayed items start with their first child's collider off. click() turns it on for
@@ -246,7 +246,7 @@ public static class InventoryGUI {
       currentObject.GetComponent<InspectHandler>().ForceResetTarget();
     });
 
-    lastInspectingSlot = slot;
+    lastInspectingSlot = slot + DEVitemOffset;
 
     equipButton.SetActive(true);
 
@@ -283,12 +283,13 @@ public static class InventoryGUI {
   }
 
   private static GameObject objectInSlot(int slot) {
-    // Indexes the inventory list directly, so the slot must be below Inventory.ItemCount.
-    return slots[slot][Inventory.ItemInSlot(slot)];
+    // The slot shows the item at its index plus the developer offset, which must be below
+    // Inventory.ItemCount.
+    return slots[slot][Inventory.ItemInSlot(slot + DEVitemOffset)];
   }
 
   private static bool hasObjectInSlot(int slot) {
-    return Inventory.HasItemInSlot(slot);
+    return Inventory.HasItemInSlot(slot + DEVitemOffset);
   }
 
   private static string itemDisplayName(string item) {

@@ -494,8 +494,12 @@ public static class ProgressHints
 
             updateCurrentProgressHint();
 
+            // With no current step, no slot is left showing an earlier step's hints.
             if (currentProgressHint == null)
+            {
+                hintObjects.ForEach(hintObject => hintObject.SetActive(false));
                 return;
+            }
 
             // Slots below HintsAsked are shown already revealed, with their animation jumped to
             // its end. The slot at HintsAsked is shown unrevealed only if another hint exists, and
@@ -608,9 +612,10 @@ public static class ProgressHints
         foreach (var hint in hints)
         {
             // Three entries share the key "coin_any_forget", so TryAdd keeps the count of the
-            // first of them in list order and skips the rest instead of throwing on the duplicate
-            // key.
-            dto.AskedHints.TryAdd(hint.HintKey, hint.HintsAsked);
+            // first of them in list order instead of throwing on the duplicate key, unless a later
+            // one is the step the panel last showed, whose count is kept.
+            if (!dto.AskedHints.TryAdd(hint.HintKey, hint.HintsAsked) && hint == currentProgressHint)
+                dto.AskedHints[hint.HintKey] = hint.HintsAsked;
         }
 
         return dto;
@@ -632,7 +637,7 @@ public static class ProgressHints
             return;
 
         // Entries that share a key all receive the same saved count, so after loading, every coin
-        // hint resumes at the count of the first coin entry.
+        // hint resumes at the count saved for the key.
         foreach (var hint in hints)
         {
             if (dto.AskedHints.ContainsKey(hint.HintKey))

@@ -33,6 +33,10 @@ public class SeagullFlyawayCollider : MonoBehaviour
         public EventInstance Sound;
         public bool IsScared;
         public Animator Animator;
+        /// <summary>
+        /// The pending hide and scare timeouts, cancelled by a reset.
+        /// </summary>
+        public List<int> Timeouts = new List<int>();
     }
 
     /// <summary>
@@ -81,10 +85,11 @@ public class SeagullFlyawayCollider : MonoBehaviour
         {
             // The hit object is hidden duration seconds after every hit, even one on an already
             // scared gull.
-            Timeout.SetTimeout(duration, () => { collider.gameObject.SetActive(false); });
+            int hide = Timeout.SetTimeout(duration, () => { collider.gameObject.SetActive(false); });
             var animator = collider.GetComponent<Animator>();
             // The collider's object must carry the Animator the gull was registered with.
             var currentSeagull = seagulls.FirstOrDefault(s => s.Animator == animator);
+            currentSeagull.Timeouts.Add(hide);
             if (!currentSeagull.IsScared)
             {
                 animator.ResetTrigger("SCARE");
@@ -92,7 +97,7 @@ public class SeagullFlyawayCollider : MonoBehaviour
                 currentSeagull.Sound = SoundManager.Pos(SoundManager.Play(_seagullEvent), collider.gameObject);
                 // Movement starts 0.3 s after the scare trigger, letting the animation begin
                 // first.
-                Timeout.SetTimeout(0.3f, () => { currentSeagull.IsScared = true; });
+                currentSeagull.Timeouts.Add(Timeout.SetTimeout(0.3f, () => { currentSeagull.IsScared = true; }));
             }
         }
     }
@@ -145,6 +150,8 @@ public class SeagullFlyawayCollider : MonoBehaviour
 
     void resetScare(Seagull seagull)
     {
+        seagull.Timeouts.ForEach(Timeout.CancelTimeout);
+        seagull.Timeouts.Clear();
         seagull.IsScared = false;
         var animator = seagull.Animator;
         animator.gameObject.SetActive(true);

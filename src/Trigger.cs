@@ -286,6 +286,7 @@ public abstract class Trigger : MonoBehaviour {
   }
 
   private void loadValue() {
+    if (DevOff) { return; }
     if (EditorOn) {
       loadTriggered();
       return;
@@ -326,7 +327,7 @@ public abstract class Trigger : MonoBehaviour {
     if (fired && !Repeatable) {
       return true;
     }
-    if (!Interruptable && TriggerInProgress()) {
+    if (!Interruptable && !DevOff && TriggerInProgress()) {
       return true;
     }
     if (DevOff) {
