@@ -99,6 +99,18 @@ public class HudTests : GameTest
     public void B11_FirstPickupShowsTheInventoryHintWithItsKeyAndTheHintBarShowsKeys()
     {
         NewGame();
+        // With crouch's key cleared in the settings, its hint has no key to show and blocks no later one.
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "buttons/settings_button");
+        Play.Wait(0.4f);
+        Play.Click(Stage.EscMenu + "settings/buttons/controls");
+        Play.Click(Stage.Content + "controls/crouch/button_1");
+        Play.Key(Key.Delete);
+        Play.Press("escmenu");
+        Play.Wait(0.4f);
+        Play.Walk("/TRIGGERS/crouch_hint_zone", true);
+        Stand(Vector3.zero);
         Play.Interact("/OBTAINABLES/beach_tower_key");
         Play.Wait(0.4f);
         Assert.True(Shown(AnyKey + "keys_text"));
@@ -350,6 +362,12 @@ public class HudTests : GameTest
         before = Started("event:/SOUND FX/Footsteps");
         Play.Wait(1);
         Assert.Equal(before, Started("event:/SOUND FX/Footsteps"));
+        // A jump plays its label and the landing its own, also once the jump's step has ended.
+        FMODUnity.RuntimeManager.SetEventLength("event:/SOUND FX/Footsteps", 0.2f);
+        Play.Press("jump");
+        Play.Wait(1);
+        var labels = FMODUnity.RuntimeManager.Started.Where(r => r.Path == "event:/SOUND FX/Footsteps").Skip(before).Select(s => s.Labels["Footsteps"]);
+        Assert.Equal(new[] { "FootstepJump", "Default", "FootstepLand", "Default" }, labels);
         NoErrors();
     }
 
