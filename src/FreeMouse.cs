@@ -35,9 +35,6 @@ public static class FreeMouse {
 
     if(freeMouse && !RotationOverridden && !ScreenManager.SomethingActive) {
       FreeMouseRotation.Update();
-    } else {
-      // The cursor no longer turns the view, so an edge it rested on lets go.
-      FreeMouseRotation.ReleaseEdges();
     }
   }
 

@@ -54,18 +54,6 @@ public static class FreeMouseRotation {
     lastActiveSides = active;
   }
 
-  /// <summary>
-  /// Reverses the border animation of every edge active in the last Update.
-  /// </summary>
-  public static void ReleaseEdges() {
-    for(int i = 0; lastActiveSides != null && i < 4; i++) {
-      if(lastActiveSides[i]) {
-        Helpers.PlayReverse(GOCache.Find("/CANVAS/mouse_only_borders/" + side(i)).GetComponent<Animation>());
-        lastActiveSides[i] = false;
-      }
-    }
-  }
-
   private static void rotate(float x, float y) {
 
     Transform t = QHelpers.CameraControllerTransform;
