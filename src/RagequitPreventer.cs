@@ -24,7 +24,7 @@ public class RagequitPreventer
         {
             ScreenManager.RequestForeground("escmenu");
             // A cancel takes the permission back, so a later quit request asks again.
-            ConfirmationDialog.Confirm(ConfirmationType.altf4, new(AllowedQuit), () => QuitPermitted = false);
+            ConfirmationDialog.Confirm(ConfirmationType.altf4, AllowedQuit, () => QuitPermitted = false);
             // Set before cancelling, so a second quit request while the dialog is open goes
             // through without asking again.
             QuitPermitted = true;

@@ -65,7 +65,7 @@ public static class ScreenManager
 
         if (InputManager.HasInputAction(name))
         {
-            InputManager.SubscribePress(name, new(() => consumerKeyPress(name)));
+            InputManager.SubscribePress(name, () => consumerKeyPress(name));
         }
     }
 

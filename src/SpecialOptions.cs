@@ -51,9 +51,9 @@ public static class SpecialOptions
     /// </summary>
     public static void AntiAliasing(Quality value)
     {
-        ((PostProcessLayer)QHelpers.MainCamera.GetComponent<PostProcessLayer>()).antialiasingMode =
+        QHelpers.MainCamera.GetComponent<PostProcessLayer>().antialiasingMode =
             value == Quality.Off ? PostProcessLayer.Antialiasing.None : PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing;
-        ((PostProcessLayer)QHelpers.MainCamera.GetComponent<PostProcessLayer>()).subpixelMorphologicalAntialiasing.quality =
+        QHelpers.MainCamera.GetComponent<PostProcessLayer>().subpixelMorphologicalAntialiasing.quality =
             value switch { Quality.Low => SubpixelMorphologicalAntialiasing.Quality.Low, Quality.Medium => SubpixelMorphologicalAntialiasing.Quality.Medium, Quality.High => SubpixelMorphologicalAntialiasing.Quality.High, _ => SubpixelMorphologicalAntialiasing.Quality.High };
     }
 
