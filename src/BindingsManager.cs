@@ -146,16 +146,14 @@ public class BindingsManager {
             {"strafe_right", 8}
         };
 
-        var mapping = wasdMapping;
-
-        if (!mapping.ContainsKey(evt))
+        if (!wasdMapping.ContainsKey(evt))
             return;
 
         ButtonKeybind key = currentKeybinds[evt][button];
         string path = key.InputAction.bindings[key.BindingNum].effectivePath;
         // An empty path from a cleared binding is copied too, which clears the matching move
         // binding.
-        int bindingId = mapping[evt] + button;
+        int bindingId = wasdMapping[evt] + button;
 
         // get 2d action
         var inputAction = InputManager.GetInputAction("move");

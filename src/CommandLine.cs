@@ -44,9 +44,7 @@ public static class CommandLine
 			return;
 		}
 
-		object[] args;
-		object[] temp = terms.Skip(1).ToArray();
-		args = temp;
+		object[] args = terms.Skip(1).ToArray();
 
 		// The argument count must match exactly. Overloads are not possible: GetMethod by name
 		// throws AmbiguousMatchException for them.
