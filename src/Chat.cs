@@ -33,14 +33,14 @@ public static class Chat
 
 		void print()
 		{
-			string res = "";
+			string text = "";
 			// The whole text is rebuilt on every append, and every line ends with a newline.
-			foreach (string s in content)
+			foreach (string line in content)
 			{
-				res += s + "\n";
+				text += line + "\n";
 			}
 
-			TextArea.text = res;
+			TextArea.text = text;
 		}
 	}
 

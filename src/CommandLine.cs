@@ -194,9 +194,9 @@ public static class CommandLine
 
 	static void raycast()
 	{
-		if (Raycaster.InteractRay(out RaycastHit a))
+		if (Raycaster.InteractRay(out RaycastHit hit))
 		{
-			Chat.Log(Helpers.FullPath(a.transform.gameObject));
+			Chat.Log(Helpers.FullPath(hit.transform.gameObject));
 		}
 		else Chat.Log("Raycast hit nothing");
 	}
@@ -214,9 +214,9 @@ public static class CommandLine
 
 	static void raycastall()
 	{
-		if (Physics.Raycast(Raycaster.PlayerRay(), out RaycastHit a))
+		if (Physics.Raycast(Raycaster.PlayerRay(), out RaycastHit hit))
 		{
-			Chat.Log(Helpers.FullPath(a.transform.gameObject));
+			Chat.Log(Helpers.FullPath(hit.transform.gameObject));
 		}
 		else Chat.Log("Raycast hit nothing");
 	}
