@@ -178,8 +178,8 @@ public class BindingsManager {
         if (newEffectivePath == "")
             return;
 
-        foreach (List<ButtonKeybind> k in currentKeybinds.Values) {
-            foreach (ButtonKeybind key in k) {
+        foreach (List<ButtonKeybind> keybinds in currentKeybinds.Values) {
+            foreach (ButtonKeybind key in keybinds) {
                 // Found ones with identical paths but a different action bound
                 if (key.InputAction.bindings[key.BindingNum].effectivePath == newEffectivePath && key.InputAction != action) {
                     // Ask for confirmation

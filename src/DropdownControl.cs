@@ -17,7 +17,7 @@ public class DropdownControl : UIControl, IPointerUpHandler, IDeselectHandler {
     }
 
     //opens dropdown, closes through clicking away, or selecting something
-    void valueChanged(int a) {
+    void valueChanged(int value) {
         SoundManager.Play("event:/SOUND FX/Buttons/Extra UI Buttons", "Button Type", "Dropdown Select");
     }
 

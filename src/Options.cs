@@ -692,8 +692,8 @@ public class Options
 		// Each reset is saved and its callback runs, as in Update; held as one bulk change, so the
 		// resets don't mark the overall quality custom.
 		multiApplying = true;
-		foreach (var mod in settingsByTab[tab])
-			mod.Reset();
+		foreach (var setting in settingsByTab[tab])
+			setting.Reset();
 		multiApplying = false;
 	}
 	void updateTexts()

@@ -101,14 +101,14 @@ public class ResolutionManager
     /// </summary>
     public void ResetToSystemDefault()
     {
-        foreach (var (aspRatio,k) in availableResolutions.Values.WithIndex())
+        foreach (var (resolutions, ratioIndex) in availableResolutions.Values.WithIndex())
         {
-            foreach (var (resolution, i) in aspRatio.WithIndex())
+            foreach (var (resolution, i) in resolutions.WithIndex())
             {
                 if (resolution[0] == Display.main.systemWidth && resolution[1] == Display.main.systemHeight)
                 {
                     currentResolution = DefaultResolutionIndex = i;
-                    currentAspRatio = GetAspRatios()[DefaultAspectRatioIndex = k];
+                    currentAspRatio = GetAspRatios()[DefaultAspectRatioIndex = ratioIndex];
                     return;
                 }
             }

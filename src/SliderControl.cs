@@ -11,7 +11,7 @@ public class SliderControl : UIControl, IPointerDownHandler {
     }
 
     //changed
-    void valueChanged(float a) {
+    void valueChanged(float value) {
         //cooldown
         if (Time.time - sliderTickCooldown < 0.06f) {
             return;
