@@ -162,54 +162,54 @@ public class SaveLoadMenu
 
     private GameObject initPrefab(int slot, SavedGameMetadata savedGame)
     {
-        GameObject gameObjectNew = GameObject.Instantiate(slotPrefab, slotPrefab.transform.parent);
-        gameObjectNew.transform.SetAsFirstSibling();
-        gameObjectNew.transform.Find("save_image").GetComponent<Image>().sprite = savedGame.Printscreen;
+        GameObject slotObject = GameObject.Instantiate(slotPrefab, slotPrefab.transform.parent);
+        slotObject.transform.SetAsFirstSibling();
+        slotObject.transform.Find("save_image").GetComponent<Image>().sprite = savedGame.Printscreen;
         // The name input forwards clicks as well, so clicking the text selects the slot and counts
         // toward a double click.
-        gameObjectNew.transform.Find("save_slot_click_collider").GetComponent<ButtonEventProxy>().PointerClick += () =>
+        slotObject.transform.Find("save_slot_click_collider").GetComponent<ButtonEventProxy>().PointerClick += () =>
         {
             prefabClicked(slot);
         }; ;
-        gameObjectNew.transform.Find("name_input").GetComponent<ButtonEventProxy>().PointerClick += () =>
+        slotObject.transform.Find("name_input").GetComponent<ButtonEventProxy>().PointerClick += () =>
         {
             prefabClicked(slot);
         }; ;
 
-        gameObjectNew.transform.Find("name_input").GetComponent<TMP_InputField>().text = savedGame.Name;
+        slotObject.transform.Find("name_input").GetComponent<TMP_InputField>().text = savedGame.Name;
         // In save mode the input replaces name_text only while this slot is selected.
-        gameObjectNew.transform.Find("name_input").gameObject.SetActive(false);
-        gameObjectNew.transform.Find("name_text").GetComponent<TMP_Text>().text = savedGame.Name;
-        gameObjectNew.transform.Find("zone_text").GetComponent<TMP_Text>().text = Texts.Get($"zones.{savedGame.Zone}");
-        gameObjectNew.transform.Find("date_text").GetComponent<TMP_Text>().text = savedGame.Time.ToString("dd/MM/yyyy");
-        gameObjectNew.transform.Find("time_text").GetComponent<TMP_Text>().text = savedGame.Time.ToString("HH:mm");
-        gameObjectNew.SetActive(true);
-        return gameObjectNew;
+        slotObject.transform.Find("name_input").gameObject.SetActive(false);
+        slotObject.transform.Find("name_text").GetComponent<TMP_Text>().text = savedGame.Name;
+        slotObject.transform.Find("zone_text").GetComponent<TMP_Text>().text = Texts.Get($"zones.{savedGame.Zone}");
+        slotObject.transform.Find("date_text").GetComponent<TMP_Text>().text = savedGame.Time.ToString("dd/MM/yyyy");
+        slotObject.transform.Find("time_text").GetComponent<TMP_Text>().text = savedGame.Time.ToString("HH:mm");
+        slotObject.SetActive(true);
+        return slotObject;
     }
 
     private GameObject initEmptyPrefab()
     {
-        GameObject gameObjectNew = GameObject.Instantiate(slotPrefab, slotPrefab.transform.parent);
-        gameObjectNew.transform.SetAsFirstSibling();
-        gameObjectNew.transform.Find("save_image").gameObject.SetActive(false);
-        gameObjectNew.transform.Find("save_slot_click_collider").GetComponent<ButtonEventProxy>().PointerClick += () =>
+        GameObject slotObject = GameObject.Instantiate(slotPrefab, slotPrefab.transform.parent);
+        slotObject.transform.SetAsFirstSibling();
+        slotObject.transform.Find("save_image").gameObject.SetActive(false);
+        slotObject.transform.Find("save_slot_click_collider").GetComponent<ButtonEventProxy>().PointerClick += () =>
         {
             prefabClicked(-1);
         }; ;
-        gameObjectNew.transform.Find("name_input").GetComponent<ButtonEventProxy>().PointerClick += () =>
+        slotObject.transform.Find("name_input").GetComponent<ButtonEventProxy>().PointerClick += () =>
         {
             prefabClicked(-1);
         };
 
-        saveTypeInput = gameObjectNew.transform.Find("name_input").GetComponent<TMP_InputField>();
+        saveTypeInput = slotObject.transform.Find("name_input").GetComponent<TMP_InputField>();
         // A synthetic click puts the field into edit mode so typing starts at once.
         saveTypeInput.OnPointerClick(new PointerEventData(EventSystem.current));
-        gameObjectNew.transform.Find("name_text").gameObject.SetActive(false);
-        gameObjectNew.transform.Find("zone_text").gameObject.SetActive(false);
-        gameObjectNew.transform.Find("date_text").gameObject.SetActive(false);
-        gameObjectNew.transform.Find("time_text").gameObject.SetActive(false);
-        gameObjectNew.SetActive(true);
-        return gameObjectNew;
+        slotObject.transform.Find("name_text").gameObject.SetActive(false);
+        slotObject.transform.Find("zone_text").gameObject.SetActive(false);
+        slotObject.transform.Find("date_text").gameObject.SetActive(false);
+        slotObject.transform.Find("time_text").gameObject.SetActive(false);
+        slotObject.SetActive(true);
+        return slotObject;
     }
 
     private void setButtonInteractable()
