@@ -25,6 +25,6 @@ public class TooltipResizer : MonoBehaviour
         int textLength = ttText.text.Length;
         // The layout element, and so wrapping, is enabled only when the title or text exceeds
         // WrapLimit characters. Text must be set before enabling, as Show does.
-        layoutElement.enabled = (titleLength > WrapLimit || textLength > WrapLimit) ? true : false;
+        layoutElement.enabled = titleLength > WrapLimit || textLength > WrapLimit;
     }
 } 
