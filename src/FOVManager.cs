@@ -18,7 +18,7 @@ public static class FOVManager
 
     public static void SettingsFov(int value)
     {
-        settingsFov = (float) value;
+        settingsFov = value;
         targetFov = settingsFov;
         // Settings changes apply at once, with no fade.
         Fov = targetFov;
