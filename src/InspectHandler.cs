@@ -531,8 +531,7 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
             var mousePos = new Vector3(eventData.position.x, eventData.position.y, currentDragDistance);
             // The object moves on a sphere at the distance stored at drag start. dragOffset keeps
             // the grabbed point under the cursor.
-            var targetPos = mainCameraTransform.GetComponent<Camera>().ScreenToWorldPoint(mousePos) + dragOffset;
-            transform.position = targetPos;
+            transform.position = mainCameraTransform.GetComponent<Camera>().ScreenToWorldPoint(mousePos) + dragOffset;
         }
         else if(InputManager.IsKeyDown("interact") &&
                 activeFadeGO == gameObject && !ClickDragable)
@@ -570,8 +569,7 @@ public class InspectHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
             InspectHandlerParameters.RotationSpeed(weight) != 0f && !InputManager.IsKeyDown("zoom"))
         {
             // The last pointer delta over frame time gives pixels per second for the inertia.
-            Vector3 throwVelocity = eventData.delta / Time.deltaTime;
-            inertiaVelocity = throwVelocity;
+            inertiaVelocity = eventData.delta / Time.deltaTime;
             inertiaTimer = 0f;
             isInertia = true;
         }

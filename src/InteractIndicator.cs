@@ -97,9 +97,8 @@ public static class InteractIndicator
         /// </summary>
         public IndicatorAnimation(string Name, bool Reverse = false)
         {
-            var (name, reverse) = ("slot_indicator_" + Name, Reverse);
-            this.Name = name;
-            this.Reverse = reverse;
+            this.Name = "slot_indicator_" + Name;
+            this.Reverse = Reverse;
         }
     }
     #endregion

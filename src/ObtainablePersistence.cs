@@ -31,11 +31,10 @@ public static class ObtainablePersistence
     public static ObtainablePersistenceDTO SaveGame()
     {
         // The DTO holds the same list, not a copy.
-        var dto = new ObtainablePersistenceDTO()
+        return new ObtainablePersistenceDTO()
         {
             Obtained = obtained
         };
-        return dto;
     }
 
     public static void LoadGame(ObtainablePersistenceDTO dto)
