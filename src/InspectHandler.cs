@@ -821,13 +821,13 @@ public static class TransformExtensions
     {
         // The exponential curve is used only when scale changes. Otherwise the caller's eased t is
         // used as is.
-        float _t = reverse
+        float exponentialT = reverse
             ? VisualConfig.X.ReverseExponentialCurve.Evaluate(t)
             : VisualConfig.X.ExponentialCurve.Evaluate(t);
         
         if (start.Scale != target.Scale)
         {
-            t = _t;
+            t = exponentialT;
         }
 
         self.localPosition = Vector3.Lerp(start.Position, target.Position, t);
