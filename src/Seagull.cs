@@ -112,8 +112,8 @@ public class Seagull : MonoBehaviour
             splineAnimate.ElapsedTime = 0;
 
         } else if (status == Status.Cruising
-                    && splineAnimate.NormalizedTime > usefulSplineRatio3(CruiseSpline)
-                    && splineAnimate.NormalizedTime < usefulSplineRatio3(CruiseSpline) + 0.05f
+                    && splineAnimate.NormalizedTime > usefulClosedSplineRatio(CruiseSpline)
+                    && splineAnimate.NormalizedTime < usefulClosedSplineRatio(CruiseSpline) + 0.05f
                     && distanceToPlayer > ScareDistance) {
             // The window opens where knot count-2 of the cruise loop sits, which is the land
             // spline's first knot, and lasts 5% of the loop. While the player stays near the
@@ -204,7 +204,7 @@ public class Seagull : MonoBehaviour
                 / spline.Spline.GetLength();
     }
 
-    float usefulSplineRatio3(SplineContainer spline)
+    float usefulClosedSplineRatio(SplineContainer spline)
     {
         // With Closed set, curve count-1 is the closing curve, so this is the fraction at knot
         // count-2.
