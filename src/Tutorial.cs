@@ -158,7 +158,7 @@ public static class Tutorial
             parent.transform.Find("mouse_look/keys_text").GetComponent<TMP_Text>().text = Texts.Get("tutorial.look_around");
 
             // Maps input action names to the key objects under wasd_keys.
-            Dictionary<string, string> Keys = new()
+            Dictionary<string, string> keyObjects = new()
             {
                 { "forward", "w" },
                 { "backward", "s" },
@@ -166,9 +166,9 @@ public static class Tutorial
                 { "right", "d" },
             };
 
-            foreach (var key in Keys.Keys)
+            foreach (var key in keyObjects.Keys)
             {
-                var obj = parent.transform.Find("wasd_keys/" + Keys[key]).gameObject;
+                var obj = parent.transform.Find("wasd_keys/" + keyObjects[key]).gameObject;
                 new InterfaceHints.HintObject(obj).Setup(key);
             }
 
