@@ -312,8 +312,8 @@ public static class InventoryGUI {
 
   public static List<GameObject> GetAllObjectsFor(string item) {
     List<GameObject> list = new List<GameObject>();
-    foreach(Dictionary<string, GameObject> i in slots) {
-      list.Add(i[item]);
+    foreach(Dictionary<string, GameObject> slot in slots) {
+      list.Add(slot[item]);
     }
 
     return list;
