@@ -104,19 +104,19 @@ public class SeagullFlyawayCollider : MonoBehaviour
 
     void flyAway(Seagull seagull)
     {
-        Transform transform = seagull.Animator.transform;
+        Transform gullTransform = seagull.Animator.transform;
         Vector3 forwardDirection = Vector3.forward;
 
         // Calculate the sway based on the sine function
         float sway = Mathf.Sin(Time.time * swayFrequency) * swayAmplitude;
-        Vector3 swayOffset = transform.right * sway;
+        Vector3 swayOffset = gullTransform.right * sway;
         swayOffset.y = 0f; // Prevent vertical sway
 
         // Calculate the direction with the sway
-        Vector3 directionWithSway = transform.TransformDirection(forwardDirection) + transform.up * Mathf.Tan(angle * Mathf.Deg2Rad) + swayOffset;
+        Vector3 directionWithSway = gullTransform.TransformDirection(forwardDirection) + gullTransform.up * Mathf.Tan(angle * Mathf.Deg2Rad) + swayOffset;
         directionWithSway.Normalize();
 
-        float distance = Vector3.Distance(transform.position, seagull.OriginalTransform.GlobalPosition);
+        float distance = Vector3.Distance(gullTransform.position, seagull.OriginalTransform.GlobalPosition);
 
         if (distance <= maxDistance)
         {
@@ -127,22 +127,22 @@ public class SeagullFlyawayCollider : MonoBehaviour
             Vector3 movementOffset = directionWithSway * velocity * Time.deltaTime;
 
             // Apply the movement offset
-            transform.position += movementOffset;
+            gullTransform.position += movementOffset;
 
             // Calculate the change in rotation slowly
             float rotationChange = Mathf.Lerp(0f, -0.75f, Mathf.Clamp01(distance / maxDistance));
 
             // Calculate the new rotation
-            Vector3 newRotation = new Vector3(transform.localEulerAngles.x + rotationChange, transform.localEulerAngles.y, transform.localEulerAngles.z);
+            Vector3 newRotation = new Vector3(gullTransform.localEulerAngles.x + rotationChange, gullTransform.localEulerAngles.y, gullTransform.localEulerAngles.z);
 
             // Apply the new rotation
-            transform.localRotation = Quaternion.Euler(newRotation);
+            gullTransform.localRotation = Quaternion.Euler(newRotation);
         }
         else
         {
             // Move at max speed when beyond the maximum distance
             Vector3 movementOffset = directionWithSway * maxSpeed * Time.deltaTime;
-            transform.position += movementOffset;
+            gullTransform.position += movementOffset;
         }
         // Keeps the sound at the gull's position as it moves.
         SoundManager.Pos(seagull.Sound, seagull.Animator.gameObject);
