@@ -521,12 +521,12 @@ public class JigsawPuzzle : Puzzle
 
     #endregion
 
-    private JigsawConnection getLargestConnection(List<JigsawConnection> pieces)
+    private JigsawConnection getLargestConnection(List<JigsawConnection> connections)
     {
         JigsawConnection largest = null;
-        foreach (JigsawConnection piece in pieces)
-            if (largest == null || piece.Other.Group.Count > largest.Other.Group.Count)
-                largest = piece;
+        foreach (JigsawConnection connection in connections)
+            if (largest == null || connection.Other.Group.Count > largest.Other.Group.Count)
+                largest = connection;
         return largest;
     }
 
