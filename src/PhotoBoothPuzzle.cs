@@ -169,8 +169,8 @@ public class PhotoBoothPuzzle : Puzzle
         if (machineState == MachineState.Evaluating) return;
         if (slot == 2 && machineState != MachineState.Idle) return;
 
-        GameObject obj = GoFind(slot == 2 ? "passport_reader" : $"ticket_visa_reader_{slot + 1}");
-        Animation anim = obj.GetComponent<Animation>();
+        GameObject reader = GoFind(slot == 2 ? "passport_reader" : $"ticket_visa_reader_{slot + 1}");
+        Animation anim = reader.GetComponent<Animation>();
 
         // Ignores clicks while the reader animates, so an insert and an eject can't overlap.
         if (anim.isPlaying) return;
