@@ -300,14 +300,14 @@ public class LineGeneratorSponge : MonoBehaviour
         loopInstance.release();
     }
 
-    void playOneShot(string isntlong = "")
+    void playOneShot(string labelSuffix = "")
     {
         // Each one-shot is a new instance released right after start, so FMOD frees it when
         // playback ends.
         oneshotInstance = RuntimeManager.CreateInstance(_NotebookEvent);
         oneshotInstance.set3DAttributes(RuntimeUtils.To3DAttributes(sponge));
 
-        oneshotInstance.setParameterByNameWithLabel("Sponge Interaction", soundString + isntlong);
+        oneshotInstance.setParameterByNameWithLabel("Sponge Interaction", soundString + labelSuffix);
         oneshotInstance.start();
         oneshotInstance.release();
     }
