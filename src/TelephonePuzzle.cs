@@ -15,7 +15,7 @@ public class TelephonePuzzle : Puzzle
     private bool buttonPressing;
     private string stringSequence;
     private int activeButton;
-    private float timeChecker;
+    private float lastPressTime;
     private bool inCall;
     private int timeoutID;
     private int subtitleTOID;
@@ -82,7 +82,7 @@ public class TelephonePuzzle : Puzzle
             // Holds the release until 0.2 s after the press: released at 0.05 s, it waits another
             // 0.15 s; later releases go at once. Uses activeButton, as the ray may have left the
             // button.
-            float offset = Time.time - timeChecker;
+            float offset = Time.time - lastPressTime;
             Timeout.SetTimeout(Mathf.Max(0.2f - offset, 0), () => buttonRelease(activeButton));
         }
     }
@@ -91,9 +91,9 @@ public class TelephonePuzzle : Puzzle
     {
         // While in a call only button 12 gets through; the 0.2 s gap matches the minimum hold in
         // interactRelease.
-        if (buttonPressing || Time.time - timeChecker < 0.2f || (inCall && button != 12)) return; // no new button presses can disrupt the flow of the function
+        if (buttonPressing || Time.time - lastPressTime < 0.2f || (inCall && button != 12)) return; // no new button presses can disrupt the flow of the function
         SoundManager.StopPlaying(TELEPHONE_BUTTON_EVENT, STOP_MODE.IMMEDIATE);
-        timeChecker = Time.time; // we store the time of this button so releases can't come too early on
+        lastPressTime = Time.time; // we store the time of this button so releases can't come too early on
         buttonPressing = true; 
         // Set on the clip's state, so it applies to this and later plays.
         animations[button][animations[button].clip.name].speed = 10; // we need to manually speed up the animation since its still the original speed
