@@ -102,19 +102,19 @@ public class ArrowTowerLatchPuzzle : Puzzle
 
     void rotate(int dial, int newPosition)
     {
-        int newCurrent = dials[dial];
+        int startPosition = dials[dial];
         // Wrapping between 0 and 5 animates from 6 to 5 or from -1 to 0, so the dial turns one
         // 60-degree step instead of spinning back across five.
-        if (newCurrent == 0 && newPosition == 5)
+        if (startPosition == 0 && newPosition == 5)
         {
-            newCurrent = 6;
+            startPosition = 6;
         }
-        if (newCurrent == 5 && newPosition == 0)
+        if (startPosition == 5 && newPosition == 0)
         {
-            newCurrent = -1;
+            startPosition = -1;
         }
 
-        AnimController.CurvedAnimation(0.2f, newCurrent, newPosition,
+        AnimController.CurvedAnimation(0.2f, startPosition, newPosition,
             (float value) => GoFind($"latch_dials/lock_dial_{dial}").transform.localEulerAngles = Vector3.right * value * 60);
         // The stored position changes at once, before the 0.2 s animation ends.
         dials[dial] = newPosition;
