@@ -184,15 +184,15 @@ public class SwitchboardPuzzle : Puzzle
     // important code that does the electricity calculation
     private int sumUsedElectricity()
     {
-        int ret = 0;
+        int usedCircuits = 0;
         // Starts at 1, so the main switch never counts; circuits left on while the main is off
         // still count once it comes back on.
         for (int i = 1; i < 10; i++)
         {
-            ret += switchesOn[i] ? 1 : 0;
+            usedCircuits += switchesOn[i] ? 1 : 0;
         }
 
-        return ret;
+        return usedCircuits;
     }
 
     // important code that computes whether an electricity receiving thing has electricity
