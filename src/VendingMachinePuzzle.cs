@@ -63,8 +63,8 @@ public class VendingMachinePuzzle : Puzzle {
             {"10", ""},
         };
 
-        foreach(var o in changeObjects.Values)
-            o.SetActive(false);
+        foreach(var coin in changeObjects.Values)
+            coin.SetActive(false);
 
         takeableSnack = GoFind("take_item/vending_machine_snack_1");
         takeableSnack.SetActive(false);
@@ -191,8 +191,8 @@ public class VendingMachinePuzzle : Puzzle {
     }
 
     private void takeChange() {
-        foreach(var o in changeObjects.Values)
-            o.SetActive(false);
+        foreach(var coin in changeObjects.Values)
+            coin.SetActive(false);
 
         // Same greedy one-per-value pass as the displayed coins, so the coins obtained match the
         // ones shown.
