@@ -29,8 +29,8 @@ public class EngineerBoxPuzzle : Puzzle
     {
         _Inputs.Add(side ? Side.Right : Side.Left);
 
-        string val = side ? "right" : "left";
-        GoFind("box_latch_slot").GetComponent<Animation>().Play("engineers_box_slide_" + val);
+        string sideName = side ? "right" : "left";
+        GoFind("box_latch_slot").GetComponent<Animation>().Play("engineers_box_slide_" + sideName);
 
         // The first drag ends the tutorial, so the hint arrows stay hidden on every later camera
         // entry.
