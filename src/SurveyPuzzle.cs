@@ -415,11 +415,11 @@ public class SurveyPuzzle : Puzzle
     {
         if (!surveyDialogue.HasCurrentTalkingPoint) return;
         question.text = surveyDialogue.GetCurrentMainText();
-        var tmpChoices = surveyDialogue.GetCurrentChoices();
+        var choices = surveyDialogue.GetCurrentChoices();
         // Expects at least three choices, one per answer field from left to right.
         for (int i = 0; i < 3; i++)
         {
-            answers[i].text = tmpChoices[i];
+            answers[i].text = choices[i];
         }
         printImages();
         Timeout.SetTimeout(0.2f, () => {
