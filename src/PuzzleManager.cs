@@ -65,7 +65,7 @@ public static class PuzzleManager
     {
         // Matches the exact runtime type only, so a subclass is not returned. Gives null when no
         // such puzzle is in the list.
-        return (T) puzzles.Find(a => a.GetType() == typeof(T));
+        return (T) puzzles.Find(p => p.GetType() == typeof(T));
     }
 
     public static PuzzleManagerDTO SaveGame()
