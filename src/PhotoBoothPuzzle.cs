@@ -41,11 +41,8 @@ public class PhotoBoothPuzzle : Puzzle
 
         public Led(GameObject root, GameObject secondaryRoot = null)
         {
-            Transform r = root.transform;
-            Transform s = secondaryRoot?.transform;
-
-            this.root = r;
-            this.secondaryRoot = s;
+            this.root = root.transform;
+            this.secondaryRoot = secondaryRoot?.transform;
         }
 
         /// <summary>
