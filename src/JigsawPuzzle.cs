@@ -533,12 +533,10 @@ public class JigsawPuzzle : Puzzle
     private void zFight(JigsawPiece piece)
     {
         float high = -1;
-        int count = 0;
         foreach (JigsawPiece other in pieces.Values)
             if (other.Group != piece.Group && Vector3.Distance(piece.GameObject.transform.position - new Vector3(0, other.Group.ZOffset, 0), other.GameObject.transform.position) < 0.06f && other.Group.ZOffset > high)
             {
                 high = other.Group.ZOffset;
-                count++;
             }
 
         if (high > -1)
