@@ -521,24 +521,22 @@ public class JigsawPuzzle : Puzzle
 
     #endregion
 
-    private JigsawConnection getLargestConnection(List<JigsawConnection> pieces)
+    private JigsawConnection getLargestConnection(List<JigsawConnection> connections)
     {
         JigsawConnection largest = null;
-        foreach (JigsawConnection piece in pieces)
-            if (largest == null || piece.Other.Group.Count > largest.Other.Group.Count)
-                largest = piece;
+        foreach (JigsawConnection connection in connections)
+            if (largest == null || connection.Other.Group.Count > largest.Other.Group.Count)
+                largest = connection;
         return largest;
     }
 
     private void zFight(JigsawPiece piece)
     {
         float high = -1;
-        int count = 0;
         foreach (JigsawPiece other in pieces.Values)
             if (other.Group != piece.Group && Vector3.Distance(piece.GameObject.transform.position - new Vector3(0, other.Group.ZOffset, 0), other.GameObject.transform.position) < 0.06f && other.Group.ZOffset > high)
             {
                 high = other.Group.ZOffset;
-                count++;
             }
 
         if (high > -1)
