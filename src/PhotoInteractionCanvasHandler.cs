@@ -74,10 +74,10 @@ public class PhotoInteractionCanvasHandler : MonoBehaviour
 		{
 			// The index is captured before deleting. Drawing is forced off first because
 			// ForceDrawingOff works on the active photo's line generator, which must still exist.
-			int num = photoSystem.ActivePhoto;
-			photoSystem.allPhotos[num].GetComponent<InspectHandler>().ForceStop();
+			int photoIndex = photoSystem.ActivePhoto;
+			photoSystem.allPhotos[photoIndex].GetComponent<InspectHandler>().ForceStop();
 			ForceDrawingOff();
-			photoSystem.PictureDeleter(num);
+			photoSystem.PictureDeleter(photoIndex);
 			photoInteractionCanvas.SetActive(false);
 		});
 	}
