@@ -502,10 +502,10 @@ public class PhotoSystem : MonoBehaviour
 
             int picturesOnPage = 8;
             // This range starts at (pageCount − 1)·8. For pageCount 2 that is photos 8–15.
-            int endIndex2 = (pageCount - 1) * picturesOnPage;
-            int endIndex = Mathf.Min(endIndex2 + picturesOnPage, allPhotos.Count);
+            int startIndex = (pageCount - 1) * picturesOnPage;
+            int endIndex = Mathf.Min(startIndex + picturesOnPage, allPhotos.Count);
 
-            for (int i = endIndex2; i < endIndex; i++)
+            for (int i = startIndex; i < endIndex; i++)
             {
                 int holderIndex = i % pictureHolders.Count;
 
