@@ -436,10 +436,9 @@ public class PhotoSystem : MonoBehaviour
         if (next)
         {
             int picturesOnPage = 8;
-            int pagec = pageCount;
-            int endIndex = Mathf.Min(pagec * picturesOnPage + picturesOnPage, allPhotos.Count);
+            int endIndex = Mathf.Min(pageCount * picturesOnPage + picturesOnPage, allPhotos.Count);
 
-            if (pagec == 0 && isLeafletOpen)
+            if (pageCount == 0 && isLeafletOpen)
             {
                 leafletClicked();
             }
@@ -447,7 +446,7 @@ public class PhotoSystem : MonoBehaviour
             // A forward turn is refused when no photo exists past this page's last slot, or when a
             // turn is already playing. For example, with 4 photos on page 0 (4 ≤ 0·8 + 4) the turn
             // is refused.
-            if (allPhotos.Count <= pagec * picturesOnPage + 4 || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_back") || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_next"))
+            if (allPhotos.Count <= pageCount * picturesOnPage + 4 || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_back") || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_next"))
                 return;
 
             animPlayer.Play("Base Layer.notebook_next", 0, 0);
@@ -455,7 +454,7 @@ public class PhotoSystem : MonoBehaviour
 
             // These photos are put in the picture holders under page_turn, so they move with the
             // turn animation. A photo's holder is its index mod 8, so photo 12 uses holder 4.
-            for (int i = pagec * picturesOnPage; i < endIndex; i++)
+            for (int i = pageCount * picturesOnPage; i < endIndex; i++)
             {
                 int holderIndex = i % pictureHolders.Count;
 
