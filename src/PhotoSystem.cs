@@ -808,11 +808,9 @@ public class PhotoSystem : MonoBehaviour
     }
     void setInterfaceHints(bool value)
     {
-        bool open = value;
-
         List<InterfaceInputHint> list = new List<InterfaceInputHint>();
         list.Add(new InterfaceInputHint { Input = "left", TextKey = "page_turn", AltInput = "right" });
-        InterfaceHints.SetUI(open, list);
+        InterfaceHints.SetUI(value, list);
 
         BookSystem.SetUI(value, PageTurner, false);
         if (inspectHandlerStartedThisFrame)
