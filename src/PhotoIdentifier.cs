@@ -63,24 +63,24 @@ public class PhotoIdentifier
     }
     public void SpecialColliderHandler(bool shouldEnable)
     {
-        foreach (var childtransform in contentsOnMe)
+        foreach (var content in contentsOnMe)
         {
             // Each stored category must exist as a child, or Find returns null and this line
             // throws.
-            transform.Find("category/" + childtransform.Value).GetComponent<Collider>().enabled = shouldEnable;
+            transform.Find("category/" + content.Value).GetComponent<Collider>().enabled = shouldEnable;
 
         }
     }
     public string LoadContents()
     {
-        foreach (var childtransform in contentsOnMe)
+        foreach (var content in contentsOnMe)
         {
-            (transform.Find("category/" + childtransform.Value).GetComponent<MeshRenderer>()).enabled = true;
-            transform.Find("category/" + childtransform.Value).localRotation = Quaternion.Euler(-90, 0, UnityEngine.Random.Range(-10f, 10f));
+            (transform.Find("category/" + content.Value).GetComponent<MeshRenderer>()).enabled = true;
+            transform.Find("category/" + content.Value).localRotation = Quaternion.Euler(-90, 0, UnityEngine.Random.Range(-10f, 10f));
 
             // When categories are shared, the tooltip ends up with whichever subject comes last.
-            transform.Find("category/" + childtransform.Value).GetComponent<TooltipManager>().TooltipLookup = childtransform.Key;
-            transform.Find("category/" + childtransform.Value).GetComponent<TooltipManager>().forceSetup();
+            transform.Find("category/" + content.Value).GetComponent<TooltipManager>().TooltipLookup = content.Key;
+            transform.Find("category/" + content.Value).GetComponent<TooltipManager>().forceSetup();
         }
 
         return "";
