@@ -151,7 +151,6 @@ public class PhotoInteractionCanvasHandler : MonoBehaviour
 
 	public void Update()
 	{
-		Animation sketchPanelAnimation = sketchPanelGO.GetComponent<Animation>();
 		if (InputManager.IsKeyPress("left") && !photoSystem.closedCheck)
 		{
 			if (photoInteractionCanvas.activeSelf) PreviousButtonClick();

@@ -154,7 +154,6 @@ public class PhotoSystem : MonoBehaviour
         if (DontHaveCameraYet)
             return;
 
-        bool buttonPrevious = InputManager.IsKeyPress("previous");
         if (InputManager.IsKeyPress("flash") && activeCheck)
         {
             if (flashActive)
@@ -585,7 +584,6 @@ public class PhotoSystem : MonoBehaviour
 
             if (identifier != null)
             {
-                int holderIndex = i % pictureHolders.Count;
                 identifier.PhotoNumber = i;
                 identifier.RefreshEverything();
             }
