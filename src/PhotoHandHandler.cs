@@ -97,7 +97,7 @@ public class PhotoHandHandler : MonoBehaviour
             }
         }
     }
-    public static void PutPhotoAway(bool shouldSetter = true, bool cancelIndicatorOverride = true, bool fast = false)
+    public static void PutPhotoAway(bool reequip = true, bool cancelIndicatorOverride = true, bool fast = false)
     {
         if (isActive)
         {
@@ -108,7 +108,7 @@ public class PhotoHandHandler : MonoBehaviour
             // timer so a quick re-equip is not hidden.
             timeoutID = Timeout.SetTimeout(1, () => { mySelf.SetActive(false); });
             isActive = false;
-            shouldEquip = shouldSetter;
+            shouldEquip = reequip;
             // A hint display still pending from equipping must not appear after the hints are
             // hidden.
             Timeout.CancelTimeout(uiTimeoutID);
