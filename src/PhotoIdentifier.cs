@@ -37,9 +37,9 @@ public class PhotoIdentifier
     public void RefreshEverything(string label = null)
     {
     }
-    public void SetTransform(Transform getTransform)
+    public void SetTransform(Transform photoTransform)
     {
-        transform = getTransform;
+        transform = photoTransform;
         // The explicit cast throws if the texture is not a Texture2D. EncodeToPNG needs a readable
         // texture.
         mainTexture = ((Texture2D)transform.Find("polaroid_model").GetComponent<Renderer>().materials[1].mainTexture).EncodeToPNG();
