@@ -154,7 +154,6 @@ public class PhotoSystem : MonoBehaviour
         if (DontHaveCameraYet)
             return;
 
-        bool buttonPrevious = InputManager.IsKeyPress("previous");
         if (InputManager.IsKeyPress("flash") && activeCheck)
         {
             if (flashActive)
@@ -436,10 +435,9 @@ public class PhotoSystem : MonoBehaviour
         if (next)
         {
             int picturesOnPage = 8;
-            int pagec = pageCount;
-            int endIndex = Mathf.Min(pagec * picturesOnPage + picturesOnPage, allPhotos.Count);
+            int endIndex = Mathf.Min(pageCount * picturesOnPage + picturesOnPage, allPhotos.Count);
 
-            if (pagec == 0 && isLeafletOpen)
+            if (pageCount == 0 && isLeafletOpen)
             {
                 leafletClicked();
             }
@@ -447,7 +445,7 @@ public class PhotoSystem : MonoBehaviour
             // A forward turn is refused when no photo exists past this page's last slot, or when a
             // turn is already playing. For example, with 4 photos on page 0 (4 ≤ 0·8 + 4) the turn
             // is refused.
-            if (allPhotos.Count <= pagec * picturesOnPage + 4 || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_back") || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_next"))
+            if (allPhotos.Count <= pageCount * picturesOnPage + 4 || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_back") || animPlayer.GetCurrentAnimatorStateInfo(0).IsName("notebook_next"))
                 return;
 
             animPlayer.Play("Base Layer.notebook_next", 0, 0);
@@ -455,7 +453,7 @@ public class PhotoSystem : MonoBehaviour
 
             // These photos are put in the picture holders under page_turn, so they move with the
             // turn animation. A photo's holder is its index mod 8, so photo 12 uses holder 4.
-            for (int i = pagec * picturesOnPage; i < endIndex; i++)
+            for (int i = pageCount * picturesOnPage; i < endIndex; i++)
             {
                 int holderIndex = i % pictureHolders.Count;
 
@@ -502,10 +500,10 @@ public class PhotoSystem : MonoBehaviour
 
             int picturesOnPage = 8;
             // This range starts at (pageCount − 1)·8. For pageCount 2 that is photos 8–15.
-            int endIndex2 = (pageCount - 1) * picturesOnPage;
-            int endIndex = Mathf.Min(endIndex2 + picturesOnPage, allPhotos.Count);
+            int startIndex = (pageCount - 1) * picturesOnPage;
+            int endIndex = Mathf.Min(startIndex + picturesOnPage, allPhotos.Count);
 
-            for (int i = endIndex2; i < endIndex; i++)
+            for (int i = startIndex; i < endIndex; i++)
             {
                 int holderIndex = i % pictureHolders.Count;
 
@@ -586,7 +584,6 @@ public class PhotoSystem : MonoBehaviour
 
             if (identifier != null)
             {
-                int holderIndex = i % pictureHolders.Count;
                 identifier.PhotoNumber = i;
                 identifier.RefreshEverything();
             }
@@ -809,11 +806,9 @@ public class PhotoSystem : MonoBehaviour
     }
     void setInterfaceHints(bool value)
     {
-        bool open = value;
-
         List<InterfaceInputHint> list = new List<InterfaceInputHint>();
         list.Add(new InterfaceInputHint { Input = "left", TextKey = "page_turn", AltInput = "right" });
-        InterfaceHints.SetUI(open, list);
+        InterfaceHints.SetUI(value, list);
 
         BookSystem.SetUI(value, PageTurner, false);
         if (inspectHandlerStartedThisFrame)
